@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections.Generic;namespace CUTFX{[CreateAssetMenu(fileName = "CutFx", menuName = "Masters/CutFx")]public class CutFxMaster:ScriptableObject{public List<CutFx> CFXs=new List<CutFx>{};}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections.Generic;namespace CUTOBJ{[CreateAssetMenu(fileName = "CutObj", menuName = "Masters/CutObj")]public class CutObjMaster:ScriptableObject{public List<CutObj> CFOBJ=new List<CutObj>{};}}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Implementers return their singleton to its starting state.
+/// </summary>
+public interface ISingletonScriptableObject
+{
+    void ResetInstance();
+}
