@@ -142,7 +142,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
         AudioManager.Ins.SetCancelSE(ESE.SELECT);
         // Selects the icon of the amulet now in the slot. The ForEach does not stop, so the last
         // match wins. If no icon matches, "none" is selected.
-        if (amuletSelectManager_In.AmuletID == EAMULETID.INVALID)
+        if (amuletSelectManager_In.AmuletID == EAMULETID.AM_NONE)
         {
             // 「無し」を選択
             _amuletIcons[0].GetComponent<Button>().Select();
@@ -343,7 +343,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
                 _amuletSelectManager_In.SelectedCharaDatas.Count != 0 &&
                 !_amuletSelectManager_In.Spflg &&
                 (_amuletSelectManager_In.eCHARAID != amuletData.eCHARAID) &&
-                (amuletData.eCHARAID != ECHARAID.NONE))
+                (amuletData.eCHARAID != ECHARAID.CH_None))
             {
                 Debug.Log("フィルタにより除外" + amuletData.ID);
                 continue;
@@ -428,7 +428,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
                 // checks _amuletSelectManager_In.eCHARAID instead.
                 CHAR.ECHARAID eCHARAID = _amuletSelectManager_In.SelectedCharaDatas[0].PlayerData.eCHARAID;
                 Amulet amuletData = obj.GetComponent<AmuletIconManager>().AmuletIconView.AmuletData;
-                if (eCHARAID == amuletData.eCHARAID || (amuletData.eCHARAID == ECHARAID.NONE))
+                if (eCHARAID == amuletData.eCHARAID || (amuletData.eCHARAID == ECHARAID.CH_None))
                 {
                     //パーティが選ばれている状態なので装備可能
                     //イベントの無いアミュレット
@@ -505,7 +505,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
         string desc = "";
 
         //ロストアミュレットのスキルアミュレット
-        if (amuletData.LOSTFLG && amuletData.AMULETVALUES[0].eAMULETYTYPE == EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != EABILITYID.NONE && amuletData.eCHARAID != ECHARAID.NONE)
+        if (amuletData.LOSTFLG && amuletData.AMULETVALUES[0].eAMULETYTYPE == EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != EABILITID.AB_NONE && amuletData.eCHARAID != ECHARAID.CH_None)
         {
             // 特定のアミュレットの説明文を変える
             name = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, EAMULETID.AM_LOST_16.ToString());
@@ -613,7 +613,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
         }
 
         // A character-specific amulet can only go to the character this screen was opened for.
-        if (ObjAmulet.eCHARAID != ECHARAID.NONE)
+        if (ObjAmulet.eCHARAID != ECHARAID.CH_None)
         {
             if (_amuletSelectManager_In.eCHARAID != ObjAmulet.eCHARAID)
             {
@@ -655,7 +655,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
             return;
         }
 
-        if (ad.eAMULETID != EAMULETID.INVALID)
+        if (ad.eAMULETID != EAMULETID.AM_NONE)
         {
             foreach (var ob in _amuletIcons)
             {
@@ -699,7 +699,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
                                 am => am.ID == ad.eAMULETID
                                 );
 
-        if (ad.eAMULETID != EAMULETID.INVALID)
+        if (ad.eAMULETID != EAMULETID.AM_NONE)
         {
             foreach (var ob in _amuletIcons)
             {
@@ -740,7 +740,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
         // 終了Eventを呼び出す
         if (_amuletSelectManager_In.EndEvent != null)
         {
-            _amuletSelectManager_In.EndEvent();
+            _amuletSelectManager_In.EndEvent.Invoke();
         }
 
         // アミュレット選択画面を閉じる

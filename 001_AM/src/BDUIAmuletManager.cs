@@ -184,7 +184,7 @@ public class BDUIAmuletManager : SingletonMonoBehaviour<BDUIAmuletManager> {
 		// MAGIC_CHANGE text. With no effect entries, desc stays empty.
 		if (amuletData.AMULETVALUES.Count > 0) {
 			//20230819 解放対象のわすれな草はここ以降の処理を行わない
-			if (amuletData.LOSTFLG && amuletData.AMULETVALUES[0].eAMULETYTYPE == EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != EABILITYID.NONE && amuletData.eCHARAID != ECHARA.NONE) {
+			if (amuletData.LOSTFLG && amuletData.AMULETVALUES[0].eAMULETYTYPE == EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != EABILITID.AB_NONE && amuletData.eCHARAID != ECHARAID.CH_None) {
 				name = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, AMULET.EAMULETID.AM_LOST_16.ToString());
 				if (amuletData.AMULETVALUES[0].eAMULETYTYPE == EAMULETYTYPE.SKILL_ADD) {
 					Ability ability = SingletonMonoBehaviour<GameManager>.Ins.abilityMaster.ABILITIES.Find(ab => ab.ID == amuletData.AMULETVALUES[0].ADD_SKILL);

@@ -559,7 +559,7 @@ public class BDUIStatusManager : MonoBehaviour
     {
         // ATK/DEFシナジーをリストアップ
         var SynergyBuffList = BuffDEBuffs
-            .Where(b => b.CATEGORY == BU.EBUFFDEBUFFCATEGORY.BUFF && (b.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.ATK || b.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.DEF))
+            .Where(b => b.CATEGORY == BU.EBUFFCATEGORY.BUFF && (b.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.ATK || b.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.DEF))
             .ToList();
 
         var consolidated = new List<COMDATA.BUFFDEBUFF>();

@@ -4,7 +4,7 @@ using DG.Tweening;
 using CALBETEC.UI;
 using MAGIC;
 using Sirenix.OdinInspector;
-using SOUL.CHAR;
+using CHAR;
 using SOUL.CommandMagicCom;
 using System;
 using System.Collections;
@@ -21,7 +21,7 @@ using BU;
 using Common;
 using UnityEngine.EventSystems;
 
-public class BUICommandManager : SingletonMonoBehaviour<BUICommandManager>
+public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManager>
 {
     [SerializeField] private GameObject MagicIconPrefab = null;
     [SerializeField] public GameObject _imageAction_icon = null;
@@ -783,9 +783,9 @@ public class BUICommandManager : SingletonMonoBehaviour<BUICommandManager>
 
             descriptionBoardViewData.Desc = "";
             string discript = "";
-            if ((cmd.magic.eCHARAID != ECHARAID.CH_None && cmd.magic.eCHARAID != ECHARAID.CH_Other) || cmd.magic.ELEMENT != EMAGICELEMENT.NONE)
+            if ((cmd.magic.eCHARAID != ECHARAID.CH_None && cmd.magic.eCHARAID != ECHARAID.CH_Other) || cmd.magic.ELEMENT != EELEMENT.NONE)
             {
-                if (cmd.magic.ELEMENT == EMAGICELEMENT.NONE && cmd.magic.TYPE == EMAGICTYPE.ATTACK && cmd.magic.MAIN_MAGICKIND == EMAGICKIND.NONE)
+                if (cmd.magic.ELEMENT == EELEMENT.NONE && cmd.magic.TYPE == EMAGICTYPE.ATTACK && cmd.magic.MAIN_MAGICKIND == EMAGICKIND.NONE)
                 {
                     //冠名キャラのみ
                     StringConv stringcon2 = new StringConv();
@@ -1548,7 +1548,7 @@ public class BUICommandManager : SingletonMonoBehaviour<BUICommandManager>
     /// Returns an enemy only when the current target is an enemy, otherwise null. It indexes by
     /// CTEnemySEQ, so the list order must match enemy SEQ.
     /// </summary>
-    private SOUL.CHAR.CharaData GetTargetCharaData(List<CharaData> targetCharaDatas)
+    private CHAR.CharaData GetTargetCharaData(List<CharaData> targetCharaDatas)
     {
         CharaData targetCharaData = null;
         ECHARATYPE eCHARATYPE = SingletonMonoBehaviour<BattleManager>.Ins.TempBattleData.CurrentTarget;
@@ -2577,7 +2577,7 @@ public class BUICommandManager : SingletonMonoBehaviour<BUICommandManager>
         GameObject gameObject = GetCommand(cOMMANDID);
         if (_selectMagics.Find(sm => sm.cOMMANDID == cOMMANDID).magic.specialMagic.cALCTYPE == ECALCTYPE.MpCostSubtraction)
         {
-            SingletonMonoBehaviour<BattleManager>.Ins.UpdateCommand(isCancel: false, allClear: true);
+            SingletonMonoBehaviour<BattleManager>.Ins.UpdateCommand(FastFxFlg: false, ResumeFlg: false);
             return;
         }
         else

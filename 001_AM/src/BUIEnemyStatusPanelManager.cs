@@ -218,7 +218,7 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
                         behaviorPredictionPanel_In.SPfx = true;
                         bstate = EBSTATE.SP_STATE_C;
                     }
-                    if (behaviorPredictionPanel_In.eMAGICTYPE == EMAGICTYPE.SPATTAK && magicdata.eGIMICKID != EGIMMICKID.NONE)
+                    if (behaviorPredictionPanel_In.eMAGICTYPE == EMAGICTYPE.SPATTAK && magicdata.eGIMICKID != GIMMICK.EGIMICKID.NONE)
                     {
                         bstate = EBSTATE.SP_STATE_A;
                     }
@@ -509,7 +509,7 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
                         bstate = EBSTATE.SP_STATE_C;
                     }
 
-                    if (behaviorPredictionPanel_In.eMAGICTYPE == EMAGICTYPE.SPATTAK && magicdata.eGIMICKID != EGIMMICKID.NONE)
+                    if (behaviorPredictionPanel_In.eMAGICTYPE == EMAGICTYPE.SPATTAK && magicdata.eGIMICKID != GIMMICK.EGIMICKID.NONE)
                     {
                         bstate = EBSTATE.SP_STATE_A;
                     }
@@ -588,14 +588,14 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
                     }
                 }
                 go.GetComponent<BuffDebuffIconManager>().Init(
-                    _charaData: bf,
-                    active: true,
-                    noturnFlg: noturnflg,
-                    stopturnFlg: noTurn,
-                    fieldmode: false,
-                    maxTurn: _charaData.Hp,
-                    characteristic: null,
-                    characteristicCount: 0
+                    buffdebuff: bf,
+                    MainCanvasFlg: true,
+                    noturnflg: noturnflg,
+                    gimmicknoturn: noTurn,
+                    right: false,
+                    charahp: _charaData.Hp,
+                    charaData: null,
+                    count: 0
                 );
                 _buffDebuffIcons.Add(go);
             }

@@ -8,12 +8,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static BCHAR;
-using static COMDATA;
+using COMDATA;
 using static COMUTIL;
-using static ENEMY;
-using static CALBETEC.UI;
+using ENEMY;
+using CALBETEC.UI;
 using static NAVI.BDUINavigateManager;
-using static QUEST;
+using QUEST;
 using static UCHAR;
 
 

@@ -17,7 +17,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using UniRx;
 using UniRx.Triggers;
 
@@ -74,7 +73,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         {
             return;
         }
-        if (_battleManager_In.E_TERRAIN_ID != TE.EDUNGEONTERRAIN.NOTERRAIN)
+        if (_battleManager_In.E_TERRAIN_ID != TE.E_TERRAIN_ID.null_terrain)
         {
             return;
         }

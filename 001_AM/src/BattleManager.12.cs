@@ -144,7 +144,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             var enemyData = new CharaData();
 
             //敵一体分のデータを取ってくる enemyID
-            var data = _enemyMaster.ENEMYs.Find(qq => qq.ID == n.enemyID).Clone();
+            var data = _enemyMaster.ENEMYs.Find(qq => qq.ID == n.eNEMYID).Clone();
             //難易度ごとの修正
             DifficultyBattle(data);
 
@@ -239,7 +239,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 
             enemydataGroup.NextCoSEQ = new COMDATA.CoSEQ();
 
-            GetObjButton(enemydataGroup.BCHARENEMY).GetComponent<CustomButton>().RemoveAllAndAddListenerOnSelect(() => EnemyStatusOpen(enemydataGroup.BCHARENEMY));
+            GetObjButton(enemydataGroup.BCHARENEMY).GetComponent<CustomButton>().RemoveAllAndAddListenerOnSelect(() => OnTargetCharacter(enemydataGroup.BCHARENEMY, true));
 
             // Incremented only after a spawn, so it always equals the next free index in
             // BCHARENEMYs.

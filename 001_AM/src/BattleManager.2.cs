@@ -399,7 +399,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
     {
         Debug.Log("==> Call ApplyTerrainEffect ");
 
-        if (_battleManager_In.E_TERRAIN_ID == ETERRAIN.NORMAL) return;
+        if (_battleManager_In.E_TERRAIN_ID == TE.E_TERRAIN_ID.null_terrain) return;
         foreach (var BD in GameManager.Ins.terrainEffectMaster.TEs.Find((te) => te.ID == _battleManager_In.E_TERRAIN_ID).BUFFDEBUFFIDs)
         {
             BuffDebuff bd = GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find((b) => b.ID == BD.EBUFFDEBUFFID);

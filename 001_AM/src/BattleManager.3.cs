@@ -5,19 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using AM = ACTION.AM;
-using ABILITY = ABILITY.COMMON;
-using EQUIP = EQUIP.COMMON;
-using DAMAGE = DAMAGE.COMMON;
-using UTILITY = UTILITY.COMMON;
-using SYS = SYSCOMMON.COMMON;
-using MAGIC = MAGIC.COMMON;
-using COMDATA = COMMON.DATA;
-using CHAR = CHAR.COMMON;
-using DefaultData = CALBETEC.DefaultData;
-using AUDIO = AUDIO.COMMON;
-using BU = BUFF.COMMON;
-using FX = FX.COMMON;
 using CALBETEC;
 
 /// <summary>
@@ -72,13 +59,13 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
     {
         BCHARs.ForEach(c =>
         {
-            if (!c.GetComponent<ACTION.AM.BattleActionManager>().charaData.DeathFlg)
+            if (!c.GetComponent<AM.BattleActionManager>().charaData.DeathFlg)
             {
                 // Only living characters are tweened back to their stored Pos over 0.1 s; dead
                 // ones keep wherever they were left.
                 c.transform.DOLocalMove
                 (
-                     c.GetComponent<ACTION.AM.BattleActionManager>().charaData.Pos,
+                     c.GetComponent<AM.BattleActionManager>().charaData.Pos,
                      0.1f,
                      false
                 );
@@ -92,11 +79,11 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
     {
         BCHARENEMYs.ForEach(c =>
         {
-            if (!c.GetComponent<ACTION.AM.BattleActionManager>().charaData.DeathFlg)
+            if (!c.GetComponent<AM.BattleActionManager>().charaData.DeathFlg)
             {
                 c.transform.DOLocalMove
                 (
-                     c.GetComponent<ACTION.AM.BattleActionManager>().charaData.Pos,
+                     c.GetComponent<AM.BattleActionManager>().charaData.Pos,
                      0.1f,
                      false
                 );
@@ -132,7 +119,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         yield return new WaitForSeconds(0.25f);
         foreach (var BC in BCHARs)
         {
-            ACTION.AM.BattleActionManager BAM = BC.GetComponent<ACTION.AM.BattleActionManager>();
+            AM.BattleActionManager BAM = BC.GetComponent<AM.BattleActionManager>();
             // ALL_TURN_END abilities fire for every party member, dead or alive, before MP and
             // hate are reset for the new round.
             ABILITY.AbilityEffectManager.Ins.AbilityEffect(BAM, ABILITY.EBATTLE_TIMING.ALL_TURN_END, BC, false);
@@ -162,7 +149,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         UPDLiveSEQ();
         foreach (var BC in BCHARs)
         {
-            ACTION.AM.BattleActionManager BAM = BC.GetComponent<ACTION.AM.BattleActionManager>();
+            AM.BattleActionManager BAM = BC.GetComponent<AM.BattleActionManager>();
             BAM.BackFlg = true;
             BAM.blnCancelFlg = false;
             // Start-of-round upkeep runs only while enemies remain or more waves follow; after the
@@ -194,7 +181,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 
         foreach (var EC in BCHARENEMYs)
         {
-            ACTION.AM.BattleActionManager BAM = EC.GetComponent<ACTION.AM.BattleActionManager>();
+            AM.BattleActionManager BAM = EC.GetComponent<AM.BattleActionManager>();
             BAM.BackFlg = true;
             BAM.blnCancelFlg = false;
             // Dead enemies get no upkeep, unlike the party loop where the death check lives inside
@@ -305,7 +292,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
     {
         // When status damage played this turn end waits 0.3 s so its popup shows before the
         // character turns back.
-        if (game.GetComponent<ACTION.AM.BattleActionManager>().CheckStatusEffectDamage(BU.EVALUTYPE_BUFFDEBUFF.NONE, true))
+        if (game.GetComponent<AM.BattleActionManager>().CheckStatusEffectDamage(BU.EVALUTYPE_BUFFDEBUFF.NONE, true))
         {
             yield return new WaitForSeconds(0.3f);
             StartCoroutine(this.TurnEndProgressNomal(game));
@@ -317,40 +304,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
     }
 
-    public IEnumerator TurnEndProgressNomal(GameObject game)
-    {
-        game.GetComponent<ACTION.AM.BattleActionManager>().RushMode = false;
-        int S = game.GetComponent<ACTION.AM.BattleActionManager>().charaData.SEQ;
-        // The character at SEQ 0 is put back to the BACK position and its battle data reloaded
-        // before the turn-back animation.
-        if (S == 0)
-        {
-            _saveData.tmpBattleData.BDataPlayer[0].pos = COMDATA.EPOS.BACK;
-            game.GetComponent<ACTION.AM.BattleActionManager>().charaData.BCHARAsetCharaData
-            (
-                _saveData.tmpBattleData.BDataPlayer[0]
-            );
-            yield return (StartCoroutine(game.GetComponent<ACTION.AM.BattleActionManager>().TurnBackTO(false)));
-        }
-        yield return new WaitForSeconds(0.3f);
-        yield return (StartCoroutine(game.GetComponent<ACTION.AM.BattleActionManager>().TurnBack(false, true)));
-        yield return new WaitForSeconds(0.3f);
-        foreach (GameObject BCA in BCHARENEMYs)
-        {
-            yield return (StartCoroutine(BCA.GetComponent<ACTION.AM.BattleActionManager>().TurnBackTO()));
-        }
-        HideTargetBoard();
-        Aligment();
-        Aligment_E();
-        yield return new WaitForSeconds(0.2f);
-        // Both counters rise only after every turn-back animation, so the next actor is read with
-        // the advanced index.
-        TempBattleData.TurnEndCharCount++;
-        TempBattleData.CosCount++;
-        StartCoroutine(NextCharaAction(game.GetComponent<ACTION.AM.BattleActionManager>()));
-    }
-
-    private void BattleGimmickCheck(ACTION.AM.BattleActionManager bam)
+    private void BattleGimmickCheck(AM.BattleActionManager bam)
     {
         // ToList copies the gimmick list because finished gimmicks are removed from it inside the
         // loop.
@@ -670,7 +624,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             TempBattleData.EnemyDatas.Find(ed => ed.charaData.SEQ == C.Seq).B_STATUS.SetActive(false);
             this.ActionStart();
         }
-        if(_battleManager_In.eCUTID == EKeyActionManagerCustomContents.ETutorial && C.eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
+        if(_battleManager_In.eCUTID == CUT.ECUTID.ETutorial && C.eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
             {
             if (TutorialFirstBossFlg)
             {
@@ -942,7 +896,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         CreateBattleCommand(_saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount].Seq, FastFxFlg, ResumeFlg);
     }
 
-    private AM.BattleActionManager GetBattleActionManager(GameObject obj)
+    private static AM.BattleActionManager GetBattleActionManager(GameObject obj)
     {
         return obj.GetComponent<AM.BattleActionManager>();
     }

@@ -28,7 +28,6 @@ using SYS;
 using TMPro;
 using TUT;
 using UniRx;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine;
 using WEPON;
@@ -651,7 +650,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             {
                 foreach (var magicSlot in BCHARs[LPSEQ.SEQ].GetComponent<AM.BattleActionManager>().charaData.PlayerData.currentLacryma.MagicList)
                 {
-                    if (magicSlot.EMAGICID != EMAGICID.MG_NONE)
+                    if (magicSlot.EMAGICID != EMAGICID.NONE)
                     {
                         //抽選はこっちで
                         var Magic = _magicMaster.MAGICs.Find(mg => mg.ID == magicSlot.EMAGICID).CloneMagic(magicSlot.ExMagic,magicSlot.ex);
@@ -743,7 +742,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         EnemyDataGroup enemyDataGroup = null;
         switch (sMagic.currentTarget)
         {
-            case ECHARATYPE.PARTY:
+            case ECHARATYPE.PLAYER:
                 break;
             case ECHARATYPE.ENEMY:
                 targetname = GetTargetName(sMagic.CTEnemySEQ, sMagic.magic.RANGE);

@@ -13,7 +13,6 @@ using INF;
 using LANTAN;
 using TUTO;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static COMDATA.CAC;

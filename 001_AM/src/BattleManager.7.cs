@@ -5,7 +5,7 @@ using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using DUNGEON;
 using ENEMY;
-using FadeManager;
+using static FadeManager;
 using CALBETEC.UI;
 using System;
 using System.Collections;
@@ -113,7 +113,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         yield return new WaitForSeconds(0.5f);
         // Reloading the active scene throws away every object in it, which is how this returns to
         // the title.
-        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         yield break;
     }
 
@@ -189,7 +189,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             if (this.LastHit.GetComponent<BattleActionManager>().charaData.SubAnimatorFlg)
             {
                 BU.BuffDebuff buffDebuff = SingletonMonoBehaviour<GameManager>.Ins.buffDebuffMaster.BuffDebuffs.Find((BU.BuffDebuff b) => b.ID == BU.EBUFFDEBUFFID.BD_SATANSOUL);
-                UtilityManager.Ins.PlayFx(buffDebuff.EFFECT_REFLECT, this.LastHit.transform, new Vector3?(new Vector3(0f, 0f, 0f)), null, false);
+                UtilityManager.Ins.PlayFx(buffDebuff.EFFECT_REFLECT, this.LastHit.transform, new Vector3?(new Vector3(0f, 0f, 0f)));
                 AudioManager.Ins.PlaySE(buffDebuff.SE, 1f);
                 this.LastHit.GetComponent<BattleActionManager>().charaData.SubAnimatorFlg = false;
                 UnityEngine.Object.Destroy(this.LastHit.GetComponent<BattleActionManager>().Satanfx);
@@ -558,7 +558,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
     public void Reinforcements(ENEMY.EENEMYGROUPID eENEMYGROUPID)
     {
         ENEMY.EnemyGroupSet enemyGroup = SingletonMonoBehaviour<GameManager>.Ins.enemyGroupMaster.EnemyGroupSets.Find((ENEMY.EnemyGroupSet en) => en.ID == eENEMYGROUPID);
-        CharaInitEnemyReinforcements(enemyGroup);
+        EnemyGenerate(enemyGroup);
     }
 
     /// <summary>

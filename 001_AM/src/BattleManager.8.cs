@@ -314,14 +314,14 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 
         SingletonMonoBehaviour<OptionButtonManager>.Ins.ForceSwitchOptionButton(true);
 
-        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_bDUINavigate.GetComponent<BDUINavigateManager>().GetOpenNaviButtonObject() , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_DETAIL.ToString()) , Action: () => OpenBDUINavigate());
-        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_dummyButtonEnemySelect , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SELECTENEMY.ToString()) , Action: () => SelectEnemyTarget(true));
+        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_bDUINavigate.GetComponent<BDUINavigateManager>().GetOpenNaviButtonObject() , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_DETAIL.ToString()) , eventExecute: () => OpenBDUINavigate());
+        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_dummyButtonEnemySelect , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SELECTENEMY.ToString()) , eventExecute: () => SelectEnemyTarget(true));
 
         // Character switching is only offered for a party of two or more, and it cycles to the
         // right.
         if (_saveData.charaDatas.Count >= 2)
         {
-            SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_DummyButtonShoutCutCharaChange , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_BATTLE_CHARACTER_CHANGE.ToString()) , Action: () => ActionCharaChange(E_S_DIRECTION.Right));
+            SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_DummyButtonShoutCutCharaChange , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_BATTLE_CHARACTER_CHANGE.ToString()) , eventExecute: () => ActionCharaChange(E_S_DIRECTION.Right));
             SetCharacterChangePanel();
         }
 
@@ -563,7 +563,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         {
             if (e.B_STATUS != null)
             {
-                e.B_STATUS.GetComponent<BUIEnemyStatusPanelManager>().EnableCustamButton();
+                e.B_STATUS.GetComponent<BUIEnemyStatusPanelManager>().EnableCustamButton(true);
 
                 var obj   = new NaviPos();
                 obj.XPos  = e.BCHARENEMY.GetComponent<Transform>().position.x;
@@ -608,7 +608,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             opennavi.NaviObjects.AddRange(amulets);
         }
 
-        if (SingletonMonoBehaviour<UtilityManager>.Ins.CheckLanternAbility() && _saveData.ELANTANABILITYID != LANTAN.ELANTANABILITY.NONE)
+        if (SingletonMonoBehaviour<UtilityManager>.Ins.CheckLanternAbility() && _saveData.ELANTANABILITYID != LANTAN.ELANTANABILITYID.NONE)
         {
             opennavi.NaviObjects.Add(SingletonMonoBehaviour<LANTAN.BDUILantanManager>.Ins.AbilityDiscriptionPanel());
         }

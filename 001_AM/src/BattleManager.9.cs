@@ -367,7 +367,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         {
 
 
-            if (_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy].eCHARATYPE != COMDATA.ECHARATYPE.PC)
+            if (_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy].eCHARATYPE != COMDATA.ECHARATYPE.PLAYER)
             {
                 break;
             }
@@ -452,7 +452,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         {
 
 
-            if (_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy].eCHARATYPE != COMDATA.ECHARATYPE.PC)
+            if (_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy].eCHARATYPE != COMDATA.ECHARATYPE.PLAYER)
             {
                 break;
             }
@@ -532,7 +532,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 
         // null_terrain means the battle has no terrain, so no effects, objects or name popup are
         // shown.
-        if (_battleManager_In.E_TERRAIN_ID != TE.ETERRAIN_ID.null_terrain)
+        if (_battleManager_In.E_TERRAIN_ID != TE.E_TERRAIN_ID.null_terrain)
         {
             TE.TerrainEffect terrainEffect = SingletonMonoBehaviour<GameManager>.Ins.terrainEffectMaster.TEs.Find(te => te.ID == _battleManager_In.E_TERRAIN_ID);
             if (terrainEffect == null)
@@ -701,7 +701,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             .AddTo(_disposables);
 
         // Targets are set up only when the saved turn is at a party member.
-        if (_saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount].eCHARATYPE == COMDATA.ECHARATYPE.PC)
+        if (_saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount].eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
         {
             StartCoroutine(InitTarget());
         }

@@ -36,7 +36,7 @@ public class BattleTargetManager : MonoBehaviour
         var wordPanel = BattleManager.Ins.GetEnemyDatas().Find(ed=>ed.charaData.SEQ==gameObject.GetComponent<BattleActionManager>().charaData.SEQ).B_STATUS;
         if(wordPanel!=null)
         {
-            UtilityManager.Ins.SetPointerMain(wordPanel, 40, 25, sumPos: true, newScale: 1.2f);
+            UtilityManager.Ins.SetPointerMain(wordPanel, 40, 25, scale: 1.2f);
             Debug.Log("ParticleSystem Play");
         }
         

@@ -118,7 +118,7 @@ public class BuffDebuffIconManager : MonoBehaviour
         }
 
         //ギミック状態のFXを再生
-        if(buffdebuff.battleGimmick != null && buffdebuff.battleGimmick.eGIMICKID != EGIMICK.NONE) {
+        if(buffdebuff.battleGimmick != null && buffdebuff.battleGimmick.eGIMICKID != GIMMICK.EGIMICKID.NONE) {
             // Charge gimmicks use one effect, and every other gimmick value type uses the counter
             // effect.
             if(buffdebuff.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.SP_ATTACK_CHARGE) {
@@ -249,7 +249,7 @@ public class BuffDebuffIconManager : MonoBehaviour
                 string nameSuffix = "";
                 // Attack and defense debuffs take a "D" suffix, so their name key differs from the
                 // matching buff.
-                if ((buffMasterData.vALUTYPE == EVALUTYPE_BUFFDEBUFF.ATTACK || buffMasterData.vALUTYPE == EVALUTYPE_BUFFDEBUFF.DEFENSE) && buffMasterData.CATEGORY == EBUFFCATEGORY.DEBUFF) {
+                if ((buffMasterData.vALUTYPE == EVALUTYPE_BUFFDEBUFF.ATK || buffMasterData.vALUTYPE == EVALUTYPE_BUFFDEBUFF.DEF) && buffMasterData.CATEGORY == EBUFFCATEGORY.DEBUFF) {
                     nameSuffix = "D";
                 }
                 // IDs in the special range are keyed by ID, and all others by value type, so buffs

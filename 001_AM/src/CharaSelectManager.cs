@@ -351,7 +351,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			SetBook(c.PlayerData.eCHARAID, flg: false);
 		});
 		_dungeonInfo.SetActive(value: true);
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: true);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: true);
 		// On return from character select, only the quest focus and the back action are restored;
 		// the colouring and shown objects from the first call stay as they are.
 		if (back)
@@ -421,7 +421,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		CURRENTPANEL = ESELECTPANEL.CHARA;
 		_amuletWindow.SetActive(value: false);
 		_characterSelect.SetActive(value: true);
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: false);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: false);
 		_buttonBack_C.RemoveCallback();
 		_buttonBack_C.SetCallback(delegate
 		{
@@ -473,7 +473,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		SetAmuletText();
 		_amuletWindow.SetActive(value: true);
 		_characterSelect.SetActive(value: false);
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: true);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: true);
 		_buttonBack_C.SetCallback(delegate
 		{
 			ShowCharaInfo();
@@ -651,7 +651,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		Vector3 endValue = new Vector3(_dungeonInfoPosBK.x, _dungeonInfoPosBK.y - selectQuest.Iconobj.transform.localPosition.y - 50f);
 		_dungeonInfoMovetweener = _dungeonInfo.transform.DOLocalMove(endValue, 0.03f).SetEase(Ease.OutQuad).OnComplete(delegate
 		{
-			SingletonMonoBehaviour<UtilityManager>.Ins.SetPointer(selectQuest.Iconobj, 20f, 20f, action: true, effect: true, elem: true, hide: false);
+			SingletonMonoBehaviour<UtilityManager>.Ins.SetPointer(selectQuest.Iconobj, 20f, 20f, fromSelf: true, selectSE: true, selectVibe: true, selfparent: false);
 		});
 		_dungeonInfoMovetweener.Play();
 		DBOARD.DescriptionBoardViewData payload = new DBOARD.DescriptionBoardViewData
@@ -791,7 +791,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		SingletonMonoBehaviour<UtilityManager>.Ins.DelDescriptionBoard();
 		_characterSelect.SetActive(value: true);
 		_dungeonInfo.SetActive(value: false);
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: false);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: false);
 		QUEST.Quest quest = selectQuest.quest;
 		GetCanvasGroup(_buttonDifficultyRight.gameObject).interactable = false;
 		GetCanvasGroup(_buttonDifficultyLeft.gameObject).interactable = false;
@@ -1049,7 +1049,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 	{
 		if (flg)
 		{
-			SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: true);
+			SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: true);
 			SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.ClearShortCut();
 			SingletonMonoBehaviour<UtilityManager>.Ins.AwayPointer();
 			base.gameObject.GetComponent<CanvasGroup>().interactable = false;
@@ -1058,13 +1058,13 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			SingletonMonoBehaviour<UtilityManager>.Ins.AwayNameBoard();
 			return;
 		}
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: false);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: false);
 		base.gameObject.GetComponent<CanvasGroup>().interactable = true;
 		switch (eSCREEN)
 		{
 		case COMDATA.ESCREEN.CHARA_AMULET:
 			// The amulet panel needs the raised depth, so this undoes the reset above.
-			SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: true);
+			SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: true);
 			SetShortCutAmulet();
 			_buttonCharaDetail_C.SetCallback(delegate
 			{
@@ -1098,7 +1098,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			break;
 		case COMDATA.ESCREEN.CHARA_MULTI:
 			SingletonMonoBehaviour<UtilityManager>.Ins.AwayNameBoard();
-			SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: false);
+			SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: false);
 			SetShortCutCharaSelect();
 			if (_prevSelectedObj != null)
 			{
@@ -1185,7 +1185,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		CHAR.Chara chara = _charaMaster.Charas.Find((CHAR.Chara ch) => ch.ID == charaData.PlayerData.eCHARAID);
 		CHAR.PlayerData playerData = new CHAR.PlayerData();
 		playerData.PlayerDataInit(chara);
-		c.InitPlayerStatus(playerData);
+		c.InitPlayerStatus(playerData, charaData.ePOS, charaData.SEQ);
 		InitCurrentLacrima(c);
 		SingletonMonoBehaviour<AMULET.AmuletEffectManager>.Ins.AmuletEffectPre(AmuletSlots, ref c);
 		AmuletSlots.ForEach(delegate(AmuletData a)
@@ -2214,7 +2214,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			stringConv.format = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_MESSAGE_ENTRY_NUM);
 			stringConv.VALUE = (_entryMaxNum - _entryNum).ToString();
 			string msg = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv(stringConv);
-			SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog(msg, unityEvent, _yn: false, unityEvent2);
+			SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog(msg, unityEvent, ReverseFlg: false, unityEvent2);
 			return;
 		}
 		bmskill = false;
@@ -2270,7 +2270,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 	private void Entry()
 	{
 		SingletonMonoBehaviour<GameManager>.Ins.ClearPoolScreen();
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: false);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: false);
 		SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.DUNGEON_ENTRY, true, 0, 1f);
 		SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.DUNGEON_ENTRY, false, 0, 1f);
 		SingletonMonoBehaviour<UtilityManager>.Ins.CharaInit(_selectedCharaDatas);
@@ -2470,7 +2470,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 	private void TouchBack()
 	{
 		SingletonMonoBehaviour<UtilityManager>.Ins.AwayNameBoard();
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: false);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: false);
 		SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.ClearShortCut();
 		SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.CANCEL, true, 0, 1f);
 		// EndEvent runs before the camera returns to the guild and the screen closes.
@@ -2710,7 +2710,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 
 	private void OpenBookShelf(CHAR.CharaData charaData, int index, GameObject obj)
 	{
-		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(new_depth: true);
+		SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: true);
 		_selectedChara = obj.GetComponent<Button>();
 		SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, true, 0, 1f);
 		BookShelfManager_in bookShelfManager_in = new BookShelfManager_in();

@@ -14,7 +14,6 @@ using static UnityEngine.UI.CanvasScaler;
 using CALBETEC;
 using CALBETEC.UI;
 using CALBETEC.HIT;
-using UnityEngine.Profiling;
 using CUT;
 using CHAR;
 using CAM;

@@ -6,7 +6,7 @@ using TMPro;
 using CHAR;
 using CINEMA;
 using CUT;
-using SaveData;
+using static SaveData;
 using SINGLETON;
 using FIELD;
 using LA;

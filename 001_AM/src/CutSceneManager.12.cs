@@ -4,9 +4,9 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using CALBETEC.UI;
 using UniRx;
-using static COMDATA;
+using COMDATA;
 using static RestManager;
-using static LA;
+using LA;
 using UnityObject = UnityEngine.Object;
 using DungeonManager = DUNGEON.DungeonManager;
 

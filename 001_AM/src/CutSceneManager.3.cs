@@ -17,7 +17,6 @@ using Cysharp.Threading.Tasks;
 
 using L = UnityEngine.Localization.Settings.LocalizationSettings;
 using System;
-using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using CALBETEC;
 using CALBETEC.UI;
@@ -771,7 +770,7 @@ public partial class CutSceneManager : MonoBehaviour
                         StartCoroutine(WaitBehavior(b.FADEIN_DURATION));
                     else
                     {
-                        StartCoroutine(Wait_buttonEvent());
+                        StartCoroutine(Wait_buttonEvent(true));
                     }
                     break;
 
@@ -820,7 +819,7 @@ public partial class CutSceneManager : MonoBehaviour
 
                 // タップを待機
                 case EBHAVIORTYPE.TAPWAIT:
-                    StartCoroutine(Wait_buttonEvent());
+                    StartCoroutine(Wait_buttonEvent(true));
                     break;
 
                 //BGMを鳴らす

@@ -48,7 +48,7 @@ public partial class CutSceneManager : MonoBehaviour
         // The character ID is recorded in the quest's MUGEN list before any stats are changed.
         _saveData.tmpQuestData.MUGEN_CHARA_LISTs.Add(ch.ID);
 
-        c.InitPlayerStatus(c.PlayerData, COMDATA.EPOS.DF_CENTER);
+        c.InitPlayerStatus(c.PlayerData, COMDATA.EPOS.DF_CENTER, 0);
         // The character is passed by ref, so the boosts below change this instance before it joins
         // the party.
         BoostCharaStatus(ref c);
@@ -414,20 +414,20 @@ public partial class CutSceneManager : MonoBehaviour
         din.eQUESTID = eQUESTID;
         // Difficulty and start floor come from the quest master entry for this quest.
         din.eDEFFID = GameManager.Ins.questMaster.Quests
-            .Find(q => q.QUEST_ID == eQUESTID).DEFAULT_DIFFICULTY;
+            .Find(q => q.ID == eQUESTID).DEFAULT_DIFFICULTY;
         din.startfloor = GameManager.Ins.questMaster.Quests
-            .Find(q => q.QUEST_ID == eQUESTID).StartFloor;
+            .Find(q => q.ID == eQUESTID).StartFloor;
         din.tutorialFlg = tutorialFlg;
         _saveData.currentAmulet.Clear();
 
         _saveData.charaDatas = new List<CHAR.CharaData>();
         _saveData.charaDatas.Add(_saveData.PlayableCharacters.Find(
-            ch => ch.id == eCHARAID
+            ch => ch.PlayerData.eCHARAID == eCHARAID
         ));
         SingletonMonoBehaviour<UtilityManager>.Ins.CharaInit(_saveData.charaDatas);
 
         // 先に歩かせる対象は、キャラクター自身が持っているアミュレットを所持させる
-        foreach (var aid in _saveData.charaDatas.Find(ch => ch.id == eCHARAID).PlayerData.EAMULETIDs)
+        foreach (var aid in _saveData.charaDatas.Find(ch => ch.PlayerData.eCHARAID == eCHARAID).PlayerData.EAMULETIDs)
         {
             var ad = new AmuletData();
             ad.eAMULETID = aid;

@@ -179,7 +179,7 @@ public partial class CutSceneManager : MonoBehaviour
         if (obj != null)
         {
             var chara = obj.GetComponent<CAM.CutSceneActionManager>().charaData;
-            if (chara.eCHARATYPE == CHAR.ECHARATYPE.PLAYER)
+            if (chara.eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
             {
                 name = chara.PlayerData.eCHARAID.ToString();
             }

@@ -426,7 +426,7 @@ public partial class CutSceneManager : MonoBehaviour
         var message = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv( convA );
 
         //シーン上のUI表示
-        SubScreenInitialize( enable: true );
+        SubScreenInitialize( flg: true );
 
         SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog( message,
             EndEvent, false, EndEvent_UI, null, true );
@@ -481,7 +481,7 @@ public partial class CutSceneManager : MonoBehaviour
         var message = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv( convA );
 
         //シーン上のUI表示
-        SubScreenInitialize( enable: true );
+        SubScreenInitialize( flg: true );
 
         SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog( message,
             EndEvent, false, EndEvent_UI, null, true );
@@ -525,7 +525,7 @@ public partial class CutSceneManager : MonoBehaviour
         var message = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv( convB );
 
         //シーン上のUI表示
-        SubScreenInitialize( enable: true );
+        SubScreenInitialize( flg: true );
 
         SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog( message,
             EndEvent, false, EndEvent_UI, null, true );
@@ -576,7 +576,7 @@ public partial class CutSceneManager : MonoBehaviour
         var message = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv( convA );
 
         //シーン上のUI表示
-        SubScreenInitialize( enable: true );
+        SubScreenInitialize( flg: true );
 
         SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog( message,
             EndEvent, false, EndEvent_UI, null, true );
@@ -751,7 +751,7 @@ public partial class CutSceneManager : MonoBehaviour
         var message = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv( convA );
 
         //シーン上のUI表示
-        SubScreenInitialize( enable: true );
+        SubScreenInitialize( flg: true );
 
         SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog( message,
             EndEvent, false, EndEvent_UI, null, true );

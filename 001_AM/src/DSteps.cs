@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using CUT;
 
-using EV = ROOM.EVENT;
 
 
 public class DSteps

@@ -10,7 +10,6 @@ using QUEST;
 using DIFF;
 using DUNGEON;
 using RESUME;
-using EV = ROOM.EVENT;
 
 
 [System.Serializable]

@@ -60,7 +60,6 @@ using DECK;
 using DS;
 using TE;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.EnhancedTouch;
 using Enum = System.Enum;
 
 /// <summary>

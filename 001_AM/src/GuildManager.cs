@@ -25,7 +25,6 @@ using INFO;
 using TUT;
 using FILETREE;
 using CALBETEC.UI;
-using DamageNumbersPro.Demo;
 using System.Linq;
 using COLLECTION;
 using HELP;

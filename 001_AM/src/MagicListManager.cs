@@ -1,4 +1,3 @@
-using EnhancedUI.EnhancedScroller;
 using System;
 using TMPro;
 using DG.Tweening;
@@ -446,7 +445,7 @@ public class MagicListManager : MonoBehaviour
 
 
         dboardViewdata.maxGrade = UtilityManager.Ins.MaxGrade(vd.Magic.ID, this._charaData, vd.magicSlotData.ex);
-        if (vd.magicSlotData.ExMagic.eSINGULAR != EMAGIC_SINGULAR.NONE)
+        if (vd.magicSlotData.ExMagic.eSINGULAR != ESINGULAR.NONE)
         {
             dboardViewdata.en = true;
         }
@@ -541,7 +540,7 @@ public class MagicListManager : MonoBehaviour
 
         if (vd.TouchEvent != null)
         {
-            vd.TouchEvent();
+            vd.TouchEvent.Invoke();
         }
     }
 

@@ -392,7 +392,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
 
         if (amuletData.AMULETVALUES.Count > 0)
         {
-            if (amuletData.LOSTFLG && (amuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != ABILITY.EABILITID.AB_NONE && amuletData.eCHARAID != CHAR.ECHARAID.CH_NONE))
+            if (amuletData.LOSTFLG && (amuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != ABILITY.EABILITID.AB_NONE && amuletData.eCHARAID != CHAR.ECHARAID.CH_None))
             {
                 name = UtilityManager.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, AMULET.EAMULETID.AM_LOST_16.ToString());
                 if (amuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD)
@@ -852,7 +852,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
             result = false;
         }
 
-        if (tmpMagic.specialMagic != null && tmpMagic.specialMagic.cALCTYPE != EMAGICSPECIAL_CALCTYPE.NONE)
+        if (tmpMagic.specialMagic != null && tmpMagic.specialMagic.cALCTYPE != ECALCTYPE.None)
         {
             result = false;
         }
@@ -957,7 +957,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         sc.VALUE = UtilityManager.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, _selectFlexA_ID.ToString());
         sc.CARD = UtilityManager.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, _selectFlexB_ID.ToString());
 
-        UtilityManager.Ins.AddEventListenerOnDialog(UtilityManager.Ins.StringFormattingConv(sc), unityEvent, unityEvent2: unityEvent2);
+        UtilityManager.Ins.AddEventListenerOnDialog(UtilityManager.Ins.StringFormattingConv(sc), unityEvent, cancelEvent: unityEvent2);
 
     }
 

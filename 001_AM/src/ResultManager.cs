@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static QUEST;
+using QUEST;
 
 /// <summary>
 /// リザルト画面を管理するコンポーネント
@@ -197,7 +197,7 @@ public class ResultManager : SingletonMonoBehaviour<ResultManager>
                 AddClearCut(CUT.ECUTID.CLEAR_FLG_DEN00);
             }
         }
-        if (ResultManager_in.GameResult) {
+        if (_resultManager_In.GameResult) {
             //ゲームクリア.
             ClearScreen();
         } else {

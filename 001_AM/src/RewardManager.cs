@@ -1158,7 +1158,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
                     ItemName = UtilityManager.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, magic.ID.ToString());
                     ItemDesc = UtilityManager.Ins.GetMagicDiscription(magic.ID, magicSlotData,false,charaData);
                     var ElementDesc = "";
-                    if (magic.ELEMENT != COMDATA.EELEMENT_TYPE.NONE)
+                    if (magic.ELEMENT != COMDATA.EELEMENT.NONE)
                     {
                         ElementDesc
                             = UtilityManager.Ins.ElementDiscription(magic); ;
@@ -2652,7 +2652,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
                     ItemName = UtilityManager.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, magic.ID.ToString());
                     ItemDesc = UtilityManager.Ins.GetMagicDiscription(magic.ID, magicSlotData,false,_charaData);
                     var ElementDesc = "";
-                    if (magic.ELEMENT != COMDATA.EELEMENT_TYPE.NONE)
+                    if (magic.ELEMENT != COMDATA.EELEMENT.NONE)
                     {
                         ElementDesc
                             = UtilityManager.Ins.ElementDiscription(magic); ;

@@ -31,7 +31,7 @@ public class RoomData
     }
 }
 [Serializable]
-public class ConnectRoom
+public partial class ConnectRoom
 {
     public EROOMCONNECT eROOMCONNECT;
     public Vector2 ConnectRoomid;

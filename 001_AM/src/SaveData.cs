@@ -468,7 +468,7 @@ public class ShopListChoice
 }
 
 [Serializable]
-public class TempBattleData
+public partial class TempBattleData
 {
     public List<StealClass> StealDatas = new List<StealClass>();
     public List<TakeAwayData> takeAwayDatas = new List<TakeAwayData>();//通常攻撃以外で連れ去り状態になった敵のリスト

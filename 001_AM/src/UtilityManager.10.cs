@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using EnhancedUI.EnhancedScroller;
 
 using UnityEngine.AddressableAssets;
 using UniRx;
@@ -225,7 +224,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 							{
 								// Outside the acting timings these hints are skipped without
 								// checking buffs.
-								if (SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == BattleManager.ETIMING.MYCHARADO || SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == BattleManager.ETIMING.ENEMYDO)
+								if (SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == SYS.ECUTINTEXTTIMING.MYCHARADO || SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == SYS.ECUTINTEXTTIMING.ENEMYDO)
 								{
 									bool isSpAttack = false;
 
@@ -256,7 +255,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 							break;
 						case COMDATA.ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_TIPS_12:
 							{
-								if (SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == BattleManager.ETIMING.MYCHARADO || SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == BattleManager.ETIMING.ENEMYDO)
+								if (SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == SYS.ECUTINTEXTTIMING.MYCHARADO || SingletonMonoBehaviour<BattleManager>.Ins.GetTiming() == SYS.ECUTINTEXTTIMING.ENEMYDO)
 								{
 									bool isSpAttack = false;
 

@@ -246,7 +246,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 // 0 means no team character, and CHARA_NAME is then left unset.
                 if (magic.POWER_TEAM_CHARA != 0)
                     stringConv9.CHARA_NAME = this.GetString_N(ESTRINGTABLE.INPUT, magic.POWER_TEAM_CHARA.ToString());
-                if (magic.POWER_BY_TARGET_DEBUFF != EBUFFDEBUFFID.NONE)
+                if (magic.POWER_BY_TARGET_DEBUFF != EBUFFDEBUFFID.BD_NONE)
                 {
                     // Assumes the debuff ID exists in the master; a miss returns null and throws
                     // on vALUTYPE.
@@ -1277,7 +1277,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 stringConv36.VALUE_F = (magic.HPPER_VALUE_F * 100f).ToString() + "%";
                 if (magic.POWER_TEAM_CHARA != 0)
                     stringConv36.CHARA_NAME = "<color #CCEE22>" + this.GetString_N(ESTRINGTABLE.INPUT, magic.POWER_TEAM_CHARA.ToString()) + "</color>";
-                if (magic.POWER_BY_TARGET_DEBUFF != EBUFFDEBUFFID.NONE)
+                if (magic.POWER_BY_TARGET_DEBUFF != EBUFFDEBUFFID.BD_NONE)
                 {
                     BuffDebuff buffDebuff2 = GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find(b => b.ID == magic.POWER_BY_TARGET_DEBUFF);
                     stringConv36.BUFFDEBUFF_NAME = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_NAME_.ToString() + buffDebuff2.vALUTYPE.ToString());

@@ -716,7 +716,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         RETSTR += "%";
 
         // Any category other than BUFF is worded as a decrease.
-        if(buffDebuff.CATEGORY == EBUFFDEBUFFCATEGORY.BUFF)
+        if(buffDebuff.CATEGORY == EBUFFCATEGORY.BUFF)
         {
             RETSTR += SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_UP.ToString());
         }

@@ -2,13 +2,11 @@ using ABILITY;
 using BU;
 using CHAR;
 using MAGIC;
-using Sirenix.Utilities;
 using System;
 using System.Linq;
 using System.Text;
 using UniRx;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 {
@@ -297,8 +295,8 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 // use the plain key.
                 switch (BuffDebuff.vALUTYPE)
                 {
-                    case EVALUTYPE_BUFFDEBUFF.ATK_UP:
-                    case EVALUTYPE_BUFFDEBUFF.DEF_DOWN:
+                    case EVALUTYPE_BUFFDEBUFF.ATK:
+                    case EVALUTYPE_BUFFDEBUFF.DEF:
                         if (BuffDebuff.CATEGORY == EBUFFCATEGORY.DEBUFF)
                         {
                             update = "D";

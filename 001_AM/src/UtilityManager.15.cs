@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
-using static COMDATA;
+using COMDATA;
 
 public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 {
@@ -156,7 +156,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                         default:
                             // Abilities that enhance a spell show that spell's name with a "+"
                             // inside the brackets. The rest show the ability's own name.
-                            if (ability.ENHANCE_MAGICID != MAGIC.EMAGICID.SYS_NONE)
+                            if (ability.ENHANCE_MAGICID != MAGIC.EMAGICID.NONE)
                             {
                                 returnStr += "[" + SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, ability.ENHANCE_MAGICID.ToString()) + "+]" + System.Environment.NewLine;
                             }

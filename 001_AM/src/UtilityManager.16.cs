@@ -11,7 +11,7 @@ using MASTERDATA;
 using QUEST;
 using SOUL;
 using SOUL.ED;
-using SOUL.CHAR;
+using CHAR;
 using SOUL.COMDATA;
 using STATUS;
 using SYS;
@@ -431,8 +431,8 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 
                 switch (checkBuffDebuff.vALUTYPE)
                 {
-                    case EVALUTYPE_BUFFDEBUFF.ATTACK:
-                    case EVALUTYPE_BUFFDEBUFF.DEFENSE:
+                    case EVALUTYPE_BUFFDEBUFF.ATK:
+                    case EVALUTYPE_BUFFDEBUFF.DEF:
 
                         if (checkBuffDebuff.CATEGORY == EBUFFCATEGORY.DEBUFF)
                         {
@@ -466,7 +466,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                         // damage type: burn for Natsu, thunder for Laxus.
                         if (charaData != null)
                         {
-                            if (charaData.eCHARATYPE == ECHARATYPE.Player)
+                            if (charaData.eCHARATYPE == ECHARATYPE.PLAYER)
                             {
                                 switch (charaData.PlayerData.eCHARAID)
                                 {

@@ -228,7 +228,7 @@ public partial class UtilityManager:SingletonMonoBehaviour<UtilityManager>
                     //該当レアリティの
                     //魔法IDを取得する
 
-                    if (magic.eCHARAID != charaData.PlayerData.eCHARAID && magic.eCHARAID != CHARAID.NONE)//ステータスを見て、なかったら排除
+                    if (magic.eCHARAID != charaData.PlayerData.eCHARAID && magic.eCHARAID != CHAR.ECHARAID.CH_None)//ステータスを見て、なかったら排除
                     {
                         UnityEngine.Debug.Log("*-----キャラのでもないし、ノンでもないで除外されました" + magic.ID.ToString());
                         continue;

@@ -8,7 +8,6 @@ using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 {
@@ -55,7 +54,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
             singulars.RemoveAll(sg => sg.eSINGULAR == ESINGULAR.EX_ACTION_MAGIC);
         }
 
-        if (magic.EXACTION != EEX_ACTION.NONE)
+        if (magic.EXACTION != EEXACTION.NONE)
         {
             // exactionはesingular.ex_actionを出すのでそれ以外は排除
 

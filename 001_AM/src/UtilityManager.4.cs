@@ -59,7 +59,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         }
         // A spell that already carries an extra action cannot roll another, so all three
         // extra-action kinds go, including the magic one kept just above.
-        if (magic.EXACTION != EEXACTION.EXACTION_NONE)
+        if (magic.EXACTION != EEXACTION.NONE)
         {
             tsinglars.RemoveAll((sg) => sg.eSINGULAR == ESINGULAR.EX_ACTION_BLOCK);
             tsinglars.RemoveAll((sg) => sg.eSINGULAR == ESINGULAR.EX_ACTION_MAGIC);

@@ -103,7 +103,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         }
         // Only non-party attackers get this bonus, and only for special attacks with no main magic
         // kind.
-        if (calcDamageData.charaData.eCHARATYPE == CommonConstants.EPARTY_CHARA.PARTY)        // プレイヤーの場合は終了
+        if (calcDamageData.charaData.eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)        // プレイヤーの場合は終了
         {
             return add;
         }
@@ -292,14 +292,14 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
             switch (item.vALUTYPE)
             {
                 case BU.EVALUTYPE_BUFFDEBUFF.MAX_BLOCK_ELEMENT:
-                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT != EMAGICELM.NONE)
+                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT != COMDATA.EELEMENT.NONE)
                     {
                         ret = true;
                     }
                     break;
 
                 case BU.EVALUTYPE_BUFFDEBUFF.MAX_BLOCK_NORMAL:
-                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT == EMAGICELM.NONE)
+                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT == COMDATA.EELEMENT.NONE)
                     {
                         ret = true;
                     }
@@ -341,7 +341,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     break;
 
                 case BU.EVALUTYPE_BUFFDEBUFF.MAX_BLOCK_NORMAL:
-                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT == EMAGICELM.NONE)
+                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT == COMDATA.EELEMENT.NONE)
                     {
                         if (ret > 1)
                         {
@@ -350,7 +350,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     }
                     break;
                 case BU.EVALUTYPE_BUFFDEBUFF.MAX_BLOCK_ELEMENT:
-                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT != EMAGICELM.NONE)
+                    if (calcDamageData.magicdata.MAIN_MAGICKIND == EMAGICKIND.NONE && calcDamageData.magicdata.ELEMENT != COMDATA.EELEMENT.NONE)
                     {
                         if (ret > 1)
                         {
@@ -447,7 +447,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         {
             return ret;
         }
-        if (charaData.eCHARATYPE == CommonConstants.EPARTY_CHARA.PARTY)
+        if (charaData.eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
         {
             ret = BattleManager.Ins.BCHARs[charaData.SEQ].GetComponent<BattleActionManager>();
         }

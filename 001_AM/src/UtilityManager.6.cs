@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using BU;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using CHAR;
 
@@ -40,7 +39,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 				break;
 			case MAGIC.EMAGIC_POWER_CALC_KIND.POWER_BY_TEAM_CHARA:
 				//パーティーメンバー数でParameter
-				if (calcDamageData.magicdata.POWER_TEAM_CHARA != CHAR.ECHARACTER.NONE)
+				if (calcDamageData.magicdata.POWER_TEAM_CHARA != CHAR.ECHARAID.CH_None)
 				{
 					// Power rises when the required character is anywhere in the saved roster, not
 					// only when it is in the current battle.

@@ -660,7 +660,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 
             // Each equipped amulet adds all of its SKILL_COST values, so two amulets of 1 each
             // give 2.
-            var ami = GameManager.Ins.amuletMaster.Amulets.Find(am => am.AMULETTYPE == a.AmuletType);
+            var ami = GameManager.Ins.amuletMaster.Amulets.Find(am => am.ID == a.eAMULETID);
 
             foreach (var av in ami.AMULETVALUES)
             {

@@ -337,7 +337,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 			foreach (AMULET.Amulet am in GameManager.Ins.amuletMaster.Amulets.Where(amu => !saveData.AcquiredAmulets.Contains(amu.ID) && !ret.Contains(amu.ID) && amu.LOSTFLG == true))
 			{
 				// Character-bound charms qualify only when that character is playable.
-				if (am.eCHARAID == COMDATA.ECHARAID.NONE || saveData.PlayableCharacters.FindIndex(c => c.PlayerData.eCHARAID == am.eCHARAID) != -1)
+				if (am.eCHARAID == CHAR.ECHARAID.CH_None || saveData.PlayableCharacters.FindIndex(c => c.PlayerData.eCHARAID == am.eCHARAID) != -1)
 				{
 					if (am.LIBRARY_HIDDEN_FLG == false)
 					{

@@ -217,7 +217,7 @@ namespace ABILITY
                 {
                     foreach (BuffDebuffIndividualData buf in ability.ABILITY_BUFF_DATAS.eBUFFDEBUFFIDs)
                     {
-                        if (GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find(b => b.ID == buf.EBUFFDEBUFFID).ENDTYPE == BU.ENDDEBUFFTYPE.EN_DEBUFF)
+                        if (GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find(b => b.ID == buf.EBUFFDEBUFFID).ENDTYPE == BU.EENDTYPE.EN_DEBUFF)
                         {
                             // The last argument to SetBuffDebuff is 1 when the buff's ENDTYPE is
                             // EN_DEBUFF and 0 otherwise. It is set on every iteration, so one
@@ -244,7 +244,7 @@ namespace ABILITY
 
                 foreach (BuffDebuffIndividualData buf in ability.ABILITY_BUFF_DATAS.eBUFFDEBUFFIDs)
                 {
-                    if (GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find(b => b.ID == buf.EBUFFDEBUFFID).ENDTYPE == BU.ENDDEBUFFTYPE.EN_DEBUFF)
+                    if (GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find(b => b.ID == buf.EBUFFDEBUFFID).ENDTYPE == BU.EENDTYPE.EN_DEBUFF)
                     {
                         //おけのけ
                         n = 1;
@@ -490,7 +490,7 @@ namespace ABILITY
                             // n is chosen per entry from the master ENDTYPE: 1 for EN_DEBUFF, 0
                             // otherwise. It is reassigned each time, so the order of entries does
                             // not matter.
-                            if (GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find(b => b.ID == buf.EBUFFDEBUFFID).ENDTYPE == BU.ENDDEBUFFTYPE.EN_DEBUFF)
+                            if (GameManager.Ins.buffDebuffMaster.BuffDebuffs.Find(b => b.ID == buf.EBUFFDEBUFFID).ENDTYPE == BU.EENDTYPE.EN_DEBUFF)
                             {
                                 //おけのけ
                                 n = 1;

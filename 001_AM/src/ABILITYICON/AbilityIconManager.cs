@@ -2,7 +2,7 @@ using ABILITY;
 using COMDATA;
 using COMBO;
 using DG.Tweening;
-using RestManager;
+using static RestManager;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

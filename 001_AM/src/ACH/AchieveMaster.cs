@@ -108,7 +108,7 @@ namespace ACH {
 					StringConv stringConv = new StringConv();
 					// Reward text priority: magic card, then the three quest achievements, then
 					// AC_SEVENTH, and otherwise an amulet.
-					if( achi.RankValue[0].REWARD_MAGIC_ID  != COMDATA.EMAGIC_CARD.NONE ) {
+					if( achi.RankValue[0].REWARD_MAGIC_ID  != MAGIC.EMAGICID.NONE ) {
 						stringConv.format = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ACHIVE_REWARD_TITLE.ToString());
 						stringConv.format = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_RANK_TYPE_MAGIC.ToString());
 						stringConv.VALUE = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, achi.RankValue[0].REWARD_MAGIC_ID.ToString());

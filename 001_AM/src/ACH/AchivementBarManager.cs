@@ -254,7 +254,7 @@ namespace ACH
             // This can be null. The spell and character branches still pass it to the board.
             var amulet = SingletonMonoBehaviour<GameManager>.Ins.amuletMaster.Amulets.Find(am => am.ID == rankData.REWARD_AMURET_ID);
             desc = "";
-            if (achiveMaster.RankValue[0].REWARD_MAGIC_ID != MAGIC.EMAGICID.None)
+            if (achiveMaster.RankValue[0].REWARD_MAGIC_ID != MAGIC.EMAGICID.NONE)
             {
                 // The chained assignment keeps the title in name. The format is replaced on the
                 // next line.

@@ -13,7 +13,6 @@ using SOUL.Common;
 using SRDebugger;
 using TargetActionEffect;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 

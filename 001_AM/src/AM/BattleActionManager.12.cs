@@ -4,7 +4,7 @@ using System.Linq;
 using BU;
 using COMDATA;
 using UnityEngine;
-using static AUDIO;
+using AUDIO;
 using static AM.EFFECT;
 using CHAR;
 using ENUM;

@@ -540,7 +540,7 @@ namespace AM
                         }
                         break;
                     case BU.EBUFFCATEGORY.DEBUFF:
-                        if (targetCharaData.eCHARATYPE == ECHARATYPE.CHARA)
+                        if (targetCharaData.eCHARATYPE == ECHARATYPE.PLAYER)
                         {
                             switch (BuffDebuff.vALUTYPE)
                             {
@@ -586,7 +586,7 @@ namespace AM
                                     }
                                     break;
                                 case BU.EBUFFCATEGORY.DEBUFF:
-                                    if (targetCharaData.eCHARATYPE == COMDATA.ECHARATYPE.CHARA)
+                                    if (targetCharaData.eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
                                     {
                                         switch (BuffDebuff.vALUTYPE)
                                         {
@@ -610,7 +610,7 @@ namespace AM
 
             // Only player characters with a current magic can multiply or multi-stack. In every
             // other case exactly one entry is added.
-            if (charaData.eCHARATYPE == ECHARATYPE.CHARA)
+            if (charaData.eCHARATYPE == ECHARATYPE.PLAYER)
             {
                 if (_currentMagic != null)
                 {

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using DG.Tweening.Plugins.Options;
-using EnhancedScrollerDemos.SuperSimpleDemo;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -337,7 +336,7 @@ namespace AM
             this.BackFlg = true;
 
             this.charaData.blockPrm.Init();
-            if (this.charaData.eCHARATYPE == CHARATYPE.PLAYR)
+            if (this.charaData.eCHARATYPE == ECHARATYPE.PLAYER)
             {
 
                 charaData.DeathFlg = true;

@@ -111,7 +111,7 @@ namespace AM
                 // The critical bonus is rolled once, on the final hit of a DAMAGE magic, and never
                 // for self harm. It is added both to the hit damage and to the base damage that
                 // gets recorded.
-                if (_currentMagic.TOTALHIT == _cosHit && _currentMagic.MAIN_MAGICKIND == EMAGIC_KIND.DAMAGE && _currentMagic.ID != EMAGICID.MG_MAGIC_SELF_HARM)
+                if (_currentMagic.TOTALHIT == _cosHit && _currentMagic.MAIN_MAGICKIND == EMAGICKIND.DAMAGE && _currentMagic.ID != EMAGICID.MG_MAGIC_SELF_HARM)
                 {
                     int critCalcDmg = CalcDamageCritical(cddata, targetCharaObj);
                     fDamage += critCalcDmg;
@@ -134,7 +134,7 @@ namespace AM
 
                 fDamage = SingletonMonoBehaviour<UtilityManager>.Ins.CalcPowerBattle(cddata, _cosHit);
 
-                if (_currentMagic.TOTALHIT == _cosHit && _currentMagic.MAIN_MAGICKIND == EMAGIC_KIND.DAMAGE)
+                if (_currentMagic.TOTALHIT == _cosHit && _currentMagic.MAIN_MAGICKIND == EMAGICKIND.DAMAGE)
                 {
                     fDamage += CalcDamageCritical(cddata, targetCharaObj);
                 }
@@ -323,7 +323,7 @@ namespace AM
                     // The special debuff is sized from _intAttackDamage, which for players is the
                     // base damage plus any critical bonus.
                     BuffDebuffIndividualData spbd = SingletonMonoBehaviour<UtilityManager>.Ins.GetSpecialDebuff(cddata, _intAttackDamage);
-                    if(spbd.EBUFFDEBUFFID != EBUFFDEBUFFID.BD_NONE && _currentMagic.MAIN_MAGICKIND == EMAGIC_KIND.DAMAGE)
+                    if(spbd.EBUFFDEBUFFID != EBUFFDEBUFFID.BD_NONE && _currentMagic.MAIN_MAGICKIND == EMAGICKIND.DAMAGE)
                     {
                         int at = SingletonMonoBehaviour<UtilityManager>.Ins.GetAbilityDebuffTurn(charaData);
 

@@ -550,7 +550,7 @@ namespace AM
 		/// </summary>
 		public void Event_GuardMagicFx(GameObject game)
 		{
-			if (!_guardMagicSuccessFlg || _guardMagicGameObject.GetComponent<BattleActionManager>().charaData.GuardMagic.ID == EMAGIC.NONE)
+			if (!_guardMagicSuccessFlg || _guardMagicGameObject.GetComponent<BattleActionManager>().charaData.GuardMagic.ID == EMAGICID.NONE)
 			{
 				return;
 			}

@@ -12,7 +12,6 @@ using GIMMICK;
 using MAGIC;
 using MAGIC_EFFECT;
 using UnityEngine;
-using UnityEngine.Localization.Components;
 using TMPro;
 using BU;
 
@@ -151,11 +150,11 @@ namespace AM
                             SetBuffDebuff(
                                 buffDebuffIndividual,
                                 this.gameObject,
-                                popTime: 0,
-                                popOffset: new Vector3(_currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.x, _currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.y),
-                                turnCountUpTime: spcost,
-                                revisedTurnCountUp: 0,
-                                revisedTurnCountUpOffset: new Vector3(5f, 10f)
+                                buf_text_posy_offset: 0,
+                                buff_text_pos_offset: new Vector3(_currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.x, _currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.y),
+                                turn: spcost,
+                                value: 0,
+                                adjustPos: new Vector3(5f, 10f)
                             );
                             break;
                     }

@@ -17,8 +17,6 @@ namespace AM
     /// </summary>
     public partial class BattleActionManager : MonoBehaviour
     {
-        private bool _doAssistFlg { get; set; }
-
         #region ガードスキルによる強制的なターゲッティング処理
         /// <summary>
         /// An attack from one side can be redirected by a living guard on the other side. This

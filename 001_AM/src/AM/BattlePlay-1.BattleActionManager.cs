@@ -6,7 +6,6 @@ using TMPro;
 using Random = UnityEngine.Random;
 using System.Linq;
 using SRF.UI.Layout;
-using EnhancedScrollerDemos.DataBinding;
 using DamageNumbersPro;
 using DG.Tweening;
 using Cysharp.Threading.Tasks;

@@ -274,7 +274,7 @@ namespace AMULET
 
                         foreach (var amu in AmuletMaster.AMULETVALUES)
                         {
-                            if (AmuletMaster.eCHARAID == ECHARAID.ALL || AmuletMaster.eCHARAID == charaData.PlayerData.eCHARAID)
+                            if (AmuletMaster.eCHARAID == ECHARAID.CH_None || AmuletMaster.eCHARAID == charaData.PlayerData.eCHARAID)
                             {
 
                                 switch (amu.eAMULETYTYPE)

@@ -402,6 +402,57 @@ namespace BU
 		BD_CHAISE_BLASTER	,
 		BD_SUMMON_BLASTER	,
 		BD_AEGISHARLF		,
+		/// <summary>
+		/// Appended after BD_AEGISHARLF, so they run on from 10040 and no stored ID moves.
+		/// </summary>
+		BD_INSTANT_STUN		,
+		BD_MELSHIZER_STUN		,
+		BD_LIONELIO_IMP_STUN		,
+		BD_WEAKNESS_FIRE		,
+		BD_WEAKNESS_WATER		,
+		BD_WEAKNESS_THUNDER		,
+		BD_WEAKNESS_WIND		,
+		BD_WEAKNESS_EARTH		,
+		BD_ENEMY_BUFF_ATK_BLOCK_UP_ALL		,
+		BD_ENEMY_BUFF_ATK_BLOCK_UP		,
+		BD_STAR_SIGN_FIRE		,
+		BD_STAR_SIGN_WIND		,
+		BD_STAR_SIGN_THUNDER		,
+		BD_STAR_SIGN_EARTH		,
+		BD_HITPOINT_20p_WATER_BARRIER		,
+		BD_BUFF_MP_MIN		,
+		BD_DEAD_PROB		,
+		BD_CONFU_PROB		,
+		BD_SUP_CONFU_PROB		,
+		BD_ATK_DODGE_PROB		,
+		BD_DEF_ATK_DOWN_75PARSENT		,
+		BD_DEF_DEF_DOWN_75PARSENT		,
+		BD_WINDCHARGE		,
+		BD_WINDDEBUFF		,
+		BD_DEBUFFCLEAR		,
+		BD_VIRTUE		,
+		BD_SELFJUDGEMENT		,
+		BD_SWORD_THE_MAGIC_STONE_4		,
+		BD_SWORD_THE_MAGIC_STONE_5		,
+		BD_SWORD_THE_MAGIC_STONE_6		,
+		BD_SWORD_THE_MAGIC_STONE_7		,
+		BD_SWORD_THE_MAGIC_STONE_8		,
+		BD_RALLY_ALL_BUFF_SELF		,
+		BD_RALLY_ALL_BUFF_SELF1		,
+		BD_MAG_STUN_100		,
+		BD_ATK_DEF_STUN_100		,
+		BD_DEF_ATK_STUN_100		,
+		BD_CRIFILTER_UP_030		,
+		BD_CRIFILTER_UP_050		,
+		BD_ATK_STUN		,
+		BD_ATK_STUN_050		,
+		/// <summary>
+		/// BD_SPECIAL_FIRST and BD_SPECIAL_LAST bound the range whose names are keyed by ID rather
+		/// than by value type (BuffDebuffIconManager). They come last, so every ID above lies
+		/// below that range.
+		/// </summary>
+		BD_SPECIAL_FIRST	,
+		BD_SPECIAL_LAST		,
 	}
 	// -----------------------------------------
 	// 終了タイプ
@@ -417,6 +468,7 @@ namespace BU
 		TURNEND			,	// 対象ターン終了時
 		NONE			,	// 無効
 		CARDCOUNT		,	// カードが引いた時
+		EN_DEBUFF		,
 	}
 	// -----------------------------------------
 	// 演算種別
@@ -537,5 +589,16 @@ namespace BU
 		PSTUN				,	// まひがちな力
 		AEGISHRLF_ONCE		,	// アイギスハルフ
 		DODGE_STAY			,	// 回避居残り
+		DAMAGE_OVER_TIME_CUT		,
+		NP_ICE		,
+		NP_FIRE		,
+		NP_WIND		,
+		NP_EARTH		,
+		NP_METAL		,
+		NP_WATER		,
+		NP_LIGHT		,
+		NP_DARK		,
+		REGENE_HP		,
+		REGENE_SP		,
 	}
 }

@@ -11,7 +11,6 @@ using MagicDictionaly;
 using LA;
 using ABILITY;
 using SaveDataManager;
-using EnhancedScrollerDemos.SuperSimpleDemo;
 using SOUL.Scripts.Utility;
 using System;
 using System.Text.Json.Serialization;
@@ -24,7 +23,7 @@ namespace CHAR
     /// Runtime state of one combatant, filled by InitEnemyStatus or InitPlayerStatus.
     /// </summary>
     [System.Serializable]
-    public class CharaData
+    public partial class CharaData
     {
         #region　[コンストラクタのような初期化メソッド]
         // 敵

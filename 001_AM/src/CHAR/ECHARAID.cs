@@ -53,6 +53,7 @@ namespace CHAR
 		/// CH_Evergreen at 38. A member added above CH_Makarov would make two names share 39.
 		/// </summary>
 		CH_Makarov		= 39,	// マカロフ
+		CH_Mystogan		,	// 40
 
 
 		CH_Auther		= 50,	// 作者
@@ -82,5 +83,6 @@ namespace CHAR
 		/// </summary>
 		CH_PTSEQ_1		= 900,
 		CH_PTSEQ_2		,
+		CH_MAINCHARA	,	// 902
 	}
 }

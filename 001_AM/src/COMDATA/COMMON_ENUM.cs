@@ -12,6 +12,7 @@ namespace COMDATA
 		RIGHT		,
 		BOTTOM		,
 		LEFT		,
+		DUNGEON		,	// 5, outside the random pick of 1 to 4
 	}
 	//---------------------------------
 	// *開く側から見て判断すること

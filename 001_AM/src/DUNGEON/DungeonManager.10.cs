@@ -33,7 +33,6 @@ using BDUI;
 using COMDATA;
 using HP;
 using CALBETEC;
-using UnityEngine.InputSystem.UI;
 using static COMDATA.CommonData;
 using LANTAN;
 using PLS;

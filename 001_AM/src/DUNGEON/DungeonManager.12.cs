@@ -229,7 +229,7 @@ namespace DUNGEON
                 DungeonScreenControl(true);
                 EnableEventListerner(true);
 
-                _bDUICameraControl = _screenBDUI.GetComponent<BDUIManager>().GetUIObject(BDUIManager.EUIOBJ.CAMERA);
+                _bDUICameraControl = _screenBDUI.GetComponent<BDUIManager>().GetUIObject(EUIOBJ.CAMERA);
                 // Old listeners are removed first, so repeated turn ends leave a single pan
                 // handler on the button.
                 GetButton(_bDUICameraControl.GetComponent<CAM.BDUICameraControlManager>().GetPanButtonObject()).RemoveAllAndAddListener(() => { StartPanCameraControl(); });

@@ -549,7 +549,7 @@ namespace DUNGEON
 
             // The resume type is set first, so loading this autosave resumes at the bonfire.
             _saveData.eRESUME_TYPE = ERESUME_TYPE.BONFIER;
-            GameManager.Ins.AutoSave(isAutoSave: true);
+            GameManager.Ins.AutoSave(message: true);
 
 
         }

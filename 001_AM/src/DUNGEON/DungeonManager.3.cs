@@ -12,10 +12,7 @@ using PLAYER.PARTY;
 using QUEST;
 using UniRx;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.Events;
-using UnityEngine.UIElements;
-using UtilityManager = UTILS.UT.UtilityManager;
 
 namespace DUNGEON
 {

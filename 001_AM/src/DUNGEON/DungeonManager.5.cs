@@ -110,7 +110,7 @@ namespace DUNGEON
                 var connectRoomData = _DungeonRoomDatas.Find(rd => rd.Id == connect.ConnectRoomid);
                 // When several neighbours fall in the R_007 to R_009 range, the last one in
                 // connectRooms wins.
-                if (connectRoomData.eROOMTYPE >= EROOM_TYPE.R_007 && connectRoomData.eROOMTYPE <= EROOM_TYPE.R_009)
+                if (connectRoomData.eROOMTYPE >= EV.EROOMTYPE.R_007 && connectRoomData.eROOMTYPE <= EV.EROOMTYPE.R_009)
                 {
                     waitId = connectRoomData.Id;
                 }

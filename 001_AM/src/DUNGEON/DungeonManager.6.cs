@@ -407,7 +407,7 @@ namespace DUNGEON
                             // On floor 10 the amulet held in the temporary quest data becomes
                             // LostID. A notice is added only when an amulet was actually held.
                             _saveData.LostID = _saveData.tmpQuestData.EquipmentLostAmulet;
-                            if (_saveData.LostID != EQUIPMENT.EEQUIPMENTID.NONE)
+                            if (_saveData.LostID != AMULET.EAMULETID.AM_NONE)
                             {
                                 _saveData.AddInfomation(
                                     INFO.EINFO_TYPE.LOST_AMULET,

@@ -228,7 +228,7 @@ namespace DUNGEON {
             foreach (SSEQ.StorySeq ss in GameManager.Ins.storySeqMaster.STORYSEQS) {
                 if (ss.eADDRES == CUT.EADDRES.Dungeon) {
                     //カットシーン記録用
-                    if (ss.QUESTID == QUEST.EQUESTID.NONE
+                    if (ss.QUESTID == QUEST.EQUESTID.QS_NONE
                         || _quest.ID == ss.QUESTID
                         ||
                         _quest.ID == QUEST.EQUESTID.QS_LABYRINTH_EN && ss.QUESTID == QUEST.EQUESTID.QS_LABYRINTH

@@ -22,7 +22,6 @@ using COMDATA;
 using CAM;
 using CALBETEC.UI;
 using NAVI;
-using static UnityEngine.GraphicsBuffer;
 using BDUISTATUS;
 using CALBETEC.Remain;
 using MENU;

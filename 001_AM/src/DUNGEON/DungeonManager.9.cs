@@ -827,7 +827,7 @@ namespace DUNGEON
                             // LotteryRoomTyoe can return NONE, so _roomEventMaster.EVENTs needs an
                             // entry for every type it may return, NONE included; otherwise Find
                             // yields null and this line throws.
-                            connectRoomData.Roomlife = _roomEventMaster.EVENTs.Find(rve => rve.eROOMTYPE == connectRoomData.eROOMTYPE).ROOMLIFEMAX;
+                            connectRoomData.Roomlife = _roomEventMaster.EVENTs.Find(rve => rve.ID == connectRoomData.eROOMTYPE).ROOMLIFEMAX;
                             connectRoomData.LookedFlg = false;
                             // Marks the room so the stack-based AddConnect no longer pushes it for
                             // further expansion.

@@ -28,8 +28,6 @@ using UnityEngine.Rendering;
 using BDUI;
 using BDUIINFO;
 using ACH;
-using UnityEngine.Android;
-using UnityEngine.U2D;
 using AMULET;
 using Sirenix.OdinInspector;
 using AmazingAssets.WideSlider;
@@ -39,7 +37,6 @@ using static COMDATA.BUFFDEBUFF;
 using CAM;
 using DUNRANK;
 using static DUNGEON.DungeonManager;
-using static UnityEngine.Rendering.STP;
 using UniRx;
 
 using System.Runtime.ExceptionServices;
@@ -594,7 +591,7 @@ namespace DUNGEON
                 // Listeners run in the order added: record the clear cut, store the result, reset
                 // the camera, then open the guild screen.
                 endEvent.AddListener(() => SetDiffiCultyClearCut());
-                endEvent.AddListener(() => SetResultRecode(GameResult: true));
+                endEvent.AddListener(() => SetResultRecode(charaDataSkip: true));
                 endEvent.AddListener(() => CameraInit());
                 endEvent.AddListener(() => OpenGuildScreen());
                 cutSceneManager_In.cUT_ENDEVENT_TYPE = CUT_ENDEVENT_TYPE.DUNGEON_QUEST_EVENT;

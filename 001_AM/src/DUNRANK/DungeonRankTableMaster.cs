@@ -64,7 +64,7 @@ namespace DUNRANK
 
                    // Only the first amulet value's magic change is appended, in parentheses, and
                    // only when it is not NONE.
-                   if(obj.AMULETVALUES[0].MagicChange.ChangeMagic != MAGIC.EMAGIC.NONE){
+                   if(obj.AMULETVALUES[0].MagicChange.ChangeMagic != MAGIC.EMAGICID.NONE){
                     desc = desc + "(" + SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT,obj.AMULETVALUES[0].MagicChange.ChangeMagic.ToString()) + ")";
                    }
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SOUL_PARAM;
 using ITEM;
-using SaveData;
+using static SaveData;
 using System.Text.Json.Serialization;
 
 namespace ENEMY

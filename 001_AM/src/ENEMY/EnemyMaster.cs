@@ -62,7 +62,7 @@ namespace ENEMY
                 result += enemy.ATK.ToString() + ",";
                 result += enemy.DEF.ToString() + ",";
 
-                if (enemy.CONVERT_ID != EENEMYID.E_NONE)
+                if (enemy.CONVERT_ID != EENEMYID.NULL)
                 {
                     // The name column reads "error" when no entry has this CONVERT_ID. The stats
                     // columns always come from the first entry found with that ID.
@@ -300,7 +300,7 @@ namespace ENEMY
 
                         // Each attack magic adds the enemy's ATK plus the sum of its MAGLISTs.
                         // With ATK 20 and MAGLISTs {10, 15}, it adds 45.
-                        if (magic.MAIN_MAGICKIND == EMagicKind.ATTACK)
+                        if (magic.MAIN_MAGICKIND == MAGIC.EMAGICKIND.ATTACK)
                         {
                             mag += e.ATK;
                             mag += magic.MAGLISTs.Sum();
@@ -308,7 +308,7 @@ namespace ENEMY
 
                         // A magic with a gimmick also counts the gimmick's NG_ACTION magic when
                         // that one is an attack, and sets gflg.
-                        if (magic.eGIMICKID != GIMMICKID.E_NONE)
+                        if (magic.eGIMICKID != GIMMICK.EGIMICKID.NONE)
                         {
                             GIMMICK.Gimmick? gimmick = _gimmickMaster.GIMICKS.Find(gm => gm.ID == magic.eGIMICKID);
                             if (gimmick != null)
@@ -316,7 +316,7 @@ namespace ENEMY
                                 MAGIC.Magic? magicW = _magicmaster.MAGICs.Find(md => md.ID == gimmick.NG_ACTION);
                                 if (magicW != null)
                                 {
-                                    if (magicW.MAIN_MAGICKIND == EMagicKind.ATTACK)
+                                    if (magicW.MAIN_MAGICKIND == MAGIC.EMAGICKIND.ATTACK)
                                     {
                                         gflg = true;
                                         mag += e.ATK;
@@ -389,14 +389,14 @@ namespace ENEMY
 
                         MAGIC.Magic? magic = _magicmaster.MAGICs.Find(md => md.ID == m);
 
-                        if (magic.MAIN_MAGICKIND == EMagicKind.ATTACK)
+                        if (magic.MAIN_MAGICKIND == MAGIC.EMAGICKIND.ATTACK)
                         {
                             mag += e.ATK;
                             mag += magic.MAGLISTs.Sum();
 
                         }
 
-                        if (magic.eGIMICKID != GIMMICKID.E_NONE)
+                        if (magic.eGIMICKID != GIMMICK.EGIMICKID.NONE)
                         {
                             GIMMICK.Gimmick? gimmick = _gimmickMaster.GIMICKS.Find(gm => gm.ID == magic.eGIMICKID);
                             if (gimmick != null)
@@ -404,7 +404,7 @@ namespace ENEMY
                                 MAGIC.Magic? magicW = _magicmaster.MAGICs.Find(md => md.ID == gimmick.NG_ACTION);
                                 if (magicW != null)
                                 {
-                                    if (magicW.MAIN_MAGICKIND == EMagicKind.ATTACK)
+                                    if (magicW.MAIN_MAGICKIND == MAGIC.EMAGICKIND.ATTACK)
                                     {
                                         gflg = true;
                                         mag += e.ATK;

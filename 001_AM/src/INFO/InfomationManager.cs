@@ -332,7 +332,7 @@ namespace INFO
                     // A lost amulet whose first value adds a non-normal skill to one specific
                     // character shows the AM_LOST_16 text in place of its own name. Only the first
                     // value entry is checked.
-                    if (a.LOSTFLG && a.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && a.AMULETVALUES[0].ADD_SKILL != CHAR.ESKILL.NORMAL_SKILL && a.eCHARAID != CHAR.ECHARA.ALL)
+                    if (a.LOSTFLG && a.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && a.AMULETVALUES[0].ADD_SKILL != ABILITY.EABILITID.AB_NONE && a.eCHARAID != CHAR.ECHARAID.CH_None)
                     {
                         Desc = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, AMULET.EAMULETID.AM_LOST_16.ToString()) + System.Environment.NewLine + SingletonMonoBehaviour<UtilityManager>.Ins.GetStringRegexMain(SingletonMonoBehaviour<UtilityManager>.Ins.MakeAmuletEffect(a)).Replace("*", System.Environment.NewLine);
                     }
@@ -550,9 +550,9 @@ namespace INFO
             SingletonMonoBehaviour<GameManager>.Ins.AutoSave(true);
             if (_infomationManager_In.EndEvent != null)
             {
-                _infomationManager_In.EndEvent();
+                _infomationManager_In.EndEvent.Invoke();
             }
-            if (_infomationManager_In.EndEvent_UI != null) _infomationManager_In.EndEvent_UI();
+            if (_infomationManager_In.EndEvent_UI != null) _infomationManager_In.EndEvent_UI.Invoke();
 
             // The shortcut screen returns to the guild before this screen is closed.
             SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetScreen(COMDATA.ESCREEN.GUILD);
@@ -564,9 +564,9 @@ namespace INFO
          
             if (_infomationManager_In.EndEvent != null)
             {
-                _infomationManager_In.EndEvent();
+                _infomationManager_In.EndEvent.Invoke();
             }
-            if (_infomationManager_In.EndEvent_UI != null) _infomationManager_In.EndEvent_UI();
+            if (_infomationManager_In.EndEvent_UI != null) _infomationManager_In.EndEvent_UI.Invoke();
             SingletonMonoBehaviour<GameManager>.Ins.CloseInfomationScreen();
         }
         private void SetShortCut()

@@ -514,7 +514,7 @@ namespace LIB
             var amuletList = SingletonMonoBehaviour<GameManager>.Ins.amuletMaster.Amulets; // アミュレットリストを取得
             var sa = SingletonMonoBehaviour<GameManager>.Ins.GetSaveData();
             /// データ読み込み
-            libraryData.Count = sa.archiverecord.EAMULETRECORD.Count(e => e != AMULET.EAMULETID.NONE); // アーカイブレコードのカウントを設定
+            libraryData.Count = sa.archiverecord.EAMULETRECORD.Count(e => e != AMULET.EAMULETID.AM_NONE); // アーカイブレコードのカウントを設定
 
             // The found count skips NONE slots, then drops one if AM_046 appears in the record at
             // all, even if it appears more than once. Example: a record of [A, NONE, AM_046, B]
@@ -776,17 +776,17 @@ namespace LIB
             var ele = "";
             // && binds tighter than ||, so this reads as (eCHARAID is neither CH_None nor
             // CH_Other) or ELEMENT is set. When neither inner branch matches, ele stays empty.
-            if (vd.Magic.eCHARAID != CHAR.ECHARAID.CH_None && vd.Magic.eCHARAID != CHAR.ECHARAID.CH_Other || vd.Magic.ELEMENT != ELEMENT.NONE)
+            if (vd.Magic.eCHARAID != CHAR.ECHARAID.CH_None && vd.Magic.eCHARAID != CHAR.ECHARAID.CH_Other || vd.Magic.ELEMENT != COMDATA.EELEMENT.NONE)
             {
                 /// 非属性魔法かつ対象キャラが設定されていかなければメッセージを表示
-                if (vd.Magic.ELEMENT == ELEMENT.NONE && vd.Magic.TYPE == MAGIC.EMAGICTYPE.ATTACK && vd.Magic.MAIN_MAGICKIND == MAGIC.EMAGICKIND.NONE)
+                if (vd.Magic.ELEMENT == COMDATA.EELEMENT.NONE && vd.Magic.TYPE == MAGIC.EMAGICTYPE.ATTACK && vd.Magic.MAIN_MAGICKIND == MAGIC.EMAGICKIND.NONE)
                 {
                     var sc = new StringConv();
                     sc.format = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_MAGIC_CHARACTER_ONLY_NONE.ToString());
                     sc.CHARA_NAME = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, vd.Magic.eCHARAID.ToString());
                     ele = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv(sc);
                 }
-                else if (vd.Magic.ELEMENT != ELEMENT.NONE)
+                else if (vd.Magic.ELEMENT != COMDATA.EELEMENT.NONE)
                 {
                     /// ELEはここでこの形式で取る
                     ele = SingletonMonoBehaviour<UtilityManager>.Ins.ElementDiscription(vd.Magic);
@@ -892,7 +892,7 @@ namespace LIB
             // A lost skill-add amulet tied to a character is shown under AM_LOST_16's name, with
             // Desc set to the enhanced magic's name plus "+". ADD_SKILL must exist in
             // abilityMaster, since Find returns null otherwise.
-            if (amuletData.LOSTFLG && amuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != ABILITY.EABILITID.NONE && amuletData.eCHARAID != CHAR.ECHARAID.CH_None)
+            if (amuletData.LOSTFLG && amuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && amuletData.AMULETVALUES[0].ADD_SKILL != ABILITY.EABILITID.AB_NONE && amuletData.eCHARAID != CHAR.ECHARAID.CH_None)
             {
                 Name = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, AMULET.EAMULETID.AM_LOST_16.ToString()); ; // リソースからアミュレット名を取得
                 if (amuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD)

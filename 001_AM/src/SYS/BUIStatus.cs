@@ -8,7 +8,7 @@ namespace SYS
     /// Positions and spacing for the BDU menu title, buttons and navigation arrows.
     /// </summary>
     [System.Serializable]
-    public class BDUIMenu
+    public partial class BDUIMenu
     {
         public Vector3 TitlePos;
         public float ButtonMenuAddPosX;

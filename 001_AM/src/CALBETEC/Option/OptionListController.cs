@@ -723,7 +723,7 @@ private void SetupWindowSizeOption()
       // the fade runs first.
       if(SingletonMonoBehaviour<GameManager>.Ins.GetScreenBattle()==null)
       {
-        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         return;
       }
       isFin = true;
@@ -742,7 +742,7 @@ IEnumerator FadeOut()
      this.gameObject.GetComponent<CanvasGroup>().interactable = false;
      // The loading panel and the OK sound stay up for one second before the active scene reloads.
      yield return new WaitForSeconds(1.0f);
-     SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+     UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 }
     private bool ConvOnOffOptionToIndex(int i)
     {

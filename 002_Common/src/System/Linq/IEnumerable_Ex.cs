@@ -68,7 +68,7 @@ namespace System.Linq
         //===============================================================
         // 特殊メソッド
         //===============================================================
-        public static IEnumerable<(T, int)> AsIndexed<T>( this IEnumerable<T> source )
+        public static IEnumerable<(T value, int index)> AsIndexed<T>( this IEnumerable<T> source )
             => source.Select( (x, i) => (x, i) );
 
         /// <summary>

@@ -1,0 +1,6 @@
+namespace ABILITY
+{
+	public enum EABILITYCATEGORY
+	{
+	}
+}

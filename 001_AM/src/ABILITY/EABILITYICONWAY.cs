@@ -1,0 +1,11 @@
+namespace ABILITY
+{
+	public enum EABILITYICONWAY
+	{
+		NONE,
+		WEST,
+		EAST,
+		NORTH,
+		SOUTH,
+	}
+}

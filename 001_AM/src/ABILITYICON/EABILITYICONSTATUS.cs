@@ -1,0 +1,9 @@
+namespace ABILITYICON
+{
+	public enum EABILITYICONSTATUS
+	{
+		LOCKED,
+		OPEND,
+		EARNED,
+	}
+}

@@ -1,0 +1,6 @@
+namespace ABILITYTABLE
+{
+	public enum EABILITYTABLEID
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace AM
+{
+	public enum ETEXT_PREFAB_TYPE
+	{
+		BATTLE,
+	}
+}

@@ -1,0 +1,6 @@
+namespace AMULET
+{
+	public enum EAMULETCATEGORY
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace AMURETICON
+{
+	public enum EABILITYICONSTATUS
+	{
+		LOCKED,
+		OPEND,
+		CLOSED,
+		EARNED,
+	}
+}

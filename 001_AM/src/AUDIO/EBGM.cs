@@ -1,0 +1,12 @@
+namespace AUDIO
+{
+	public enum EBGM
+	{
+		NONE,
+		GUILD,
+		LOSE,
+		WIN,
+		TEAM_GATE_RESULT,
+		RESULT,
+	}
+}

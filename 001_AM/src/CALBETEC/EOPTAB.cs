@@ -1,0 +1,6 @@
+namespace CALBETEC
+{
+	public enum EOPTAB
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CALBETEC
+{
+	public enum ESCREENTYPE
+	{
+		OTHER,
+		TITLE,
+		TITLE_OPTION,
+	}
+}

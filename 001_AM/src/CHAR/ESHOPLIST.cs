@@ -1,0 +1,10 @@
+namespace CHAR
+{
+	public enum ESHOPLIST
+	{
+		ITEM,
+		AMULET,
+		LACRIMA,
+		MAGIC,
+	}
+}

@@ -1,0 +1,9 @@
+namespace COMDATA
+{
+	public enum EBOOKPOS
+	{
+		NONE,
+		LEFT,
+		RIGHT,
+	}
+}

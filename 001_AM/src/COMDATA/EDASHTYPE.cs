@@ -1,0 +1,10 @@
+namespace COMDATA
+{
+	public enum EDASHTYPE
+	{
+		S,
+		M,
+		L,
+		M2,
+	}
+}

@@ -1,0 +1,9 @@
+namespace COMDATA
+{
+	public enum EGUARDEFFECTRANGE
+	{
+		NONE,
+		SOLOGUARD,
+		MULUTGUARD,
+	}
+}

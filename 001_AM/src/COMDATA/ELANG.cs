@@ -1,0 +1,14 @@
+namespace COMDATA
+{
+	public enum ELANG
+	{
+		NONE,
+		FRENCH,
+		CHINESE_SIMPLIFIED,
+		CHINESE_TRADITIONAL,
+		KOREAN,
+		THAI,
+		JAPANESE,
+		ENGLISH,
+	}
+}

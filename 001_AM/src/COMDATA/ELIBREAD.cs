@@ -1,0 +1,8 @@
+namespace COMDATA
+{
+	public enum ELIBREAD
+	{
+		READ,
+		NO_READ,
+	}
+}

@@ -1,0 +1,10 @@
+namespace COMDATA
+{
+	public enum EMESSAGETYPE
+	{
+		READY,
+		ASSIST,
+		ENEMY,
+		BATTLE,
+	}
+}

@@ -1,0 +1,8 @@
+namespace COMDATA
+{
+	public enum ESAVELOAD
+	{
+		SAVE,
+		LOAD,
+	}
+}

@@ -1,0 +1,9 @@
+namespace COMDATA
+{
+	public enum ESCREENCUT
+	{
+		NONE,
+		SHOP,
+		BONFIRE,
+	}
+}

@@ -1,0 +1,7 @@
+namespace COMDATA
+{
+	public enum ESLIDER
+	{
+		BGM,
+	}
+}

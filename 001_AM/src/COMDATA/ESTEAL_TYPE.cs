@@ -1,0 +1,8 @@
+namespace COMDATA
+{
+	public enum ESTEAL_TYPE
+	{
+		MAGIC,
+		ITEM,
+	}
+}

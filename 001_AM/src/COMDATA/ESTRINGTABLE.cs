@@ -1,0 +1,10 @@
+namespace COMDATA
+{
+	public enum ESTRINGTABLE
+	{
+		INPUT,
+		SYSTEM_TEXT,
+		SYSTEM,
+		UI,
+	}
+}

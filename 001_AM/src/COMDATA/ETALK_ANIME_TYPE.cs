@@ -1,0 +1,6 @@
+namespace COMDATA
+{
+	public enum ETALK_ANIME_TYPE
+	{
+	}
+}

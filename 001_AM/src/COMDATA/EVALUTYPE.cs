@@ -1,0 +1,13 @@
+namespace COMDATA
+{
+	public enum EVALUTYPE
+	{
+		HP,
+		MP,
+		MPGAIN,
+		ATK,
+		DEF,
+		SPD,
+		LUC,
+	}
+}

@@ -1,0 +1,13 @@
+namespace COMDATA
+{
+	public enum EVALUTYPE_STATUS
+	{
+		HP,
+		MP,
+		MPGAIN,
+		ATK,
+		DEF,
+		SPD,
+		LUC,
+	}
+}

@@ -1,0 +1,11 @@
+namespace CUT
+{
+	public enum BUTTONPOS
+	{
+		TOP,
+		RIGHT,
+		LEFT,
+		BOTTOM,
+		CENTER,
+	}
+}

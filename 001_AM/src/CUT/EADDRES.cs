@@ -1,0 +1,8 @@
+namespace CUT
+{
+	public enum EADDRES
+	{
+		Dungeon,
+		Guild,
+	}
+}

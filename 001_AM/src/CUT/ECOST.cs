@@ -1,0 +1,11 @@
+namespace CUT
+{
+	public enum ECOST
+	{
+		NONE,
+		ITEM,
+		LACRIMA,
+		JEWEL,
+		LANTAN,
+	}
+}

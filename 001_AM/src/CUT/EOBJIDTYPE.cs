@@ -1,0 +1,11 @@
+namespace CUT
+{
+	public enum EOBJIDTYPE
+	{
+		CHARACTER,
+		ENEMY,
+		PLAYER,
+		FX,
+		OBJECT,
+	}
+}

@@ -1,0 +1,9 @@
+namespace CUT
+{
+	public enum EOBJTYPE
+	{
+		PARTICLE,
+		PARTICLE_ONESHOT,
+		SPRITE,
+	}
+}

@@ -1,0 +1,6 @@
+namespace CUT
+{
+	public enum ESTEPTYPE
+	{
+	}
+}

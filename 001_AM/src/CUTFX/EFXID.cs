@@ -1,0 +1,6 @@
+namespace CUTFX
+{
+	public enum EFXID
+	{
+	}
+}

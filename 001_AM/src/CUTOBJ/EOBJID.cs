@@ -1,0 +1,7 @@
+namespace CUTOBJ
+{
+	public enum EOBJID
+	{
+		BORNFIRE,
+	}
+}

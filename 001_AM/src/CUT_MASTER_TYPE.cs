@@ -1,0 +1,8 @@
+public enum CUT_MASTER_TYPE
+{
+	LABI,
+	NOMAL,
+	TUTORIAL,
+	CUTID_Var1_1,
+	TITLE,
+}

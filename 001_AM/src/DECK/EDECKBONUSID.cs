@@ -1,0 +1,6 @@
+namespace DECK
+{
+	public enum EDECKBONUSID
+	{
+	}
+}

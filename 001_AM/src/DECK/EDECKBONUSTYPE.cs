@@ -1,0 +1,11 @@
+namespace DECK
+{
+	public enum EDECKBONUSTYPE
+	{
+		MP,
+		RELOAD,
+		CHAIN,
+		POWER,
+		HP,
+	}
+}

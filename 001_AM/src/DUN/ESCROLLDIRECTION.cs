@@ -1,0 +1,9 @@
+namespace DUN
+{
+	public enum ESCROLLDIRECTION
+	{
+		HORIZON,
+		VERTICAL,
+		X,
+	}
+}

@@ -1,0 +1,8 @@
+namespace DUNGEON
+{
+	public enum EROOM_CONDITION
+	{
+		PRECLOSE,
+		OPEN,
+	}
+}

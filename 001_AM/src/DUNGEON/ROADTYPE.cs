@@ -1,0 +1,9 @@
+namespace DUNGEON
+{
+	public enum ROADTYPE
+	{
+		FIRST,
+		EVEN,
+		ODD,
+	}
+}

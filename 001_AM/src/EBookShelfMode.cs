@@ -1,0 +1,7 @@
+public enum EBookShelfMode
+{
+	SAVE,
+	LOAD,
+	VIEWMODE,
+	BOOKMARK,
+}

@@ -1,0 +1,5 @@
+public enum ECAMERA_CONTROL
+{
+	PAN_ZOOM,
+	RESET,
+}

@@ -1,0 +1,6 @@
+public enum EFFECTTYPE
+{
+	DECREMENT,
+	INCREMENT,
+	ABILITY,
+}

@@ -1,0 +1,5 @@
+public enum ENAMEBOARD
+{
+	RIGHT,
+	LEFT,
+}

@@ -1,0 +1,7 @@
+public enum ENAMEBOARDTYPE
+{
+	CHARA,
+	MESSAGE,
+	CUTCHARA,
+	ENEMY,
+}

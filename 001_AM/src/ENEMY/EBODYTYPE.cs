@@ -1,0 +1,8 @@
+namespace ENEMY
+{
+	public enum EBODYTYPE
+	{
+		HARD,
+		METAL,
+	}
+}

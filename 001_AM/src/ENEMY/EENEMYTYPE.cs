@@ -1,0 +1,6 @@
+namespace ENEMY
+{
+	public enum EENEMYTYPE
+	{
+	}
+}

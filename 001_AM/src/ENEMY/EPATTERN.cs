@@ -1,0 +1,11 @@
+namespace ENEMY
+{
+	public enum EPATTERN
+	{
+		START,
+		ONLYONE,
+		NOMAL,
+		HP,
+		HP_SURE_TO_ACT,
+	}
+}

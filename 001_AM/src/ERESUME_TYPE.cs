@@ -1,0 +1,9 @@
+public enum ERESUME_TYPE
+{
+	NONE,
+	CUT_BATTLE,
+	DUNGEON,
+	GUILD,
+	BONFIER,
+	BATTLE,
+}

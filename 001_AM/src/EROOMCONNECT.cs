@@ -1,0 +1,8 @@
+public enum EROOMCONNECT
+{
+	NONE,
+	N,
+	E,
+	W,
+	S,
+}

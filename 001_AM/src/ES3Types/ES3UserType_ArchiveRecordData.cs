@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Scripting;
+
+namespace ES3Types
+{
+    /// <summary>
+    /// Play records, nested in SaveData under the "archiverecord" key. The keys listed here must
+    /// match the WriteProperty strings and the case labels.
+    /// </summary>
+    [UnityEngine.Scripting.PreserveAttribute]
+    [ES3PropertiesAttribute("PlyaTime", "TotalSoloQuestSuccess", "TotalMultiQuestSuccess", "TotalMugenQuestSuccess", "QuestFailure", "EnemyDefeat", "BossDefeat", "RoomSteps", "MAGIC_CHAIN_NUM", "EMAGICRECORD", "EAMULETRECORD", "ITEMRECORD", "ENEMYRECORD", "ABILITY_RECORD", "eCLREARCUTIDs", "clearQuestInfos", "clearInfoDatas", "STORYIDs", "LABYLINTH_EN_NUM")]
+    public class ES3UserType_ArchiveRecordData : ES3ObjectType
+    {
+        public static ES3Type Instance;
+
+        public ES3UserType_ArchiveRecordData() : base(typeof(ACH.ArchiveRecordData)) { Instance = this; priority = 1; }
+
+        protected override void WriteObject(object obj, ES3Writer writer)
+        {
+            var instance = (ACH.ArchiveRecordData)obj;
+            writer.WriteProperty("PlyaTime", instance.PlyaTime, ES3Type_float.Instance);
+            writer.WriteProperty("TotalSoloQuestSuccess", instance.TotalSoloQuestSuccess, ES3Type_int.Instance);
+            writer.WriteProperty("TotalMultiQuestSuccess", instance.TotalMultiQuestSuccess, ES3Type_int.Instance);
+            writer.WriteProperty("TotalMugenQuestSuccess", instance.TotalMugenQuestSuccess, ES3Type_int.Instance);
+            writer.WriteProperty("QuestFailure", instance.QuestFailure, ES3Type_int.Instance);
+            writer.WriteProperty("EnemyDefeat", instance.EnemyDefeat, ES3Type_int.Instance);
+            writer.WriteProperty("BossDefeat", instance.BossDefeat, ES3Type_int.Instance);
+            writer.WriteProperty("RoomSteps", instance.RoomSteps, ES3Type_int.Instance);
+            writer.WriteProperty("MAGIC_CHAIN_NUM", instance.MAGIC_CHAIN_NUM, ES3Type_int.Instance);
+            writer.WriteProperty("EMAGICRECORD", instance.EMAGICRECORD, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<MAGIC.EMAGICID>), true));
+            writer.WriteProperty("EAMULETRECORD", instance.EAMULETRECORD, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<AMULET.EAMULETID>), true));
+            writer.WriteProperty("ITEMRECORD", instance.ITEMRECORD, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<ITEM.EITEMID>), true));
+            writer.WriteProperty("ENEMYRECORD", instance.ENEMYRECORD, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<ENEMY.EENEMYID>), true));
+            writer.WriteProperty("ABILITY_RECORD", instance.ABILITY_RECORD, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<ABILITY.EABILITID>), true));
+            writer.WriteProperty("eCLREARCUTIDs", instance.eCLREARCUTIDs, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<CUT.ECUTID>), true));
+            writer.WriteProperty("clearQuestInfos", instance.clearQuestInfos, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<ACH.ClearQuestInfo>), true));
+            writer.WriteProperty("clearInfoDatas", instance.clearInfoDatas, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<ACH.ClearInfoData>), true));
+            writer.WriteProperty("STORYIDs", instance.STORYIDs, ES3Internal.ES3TypeMgr.GetOrCreateES3Type(typeof(List<SSEQ.ESTORYID>), true));
+            writer.WriteProperty("LABYLINTH_EN_NUM", instance.LABYLINTH_EN_NUM, ES3Type_int.Instance);
+        }
+
+        protected override void ReadObject<T>(ES3Reader reader, object obj)
+        {
+            var instance = (ACH.ArchiveRecordData)obj;
+            foreach(string propertyName in reader.Properties)
+            {
+                switch(propertyName)
+                {
+                    case "PlyaTime":
+                        instance.PlyaTime = reader.Read<System.Single>(ES3Type_float.Instance);
+                        break;
+                    case "TotalSoloQuestSuccess":
+                        instance.TotalSoloQuestSuccess = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "TotalMultiQuestSuccess":
+                        instance.TotalMultiQuestSuccess = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "TotalMugenQuestSuccess":
+                        instance.TotalMugenQuestSuccess = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "QuestFailure":
+                        instance.QuestFailure = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "EnemyDefeat":
+                        instance.EnemyDefeat = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "BossDefeat":
+                        instance.BossDefeat = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "RoomSteps":
+                        instance.RoomSteps = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "MAGIC_CHAIN_NUM":
+                        instance.MAGIC_CHAIN_NUM = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    case "EMAGICRECORD":
+                        instance.EMAGICRECORD = reader.Read<System.Collections.Generic.List<MAGIC.EMAGICID>>();
+                        break;
+                    case "EAMULETRECORD":
+                        instance.EAMULETRECORD = reader.Read<System.Collections.Generic.List<AMULET.EAMULETID>>();
+                        break;
+                    case "ITEMRECORD":
+                        instance.ITEMRECORD = reader.Read<System.Collections.Generic.List<ITEM.EITEMID>>();
+                        break;
+                    case "ENEMYRECORD":
+                        instance.ENEMYRECORD = reader.Read<System.Collections.Generic.List<ENEMY.EENEMYID>>();
+                        break;
+                    case "ABILITY_RECORD":
+                        instance.ABILITY_RECORD = reader.Read<System.Collections.Generic.List<ABILITY.EABILITID>>();
+                        break;
+                    case "eCLREARCUTIDs":
+                        instance.eCLREARCUTIDs = reader.Read<System.Collections.Generic.List<CUT.ECUTID>>();
+                        break;
+                    case "clearQuestInfos":
+                        instance.clearQuestInfos = reader.Read<System.Collections.Generic.List<ACH.ClearQuestInfo>>();
+                        break;
+                    case "clearInfoDatas":
+                        instance.clearInfoDatas = reader.Read<System.Collections.Generic.List<ACH.ClearInfoData>>();
+                        break;
+                    case "STORYIDs":
+                        instance.STORYIDs = reader.Read<System.Collections.Generic.List<SSEQ.ESTORYID>>();
+                        break;
+                    case "LABYLINTH_EN_NUM":
+                        instance.LABYLINTH_EN_NUM = reader.Read<System.Int32>(ES3Type_int.Instance);
+                        break;
+                    // Unknown keys are skipped. Known keys absent from the file keep their values.
+                    default:
+                        reader.Skip();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds a fresh ArchiveRecordData and fills it. Lists absent from the file stay the empty
+        /// lists the field initializers create.
+        /// </summary>
+        protected override object ReadObject<T>(ES3Reader reader)
+        {
+            var instance = new ACH.ArchiveRecordData();
+            ReadObject<T>(reader, instance);
+            return instance;
+        }
+    }
+
+    public class ES3UserType_ArchiveRecordDataArray : ES3ArrayType
+    {
+        public static ES3Type Instance;
+
+        public ES3UserType_ArchiveRecordDataArray() : base(typeof(ACH.ArchiveRecordData[]), ES3UserType_ArchiveRecordData.Instance) { Instance = this; }
+    }
+}

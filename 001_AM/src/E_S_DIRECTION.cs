@@ -1,0 +1,5 @@
+public enum E_S_DIRECTION
+{
+	Left,
+	Right,
+}

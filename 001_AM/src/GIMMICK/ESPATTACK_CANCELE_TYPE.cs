@@ -1,0 +1,13 @@
+namespace GIMMICK
+{
+	public enum ESPATTACK_CANCELE_TYPE
+	{
+		MAX_CARD_DAMAGE,
+		HIT_NUM,
+		DAMAGE,
+		ELEMENT,
+		MAX_MP_COST,
+		MAGIC_CHAIN,
+		CARD_NUM,
+	}
+}

@@ -1,0 +1,8 @@
+namespace GUILD
+{
+	public enum EGUILDID
+	{
+		GL_NONE,
+		GL_FAIRYTAIL,
+	}
+}

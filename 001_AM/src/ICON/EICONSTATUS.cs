@@ -1,0 +1,9 @@
+namespace ICON
+{
+	public enum EICONSTATUS
+	{
+		OPEND,
+		EARNED,
+		LOCKED,
+	}
+}

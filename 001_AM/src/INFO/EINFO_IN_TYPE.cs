@@ -1,0 +1,10 @@
+namespace INFO
+{
+	public enum EINFO_IN_TYPE
+	{
+		NONE,
+		ACHIEVE,
+		LOSTAMULET,
+		RANKBOUNUS,
+	}
+}

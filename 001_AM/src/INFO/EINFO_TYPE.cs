@@ -1,0 +1,14 @@
+namespace INFO
+{
+	public enum EINFO_TYPE
+	{
+		ADD_MAGIC,
+		ADD_AMULET,
+		ADD_CHARA,
+		LOST_AMULET,
+		ADD_DIFFICULTY,
+		ADD_QUEST,
+		ADD_GUILD,
+		ADD_AMULET_SLOT,
+	}
+}

@@ -1,0 +1,10 @@
+namespace ITEM
+{
+	public enum ETARGET
+	{
+		PALYER,
+		ENEMY,
+		OTHER,
+		LANTERN,
+	}
+}

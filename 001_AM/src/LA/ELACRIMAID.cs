@@ -1,0 +1,7 @@
+namespace LA
+{
+	public enum ELACRIMAID
+	{
+		LIFE,
+	}
+}

@@ -1,0 +1,6 @@
+namespace LA
+{
+	public enum ELACRIMATYPE
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace LAGUAGE
+{
+	public enum ELANGUAGE
+	{
+		JP,
+	}
+}

@@ -1,0 +1,7 @@
+namespace LANTAN
+{
+	public enum ELANTANABILITYID
+	{
+		NONE,
+	}
+}

@@ -1,0 +1,11 @@
+namespace LIB
+{
+	public enum ETABLE_TYPE
+	{
+		Magic,
+		Ability,
+		Amulet,
+		Enemy,
+		Item,
+	}
+}

@@ -1,0 +1,14 @@
+namespace MAGIC
+{
+	public enum EASSISTPROB
+	{
+		NONE,
+		VERYSMALL,
+		SMALL,
+		MEDIUM,
+		EXTRALARGE,
+		EXTREME,
+		ULTRALARGE,
+		MAXIMUM,
+	}
+}

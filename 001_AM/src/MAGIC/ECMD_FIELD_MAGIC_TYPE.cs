@@ -1,0 +1,8 @@
+namespace MAGIC
+{
+	public enum ECMD_FIELD_MAGIC_TYPE
+	{
+		OUTFIELD,
+		DAMAGE,
+	}
+}

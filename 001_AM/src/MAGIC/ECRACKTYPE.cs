@@ -1,0 +1,7 @@
+namespace MAGIC
+{
+	public enum ECRACKTYPE
+	{
+		NO,
+	}
+}

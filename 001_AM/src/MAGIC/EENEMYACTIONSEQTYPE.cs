@@ -1,0 +1,10 @@
+namespace MAGIC
+{
+	public enum EENEMYACTIONSEQTYPE
+	{
+		MAIN,
+		SUB_JUMP,
+		SUB,
+		RETURN,
+	}
+}

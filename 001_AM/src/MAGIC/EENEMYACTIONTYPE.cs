@@ -1,0 +1,8 @@
+namespace MAGIC
+{
+	public enum EENEMYACTIONTYPE
+	{
+		JUMP,
+		CUSTOM,
+	}
+}

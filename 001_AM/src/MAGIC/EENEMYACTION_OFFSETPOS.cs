@@ -1,0 +1,10 @@
+namespace MAGIC
+{
+	public enum EENEMYACTION_OFFSETPOS
+	{
+		NONE,
+		SELF,
+		TARGET,
+		DEFAULT,
+	}
+}

@@ -1,0 +1,10 @@
+namespace MAGIC
+{
+	public enum EFORCETARGET
+	{
+		NONE,
+		FORCEPARTYTARGET,
+		FORCESELFTARGET,
+		FORCEENEMYTARGET,
+	}
+}

@@ -1,0 +1,6 @@
+namespace MAGIC
+{
+	public enum ELEVEL
+	{
+	}
+}

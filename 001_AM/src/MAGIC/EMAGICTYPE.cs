@@ -1,0 +1,16 @@
+namespace MAGIC
+{
+	public enum EMAGICTYPE
+	{
+		NONE,
+		ATTACK,
+		DEBUFF,
+		BUFF,
+		DEFFENSE,
+		SUPPORT,
+		SPCIAL,
+		SPATTAK,
+		SPATTAK_DMG,
+		SPATTAK_SUPPORT,
+	}
+}

@@ -1,0 +1,11 @@
+namespace MAGIC
+{
+	public enum ESPCONDITIONTYPE
+	{
+		NEXT_CARD_ONLY,
+		MAGICID,
+		EMAGICTYPE,
+		MAIN_KIND,
+		NOT_ADAPTED_TO_ALL,
+	}
+}

@@ -1,0 +1,10 @@
+namespace MAGIC
+{
+	public enum ESPSTATUS
+	{
+		ATK,
+		DEF,
+		LUC,
+		SPD,
+	}
+}

@@ -1,0 +1,7 @@
+namespace MAGICSELECT
+{
+	public enum ECOSTTYPE
+	{
+		NONE,
+	}
+}

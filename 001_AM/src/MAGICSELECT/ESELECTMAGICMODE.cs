@@ -1,0 +1,11 @@
+namespace MAGICSELECT
+{
+	public enum ESELECTMAGICMODE
+	{
+		ENHANCE,
+		ADD,
+		SINGULA,
+		DEL,
+		UPDATE,
+	}
+}

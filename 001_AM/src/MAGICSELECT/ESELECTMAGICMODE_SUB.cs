@@ -1,0 +1,9 @@
+namespace MAGICSELECT
+{
+	public enum ESELECTMAGICMODE_SUB
+	{
+		NONE,
+		RARITY,
+		CARDTYPE,
+	}
+}

@@ -1,0 +1,8 @@
+namespace MAPDATA
+{
+	public enum MAPID
+	{
+		NONE,
+		MD_TUTORIAL,
+	}
+}

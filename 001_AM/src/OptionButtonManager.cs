@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using COMDATA;
+using UnityEngine;
+
+/// <summary>
+/// The on-screen option button. It is shown on the screens listed here and hidden on the others;
+/// hiding goes through its CanvasGroup so the object stays active.
+/// </summary>
+public class OptionButtonManager : SingletonMonoBehaviour<OptionButtonManager>
+{
+    [SerializeField] private CanvasGroup _canvasGroup;
+    [SerializeField] private List<ESCREEN> _shownScreens = new List<ESCREEN>();
+
+    /// <summary>
+    /// Hides the button until a screen shows it again.
+    /// </summary>
+    public void Initialize()
+    {
+        ForceSwitchOptionButton(false);
+    }
+
+    /// <summary>
+    /// Shows or hides the button for the screen now on top.
+    /// </summary>
+    public void SwitchOptionButton(ESCREEN screen)
+    {
+        ForceSwitchOptionButton(_shownScreens.Contains(screen));
+    }
+
+    /// <summary>
+    /// Shows or hides the button whatever the screen.
+    /// </summary>
+    public void ForceSwitchOptionButton(bool flg)
+    {
+        _canvasGroup.alpha = flg ? 1f : 0f;
+        _canvasGroup.interactable = flg;
+        _canvasGroup.blocksRaycasts = flg;
+    }
+}

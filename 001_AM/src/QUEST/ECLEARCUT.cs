@@ -1,0 +1,7 @@
+namespace QUEST
+{
+	public enum ECLEARCUT
+	{
+		NONE,
+	}
+}

@@ -1,0 +1,11 @@
+namespace QUEST
+{
+	public enum ECONDITIONTYPE
+	{
+		NONE,
+		SOLO,
+		MULTI,
+		KEYCUT,
+		KEYQUIEST,
+	}
+}

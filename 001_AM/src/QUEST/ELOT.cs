@@ -1,0 +1,6 @@
+namespace QUEST
+{
+	public enum ELOT
+	{
+	}
+}

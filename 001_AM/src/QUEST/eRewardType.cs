@@ -1,0 +1,9 @@
+namespace QUEST
+{
+	public enum eRewardType
+	{
+		MustSelect,
+		Select,
+		Nomal,
+	}
+}

@@ -1,0 +1,9 @@
+namespace SSEQ
+{
+	public enum ECONDITION_TYPE
+	{
+		CUTID,
+		ALLBOOK,
+		QUEST,
+	}
+}

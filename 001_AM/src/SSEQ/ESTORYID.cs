@@ -1,0 +1,7 @@
+namespace SSEQ
+{
+	public enum ESTORYID
+	{
+		TUTORIAL_LOSE,
+	}
+}

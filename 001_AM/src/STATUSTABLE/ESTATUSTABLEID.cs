@@ -1,0 +1,6 @@
+namespace STATUSTABLE
+{
+	public enum ESTATUSTABLEID
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace SYS
+{
+	public enum ERELAODCOST
+	{
+		HP,
+		MP,
+	}
+}

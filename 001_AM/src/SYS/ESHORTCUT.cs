@@ -1,0 +1,6 @@
+namespace SYS
+{
+	public enum ESHORTCUT
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace TE
+{
+	public enum E_TERRAIN_ID
+	{
+		null_terrain,
+	}
+}

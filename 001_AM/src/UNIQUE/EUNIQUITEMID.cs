@@ -1,0 +1,6 @@
+namespace UNIQUE
+{
+	public enum EUNIQUITEMID
+	{
+	}
+}

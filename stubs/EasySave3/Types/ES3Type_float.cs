@@ -1,0 +1,26 @@
+// Stand-in for Easy Save 3's ES3Types.ES3Type_float (the asset is not here): only the members the
+// game calls. A float is a plain JSON value.
+using Newtonsoft.Json.Linq;
+
+namespace ES3Types
+{
+    public class ES3Type_float : ES3Type
+    {
+        public static ES3Type Instance;
+
+        internal ES3Type_float() : base(typeof(float))
+        {
+            Instance = this;
+        }
+
+        internal override void Write(object obj, ES3Writer writer)
+        {
+            writer.WritePrimitive(new JValue((float)obj));
+        }
+
+        internal override object Read<T>(ES3Reader reader)
+        {
+            return reader.Current.Value<float>();
+        }
+    }
+}
