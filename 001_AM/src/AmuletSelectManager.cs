@@ -489,7 +489,7 @@ public class AmuletSelectManager : SingletonMonoBehaviour<AmuletSelectManager>
     {
         // Choosing "none" hides any description board from the last amulet.
         this.SelectedAmulet = Amuleticon;
-        if (_amuletSelectManager_In.eVIEW_MODE == EVIEW_MODE.SELECTED_MODE)
+        if (_amuletSelectManager_In.eVIEW_MODE == RestManager.EVIEW_MODE.SELECTED_MODE)
         {
             this.SelectedAmulet.GetComponent<Button>().RemoveAllAndAddListener(() => LongTouchCansel(Amuleticon));
         }

@@ -54,7 +54,7 @@ public class BDUIAmuletManager : SingletonMonoBehaviour<BDUIAmuletManager> {
 		viewData.No = amuletData.Slot;
 		// Looked up in the master by ID; the saved data supplies only the ID and the slot.
 		viewData.AmuletData = SingletonMonoBehaviour<GameManager>.Ins.amuletMaster.Amulets.Find(amu => amu.ID == amuletData.eAMULETID);
-		viewData.eVIEW_MODE = EVIEW_MODE.VIEWMODE;
+		viewData.eVIEW_MODE = RestManager.EVIEW_MODE.VIEWMODE;
 
 		//受け取った時に効果を受けれるアミュレットはグレーに
 		AMULET.Amulet amuGet = SingletonMonoBehaviour<GameManager>.Ins.amuletMaster.Amulets.Find(a => a.ID == amuletData.eAMULETID);

@@ -649,7 +649,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             {
                 return;
             }
-            if(_battleManager_In.eCUTID == ECUTID.NONE)
+            if(_battleManager_In.eCUTID == CUT.ECUTID.NONE)
             {
                 // TR_BATTLE_002 is queued here as well, and CheckTutorial_Chain skips it once it
                 // has been got.
@@ -668,7 +668,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             {
                 return;
             }
-            if (_battleManager_In.eCUTID == ECUTID.NONE)
+            if (_battleManager_In.eCUTID == CUT.ECUTID.NONE)
             {
                 list.Add(TUT.TUTORIALID.TR_BATTLE_007);
                 list.Add(TUT.TUTORIALID.TR_BATTLE_008);

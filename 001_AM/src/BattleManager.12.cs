@@ -297,7 +297,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
     /// Called once no enemy is alive. If waves remain, it builds the next one and restarts the turn
     /// loop. Otherwise it runs Win.
     /// </summary>
-    async void ReStart()
+    public async void ReStart()
     {
         Debug.Log("=> Call ReStart() 敵全滅");
 

@@ -423,7 +423,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 
             _scrollObject.transform.position = Vector3.Lerp(_scrollstartMarker, _scrollendMarker, fracJourney);
 
-            if (_eSCROLLDIRECTION == ESCROLLDIRECTION.NORMAL)
+            if (_eSCROLLDIRECTION == DUN.ESCROLLDIRECTION.HORIZON)
                 _scrollBackPanel.GetComponent<ParallaxBackgroundManager>().StartScroll(_scrollObject.transform.localPosition);
             else
                 _scrollBackPanel.GetComponent<ParallaxBackgroundManager>().StartScrollY(_scrollObject.transform.localPosition);

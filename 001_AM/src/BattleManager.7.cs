@@ -485,11 +485,11 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             case ITEM.ETARGET.PALYER:
                 if (enemy)
                 {
-                    this.BCHARENEMYs[seq].GetComponent<BattleActionManager>().UseItem(item, null);
+                    this.BCHARENEMYs[seq].GetComponent<BattleActionManager>().UseItem(item.ID);
                 }
                 else
                 {
-                    this.BCHARs[seq].GetComponent<BattleActionManager>().UseItem(item, null);
+                    this.BCHARs[seq].GetComponent<BattleActionManager>().UseItem(item.ID);
                 }
                 break;
             case ITEM.ETARGET.ENEMY:
@@ -505,7 +505,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                             ctenemySEQ = this.LiveEnemySEQs[0].SEQ;
                         }
                     }
-                    this.BCHARENEMYs[ctenemySEQ].GetComponent<BattleActionManager>().UseItem(item, null);
+                    this.BCHARENEMYs[ctenemySEQ].GetComponent<BattleActionManager>().UseItem(item.ID);
                     break;
                 }
             case ITEM.ETARGET.OTHER:

@@ -1853,7 +1853,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		SingletonMonoBehaviour<UtilityManager>.Ins.AwayPointer();
 		SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, true, 0, 1f);
 		AmuletSelectManager_In amuletSelectManager_In = new AmuletSelectManager_In();
-		amuletSelectManager_In.eVIEW_MODE = EVIEW_MODE.SELECTED_MODE;
+		amuletSelectManager_In.eVIEW_MODE = RestManager.EVIEW_MODE.SELECTED_MODE;
 		amuletSelectManager_In.AmuletID = obj.GetComponent<CharaSelectAmuletSlotManager>().ID;
 		amuletSelectManager_In.slot = slot;
 		amuletSelectManager_In.SelectedCharaDatas = _selectedCharaDatas;

@@ -423,7 +423,7 @@ public partial class CutSceneManager : MonoBehaviour
                     CharaData ced = new CharaData();
                     // The enemy's status takes the step's POS and BSEQ even when DIRECTPOS decides
                     // where it is drawn.
-                    ced.InitEnemyStatus(enemy, b.POS, b.BSEQ);
+                    ced.InitEnemyStatus(enemy, b.POS, b.BSEQ, false);
 
                     objlistdata.OBJ.GetComponent<CutSceneActionManager>().Init(this, ced);
                     objlistdata.OBJ.GetComponent<CutSceneActionManager>().AwakeCut();
@@ -609,7 +609,7 @@ public partial class CutSceneManager : MonoBehaviour
                     {
                         // The BGM backup is updated only when music is actually chosen. LOOP plays
                         // the track with the default call, while a one-shot passes true.
-                        if (b.LOOP || b.EBGM != EBGM.NONE)
+                        if (b.LOOP || b.EBGM != AUDIO.EBGM.NONE)
                         {
                             DUNGEONBGMBK = b.EBGM;
 

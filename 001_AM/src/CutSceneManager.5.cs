@@ -275,7 +275,7 @@ public partial class CutSceneManager : MonoBehaviour
         switch (b.NAMEBOARD_ID_DATA.OBJIDTYPE)
         {
             case CUT.EOBJIDTYPE.PLAYER:
-                SingletonMonoBehaviour<UtilityManager>.Ins.SetNameBoard(eCHARAID, b.NAMEBOARD_POS, ENEMY.EENEMYID.EN_ID000, ENAMEBOARDTYPE.CUTCHARA, nameBoardAdjY: b.NAMEBOARD_ADJUSTY, isaddName: b.NAMEBOARD_ADD, isGuildName: b.NAMEBOARD_GUILD);
+                SingletonMonoBehaviour<UtilityManager>.Ins.SetNameBoard(eCHARAID, b.NAMEBOARD_POS, ENEMY.EENEMYID.EN_ID000, ENAMEBOARDTYPE.CUTCHARA, adjustY: b.NAMEBOARD_ADJUSTY, add: b.NAMEBOARD_ADD, guildteam: b.NAMEBOARD_GUILD);
                 break;
             case CUT.EOBJIDTYPE.ENEMY:
 
@@ -303,7 +303,7 @@ public partial class CutSceneManager : MonoBehaviour
         switch (b.NAMEBOARD_ID_DATA.OBJIDTYPE)
         {
             case CUT.EOBJIDTYPE.PLAYER:
-                SingletonMonoBehaviour<UtilityManager>.Ins.SetNameBoard(b.NAMEBOARD_ID_DATA.CHARAID, b.NAMEBOARD_POS, ENEMY.EENEMYID.EN_ID000, ENAMEBOARDTYPE.CUTCHARA, nameBoardAdjY: b.NAMEBOARD_ADJUSTY, isaddName: b.NAMEBOARD_ADD, isGuildName: b.NAMEBOARD_GUILD);
+                SingletonMonoBehaviour<UtilityManager>.Ins.SetNameBoard(b.NAMEBOARD_ID_DATA.CHARAID, b.NAMEBOARD_POS, ENEMY.EENEMYID.EN_ID000, ENAMEBOARDTYPE.CUTCHARA, adjustY: b.NAMEBOARD_ADJUSTY, add: b.NAMEBOARD_ADD, guildteam: b.NAMEBOARD_GUILD);
                 break;
             case CUT.EOBJIDTYPE.ENEMY:
 

@@ -517,7 +517,7 @@ public partial class CutSceneManager : MonoBehaviour
             _scrollObject.transform.position = Vector3.Lerp(_scrollstartMarker, _scrollendMarker, fractionOfJourney);
             // The parallax panel follows the local position of the scroll object, on X or Y
             // depending on the scroll direction.
-            if (_eSCROLLDIRECTION == ESCROLLDIRECTION.X)
+            if (_eSCROLLDIRECTION == ESCROLLDIRECTION.HORIZON)
             {
                 _scrollBackPanel.GetComponent<ParallaxBackgroundManager>().StartScroll(_scrollObject.transform.localPosition);
             }

@@ -495,7 +495,7 @@ public class MagicListManager : MonoBehaviour
 
         dboardViewdata.Desc = descTmp;
 
-        var effectName = UtilityManager.Ins.GetMagicDiscription(vd.Magic.ID, vd.magicSlotData, _charaData: this._charaData);
+        var effectName = UtilityManager.Ins.GetMagicDiscription(vd.Magic.ID, vd.magicSlotData, charaData: this._charaData);
         // The regex part becomes the sub text with each "*" turned into a line break. The main
         // part becomes the effect text.
         var task = UtilityManager.Ins.GetStringRegex(effectName).Replace("*", Environment.NewLine);

@@ -260,7 +260,7 @@ public class RankBonusManager : SingletonMonoBehaviour<RankBonusManager>
                 // ICONを設定
                 ICON.IconViewData data = new ICON.IconViewData();
                 data.No = i;
-                data.eVIEW_MODE = EVIEW_MODE.VIEWMODE;
+                data.eVIEW_MODE = RestManager.EVIEW_MODE.VIEWMODE;
                 data.IconSprite = GetRankRewardSprite(i);
 
                 // あみゅれっとの場合妖怪取得

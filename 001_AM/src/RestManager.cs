@@ -265,7 +265,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         OpenStatus();
         AudioManager.Ins.PlaySE(AUDIO.ESE.BOOK_OPEN);
         ShowBDUICharaStatsu();
-        _MagicList.GetComponent<MagicListManager>().InitTextLabel(UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_TITLE_REST_MAGIC_LIST_TITLE), show: true);
+        _MagicList.GetComponent<MagicListManager>().InitTextLabel(UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_TITLE_REST_MAGIC_LIST_TITLE), LeftLable: true);
 
         _textRightTitle.GetComponent<TextMeshProUGUI>().text = UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SELECTABILITY);
         _buttonFocusMagic.GetComponent<ButtonIndicatorController>().SetCallback(()=>FocusMagic());
@@ -345,7 +345,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         var amuletIconViewData = new AMURETICON.AmuletIconViewData();
         amuletIconViewData.No = amuletData.Slot;
         amuletIconViewData.AmuletData = GameManager.Ins.amuletMaster.Amulets.Find(amu => amu.ID == amuletData.eAMULETID);
-        amuletIconViewData.eVIEW_MODE = global::EVIEW_MODE.VIEWMODE;
+        amuletIconViewData.eVIEW_MODE = EVIEW_MODE.VIEWMODE;
         
         var amulet = GameManager.Ins.amuletMaster.Amulets.Find(a => a.ID == amuletData.eAMULETID);
         go.GetComponent<AMURETICON.AmuletIconManager>().Init(amuletIconViewData, null);
@@ -1639,7 +1639,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         {
             flg = true;
         }
-        _MagicList.GetComponent<MagicListManager>().Init(magicViewDatas, _charaData_ORG, _panelBook, COMDATA.EBOOKPOS.LEFT, changeStyle: flg, COMDATA.ESCREEN.REST, gameObject);
+        _MagicList.GetComponent<MagicListManager>().Init(magicViewDatas, _charaData_ORG, _panelBook, COMDATA.EBOOKPOS.LEFT, charaselect: flg, COMDATA.ESCREEN.REST, gameObject);
 
         List<GameObject> gameObjects = new List<GameObject>();
         foreach (GameObject m in _MagicList.GetComponent<MagicListManager>().GetIcons())
@@ -1692,7 +1692,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         {
             flg = true;
         }
-        _MagicList.GetComponent<MagicListManager>().Init(magicViewDatas, _charaData_ORG, _panelBook, COMDATA.EBOOKPOS.LEFT, changeStyle: flg, COMDATA.ESCREEN.REST, gameObject);
+        _MagicList.GetComponent<MagicListManager>().Init(magicViewDatas, _charaData_ORG, _panelBook, COMDATA.EBOOKPOS.LEFT, charaselect: flg, COMDATA.ESCREEN.REST, gameObject);
         foreach (GameObject m in _MagicList.GetComponent<MagicListManager>().GetIcons())
         {
             var cmots = m.GetComponent<MagicCommandManager>().ViewData;

@@ -1150,7 +1150,7 @@ public class ResultManager : SingletonMonoBehaviour<ResultManager>
                             GameObject amulet = Instantiate(_amuletIconPrefab);
                             AMURETICON.AmuletIconViewData alv = new AMURETICON.AmuletIconViewData();
                             alv.AmuletData = GameManager.Ins.amuletMaster.Amulets.Find(amu => amu.ID == i);
-                            alv.eVIEW_MODE = EVIEW_MODE.VIEWMODE;
+                            alv.eVIEW_MODE = RestManager.EVIEW_MODE.VIEWMODE;
                             amulet.GetComponent<AMURETICON.AmuletIconManager>().Init(alv);
                             amulet.GetComponent<AMURETICON.AmuletIconManager>().EarnedView(true, false, true);
                             amulet.transform.SetParent(_rewardContent.transform);

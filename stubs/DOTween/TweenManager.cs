@@ -1,6 +1,7 @@
 // Stand-in for DOTween's TweenManager and DOTweenComponent (the library is not here): the playing tweens, moved on by
-// Time.deltaTime once a frame on UnityEngine.FrameLoop.Ticked. A tween whose target was destroyed is killed without
-// callbacks (DOTween's safe mode); SetLink pauses and resumes a tween with its GameObject and kills it on destruction.
+// Time.deltaTime once a frame on UnityEngine.FrameLoop.Ticked. A tween whose target was destroyed, or whose value
+// can't be read or set, is killed without callbacks (DOTween's safe mode); SetLink pauses and resumes a tween with
+// its GameObject and kills it when that is destroyed.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,7 +39,14 @@ namespace DG.Tweening
                 if (!ReferenceEquals(tween.linkTarget, null) && !ApplyLink(tween)) continue;
                 if (!tween.isPlaying) continue;
 
-                tween.MoveTo(tween.elapsed + dt);
+                try { tween.MoveTo(tween.elapsed + dt); }
+                catch (Exception e)
+                {
+                    // A missing or null target: as in DOTween's safe mode, a warning, and the tween is killed.
+                    Debug.LogWarning("DOTween: a tween's target or value is missing; the tween is killed. " + e.Message);
+                    Kill(tween);
+                    continue;
+                }
                 if (tween.isComplete && tween.isActive) Kill(tween);
             }
         }

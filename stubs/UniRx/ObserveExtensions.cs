@@ -1,6 +1,7 @@
 // Stand-in for UniRx's UniRx.ObserveExtensions (the library is not here): ObserveEveryValueChanged reads a value once
-// a frame and publishes it at subscribe and whenever it differs from the last one. The stream completes when the
-// source is a destroyed UnityEngine.Object, or when any other source is no longer referenced.
+// a frame from the frame after subscribing, and publishes the first value and each one that differs from the last.
+// The stream completes when the source is a destroyed UnityEngine.Object, or when any other source is no longer
+// referenced.
 using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;
@@ -15,13 +16,15 @@ namespace UniRx
         {
             if (source == null) return Observable.Empty<TProperty>();
             var unityObject = source as UnityEngine.Object;
-            var weak = unityObject == null ? new WeakReference<TSource>(source) : null;
-            if (unityObject != null) source = null;
+            var weak = unityObject is null ? new WeakReference<TSource>(source) : null;
+            source = null;
 
             return Rx.Create<TProperty>(observer =>
             {
                 var cancel = new BooleanDisposable();
                 var comparer = EqualityComparer<TProperty>.Default;
+                bool isFirst = true;
+                TProperty last = default;
 
                 bool TryGetSource(out TSource target)
                 {
@@ -29,18 +32,17 @@ namespace UniRx
                     return weak.TryGetTarget(out target);
                 }
 
-                if (!TryGetSource(out var first)) { observer.OnCompleted(); return cancel; }
-                var last = propertySelector(first);
-                first = null;
-                observer.OnNext(last);
-
+                // As in UniRx, the first value is read on the next frame, like every later one.
                 UniRxLoop.Add(() =>
                 {
                     if (cancel.IsDisposed) return false;
                     if (!TryGetSource(out var target)) { observer.OnCompleted(); return false; }
-                    var current = propertySelector(target);
-                    if (!comparer.Equals(last, current))
+                    TProperty current;
+                    try { current = propertySelector(target); }
+                    catch (Exception ex) { observer.OnError(ex); return false; }
+                    if (isFirst || !comparer.Equals(last, current))
                     {
+                        isFirst = false;
                         last = current;
                         observer.OnNext(current);
                     }

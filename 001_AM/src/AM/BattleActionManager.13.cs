@@ -221,7 +221,7 @@ namespace AM
             {
                 //ギミック短縮
                 case EQUESTTYPE.MULTI:
-                    if (targetCharaData.eCHARATYPE == COMDATA.ECHARATYPE.ENEMY && BuffDebuff.battleGimmick.eGIMICKID != GIMMICKTYPE.Normal)
+                    if (targetCharaData.eCHARATYPE == COMDATA.ECHARATYPE.ENEMY && BuffDebuff.battleGimmick.eGIMICKID != GIMMICK.EGIMICKID.NONE)
                     {
                         var ene = SingletonMonoBehaviour<GameManager>.Ins.enemyMaster.ENEMYs.Find(e => e.ID == targetCharaData.enemyData.eENEMYID);
 
@@ -237,7 +237,7 @@ namespace AM
                     if(2 <= saveData.charaDatas.Count)
                     { 
                     
-                    if (targetCharaData.eCHARATYPE == COMDATA.ECHARATYPE.ENEMY && BuffDebuff.battleGimmick.eGIMICKID != GIMMICKTYPE.Normal)
+                    if (targetCharaData.eCHARATYPE == COMDATA.ECHARATYPE.ENEMY && BuffDebuff.battleGimmick.eGIMICKID != GIMMICK.EGIMICKID.NONE)
                     {
                         var ene = SingletonMonoBehaviour<GameManager>.Ins.enemyMaster.ENEMYs.Find(e => e.ID == targetCharaData.enemyData.eENEMYID);
 

@@ -130,7 +130,7 @@ namespace AM
             ResetTriggers(this.GetComponent<Animator>());
             this.gameObject.GetComponent<Animator>().SetTrigger("ready");
 
-            StartCoroutine(SingletonMonoBehaviour<BattleManager>.Ins.WaitSlow());
+            StartCoroutine(SingletonMonoBehaviour<BattleManager>.Ins.WaitSlow(0.1f));
 
             _cameraManager.ReSetCamera();
 
@@ -528,7 +528,7 @@ namespace AM
         }
         #endregion
 
-        public IEnumerator PopOther(ECHARATYPE eCHARATYPE, int SEQ, string Dmg, EMAGICKIND tYPE, float wait = 0.2f, float posy = 0.0f, float scale = 1.8f, float textwidth = 26f, float popupspeed = 0.05f, GameObject sbbonus = null, Vector3? PopOffset = null, bool addcard = false, bool subkind = false)
+        public IEnumerator PopOther(ECHARATYPE eCHARATYPE, int SEQ, string Dmg, EMAGICKIND tYPE = EMAGICKIND.NONE, float wait = 0.2f, float posy = 0.0f, float scale = 1.8f, float textwidth = 26f, float popupspeed = 0.05f, GameObject sbbonus = null, Vector3? PopOffset = null, bool addcard = false, bool subkind = false)
         {
             yield return new WaitForSeconds(wait);
             Color color = _systemVariableMaster.SystemColor.SystemColorTextDefult;
@@ -598,7 +598,7 @@ namespace AM
             SingletonMonoBehaviour<BattleManager>.Ins.TextPrefab.SetColor(_systemVariableMaster.SystemColor.SystemColorTextDefult);
         }
 
-        public IEnumerator PopOther_wait(ECHARATYPE eCHARATYPE, int SEQ, string Dmg, EMAGICKIND tYPE, float wait = 0.2f, float posy = 0.0f, float textwidth = 26, GameObject sbbonus = null, Vector3? PopOffset = null, Vector3? adjustPos = null, bool buffdebuff = false, EBUFFCATEGORY eBUFFCATEGORY = EBUFFCATEGORY.BUFF)
+        public IEnumerator PopOther_wait(ECHARATYPE eCHARATYPE, int SEQ, string Dmg, EMAGICKIND tYPE = EMAGICKIND.NONE, float wait = 0.2f, float posy = 0.0f, float textwidth = 26, GameObject sbbonus = null, Vector3? PopOffset = null, Vector3? adjustPos = null, bool buffdebuff = false, EBUFFCATEGORY eBUFFCATEGORY = EBUFFCATEGORY.BUFF)
         {
             yield return new WaitForSeconds(wait);
             GameObject go = null;

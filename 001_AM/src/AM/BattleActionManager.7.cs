@@ -375,7 +375,7 @@ namespace AM
         /// resurrection does nothing on a living one. Buff, debuff and turn-up effects are keyed by
         /// category, for main kinds other than heal, MP heal and resurrection.
         /// </summary>
-        private void UseItem(ITEM.EITEMID id)
+        public void UseItem(ITEM.EITEMID id)
         {
             Debug.Log("新アイテムロジック");
             // アイテムの効果発動

@@ -289,7 +289,7 @@ namespace AM
                     // 手札の使えないやつけす　
                     foreach (MagicSlotData magicSlotData in charaData.PlayerData.HandCard)
                     {
-                        MagicMaster.Magic exmagic = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAGICs.Find(m => m.ID == magicSlotData.EMAGICID);
+                        MAGIC.Magic exmagic = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAGICs.Find(m => m.ID == magicSlotData.EMAGICID);
                         if (exmagic.SATAN_FLG)
                         {
                             magicSlotData.EmptyFlg = true;
@@ -631,7 +631,7 @@ namespace AM
                 exmagic.MAGICKINDs = new List<MagicSubKindData>();
 
                 StartCoroutine(this.gameObject.GetComponent<BattleActionManager>().PopDamge(ECHARATYPE.ENEMY, exmagic, charaData.SEQ, damage.ToString(),
-                exmagic.ELEMENT, exmagic.TYPE, exmagic.MAGICKINDs, "", "", pTim: 0.1f, cracktype: exmagic.CRACKTYPE));
+                exmagic.ELEMENT, exmagic.TYPE, exmagic.MAGICKINDs, "", "", wait: 0.1f, cracktype: exmagic.CRACKTYPE));
                 adjustY = charaData.enemyData.FXadjustY;
                 adjustX = charaData.enemyData.FXadjustX;
             }

@@ -80,7 +80,7 @@ namespace AM
             }
             if (ondamage)
             {
-                C.GetComponent<BattleActionManager>().OnDamageEffect(MAGIC.EDAMGETYPE.DEBUFF, wait: 0.2f, MAGIC.ECRACKTYPE.NO);
+                C.GetComponent<BattleActionManager>().OnDamageEffect(MAGIC.EDAMGETYPE.DEBUFF, shakewait: 0.2f, MAGIC.ECRACKTYPE.NO);
             }
 
             var chara = C.GetComponent<BattleActionManager>().charaData;
@@ -89,7 +89,7 @@ namespace AM
             if (DS != "")
             {
                 StartCoroutine(
-                    PopOther(chara.eCHARATYPE, chara.SEQ, DS, eMAGICKIND, wait: 0.2f, posy, popOffset: PopOffset)
+                    PopOther(chara.eCHARATYPE, chara.SEQ, DS, eMAGICKIND, wait: 0.2f, posy, PopOffset: PopOffset)
                     );
             }
         }
@@ -156,7 +156,7 @@ namespace AM
                     //ダメージエフェクトを表示
                     if (eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
                     {
-                        SingletonMonoBehaviour<BattleManager>.Ins.BCHARs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(eDAMGETYPE, wait: shakewait, cracktype);
+                        SingletonMonoBehaviour<BattleManager>.Ins.BCHARs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(eDAMGETYPE, shakewait: shakewait, cracktype);
                     }
                     else
                     {
@@ -164,7 +164,7 @@ namespace AM
                         // damage shake, which would otherwise fight with that movement.
                         if (!magic.EROTEFLG && !magic.EJUMPFLG)
                         {
-                            SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(eDAMGETYPE, wait: 0.2f, cracktype);
+                            SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(eDAMGETYPE, shakewait: 0.2f, cracktype);
                         }
                     }
                 }
@@ -181,10 +181,10 @@ namespace AM
                 {
                     if (eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
                     {
-                        SingletonMonoBehaviour<BattleManager>.Ins.BCHARs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(eDAMGETYPE, wait: 0.2f, MAGIC.ECRACKTYPE.NO);
+                        SingletonMonoBehaviour<BattleManager>.Ins.BCHARs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(eDAMGETYPE, shakewait: 0.2f, MAGIC.ECRACKTYPE.NO);
                     }
                     else
-                        SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(MAGIC.EDAMGETYPE.DEBUFF, wait: 0.2f, MAGIC.ECRACKTYPE.NO);
+                        SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[SEQ].GetComponent<BattleActionManager>().OnDamageEffect(MAGIC.EDAMGETYPE.DEBUFF, shakewait: 0.2f, MAGIC.ECRACKTYPE.NO);
                     if (DS != "")
                     {
                         StartCoroutine(

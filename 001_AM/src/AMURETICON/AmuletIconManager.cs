@@ -12,7 +12,7 @@ namespace AMURETICON
         public int No;
         public AMULET.Amulet AmuletData;
         public EABILITYICONSTATUS Status;
-        public EVIEW_MODE eVIEW_MODE;
+        public RestManager.EVIEW_MODE eVIEW_MODE;
         public UnityEngine.Events.UnityEvent OnMouseEvent;
         public int SortingOrder = -1;
         public bool Active = true;

@@ -4,6 +4,5 @@ namespace DUN
 	{
 		HORIZON,
 		VERTICAL,
-		X,
 	}
 }

@@ -100,7 +100,7 @@ namespace DUNGEON
 				{
 					bool con = true;
 					//CLEARCUTなし＆CLEARCUTあり
-					if (room.CLEARCUT == ECLEARCUT.NONE ||
+					if (room.CLEARCUT == ECUTID.NONE ||
 					    SingletonMonoBehaviour<UtilityManager>.Ins.IsCLEARCUT(room.CLEARCUT))
 					{
 						if (SingletonMonoBehaviour<UtilityManager>.Ins.IsRankBonusGuildEventCheck(room.eCUTID))

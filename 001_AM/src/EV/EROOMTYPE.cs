@@ -1,5 +1,9 @@
 namespace EV
 {
+	/// <summary>
+	/// NONE is 0. R_007 and R_009 stand next to each other, so the range test R_007..R_009 (a
+	/// forced-move neighbour) holds only those two.
+	/// </summary>
 	public enum EROOMTYPE
 	{
 		NONE,

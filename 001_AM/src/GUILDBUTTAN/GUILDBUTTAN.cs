@@ -72,6 +72,6 @@ namespace GUILDBUTTAN
         public string Name;
 
         //アイコンステータスフラグ
-        public EICONSTATUS Status;
+        public ICON.EICONSTATUS Status;
     }
 }

@@ -167,7 +167,7 @@ namespace INFO
             AMURETICON.AmuletIconViewData childData = new AMURETICON.AmuletIconViewData();
             childData.AmuletData = a;
             childData.Status = AMURETICON.EABILITYICONSTATUS.OPEND;
-            childData.eVIEW_MODE = EVIEW_MODE.VIEWMODE;
+            childData.eVIEW_MODE = RestManager.EVIEW_MODE.VIEWMODE;
             childData.SortingOrder = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.ScreenInfomation.AmuletIconSortingOder;
             _amuletIcon.GetComponent<AMURETICON.AmuletIconManager>().Init(childData, null);
             _amuletIcon.transform.SetParent(_fadePanel.transform);
@@ -309,7 +309,7 @@ namespace INFO
                     AMURETICON.AmuletIconViewData childData = new AMURETICON.AmuletIconViewData();
                     childData.AmuletData = a;
                     childData.Status = AMURETICON.EABILITYICONSTATUS.OPEND;
-                    childData.eVIEW_MODE = EVIEW_MODE.VIEWMODE;
+                    childData.eVIEW_MODE = RestManager.EVIEW_MODE.VIEWMODE;
                     childData.SortingOrder = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.ScreenInfomation.AmuletIconSortingOder;
                     _amuletIcon.GetComponent<AMURETICON.AmuletIconManager>().Init(childData, null);
                     _amuletIcon.transform.SetParent(_fadePanel.transform);

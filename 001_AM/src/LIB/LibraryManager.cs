@@ -548,7 +548,7 @@ namespace LIB
                     // No matches the 1-based position passed to the tap callbacks.
                     ad.No = AmuletCount;
                     ad.AmuletData = amulet;
-                    ad.eVIEW_MODE = EVIEW_MODE.VIEWMODE; // ビューモードを設定
+                    ad.eVIEW_MODE = RestManager.EVIEW_MODE.VIEWMODE; // ビューモードを設定
                     ad.SortingOrder = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.ScreenLibraryVariable.IconSortingOder;
 
                     if (sa.archiverecord.EAMULETRECORD.FindIndex(em => em == amulet.ID) == -1)

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's UnityEngine.UI.Button (the engine is not here): a click or a submit on an active,
+// Stand-in for Unity UI's UnityEngine.UI.Button (the engine is not here): a left click or a submit on an active,
 // interactable button invokes onClick.
 using System;
 using UnityEngine.Events;
@@ -21,7 +21,11 @@ namespace UnityEngine.UI
             m_OnClick.Invoke();
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            Press();
+        }
         public virtual void OnSubmit(BaseEventData eventData) { Press(); }
     }
 }

@@ -1,0 +1,19 @@
+namespace COMDATA
+{
+	public enum ETARGETPRM
+	{
+		ATK,
+		TEC,
+		AGL,
+		MATK,
+		MTEC,
+		MAGL,
+		HP,
+		MP,
+		CRI,
+		COV,
+		MCRI,
+		MCOV,
+		EXP,
+	}
+}

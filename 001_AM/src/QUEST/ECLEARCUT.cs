@@ -1,7 +1,0 @@
-namespace QUEST
-{
-	public enum ECLEARCUT
-	{
-		NONE,
-	}
-}

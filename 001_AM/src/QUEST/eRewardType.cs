@@ -1,9 +1,0 @@
-namespace QUEST
-{
-	public enum eRewardType
-	{
-		MustSelect,
-		Select,
-		Nomal,
-	}
-}

@@ -1,0 +1,6 @@
+public enum eRewardType
+{
+	MustSelect,
+	Select,
+	Nomal,
+}
