@@ -9,6 +9,9 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
+        // Unity keeps this private field behind destroyCancellationToken; save files name it.
+        private System.Threading.CancellationTokenSource m_CancellationTokenSource;
+
         internal sealed class Messages
         {
             public MethodInfo Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy;
