@@ -748,7 +748,7 @@ public partial class CutSceneManager : MonoBehaviour
                     ESHORTCUTLAYOUT.BOTTOM_L,
                     SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_UPGRADE_BUTTON.ToString()),
                               false,
-                              onpush: () =>
+                              eventExecute: () =>
                               {
                                   TouchBuy(true);
                               }

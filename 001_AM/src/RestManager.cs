@@ -1255,9 +1255,9 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
                     _shortcutHoldButton = ShortCutUIManager.Ins.SetConsole(_buttonGetAbi
                                                 , ESHORTCUTLAYOUT.BOTTOM_R
                                                 , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_RELEASE.ToString())
-                                                , shortCutHoldButton: true
-                                                , isPress: true
-                                                , remmed: false
+                                                , _is_K_B_M: true
+                                                , _is_UI: true
+                                                , _is_H_L: false
                                                 );
                     if (_shortcutHoldButton != null)
                     {
@@ -2107,9 +2107,9 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         _shortcutHoldButton = ShortCutUIManager.Ins.SetConsole(_buttonGetAbi
                                                     , ESHORTCUTLAYOUT.BOTTOM_R
                                                     , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_RELEASE.ToString())
-                                                    , shortCutHoldButton: true
-                                                    , isPress: true
-                                                    , remmed: false);
+                                                    , _is_K_B_M: true
+                                                    , _is_UI: true
+                                                    , _is_H_L: false);
         if (abihold != null)
         {
             abihold.Init(_shortcutHoldButton);

@@ -3,6 +3,7 @@
 // then the destroys that came due.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -12,6 +13,8 @@ namespace UnityEngine
         public static float DeltaTime = 1f / 60f;
         public static bool QuitRequested { get; internal set; }
         public static event Action Ticked;
+        // The last exception that a script raised (Unity logs it and goes on), for the host to see.
+        public static Exception LastException { get; internal set; }
 
         static readonly List<GameObject> _objects = new List<GameObject>();
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
@@ -19,8 +22,23 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> _destroys = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> _operations = new List<AsyncOperation>();
 
+        // Unity resumes awaits on the main thread in a later frame: continuations posted here run in Step.
+        sealed class FrameContext : SynchronizationContext
+        {
+            internal readonly Queue<KeyValuePair<SendOrPostCallback, object>> posted = new Queue<KeyValuePair<SendOrPostCallback, object>>();
+            public override void Post(SendOrPostCallback d, object state) { lock (posted) posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state)); }
+            public override void Send(SendOrPostCallback d, object state) { d(state); }
+        }
+        static readonly FrameContext _context = new FrameContext();
+
+        static void UseContext()
+        {
+            if (SynchronizationContext.Current != _context) SynchronizationContext.SetSynchronizationContext(_context);
+        }
+
         internal static void RegisterObject(GameObject go)
         {
+            UseContext();
             go._scene = SceneManager.ActiveSceneData;
             _objects.Add(go);
         }
@@ -66,6 +84,14 @@ namespace UnityEngine
             foreach (var b in _behaviours.ToArray())
                 if (b._started && !b._destroyed && b.isActiveAndEnabled) b.Call(b.messages.Update);
 
+            UseContext();
+            for (int n = _context.posted.Count; n > 0; n--)
+            {
+                KeyValuePair<SendOrPostCallback, object> p;
+                lock (_context.posted) p = _context.posted.Dequeue();
+                try { p.Key(p.Value); } catch (Exception e) { Debug.LogException(e); }
+            }
+
             RunCoroutines(false);
             Ticked?.Invoke();
 
@@ -103,6 +129,7 @@ namespace UnityEngine
             SceneManager.ResetScenes();
             Time.ResetTime();
             QuitRequested = false;
+            LastException = null;
         }
 
         internal static void ScheduleDestroy(Object obj, float at) { _destroys.Add(new KeyValuePair<Object, float>(obj, at)); }

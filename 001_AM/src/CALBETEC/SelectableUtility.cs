@@ -24,7 +24,7 @@ namespace CALBETEC
         /// <summary>
         /// Sets the horizontal navigation of the selectables.
         /// </summary>
-        public static void SetHorizontalNavigation(IEnumerable<Selectable> selectables, SelectionWrapMode wrapMode = SelectionWrapMode.Clamp, int offset = 1)
+        public static void SetHorizontalNavigation(this IEnumerable<Selectable> selectables, SelectionWrapMode wrapMode = SelectionWrapMode.Clamp, int offset = 1)
         {
             var len = selectables.Count();
             selectables.AsIndexed().ForEach(x =>
@@ -42,7 +42,7 @@ namespace CALBETEC
         /// <summary>
         /// Sets the vertical navigation of the selectables.
         /// </summary>
-        public static void SetVerticalNavigation(IEnumerable<Selectable> selectables, SelectionWrapMode wrapMode = SelectionWrapMode.Repeat, int offset = 1)
+        public static void SetVerticalNavigation(this IEnumerable<Selectable> selectables, SelectionWrapMode wrapMode = SelectionWrapMode.Repeat, int offset = 1)
         {
             var len = selectables.Count();
             selectables.AsIndexed().ForEach(x =>
@@ -58,7 +58,7 @@ namespace CALBETEC
         /// <summary>
         /// Horizontal navigation travels through every element on each row before proceeding to next row.
         /// </summary>
-        public static void SetGridNavigationSideToSide(IEnumerable<Selectable> selectables, int verticalOffset, SelectionWrapMode wrapMode = SelectionWrapMode.Clamp)
+        public static void SetGridNavigationSideToSide(this IEnumerable<Selectable> selectables, int verticalOffset, SelectionWrapMode wrapMode = SelectionWrapMode.Clamp)
         {
             SetHorizontalNavigation(selectables, wrapMode);
             
@@ -92,7 +92,7 @@ namespace CALBETEC
         /// Keeps Explicit mode with all four targets null, so input cannot move focus away from
         /// these selectables.
         /// </summary>
-        public static void SetCleanNavigation(IEnumerable<Selectable> selectables)
+        public static void SetCleanNavigation(this IEnumerable<Selectable> selectables)
         {
             var len = selectables.Count();
             selectables.AsIndexed().ForEach(x =>

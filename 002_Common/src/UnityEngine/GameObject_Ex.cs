@@ -22,6 +22,11 @@ namespace UnityEngine
 			return null;
 		}
 
+		public static UI.Button GetButton( this GameObject own )
+		{
+			return own.GetComponent< UI.Button >();
+		}
+
 		public static CanvasGroup GetCanvasGroup( this GameObject own )
 		{
 			return own.GetComponent< CanvasGroup >();
