@@ -3056,7 +3056,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
     public void SetTutorialCommandHold(COMMANDID cOMMANDID, Action action)
     {
         var commandMagic = _allcommandMagics.Find(cm => cm.cOMMANDID == cOMMANDID);
-        commandMagic.CmdObj.GetComponent<MagicCommandManager>().RegisterHoldAction(() => TouchMagicCommandHoldTutoria(commandMagic, action),isTutorial:true);
+        commandMagic.CmdObj.GetComponent<MagicCommandManager>().RegisterHoldAction(() => TouchMagicCommandHoldTutoria(commandMagic, action),TutorialSp:true);
         commandMagic.CmdObj.GetComponent<MagicCommandManager>().RegisterReleaseActionn(() => DummyTouch());
         GetCanvasGroup(commandMagic.CmdObj).interactable = true;
         GetCanvasGroup(commandMagic.CmdObj).blocksRaycasts = true;

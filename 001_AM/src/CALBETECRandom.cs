@@ -35,14 +35,15 @@ public static class CALBETECRandom
     }
 
     /// <summary>
-    /// Integer in [min, max); min when the range is empty.
+    /// Integer from min up to but not including max, as Unity's Random.Range: with min above
+    /// max it lies in (max, min], and with min equal to max it is min.
     /// </summary>
     public static int Range(int min, int max)
     {
         double r = Next();
-        if (max <= min)
+        if (max < min)
         {
-            return min;
+            return min - (int)Math.Floor(r * (min - max));
         }
         return min + (int)Math.Floor(r * (max - min));
     }

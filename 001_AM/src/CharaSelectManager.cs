@@ -575,7 +575,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			EQUESTIDs.Add(mq);
 		});
 		_questIndex = 0;
-		List<QUEST.EQUESTID> selectedQuest = SingletonMonoBehaviour<UtilityManager>.Ins.GetSelectedQuest(EQUESTIDs, _saveData, _charaSelectManager_In.Spflg, flg: false);
+		List<QUEST.EQUESTID> selectedQuest = SingletonMonoBehaviour<UtilityManager>.Ins.GetSelectedQuest(EQUESTIDs, _saveData, _charaSelectManager_In.Spflg, allflg: false);
 		// With no quest to show, no icons are built and _questEntryDatas is left as it was.
 		if (selectedQuest.Count == 0)
 		{

@@ -6,10 +6,17 @@ using UnityEngine;
 /// The on-screen option button. It is shown on the screens listed here and hidden on the others;
 /// hiding goes through its CanvasGroup so the object stays active.
 /// </summary>
+[RequireComponent(typeof(CanvasGroup))]
 public class OptionButtonManager : SingletonMonoBehaviour<OptionButtonManager>
 {
-    [SerializeField] private CanvasGroup _canvasGroup;
     [SerializeField] private List<ESCREEN> _shownScreens = new List<ESCREEN>();
+
+    private CanvasGroup _canvasGroup;
+
+    private void Awake()
+    {
+        _canvasGroup = GetComponent<CanvasGroup>();
+    }
 
     /// <summary>
     /// Hides the button until a screen shows it again.

@@ -22,7 +22,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         // StringFormattingConv call sees them.
         StringConv sc = new StringConv();
         //キャラ制限
-        if (amulet.eCHARAID != Common.CharacterConstants.eCHARAID.NONE)
+        if (amulet.eCHARAID != CHAR.ECHARAID.CH_None)
         {
             sc.format = GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_AMULET_CHARACTER_ONLY.ToString());
             sc.CHARA_NAME = GetString_N(ESTRINGTABLE.INPUT, amulet.eCHARAID.ToString());
@@ -121,7 +121,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     MAGIC.EMAGICID eMAGICID_;
                     // Lost charms bound to a character name the ability's enhanced spell with a
                     // trailing "+", instead of the ability's own name.
-                    if (amulet.LOSTFLG && amulet.eCHARAID != Common.CharacterConstants.eCHARAID.NONE)
+                    if (amulet.LOSTFLG && amulet.eCHARAID != CHAR.ECHARAID.CH_None)
                     {
                         eMAGICID_ = SingletonMonoBehaviour<GameManager>.Ins.abilityMaster.ABILITIES.Find(a => a.ID == AMULETVALUE.ADD_SKILL).ENHANCE_MAGICID;
                         sc.SKILL_NAME = GetString_N(ESTRINGTABLE.INPUT, eMAGICID_.ToString()) + "+";

@@ -24,6 +24,16 @@ namespace ABILITY
         public bool EVENT_SKILL;
         public bool LIBRARY_HIDDEN_FLG;
 
+        /// <summary>
+        /// A skill that lets its holder skip the turn.
+        /// </summary>
+        public bool SKIPSKILL;
+
+        /// <summary>
+        /// In MUGEN quests, the character who gets this skill as a reward when in the party.
+        /// </summary>
+        public CHAR.ECHARAID mUGEN_PRIORITY_ECHARAID;
+
         public Sprite ICON;
         public Sprite ICON_BASE;
         public Sprite ICON_MAIN;

@@ -279,13 +279,13 @@ namespace ACH
                 switch (achiveMaster.ID)
                 {
                     case EACHIEVE.AC_QUEST_SUCSESS_DENSOLO:
-                        sconv.VALUE = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, COMDATA.CHAR.ECHARAID.CH_Mirajane.ToString());
+                        sconv.VALUE = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, CHAR.ECHARAID.CH_Mirajane.ToString());
                         break;
                     case EACHIEVE.AC_QUEST_SUCSESS_DENGATE:
-                        sconv.VALUE = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, COMDATA.CHAR.ECHARAID.CH_Laxus.ToString());
+                        sconv.VALUE = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, CHAR.ECHARAID.CH_Laxus.ToString());
                         break;
                     case EACHIEVE.AC_QUEST_SUCSESS_DENMULTI:
-                        sconv.VALUE = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, COMDATA.CHAR.ECHARAID.CH_Gildarts.ToString());
+                        sconv.VALUE = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, CHAR.ECHARAID.CH_Gildarts.ToString());
                         break;
                 }
                 var effect = SingletonMonoBehaviour<UtilityManager>.Ins.StringFormattingConv(sconv);

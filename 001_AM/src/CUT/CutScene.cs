@@ -18,6 +18,21 @@ namespace CUT
         public bool TALKZOOM;
 
         /// <summary>
+        /// A bad event for the party; some amulets keep such cuts from being drawn.
+        /// </summary>
+        public bool NEGATIVE;
+
+        /// <summary>
+        /// The cut is drawn only while at least one item is held.
+        /// </summary>
+        public bool ITEM_CHECK;
+
+        /// <summary>
+        /// The cut is drawn only while at least one lacrima is held.
+        /// </summary>
+        public bool LACRIMA_CHECK;
+
+        /// <summary>
         /// The cut plays only when this character is in the party; CH_None means anyone.
         /// </summary>
         public CHAR.ECHARAID ONLY_CHARID;

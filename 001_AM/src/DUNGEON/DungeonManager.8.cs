@@ -615,7 +615,7 @@ namespace DUNGEON
                 return;
             }
 
-            var prm = _quest.DUNGEONSELECTPRMs.Find(dsp => dsp.FLOOR_TYPE == _saveData.tmpQuestData.FLOOR_TYPE);
+            var prm = _quest.DUNGEONSELECTPRMs.Find(dsp => dsp.CURRENT_FLOOR_TYPE == _saveData.tmpQuestData.FLOOR_TYPE);
             if (prm == null)
             {
                 Debug.Log("ChangeRandomRoom FLOOR_TYPE null");
@@ -702,7 +702,7 @@ namespace DUNGEON
                 return;
             }
 
-            var prm = _quest.DUNGEONSELECTPRMs.Find(dsp => dsp.FLOOR_TYPE == _saveData.tmpQuestData.FLOOR_TYPE);
+            var prm = _quest.DUNGEONSELECTPRMs.Find(dsp => dsp.CURRENT_FLOOR_TYPE == _saveData.tmpQuestData.FLOOR_TYPE);
             if (prm == null)
             {
                 Debug.Log("SetTerrainEffectRoom null");

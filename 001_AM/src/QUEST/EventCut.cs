@@ -10,7 +10,7 @@ namespace QUEST
     {
         public CUT.ECUTID eCUTID;
         public float prob;
-        public ECLEARCUT CLEARCUT;
+        public CUT.ECUTID CLEARCUT;
         public List<CUT.ECUTID> CONDITIONs = new List<CUT.ECUTID>();
     }
 }

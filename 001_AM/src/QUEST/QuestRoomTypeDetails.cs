@@ -9,6 +9,11 @@ namespace QUEST
     public class QuestRoomTypeDetails
     {
         public EV.EROOMTYPE eROOMTYPE;
+
+        /// <summary>
+        /// Weight of this room type in the floor's room lottery.
+        /// </summary>
+        public int ROOMSPROB;
         public List<EnemyGroupData> ENEMYGROUPDATAs = new List<EnemyGroupData>();
         public List<EventCut> EventCuts = new List<EventCut>();
         public Reward DROPREWARD = new Reward();

@@ -1,0 +1,6 @@
+/// <summary>
+/// Extra conditions passed along when a buff or debuff is applied.
+/// </summary>
+public class BuffDebuffExternalVariable
+{
+}
