@@ -362,7 +362,7 @@ public class BDUIManager : SingletonMonoBehaviour<BDUIManager>
         var prevSelected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
         SingletonMonoBehaviour<UtilityManager>.Ins.DungeonScreenControl(false, EUIOBJ.TUTORIAL);
         CALBETEC.UI.ShortCutUIManager.Ins.ClearShortCut();
-        SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.BOOK_OPEN, true);
+        SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, true);
         UnityEvent endEvent = new UnityEvent();
         endEvent.AddListener(() =>
         {

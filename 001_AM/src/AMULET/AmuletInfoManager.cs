@@ -96,12 +96,10 @@ namespace AMULET
                     eVIEW_MODE = RestManager.EVIEW_MODE.VIEWMODE,
                     AmuletData = amulet,
                     sorting = false,
-                    OnMouseEvent = new UnityEngine.Events.UnityEvent()
+                    // Acquired amulets are drawn in their opened colours.
+                    eLIBREAD = COMDATA.ELIBREAD.READ,
                 };
-                // The mouse shows the board just as selection does.
-                auiv.OnMouseEvent.AddListener(() => ShowDescription(target));
                 obj.GetComponent<AmuletIconManager>().Init(auiv);
-                obj.GetComponent<AmuletIconManager>().OpendView();
 
                 obj.GetComponent<CustomButton>().RemoveAllAndAddListenerOnSelect(() => ShowDescription(target));
                 SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnPointer(obj, (_) => { GetButton(obj).Select(); });
