@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using COMDATA;
 using Controller;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
@@ -47,7 +48,7 @@ namespace CALBETEC.UI
         public GameObject SetConsole(GameObject target, ESHORTCUTLAYOUT layout, string text,
                                      bool _isHold = false, bool _is_Firework = false, string _name = "",
                                      bool _is_K_B_M = false, bool _is_Quick = false, bool _is_New = false,
-                                     float size = 1f, Action eventExecute = null,
+                                     float size = 1f, UnityAction eventExecute = null,
                                      bool _is_UI = false, bool _is_H_M = false, bool _is_H_L = false)
         {
             var indicator = target.GetComponent<ButtonIndicatorControllerBase>();
@@ -147,11 +148,11 @@ namespace CALBETEC.UI
         /// <summary>
         /// Gives target the action for its press, and keeps the way to take it back.
         /// </summary>
-        private void HandAction(GameObject target, ButtonIndicatorControllerBase indicator, Action eventExecute)
+        private void HandAction(GameObject target, ButtonIndicatorControllerBase indicator, UnityAction eventExecute)
         {
             if (indicator is ButtonIndicatorHoldController hold)
             {
-                hold.SetCallback(eventExecute);
+                hold.SetCallback(() => eventExecute());
                 _removeCallbacks.Add(() =>
                 {
                     if (hold != null)
@@ -164,7 +165,7 @@ namespace CALBETEC.UI
 
             var button = target.GetComponent<Button>();
             button.onClick.RemoveAllListeners();
-            button.onClick.AddListener(() => eventExecute());
+            button.onClick.AddListener(eventExecute);
             _removeCallbacks.Add(() =>
             {
                 if (button != null)

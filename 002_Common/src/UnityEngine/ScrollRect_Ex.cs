@@ -1,4 +1,6 @@
-namespace UnityEngine.UI
+using UnityEngine.UI;
+
+namespace UnityEngine
 {
 	public static class ScrollRect_Ex
 	{

@@ -1,7 +1,8 @@
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
-namespace UnityEngine.UI
+namespace UnityEngine
 {
 	public static class Button_Ex
 	{
