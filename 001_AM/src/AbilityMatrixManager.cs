@@ -8,7 +8,6 @@ using COMDATA;
 using DBOARD;
 using DG.Tweening;
 using CALBETEC.UI;
-using SOUL.COMDATA;
 using SYS;
 using TMPro;
 using UniRx;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Common.Master;
 using DBOARD;
 using COMDATA;
 using CALBETEC.UI;

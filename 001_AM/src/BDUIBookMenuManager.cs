@@ -1,7 +1,5 @@
 using COMDATA; 
-using GUESTMAP; 
 using QUEST; 
-using PARTY; 
 using UnityEngine; 
 using UnityEngine.EventSystems; 
 using UnityEngine.UI; 

@@ -6,7 +6,6 @@ using Cysharp.Threading.Tasks;
 using DamageNumbersPro;
 using DG.Tweening;
 using Sirenix.OdinInspector;
-using SOUL.Common;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -5,7 +5,6 @@ using CALBETEC.UI;
 using MAGIC;
 using Sirenix.OdinInspector;
 using CHAR;
-using SOUL.CommandMagicCom;
 using System;
 using System.Collections;
 using System.Collections.Generic;

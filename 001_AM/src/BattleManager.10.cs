@@ -1,20 +1,15 @@
 using DG.Tweening;
 using Sirenix.OdinInspector;
-using SRDebugger;
-using SRDebugger.Internal;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using static BCHAR;
 using COMDATA;
-using static COMUTIL;
 using ENEMY;
 using CALBETEC.UI;
 using static NAVI.BDUINavigateManager;
 using QUEST;
-using static UCHAR;
 
 
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>

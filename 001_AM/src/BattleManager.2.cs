@@ -15,34 +15,20 @@ using SYS;
 using COM = COMDATA;
 using COMDATA;
 using AD = DG.Tweening.DOTween;
-using MPD = MagicPrm.MagicDatas;
-using SIGI;
 
 using BA = AM.BattleActionManager;
-using CM = CAM.BattleCameraManager;
+using CM = BattleCameraManager;
 using CUT;
-using VOL = VOLUME;
-using STI = TITLE.SelectTitleInfo;
-using STB = TITLE.SelectTitleBack;
-using BDUIM = BDUI.BDUIManager;
-using BDUIPNLM = BDUI.BUIEnemyStatusPanelManager;
+using BDUIM = BDUIManager;
+using BDUIPNLM = BUIEnemyStatusPanelManager;
 
-using BUIWCM = BDUI.BUIWaveCountManager;
 using CINEMA;
 using BU;
 
-using BDUINAVI = BDUI.NAVI.BDUINavigateManager;
-using BDUIINV = BDUI.NAVINV.InventoryScreenManager;
-using BDUIMYPDT = BDUI.NAVMYPDT.PlayerdataScreenManager;
-using BDUIMYPRYCHG = BDUI.NAVMENU.NavmenuScreenManager;
-using BDUIMYPSETUP = BDUI.NAVSETTINGS.NavSettingsScreenManager;
-using BDUIDUNINFO = BDUI.NAVDUNINFO.NavDungeonInfoScreenManager;
-using BDUITUTINFO = BDUI.TUTINFO.TutorialInfoBackOwner;
-using FXM = FX.FXManager;
+using BDUINAVI = NAVI.BDUINavigateManager;
 using AM;
 using LANTAN;
 using ABILITY;
-using UNITASK;
 
 #if UNITY_EDITOR
 using System.Diagnostics;

@@ -1,11 +1,8 @@
-using Constants.BattleScene;
 using Cysharp.Threading.Tasks;
 
 using DG.Tweening;
 
-using GamedataLoader.Abyss;
 
-using SCTDB.UI;
 
 using System;
 using System.Collections;
@@ -14,8 +11,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using static BaseGameData;
-using static GameUI.BattleScene.Factory.IBattleUIFactory;
 using static UnityEngine.RectTransform;
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 {

@@ -1,5 +1,4 @@
 using AM;
-using ANM;
 using Common;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static ACH.ACHManager;
 using SYS;
 
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>

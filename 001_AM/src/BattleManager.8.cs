@@ -3,19 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using AM;
 using CAM;
-using CommonButton;
 using CALBETEC;
 using NAVI;
-using SkillTree;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using YourEnumType = COMDATA.ESYSTEM_TEXT_LIST_LOCALIZATION_KEY;
-using DayPeriod = COMDATA.DayPeriod;
-using SRF;
 
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 {

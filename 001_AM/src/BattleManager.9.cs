@@ -5,10 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using SOUL.Common;
 using DG.Tweening;
-using CBDUnits;
-using CBDUnits.BDUI;
 using UniRx;
 
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>

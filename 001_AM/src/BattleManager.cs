@@ -1,10 +1,7 @@
 /// <summary>
 /// バトルを管理する
 /// </summary>
-using SOUL.Common;
-using RMAP;
 using QUEST;
-using STAGE;
 using SYS;
 using DUN;
 using UnityEngine;
@@ -26,13 +23,7 @@ using CAM;
 using DamageNumbersPro;
 using UniRx;
 using System;
-using DataManager;
 using TMPro;
-using Common.SaveDataManager;
-using SAVE.Save_2_0_0;
-using Doozy.Runtime.UIManager.Components;
-using Doozy.Runtime.UIManager;
-using BBS.Census;
 
 
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>

@@ -12,7 +12,6 @@ using ABILITYICON;
 using BU;
 using CHAR;
 using COMDATA;
-using FLEXSKILL;
 using CALBETEC;
 using CALBETEC.UI;
 using MAGIC;
@@ -21,8 +20,6 @@ using SYS;
 using TUT;
 using TMPro;
 using AUDIO;
-using EasyFontStyle;
-using AAA.UI;
 using DUNRANK;
 
 /// <summary>

@@ -20,7 +20,6 @@ using System;
 using UnityEngine.EventSystems;
 using CALBETEC;
 using CALBETEC.UI;
-using Febucci.UI;
 using TMPro;
 using CAM;
 using CINEMA;

@@ -1,9 +1,5 @@
 using DG.Tweening;
-using DungeonMaps;
-using Dungeon.DungeonLayoutData;
 using Common;
-using Fungus;
-using GrowingParty.Effect;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,12 +11,6 @@ using UnityEngine.UI;
 using CALBETEC.UI;
 using UniRx.Triggers;
 using CALBETEC;
-using MaskTransitions;
-using Common.Scene;
-using enums;
-using SOUL.Common;
-using StompyRobot.SRF;
-using UI.Common;
 using Random = UnityEngine.Random;
 
 

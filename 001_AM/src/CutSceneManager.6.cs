@@ -1,6 +1,5 @@
 using Com.LuisPedroFonseca.ProCamera2D;
 using Cysharp.Threading.Tasks;
-using RenderHeads.Media.AVProVideo;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 using CINEMA;
-using STAGEDATA;
 using DG.Tweening;
 using Debug = UnityEngine.Debug;
 using System;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using SOUL.Common;
 using CALBETEC.UI;
 using CUT;
 using CHAR;
@@ -13,21 +12,15 @@ using AUDIO;
 using CUTOBJ;
 using MAGIC;
 using CUTFX;
-using UTIL;
 using ITEM;
 using AMULET;
 using LA;
 using DG.Tweening;
 using SYS;
 using UnityEngine.UI;
-using Common.SaveDataManager;
 using CINEMA;
 using DamageNumbersPro;
 using TMPro;
-using ZBase.Foundation.Linq;
-using CHAR_TUTORIAL_RAN;
-using dungeon_objects;
-using versus;
 
 public partial class CutSceneManager : MonoBehaviour
 {

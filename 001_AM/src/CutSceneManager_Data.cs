@@ -1,5 +1,4 @@
 using CHAR;
-using LOCALIZE;
 using QUEST;
 using System;
 using System.Collections.Generic;

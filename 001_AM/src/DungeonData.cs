@@ -9,7 +9,6 @@ using DUNRANK;
 using QUEST;
 using DIFF;
 using DUNGEON;
-using RESUME;
 
 
 [System.Serializable]

@@ -1,7 +1,5 @@
 using DIFF;
 using ITEM;
-using MEMORY;
-using RESUME;
 using UnityEngine;
 
 /// <summary>

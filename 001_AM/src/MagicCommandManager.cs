@@ -10,7 +10,6 @@ using TMPro;
 using UniRx;
 using DG.Tweening;
 using MAGIC;
-using SRDebugger;
 using SYS;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

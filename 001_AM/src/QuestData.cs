@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using DG.Tweening;
 
-using MEMORY;
 
 using QUEST;
 [System.Serializable]

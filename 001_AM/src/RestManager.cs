@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using SOUL;
 using CALBETEC;
 using CALBETEC.UI;
 using COMDATA;

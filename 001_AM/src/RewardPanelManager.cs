@@ -1,11 +1,8 @@
 using COMDATA;
 using AUDIO;
-using ITM;
 using MAGIC;
-using NGWORD;
 using SYS;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

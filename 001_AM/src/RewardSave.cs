@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using CHAR;
 using COMDATA;
 using SYS;
-using ITM;
 using MAGIC;
 using QUEST;
 using UnityEngine;

@@ -1,6 +1,4 @@
-using ITM;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using BU;
 using CHAR;
-using COMBATLOGIC;
 using COMDATA;
 using MAGIC;
-using SOUL;
 using UnityEngine;
 
 #nullable disable

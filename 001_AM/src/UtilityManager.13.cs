@@ -8,8 +8,6 @@ using BU;
 using UnityEngine.Events;
 using UniRx;
 using Cysharp.Threading.Tasks;
-using GAMESAVEDATA;
-using REGIONRESULT;
 
 /// <summary>
 /// ユーティリティ管理クラス

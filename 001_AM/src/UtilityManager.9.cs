@@ -5,31 +5,16 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.InputSystem;
-using static CALBETEC_Const;
 using UnityEngine.Rendering;
 using QUEST;
-using TUTORIAL;
 using AMULET;
-using EVENT;
 using MAGIC;
 using COMDATA;
-using SCROLL;
-using BATTLE;
 using ENEMY;
-using CardUtility = CARD.CardUtility;
 using CHAR;
-using CHARACTER;
 using Cysharp.Threading.Tasks;
-using EFFECT;
-using STORY;
-using TRAINING;
-using CARD;
-using FIELD;
-using CHALLENGE_TASK;
 using GIMMICK;
 using DIFF;
-using DIALOG;
-using ELEMENT_WINDOW;
 
 public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 {

@@ -8,7 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using CUT;
 using DG.Tweening;
-using SOUL.Common;
 using AMULET;
 using CHAR;
 using QUEST;

@@ -1,19 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SRDebugger.Services;
-using EditorBoy.Debug;
-using CAR;
 using CHAR;
 using AM;
-using EM;
 using DECK;
-using BattleLog;
 using DG.Tweening;
 using UnityEngine.UI;
-using SOUL.AnimImage;
 using UniRx;
 using BU;
-using BP;
 using ABILITY;
 using COMDATA;
 

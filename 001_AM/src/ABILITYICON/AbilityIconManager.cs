@@ -1,6 +1,5 @@
 using ABILITY;
 using COMDATA;
-using COMBO;
 using DG.Tweening;
 using static RestManager;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SOUL;
 using System;
 using COMDATA;
 using System.Collections.Generic;

@@ -8,10 +8,8 @@ using TMPro;
 using CHAR;
 using MAGIC;
 using COMDATA;
-using CALBETEC.RND;
 using AUDIO;
 using BU;
-using CCP;
 
 ///<summary>
 ///

@@ -5,12 +5,7 @@ using BU;
 using COMDATA;
 using UnityEngine;
 using AUDIO;
-using static AM.EFFECT;
 using CHAR;
-using ENUM;
-using static BtlOtherPrmData;
-using AM.ComponentAct;
-using static AM.COMMON;
 
 namespace AM
 {

@@ -1,35 +1,21 @@
 using System;
 using System.Linq;
-using ACCESSORY;
 using AUDIO;
-using BATTLESCREEN.SCROLLER;
 using COMDATA;
 using CHAR;
-using DigitalRuby.LightningBolt;
 using DamageNumbersPro;
 using ENEMY;
 using MAGIC;
 using UnityEngine;
 using UnityEngine.UI;
-using WPN;
-using PUZZLE;
 using ITEM;
-using Monster;
 using QUEST;
-using KeyInput;
 using DG.Tweening;
-using TUTORIAL;
-using SRDebugger;
-using Rewired;
 using UnityEngine.Rendering.Universal;
 using CHARTYPE=COMDATA.ECHARATYPE;
 using BU;
-using FIELD;
-using ROBIN_CAMERA;
 using UniRx;
 using SYS;
-using SOUL.Common;
-using PARAMETER;
 
 namespace AM
 {

@@ -3,7 +3,6 @@ using AUDIO;
 using BU;
 using CHAR;
 using COMDATA;
-using cs;
 using MAGIC;
 using SYS;
 using System.Collections;

@@ -4,21 +4,16 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using RC;
 using CHAR;
 using ENEMY;
 using CUT;
-using UI;
 using BU;
-using SOUL;
 using CALBETEC;
 using MAGIC;
 
 using COMDATA;
 using DG.Tweening.Core.Easing;
 using UnityEngine.Rendering.Universal;
-using RC.Battle;
-using RC.Battle.Condition;
 
 namespace AM
 {

@@ -3,14 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using COMDATA;
 using DG.Tweening;
-using HitSystemData;
 using MAGIC;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
-using FX;
-using Holder;
-using Menu;
-using Menu.Data;
 
 namespace AM
 {

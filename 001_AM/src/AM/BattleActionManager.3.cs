@@ -10,7 +10,6 @@ using DG.Tweening;
 using MAGIC;
 using SYS;
 using Trail2D;
-using UDB;
 using UnityEngine;
 
 namespace AM

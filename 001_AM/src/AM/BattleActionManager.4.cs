@@ -10,13 +10,11 @@ using CHAR;
 using SYS;
 using System.Collections.Generic;
 using System.Collections;
-using static COMDATA.Fields.VFXFields;
 using Cysharp.Threading.Tasks;
 using DamageNumbersPro;
 using CALBETEC;
 using ABILITYICON;
 using ITEM;
-using Tutorial;
 
 namespace AM
 {

@@ -1,12 +1,10 @@
 using AUDIO;
 using BU;
 using CHAR;
-using Common.SaveData;
 using COMDATA;
 using DamageNumbersPro;
 using DG.Tweening;
 using GIMMICK;
-using KT;
 using MAGIC;
 using SYS;
 using TMPro;

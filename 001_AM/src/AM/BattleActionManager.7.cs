@@ -8,7 +8,6 @@ namespace AM
     using System.Collections.Generic;
     using System.Linq;
     using BU;
-    using PL;
     using DG.Tweening;
 
     public partial class BattleActionManager : MonoBehaviour

@@ -10,7 +10,6 @@ using DG.Tweening;
 using DamageNumbersPro;
 using GIMMICK;
 using MAGIC;
-using MAGIC_EFFECT;
 using UnityEngine;
 using TMPro;
 using BU;

@@ -3,10 +3,7 @@ using System.Linq;
 using UnityEngine;
 using MAGIC;
 using SYS;
-using DataManager;
 using TMPro;
-using Common.Data.CoreData.MasterData;
-using COMDEFINE;
 using DG.Tweening;
 
 namespace AM

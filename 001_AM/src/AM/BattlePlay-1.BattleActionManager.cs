@@ -5,15 +5,11 @@ using UnityEngine.UI;
 using TMPro;
 using Random = UnityEngine.Random;
 using System.Linq;
-using SRF.UI.Layout;
 using DamageNumbersPro;
 using DG.Tweening;
 using Cysharp.Threading.Tasks;
 using static CHAR.CharaData;
-using static AUDIO.AUDIO;
-using static SAVE.BattleAuraEffectVariable;
 using static BU.BuffDebuff;
-using static MAGIC.MagicGraphicsData;
 using static MAGIC.Magic;
 namespace AM
 {

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using CUT;
 using DG.Tweening;
-using DungeonCamera;
 using MAGIC;
 using UnityEngine.UI;
 using Cysharp.Threading.Tasks;

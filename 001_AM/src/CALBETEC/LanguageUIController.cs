@@ -9,7 +9,6 @@ using TMPro;
 using UniRx;
 using AUDIO;
 using COMDATA;
-using CALBETEC.Title;
 
 namespace CALBETEC
 {

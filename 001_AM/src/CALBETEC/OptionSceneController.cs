@@ -3,7 +3,6 @@ using System;
 using AUDIO;
 using COMDATA;
 using DUNGEON;
-using SOUL.Common;
 using CALBETEC.Option;
 using UniRx;
 using UniRx.Triggers;

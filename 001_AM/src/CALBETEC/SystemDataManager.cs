@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Common.SaveDataManagement;
 using Cysharp.Threading.Tasks;
-using WelbeLia.Common;
 using UnityEngine;
-using SRF;
 
 namespace CALBETEC
 {

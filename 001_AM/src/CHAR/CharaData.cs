@@ -3,17 +3,11 @@ using COMDATA;
 using ENEMY;
 using UnityEngine;
 using UnityEngine.UI;
-using MAG;
 using BU;
 using DG.Tweening;
-using MagicSpecialEffect;
-using MagicDictionaly;
 using LA;
 using ABILITY;
-using SaveDataManager;
-using SOUL.Scripts.Utility;
 using System;
-using System.Text.Json.Serialization;
 
 
 namespace CHAR

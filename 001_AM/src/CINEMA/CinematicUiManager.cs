@@ -2,14 +2,12 @@ using AUDIO;
 using CUT;
 using SYS;
 using DG.Tweening;
-using STORY;
 using UnityEngine;
 using UnityEngine.UI;
 using Coffee.UIExtensions;
 using TMPro;
 using COMDATA;
 using UnityEngine.SceneManagement;
-using Utility;
 
 namespace CINEMA
 {

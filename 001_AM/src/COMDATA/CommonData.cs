@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MAG;
 using BU;
 using COMDATA;
 using ENEMY;

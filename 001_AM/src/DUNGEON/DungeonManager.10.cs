@@ -10,32 +10,22 @@ using DUN;
 using CALBETEC.UI;
 using ITEM;
 using System.Threading.Tasks;
-using UI.TOP;
-using BTL;
 using Cysharp.Threading.Tasks;
-using Utility;
 using Random = UnityEngine.Random;
-using SOUL;
-using SOUL.Scripts.Tutorial;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 using TUT;
-using static BattleCameraManager_Interface;
 using static GameManager;
-using static SoundManager;
 using static UtilityManager;
 using CAM;
-using UnityObjPool;
 using AUDIO;
 using BDUI;
 using COMDATA;
-using HP;
 using CALBETEC;
 using static COMDATA.CommonData;
 using LANTAN;
-using PLS;
 
 namespace DUNGEON
 {

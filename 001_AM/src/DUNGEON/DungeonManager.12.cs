@@ -4,17 +4,9 @@ using TMPro;
 using CALBETEC.UI;
 using UnityEngine.UI;
 using static UnityEngine.UI.Button;
-using RandomEvent;
-using RDV;
-using static EV.EventManager;
 using static BDUIManager;
 using System;
-using ENCOUNTER;
 using EV;
-using m2m;
-using NUMBER;
-using SkillForge;
-using static battleSystem.BattleManager;
 using Cysharp.Threading.Tasks;
 
 namespace DUNGEON

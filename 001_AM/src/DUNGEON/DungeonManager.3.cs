@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using BATTLE;
 using Common;
 using Cysharp.Threading.Tasks;
 using DamageNumbersPro;
-using MASTERS;
-using PLAYER;
-using PLAYER.PARTY;
 using QUEST;
 using UniRx;
 using UnityEngine;

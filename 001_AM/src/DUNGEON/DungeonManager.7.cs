@@ -5,8 +5,6 @@ using Com.LuisPedroFonseca.ProCamera2D;
 using CUT;
 using EV;
 using QUEST;
-using SL.Localyze;
-using SOUL.Messenger;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;

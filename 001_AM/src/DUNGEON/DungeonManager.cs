@@ -1,5 +1,4 @@
 using QUEST;
-using ENE;
 using EV;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,25 +13,16 @@ using AUDIO;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using UnityEngine.AddressableAssets;
-using DAMAGENUMBER;
 using Cysharp.Threading.Tasks.Triggers;
 using DG.Tweening;
-using BATTLE;
 using COMDATA;
-using System.Text.Json;
 using UnityEngine.SceneManagement;
-using Common.SaveDataManager;
 using UnityEngine.InputSystem;
-using JetBrains.Annotations;
 using UnityEngine.Rendering;
 using BDUI;
-using BDUIINFO;
 using ACH;
 using AMULET;
 using Sirenix.OdinInspector;
-using AmazingAssets.WideSlider;
-using Backgammon;
-using TEAM;
 using static COMDATA.BUFFDEBUFF;
 using CAM;
 using DUNRANK;
@@ -40,7 +30,6 @@ using static DUNGEON.DungeonManager;
 using UniRx;
 
 using System.Runtime.ExceptionServices;
-using SRF;
 
 
 namespace DUNGEON

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SOUL_PARAM;
 using ITEM;
 using static SaveData;
-using System.Text.Json.Serialization;
 
 namespace ENEMY
 {

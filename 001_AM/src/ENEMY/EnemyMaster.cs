@@ -1,4 +1,3 @@
-using System.Text.Json.Serialization;
 using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,10 +1,6 @@
-using COMBAT;
-using COMBAT.ENEMY;
-using COMBAT.GIMMICK;
 using COMDATA;
 using GIMMICK;
 using System.Collections.Generic;
-using UltEvents;
 using UniRx;
 using UnityEngine;
 

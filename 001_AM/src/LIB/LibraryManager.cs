@@ -4,12 +4,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using LibraryEnums;
 using DG.Tweening;
-using CALBETEC.Scroll;
 using CALBETEC.UI;
 using Cysharp.Threading.Tasks;
-using static GAME.GameEnums;
 
 namespace LIB
 {

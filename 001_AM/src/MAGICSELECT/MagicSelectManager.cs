@@ -7,7 +7,6 @@ using DG.Tweening;
 
 using CALBETEC;
 using CALBETEC.UI;
-using CALBETEC.Utilitys;
 
 using TMPro;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DIFF;
-using MEMORY;
 using UnityEngine;
 using UnityEngine.Events;
 

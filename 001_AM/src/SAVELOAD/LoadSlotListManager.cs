@@ -1,7 +1,5 @@
 using COMDATA;
 using DG.Tweening;
-using EasyButtons;
-using Extensions;
 using CALBETEC.UI;
 using UnityEngine;
 using UnityEngine.Events;

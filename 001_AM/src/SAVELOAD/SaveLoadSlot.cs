@@ -1,6 +1,5 @@
 using COMDATA;
 using Cysharp.Threading.Tasks;
-using EasyButtons;
 using CALBETEC.UI;
 using System.Collections.Generic;
 using TMPro;

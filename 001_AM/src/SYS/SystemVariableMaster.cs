@@ -2,7 +2,6 @@ using ABILITY;
 using DG.Tweening;
 using System.Collections.Generic;
 using Controller;
-using ItemEffectList;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

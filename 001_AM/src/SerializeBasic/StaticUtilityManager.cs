@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using System.Text.Json;
 
 namespace SerializeBasic
 {

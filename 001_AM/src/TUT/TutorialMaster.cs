@@ -1,10 +1,8 @@
-using COMMON;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.IO;
-using static COMMON.COMCONST;
 
 
 namespace TUT
