@@ -1,0 +1,107 @@
+// The main scene, built as Unity loads it: objects are made inactive, their serialized fields are set, and then
+// they are activated, so Awake sees the scene's references. Only what GameManager's Awake and the title read.
+using System.Collections.Generic;
+using System.Reflection;
+using CALBETEC;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.UI;
+
+public static class MainScene
+{
+    // Sets a serialized field, public or private, as the scene file would.
+    public static void Set(object target, string field, object value)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (info != null) { info.SetValue(target, value); return; }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    static GameObject Inactive(string name, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null) go.transform.SetParent(parent);
+        return go;
+    }
+
+    // A title entry: a Button with a CustomButton and a label.
+    static GameObject TitleEntry(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        go.AddComponent<Button>();
+        go.AddComponent<CustomButton>();
+        go.AddComponent<TextMeshProUGUI>();
+        return go;
+    }
+
+    // The title screen prefab (the art is not shipped: a placeholder with the objects TitleManager reads).
+    public static GameObject TitlePrefab()
+    {
+        var prefab = Inactive("ScreenTitlePrefab");
+        prefab.AddComponent<CanvasGroup>();
+        var title = prefab.AddComponent<TitleManager>();
+        foreach (var entry in new[] { "_buttonNewGame", "_buttonContinue", "_buttonOption", "_buttonLanguage", "_buttonQuit" })
+            Set(title, entry, TitleEntry(entry, prefab.transform));
+        AssetRegistry.Register("Assets/Resource/Prefab/ScreenTitlePrefab.prefab", prefab);
+        return prefab;
+    }
+
+    public static GameManager Build()
+    {
+        var resolutions = new List<Vector2Int> { new Vector2Int(Screen.width, Screen.height) };
+
+        var system = Inactive("SystemSaveDataManager");
+        var systemSave = system.AddComponent<SystemSaveDataManager>();
+        var optionDefaults = ScriptableObject.CreateInstance<OptionDataObject>();
+        optionDefaults.optionSaveData = new OptionData();
+        Set(optionDefaults, "_targetResolutions", resolutions);
+        Set(optionDefaults, "_ELANGs", new List<COMDATA.ELANG> { default(COMDATA.ELANG) });
+        Set(systemSave, "_defaultOptionData", optionDefaults);
+        Set(systemSave, "_defaultSystemData", new SystemSaveData());
+
+        var variables = ScriptableObject.CreateInstance<SYS.SystemVariableMaster>();
+        variables.SystemPrm = new SYS.SystemPrm { TargetResolutions = resolutions };
+
+        var root = Inactive("GameManager");
+        var game = root.AddComponent<GameManager>();
+        var canvas = new GameObject("Canvas");
+        canvas.transform.SetParent(root.transform);
+        var easySave = new GameObject("Easy Save 3 Manager");
+        easySave.AddComponent<ES3AutoSaveMgr>();
+        var mainCamera = new GameObject("Main Camera");
+        mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<Volume>();
+        var uiCamera = new GameObject("UI Camera");
+        uiCamera.AddComponent<Camera>();
+        uiCamera.AddComponent<Volume>();
+
+        Set(game, "easySaveObject", easySave);
+        Set(game, "_mastarCanvas", canvas);
+        Set(game, "_canvasMain", Child("CanvasMain", canvas));
+        Set(game, "_canvasSub", Child("CanvasSub", canvas));
+        Set(game, "_canvasTutorial", Child("CanvasTutorial", canvas));
+        Set(game, "_canvasSubDialog", Child("CanvasSubDialog", canvas));
+        Set(game, "_optionButton", Child("OptionButton", canvas));
+        Set(game, "mainCameraObject", mainCamera);
+        Set(game, "uiCameraObject", uiCamera);
+        Set(game, "systemVariableMaster", variables);
+        Set(game, "_screenTitlePrefab", TitlePrefab());
+
+        system.SetActive(true);
+        root.SetActive(true);
+        return game;
+    }
+
+    static GameObject Child(string name, GameObject parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+}
