@@ -18,7 +18,7 @@ public static class MainScene
             var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (info != null) { info.SetValue(target, value); return; }
         }
-        throw new MissingFieldException(target.GetType().Name, field);
+        throw new System.MissingFieldException(target.GetType().Name, field);
     }
 
     static GameObject Inactive(string name, Transform parent = null)

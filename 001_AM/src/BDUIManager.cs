@@ -53,7 +53,8 @@ public class BDUIManager : SingletonMonoBehaviour<BDUIManager>
     public bool DisableCommonEventFlg { get; set; }
 
     /// <summary>
-    /// Panels shown on each screen; the panels of the other lists are hidden.
+    /// Panels shown on each screen; the other panels are hidden, except the reward box and the
+    /// tutorial panel, which their own screens show and hide.
     /// </summary>
     private static readonly EUIOBJ[] DungeonObjects =
     {
@@ -93,7 +94,6 @@ public class BDUIManager : SingletonMonoBehaviour<BDUIManager>
         ShowOnly(DungeonObjects);
         var quest = SingletonMonoBehaviour<GameManager>.Ins.questMaster.Quests.Find(q => q.ID == eQUESTID);
         SetActive(EUIOBJ.LANTERN, quest != null && quest.eQUESTTYPE == EQUESTTYPE.MULTI);
-        ResetBDUIOrderInLayer();
     }
 
     /// <summary>
@@ -104,7 +104,6 @@ public class BDUIManager : SingletonMonoBehaviour<BDUIManager>
     {
         ShowOnly(BattleObjects);
         SetActive(EUIOBJ.CAMERA, SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.SystemPrm.BattleCameraFlg);
-        ResetBDUIOrderInLayer();
     }
 
     /// <summary>
@@ -124,10 +123,11 @@ public class BDUIManager : SingletonMonoBehaviour<BDUIManager>
     {
         foreach (var uiObject in _uiObjects)
         {
-            if (uiObject.OBJ != null)
+            if (uiObject.OBJ == null || uiObject.eUIOBJ == EUIOBJ.REWARD || uiObject.eUIOBJ == EUIOBJ.TUTORIAL)
             {
-                uiObject.OBJ.SetActive(Array.IndexOf(shown, uiObject.eUIOBJ) != -1);
+                continue;
             }
+            uiObject.OBJ.SetActive(Array.IndexOf(shown, uiObject.eUIOBJ) != -1);
         }
     }
 

@@ -33,8 +33,8 @@ public class BattleCameraManager : SingletonMonoBehaviour<BattleCameraManager>
     /// The largest zoom-in and the upward offset of a group, set by the size of the enemy
     /// (ResetZoomRate).
     /// </summary>
-    private float _maxZoomInAmount;
-    private float _offsetY;
+    private float? _maxZoomInAmount;
+    private float? _offsetY;
 
     private SYS.MainCameraVariable CameraPrm => SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.MainCameraPrm;
     private SYS.BattleZoomVariable ZoomPrm => CameraPrm.BattleZoomVariable;
@@ -59,18 +59,7 @@ public class BattleCameraManager : SingletonMonoBehaviour<BattleCameraManager>
     {
         KillTweens();
         _targets.Clear();
-        if (SingletonMonoBehaviour<GameManager>.Ins.GetScreenBattle() != null)
-        {
-            _baseSize = CameraPrm.BattleCameraSize;
-        }
-        else if (SingletonMonoBehaviour<GameManager>.Ins.GetScreenDungeon() != null)
-        {
-            _baseSize = CameraPrm.DungeonCameraSize;
-        }
-        else
-        {
-            _baseSize = CameraPrm.DefalutCameraSize;
-        }
+        _baseSize = ScreenSize();
         _maxZoomInAmount = ZoomPrm.MaxZoomInAmount;
         _offsetY = ZoomPrm.BattleCameraOffsetY;
         _goalPosition = CameraObject.transform.position;
@@ -93,8 +82,8 @@ public class BattleCameraManager : SingletonMonoBehaviour<BattleCameraManager>
     {
         _targets.Clear();
         _targets.AddRange(targets);
-        FrameTargets(ZoomPrm.DefaultZoomOutBorder, _maxZoomInAmount, ZoomPrm.MaxZoomOutAmount,
-            ZoomPrm.BattleCameraOffsetX, _offsetY, ZoomPrm.ZoomInSmoothness);
+        FrameTargets(ZoomPrm.DefaultZoomOutBorder, _maxZoomInAmount ?? ZoomPrm.MaxZoomInAmount, ZoomPrm.MaxZoomOutAmount,
+            ZoomPrm.BattleCameraOffsetX, _offsetY ?? ZoomPrm.BattleCameraOffsetY, ZoomPrm.ZoomInSmoothness);
     }
 
     /// <summary>
@@ -310,9 +299,25 @@ public class BattleCameraManager : SingletonMonoBehaviour<BattleCameraManager>
         return CameraPrm.CameraPosOffset;
     }
 
+    /// <summary>
+    /// The size of the base view; before CameraInit, that of the current screen.
+    /// </summary>
     private float BaseSize()
     {
-        return _baseSize > 0f ? _baseSize : CameraPrm.BattleCameraSize;
+        return _baseSize > 0f ? _baseSize : ScreenSize();
+    }
+
+    private float ScreenSize()
+    {
+        if (SingletonMonoBehaviour<GameManager>.Ins.GetScreenBattle() != null)
+        {
+            return CameraPrm.BattleCameraSize;
+        }
+        if (SingletonMonoBehaviour<GameManager>.Ins.GetScreenDungeon() != null)
+        {
+            return CameraPrm.DungeonCameraSize;
+        }
+        return CameraPrm.DefalutCameraSize;
     }
 
     /// <summary>

@@ -50,7 +50,7 @@ public class BattleEnemyManager : MonoBehaviour
             return;
         }
         _swayTime += Time.deltaTime;
-        float offset = Mathf.Sin(_swayTime * 2f * Mathf.PI / _swayPeriod) * _swayHeight;
+        float offset = Mathf.Sin(_swayTime * 2f * (float)System.Math.PI / _swayPeriod) * _swayHeight;
         transform.localPosition = _basePosition + new Vector3(0f, offset, 0f);
     }
 

@@ -48,7 +48,7 @@ public class DungeonCharaPieceManager : MonoBehaviour
         _piece.SetActive(true);
         _targetPos = _homePos;
         _piece.transform.localPosition = _homePos + new Vector3(0f, _dropHeight, 0f);
-        _moveTweener = _piece.transform.DOLocalMove(_homePos, _dropDuration).SetEase(Ease.OutBounce);
+        _moveTweener = _piece.transform.DOLocalMove(_homePos, _dropDuration).SetEase(Ease.OutBack);
     }
 
     /// <summary>
@@ -74,11 +74,19 @@ public class DungeonCharaPieceManager : MonoBehaviour
 
         _targetPos += new Vector3(walk.x, walk.y, 0f);
         _moveTweener?.Kill();
-        _moveTweener = _piece.transform.DOLocalMove(_targetPos, _walkDuration);
         if (wait)
         {
-            _moveTweener.SetDelay(_walkWait);
+            StartCoroutine(CoWalk(_walkWait));
+            return;
         }
+        _moveTweener = _piece.transform.DOLocalMove(_targetPos, _walkDuration);
+    }
+
+    private System.Collections.IEnumerator CoWalk(float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        _moveTweener?.Kill();
+        _moveTweener = _piece.transform.DOLocalMove(_targetPos, _walkDuration);
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using System.Text.Json;
 
 namespace SerializeBasic
 {
