@@ -71,7 +71,7 @@ public static class MainScene
         var root = Inactive("GameManager");
         var game = root.AddComponent<GameManager>();
         var canvas = new GameObject("Canvas");
-        canvas.transform.SetParent(root.transform);
+        canvas.AddComponent<CanvasGroup>();
         var easySave = new GameObject("Easy Save 3 Manager");
         easySave.AddComponent<ES3AutoSaveMgr>();
         var mainCamera = new GameObject("Main Camera");
@@ -87,10 +87,15 @@ public static class MainScene
         Set(game, "_canvasSub", Child("CanvasSub", canvas));
         Set(game, "_canvasTutorial", Child("CanvasTutorial", canvas));
         Set(game, "_canvasSubDialog", Child("CanvasSubDialog", canvas));
-        Set(game, "_optionButton", Child("OptionButton", canvas));
+        var optionButton = Child("OptionButton", canvas);
+        optionButton.AddComponent<OptionButtonManager>();
+        Set(game, "_optionButton", optionButton);
         Set(game, "mainCameraObject", mainCamera);
         Set(game, "uiCameraObject", uiCamera);
         Set(game, "systemVariableMaster", variables);
+        var audio = ScriptableObject.CreateInstance<AUDIO.AudioMaster>();
+        audio.AUDIO = new AUDIO.Audio();
+        Set(game, "audioMaster", audio);
         Set(game, "_screenTitlePrefab", TitlePrefab());
 
         system.SetActive(true);
@@ -102,6 +107,7 @@ public static class MainScene
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform);
+        go.AddComponent<CanvasGroup>();
         return go;
     }
 }
