@@ -21,6 +21,34 @@ public static class MainScene
         throw new System.MissingFieldException(target.GetType().Name, field);
     }
 
+    // A master asset as its file holds it when it lists nothing: Unity's serializer leaves no serialized
+    // list or [Serializable] class field null.
+    public static T Asset<T>() where T : ScriptableObject
+    {
+        var asset = ScriptableObject.CreateInstance<T>();
+        Fill(asset, 0);
+        return asset;
+    }
+
+    static void Fill(object target, int depth)
+    {
+        for (var type = target.GetType(); type != null && type != typeof(ScriptableObject); type = type.BaseType)
+            foreach (var info in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (info.IsInitOnly || !(info.IsPublic || info.IsDefined(typeof(SerializeField))) || info.GetValue(target) != null) continue;
+                var t = info.FieldType;
+                if (t == typeof(string)) info.SetValue(target, "");
+                else if (t.IsArray) info.SetValue(target, System.Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) info.SetValue(target, System.Activator.CreateInstance(t));
+                else if (depth < 8 && t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(System.Type.EmptyTypes) != null)
+                {
+                    var value = System.Activator.CreateInstance(t);
+                    Fill(value, depth + 1);
+                    info.SetValue(target, value);
+                }
+            }
+    }
+
     static GameObject Inactive(string name, Transform parent = null)
     {
         var go = new GameObject(name);
@@ -49,6 +77,7 @@ public static class MainScene
         foreach (var entry in new[] { "_buttonNewGame", "_buttonContinue", "_buttonOption", "_buttonLanguage", "_buttonQuit" })
             Set(title, entry, TitleEntry(entry, prefab.transform));
         AssetRegistry.Register("Assets/Resource/Prefab/ScreenTitlePrefab.prefab", prefab);
+        prefab.SetActive(true);
         return prefab;
     }
 
@@ -58,15 +87,14 @@ public static class MainScene
 
         var system = Inactive("SystemSaveDataManager");
         var systemSave = system.AddComponent<SystemSaveDataManager>();
-        var optionDefaults = ScriptableObject.CreateInstance<OptionDataObject>();
-        optionDefaults.optionSaveData = new OptionData();
+        var optionDefaults = Asset<OptionDataObject>();
         Set(optionDefaults, "_targetResolutions", resolutions);
         Set(optionDefaults, "_ELANGs", new List<COMDATA.ELANG> { default(COMDATA.ELANG) });
         Set(systemSave, "_defaultOptionData", optionDefaults);
         Set(systemSave, "_defaultSystemData", new SystemSaveData());
 
-        var variables = ScriptableObject.CreateInstance<SYS.SystemVariableMaster>();
-        variables.SystemPrm = new SYS.SystemPrm { TargetResolutions = resolutions };
+        var variables = Asset<SYS.SystemVariableMaster>();
+        variables.SystemPrm.TargetResolutions = resolutions;
 
         var root = Inactive("GameManager");
         var game = root.AddComponent<GameManager>();
@@ -93,9 +121,7 @@ public static class MainScene
         Set(game, "mainCameraObject", mainCamera);
         Set(game, "uiCameraObject", uiCamera);
         Set(game, "systemVariableMaster", variables);
-        var audio = ScriptableObject.CreateInstance<AUDIO.AudioMaster>();
-        audio.AUDIO = new AUDIO.Audio();
-        Set(game, "audioMaster", audio);
+        Set(game, "audioMaster", Asset<AUDIO.AudioMaster>());
         Set(game, "_screenTitlePrefab", TitlePrefab());
 
         system.SetActive(true);
