@@ -23,7 +23,7 @@ namespace UniRx
         public static CoroutineAsyncBridge Start(Coroutine coroutine)
         {
             var bridge = new CoroutineAsyncBridge();
-            UniRxLoop.Add(() =>
+            FrameLoop.Add(() =>
             {
                 if (coroutine != null && !coroutine.done) return true;
                 bridge.IsCompleted = true;

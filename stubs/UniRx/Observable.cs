@@ -34,7 +34,7 @@ namespace UniRx
             {
                 var cancel = new BooleanDisposable();
                 long count = 0;
-                UniRxLoop.Add(() =>
+                UnityEngine.FrameLoop.Add(() =>
                 {
                     if (cancel.IsDisposed) return false;
                     observer.OnNext(count++);

@@ -33,7 +33,7 @@ namespace UniRx
                 }
 
                 // As in UniRx, the first value is read on the next frame, like every later one.
-                UniRxLoop.Add(() =>
+                UnityEngine.FrameLoop.Add(() =>
                 {
                     if (cancel.IsDisposed) return false;
                     if (!TryGetSource(out var target)) { observer.OnCompleted(); return false; }

@@ -30,7 +30,7 @@ namespace Cysharp.Threading.Tasks
                 return false;
             };
             // The first step runs at once, as UniTask does; the rest once a frame.
-            if (step()) UniTaskLoop.Add(step);
+            if (step()) UnityEngine.FrameLoop.Add(step);
             return new UniTask(promise).GetAwaiter();
         }
     }

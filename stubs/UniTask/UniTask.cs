@@ -57,7 +57,7 @@ namespace Cysharp.Threading.Tasks
             float delay = (float)delayTimeSpan.TotalSeconds;
             int initialFrame = Time.frameCount;
             float elapsed = 0f;
-            UniTaskLoop.Add(() =>
+            FrameLoop.Add(() =>
             {
                 if (cancellationToken.IsCancellationRequested) { promise.TrySetCanceled(cancellationToken); return false; }
                 if (elapsed == 0f && Time.frameCount == initialFrame) return true;
@@ -72,7 +72,7 @@ namespace Cysharp.Threading.Tasks
         public static UniTask WaitUntil(Func<bool> predicate)
         {
             var promise = new UniTaskPromise();
-            UniTaskLoop.Add(() =>
+            FrameLoop.Add(() =>
             {
                 bool done;
                 try { done = predicate(); }

@@ -94,6 +94,7 @@ namespace UnityEngine
 
             RunCoroutines(false);
             Ticked?.Invoke();
+            RunAdded();
 
             foreach (var b in _behaviours.ToArray())
                 if (b._started && !b._destroyed && b.isActiveAndEnabled) b.Call(b.messages.LateUpdate);
@@ -112,6 +113,28 @@ namespace UnityEngine
                 c.Advance();
             }
             _coroutines.RemoveAll(c => c.done);
+        }
+
+        // What the libraries run every frame (UniTask's waits, UniRx's EveryUpdate...): moveNext is called once a
+        // frame after Ticked until it returns false. Items added while the loop runs start next frame.
+        static readonly List<Func<bool>> _running = new List<Func<bool>>();
+        static readonly List<Func<bool>> _added = new List<Func<bool>>();
+
+        internal static void Add(Func<bool> moveNext) { _added.Add(moveNext); }
+
+        static void RunAdded()
+        {
+            _running.AddRange(_added);
+            _added.Clear();
+            int count = _running.Count;
+            for (int i = 0; i < count; i++)
+            {
+                bool more;
+                try { more = _running[i](); }
+                catch (Exception e) { Debug.LogException(e); more = false; }
+                if (!more) _running[i] = null;
+            }
+            _running.RemoveAll(x => x == null);
         }
 
         public static void Run(int frames)

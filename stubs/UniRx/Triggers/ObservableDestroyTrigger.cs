@@ -42,7 +42,7 @@ namespace UniRx.Triggers
             if (!_awoken && !_monitored)
             {
                 _monitored = true;
-                UniRxLoop.Add(() =>
+                FrameLoop.Add(() =>
                 {
                     if (_calledDestroy) return false;
                     if (this == null) { RaiseDestroy(); return false; }
