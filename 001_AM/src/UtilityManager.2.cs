@@ -216,9 +216,12 @@ public partial class UtilityManager:SingletonMonoBehaviour<UtilityManager>
         UnityEngine.Debug.Log("@-----eRARITYが確定しました" + RANDOM_RARITY.ToString());
 
         List<QUEST.MagicLot> SELECTMAGICs = new List<QUEST.MagicLot>();
+        if (_magicMaster == null)
+            _magicMaster = GameManager.Ins.magicMaster;
 
         // Each pass scans the whole magic master for the current rarity only. If nothing survives,
         // the rarity drops one step through GetNewERARITY and the scan runs again.
+        bool retry;
         do
         {
             foreach (var magic in _magicMaster.MAGICs)
@@ -311,12 +314,13 @@ public partial class UtilityManager:SingletonMonoBehaviour<UtilityManager>
             UnityEngine.Debug.Log("★最終的に魔法SELECTMAGICsの母数が決まる" + SELECTMAGICs.Count.ToString());
 
             //　もしなければ、レアリティを下げて、再試行する
-            if (SELECTMAGICs.Count == 0 && RANDOM_RARITY != MAGIC.ERARITY.COMMON)
+            retry = SELECTMAGICs.Count == 0 && RANDOM_RARITY != MAGIC.ERARITY.COMMON;
+            if (retry)
             {
                 UnityEngine.Debug.Log("現在のレアリティで魔法が発見できなかったのでレアリティを下げて、再試行します " + RANDOM_RARITY.ToString());
                 RANDOM_RARITY = GetNewERARITY(RANDOM_RARITY);
             }
-        } while (SELECTMAGICs.Count == 0 && RANDOM_RARITY != MAGIC.ERARITY.COMMON);
+        } while (retry);
 
         // Null means no spell could be drawn at any tried rarity, and callers must handle it.
         if (SELECTMAGICs.Count == 0)

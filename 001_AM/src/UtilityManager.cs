@@ -19,7 +19,7 @@ using MAGIC;
 
 public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 {
-    SystemVariableMaster _systemVariableMaster;
+    SystemVariableMaster _systemVariableMaster => GameManager.Ins.systemVariableMaster;
     TextMassage _textMassage;
     BuffDebuffMaster _buffDebuffMaster;
     MagicMaster _magicMaster;
