@@ -59,7 +59,7 @@ public class BDUIManager : SingletonMonoBehaviour<BDUIManager>
     private static readonly EUIOBJ[] DungeonObjects =
     {
         EUIOBJ.LACRIMA, EUIOBJ.AMULET, EUIOBJ.SYSTEMMESSAGE, EUIOBJ.ITEM, EUIOBJ.HELP, EUIOBJ.MENU,
-        EUIOBJ.NAVI, EUIOBJ.CHARASTATUS, EUIOBJ.CAMERA, EUIOBJ.DUNGEONINFO,
+        EUIOBJ.NAVI, EUIOBJ.CHARASTATUS, EUIOBJ.CAMERA, EUIOBJ.DUNGEONINFO, EUIOBJ.LANTERN,
     };
     private static readonly EUIOBJ[] BattleObjects =
     {
@@ -86,14 +86,12 @@ public class BDUIManager : SingletonMonoBehaviour<BDUIManager>
     #region 画面ごとの表示
 
     /// <summary>
-    /// Dungeon layout. The lantern panel belongs to MULTI quests only (the dungeon hides it for
-    /// the rest of a MULTI quest and this call brings it back).
+    /// Dungeon layout. The lantern panel counts the lanterns left in every quest (the rest of a
+    /// MULTI quest hides it and this call brings it back).
     /// </summary>
     public void SetBDUIDungeonScreen(EQUESTID eQUESTID)
     {
         ShowOnly(DungeonObjects);
-        var quest = SingletonMonoBehaviour<GameManager>.Ins.questMaster.Quests.Find(q => q.ID == eQUESTID);
-        SetActive(EUIOBJ.LANTERN, quest != null && quest.eQUESTTYPE == EQUESTTYPE.MULTI);
     }
 
     /// <summary>

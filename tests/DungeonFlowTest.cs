@@ -1,0 +1,240 @@
+using System.Collections.Generic;
+using System.Linq;
+using CHAR;
+using COMDATA;
+using DUNGEON;
+using EV;
+using QUEST;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The dungeon as the program runs it: GameManager opens the BDUI and dungeon screens for an accepted
+// quest, the dungeon builds its floor and shows its rooms, and the party moves into a room whose event runs.
+public class DungeonFlowTest : SceneTest
+{
+    GameManager _game;
+    readonly Quest _quest = new Quest { ID = EQUESTID.QS_GATE, eQUESTTYPE = EQUESTTYPE.SOLO, StartFloor = 1, MaxFloor = 1 };
+    readonly List<RoomEvent> _roomEvents = new List<RoomEvent> { new RoomEvent { ID = EROOMTYPE.NONE } };
+    static readonly TUT.TUTORIALID[] ReadTutorials =
+        { TUT.TUTORIALID.TR_DUNGEON_003, TUT.TUTORIALID.TR_QUEST_006, TUT.TUTORIALID.TR_DUNGEON_009, TUT.TUTORIALID.TR_DUNGEON_010 };
+
+    // A new game of a player who has read the dungeon's tutorial pages (not the first dungeon).
+    public DungeonFlowTest()
+    {
+        Boot();
+        _game.NewGame(1);
+        foreach (var id in ReadTutorials) _game.GetSaveData().tutorials.Add(new SaveData.TutorialState { ID = id, Read = true });
+    }
+
+    // The main scene with the scene managers, camera parts and screen prefabs the dungeon reads, and
+    // every master the game holds as its asset file holds it when it lists nothing, but for the few entries used.
+    void Boot()
+    {
+        ScreenFlowPrefabs.SceneManagers();
+        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScreenFlowPrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
+        _game = MainScene.Build();
+        foreach (var name in new[] { "Main Camera", "UI Camera" })
+        {
+            var camera = GameObject.Find(name);
+            camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
+            camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DZoomToFitTargets>();
+        }
+        var main = GameObject.Find("Main Camera");
+        var volumes = main.AddComponent<PostVolumeManager>();
+        MainScene.Set(volumes, "_volume", main.GetComponent<UnityEngine.Rendering.Volume>());
+        MainScene.Set(volumes, "_depthVolume", main.AddComponent<UnityEngine.Rendering.Volume>());
+        ScreenFlowPrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
+        foreach (var field in typeof(GameManager).GetFields().Where(f => typeof(ScriptableObject).IsAssignableFrom(f.FieldType) && f.GetValue(_game) == null))
+            field.SetValue(_game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
+        _game.charaMaster.Charas.Add(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5, eABILITIEs = new(), MAGIC_LIST = new(), EAMULETIDs = new() });
+        _game.guildMaster.Guilds.Add(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
+        _game.questMaster.Quests.Add(_quest);
+        _game.roomEventMaster.EVENTs = _roomEvents;
+        _game.dungeonMaster.DGs.Add(new DUN.Dungeon());
+        _game.difficultyMaster.Difficultys.Add(new DIFF.Difficulty());
+        _game.lacrimaMaster.Lacrimas.Add(new LA.Lacrima { ID = LA.ELACRIMAID.LIFE });
+        foreach (var id in ReadTutorials) _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = id });
+        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
+        MainScene.Set(_game, "_screenDungeonPrefab", DungeonPrefab());
+        FrameLoop.Run(60);
+    }
+
+    // The BDUI screen: a panel for each EUIOBJ the dungeon reads, with the manager it asks of that panel.
+    static GameObject BDUIPrefab()
+    {
+        var panels = new (EUIOBJ id, System.Type manager)[]
+        {
+            (EUIOBJ.CHARASTATUS, null), (EUIOBJ.REWARD, null), (EUIOBJ.HELP, null),
+            (EUIOBJ.ITEM, typeof(BDUIItemManager)), (EUIOBJ.LACRIMA, typeof(BDUILacrimaManager)),
+            (EUIOBJ.NAVI, typeof(NAVI.BDUINavigateManager)), (EUIOBJ.DUNGEONINFO, typeof(BDUI.BDUIDungeonInfoManager)),
+            (EUIOBJ.LANTERN, typeof(LANTAN.BDUILantanManager)),
+            (EUIOBJ.CAMERA, typeof(CAM.BDUICameraControlManager)), (EUIOBJ.SYSTEMMESSAGE, typeof(BDUISystemMessage)),
+        };
+        return ScreenFlowPrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+        {
+            var list = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui);
+            var entryType = typeof(BDUIManager).GetNestedType("UIObject", Any);
+            foreach (var (id, manager) in panels)
+            {
+                var panel = new GameObject(id.ToString());
+                panel.transform.SetParent(bdui.transform);
+                panel.AddComponent<CanvasGroup>();
+                panel.AddComponent<Button>();
+                var part = manager == null ? null
+                    : (Component)typeof(ScreenFlowPrefabs).GetMethod("Attach").MakeGenericMethod(manager).Invoke(null, new object[] { panel });
+                if (part is BDUIItemManager) Add<Image>(part, "_imageBackGround");
+                var entry = System.Activator.CreateInstance(entryType);
+                MainScene.Set(entry, "eUIOBJ", id);
+                MainScene.Set(entry, "OBJ", panel);
+                list.Add(entry);
+            }
+        }).gameObject;
+    }
+
+    static GameObject DungeonPrefab()
+    {
+        var room = ScreenFlowPrefabs.Prefab<DungeonRoomManager>("Room", m =>
+        {
+            m.gameObject.AddComponent<Button>();
+            m.gameObject.AddComponent<CustomButton>();
+            Add<Image>(m, "_actionPanel");
+            Add<ParticleSystem>(m, "_landing_fx");
+        });
+        var status = ScreenFlowPrefabs.Prefab<BDUIStatusManager>("BDUIStatus", m =>
+        {
+            ScreenFlowPrefabs.Attach<BDUIMpManager>(ScreenFlowPrefabs.Part(m, "_uiMpGridLayout"));
+            Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
+            Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
+            Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
+            Add<Canvas>(m, "_baffDebuffIconArea");
+        });
+        return ScreenFlowPrefabs.Prefab<DungeonManager>("ScreenDungeon", m =>
+        {
+            MainScene.Set(m, "_roomPrefab", room.gameObject);
+            MainScene.Set(m, "_bDUIStatusPrefab", status.gameObject);
+        }).gameObject;
+    }
+
+    static void Add<T>(Component owner, params string[] parts) where T : Component
+    {
+        foreach (var part in parts) ScreenFlowPrefabs.Part(owner, part).AddComponent<T>();
+    }
+
+    const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+    // A floor of the quest with its lanterns and room types, drawn by their weights.
+    QuestDetails Floor(int number, int lanterns, params (EROOMTYPE type, int prob)[] types)
+    {
+        var details = new QuestDetails { FloorNumber = number, MAXSTEPS = lanterns, MaxLacrima = 99 };
+        foreach (var (type, prob) in types.Prepend((EROOMTYPE.NONE, 0)))
+        {
+            details.eROOMTYPEs.Add(new QuestRoomTypeDetails { eROOMTYPE = type, ROOMSPROB = prob });
+            if (!_roomEvents.Exists(e => e.ID == type))
+                _roomEvents.Add(new RoomEvent { ID = type, ROOMLIFEMAX = 1, VALUE = 4 });
+        }
+        _quest.QUESTDETAILs.Add(details);
+        return details;
+    }
+
+    // What the character select's entry does last: the chosen party takes its places and GameManager
+    // opens the BDUI and the dungeon for the quest.
+    void Enter()
+    {
+        var save = _game.GetSaveData();
+        UtilityManager.Ins.CharaInit(save.PlayableCharacters);
+        save.charaDatas = save.PlayableCharacters;
+        _game.OpenBDUIScreen();
+        _game.OpenDungeonScreen(new DungeonManager_In { eQUESTID = _quest.ID, startfloor = _quest.StartFloor });
+        FrameLoop.Run(180);
+    }
+
+    static DungeonRoomManager Room(Vector2 id) =>
+        Object.FindObjectsOfType<DungeonRoomManager>().Single(r => r.RoomData.Id == id);
+
+    // The party moves into the room at id as a tap on its tile does.
+    static void MoveTo(Vector2 id)
+    {
+        Room(id).GetButton().OnSubmit(null);
+        FrameLoop.Run(300);
+    }
+
+    // The first floor around the start: the four rooms next to it and the road two steps out are empty;
+    // the rooms beside that road take the floor's room types once the party is on its way.
+    [Fact]
+    public void AnAcceptedQuestOpensTheDungeonAndItsRoomsEventsRun()
+    {
+        Floor(1, 5, (EROOMTYPE.LACRIMA, 1));
+        Enter();
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        var save = _game.GetSaveData();
+        Assert.Equal(5, save.currentDungeon.CurrentLantan);
+        var next = new[] { CommonData.RoomDataPos_N, CommonData.RoomDataPos_E, CommonData.RoomDataPos_W, CommonData.RoomDataPos_S };
+        Assert.Equal(next.OrderBy(v => v.x).ThenBy(v => v.y), Object.FindObjectsOfType<DungeonRoomManager>()
+            .Where(r => r.GetComponent<CanvasGroup>().interactable).Select(r => r.RoomData.Id).OrderBy(v => v.x).ThenBy(v => v.y));
+
+        MoveTo(CommonData.RoomDataPos_N);
+        MoveTo(2 * CommonData.RoomDataPos_N);
+        Assert.Equal(0, save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number);
+        var side = 2 * CommonData.RoomDataPos_N + CommonData.RoomDataPos_W;
+        Assert.Equal(EROOMTYPE.LACRIMA, Room(side).RoomData.eROOMTYPE);
+        MoveTo(side);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(side, save.currentDungeon.CurrentPos);
+        Assert.Equal(2, save.currentDungeon.CurrentLantan);
+        Assert.InRange(save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number, 2, 3);
+    }
+
+    // A team quest's floor ends when its lanterns run out; with no first-time cut to play, the floor's
+    // next event takes the party to the floor it names, built afresh around the start.
+    [Fact]
+    public void TheLastLanternTakesATeamToTheNextFloor()
+    {
+        _quest.eQUESTTYPE = EQUESTTYPE.MULTI;
+        _quest.MaxFloor = 2;
+        Floor(1, 1).NEXTEVENTs.Add(new QuestNextEvent { NEXTFLG = true, NEXTFLOOR = 2 });
+        Floor(2, 3, (EROOMTYPE.LACRIMA, 1));
+        Enter();
+        MoveTo(CommonData.RoomDataPos_E);
+
+        Assert.Null(FrameLoop.LastException);
+        var dungeon = _game.GetSaveData().currentDungeon;
+        Assert.Equal(2, dungeon.CurrentFloor);
+        Assert.Equal(Vector2.zero, dungeon.CurrentPos);
+        Assert.Equal(3, dungeon.CurrentLantan);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        Assert.Equal(4, Object.FindObjectsOfType<DungeonRoomManager>().Count(r => r.GetComponent<CanvasGroup>().interactable));
+    }
+
+    // The game saves at the end of each turn; started again and loaded, the dungeon resumes where the
+    // party stands and goes on from there.
+    [Fact]
+    public void ASavedDungeonResumesWhereThePartyStood()
+    {
+        Floor(1, 5, (EROOMTYPE.LACRIMA, 1));
+        Enter();
+        MoveTo(CommonData.RoomDataPos_N);
+
+        FrameLoop.Reset();
+        AssetRegistry.Clear();
+        Boot();
+        Assert.True(_game.Load(1));
+        var dungeon = _game.GetSaveData().currentDungeon;
+        _game.OpenBDUIScreen();
+        _game.OpenDungeonScreen(new DungeonManager_In { eQUESTID = dungeon.qUESTID, eDEFFID = dungeon.eDEFFID, startfloor = dungeon.CurrentFloor, Resume = true });
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(CommonData.RoomDataPos_N, dungeon.CurrentPos);
+        Assert.Equal(4, dungeon.CurrentLantan);
+        Assert.Equal(new[] { 2 * CommonData.RoomDataPos_N }, Object.FindObjectsOfType<DungeonRoomManager>()
+            .Where(r => r.GetComponent<CanvasGroup>().interactable).Select(r => r.RoomData.Id));
+
+        MoveTo(2 * CommonData.RoomDataPos_N);
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(3, dungeon.CurrentLantan);
+    }
+}

@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using COMDATA;
+using SAVELOAD;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The title's entries and the screens GameManager opens from the title, through GameManager's own Open*/Close*.
+public class ScreenFlowTest : SceneTest
+{
+    readonly GameManager _game;
+
+    public ScreenFlowTest()
+    {
+        ScreenFlowPrefabs.SceneManagers();
+        _game = MainScene.Build();
+        // The main camera's post volumes (SwithcDepth), which MainScene leaves out.
+        var camera = GameObject.Find("Main Camera");
+        var volumes = camera.AddComponent<PostVolumeManager>();
+        MainScene.Set(volumes, "_volume", camera.GetComponent<UnityEngine.Rendering.Volume>());
+        MainScene.Set(volumes, "_depthVolume", camera.AddComponent<UnityEngine.Rendering.Volume>());
+        FrameLoop.Run(90);
+    }
+
+    static void Press(string entry)
+    {
+        GameObject.Find(entry).GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(90);
+    }
+
+    // The save/load screen; its slot entry is a button with a hold-to-delete prompt.
+    void SaveLoadScreen()
+    {
+        var slot = ScreenFlowPrefabs.Prefab<SaveLoadSlotManager>("SaveLoadSlot", m =>
+        {
+            m.gameObject.AddComponent<Button>();
+            m.gameObject.AddComponent<CustomButton>();
+            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorHoldController>(ScreenFlowPrefabs.Part(m, "_deleteButton"));
+        });
+        var saveLoad = ScreenFlowPrefabs.Prefab<SaveLoadManager>("ScreenSaveLoad", m => MainScene.Set(m, "_slotPleatPrefab", slot.gameObject));
+        MainScene.Set(_game, "_screenSaveLoadPrefab", saveLoad.gameObject);
+    }
+
+    [Fact]
+    public void NewGameOpensTheSaveLoadScreenAndItsReturnBringsTheTitleBack()
+    {
+        SaveLoadScreen();
+
+        Press("_buttonNewGame");
+        Assert.Equal(new[] { ESCREEN.SAVELOAD }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<TitleManager>());
+        Assert.Equal(3, Object.FindObjectsOfType<SaveLoadSlotManager>().Length);
+
+        Press("_buttonReturnTitle_C/_button");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.TITLE }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<SaveLoadManager>());
+        Assert.NotNull(Object.FindObjectOfType<TitleManager>());
+    }
+
+    [Fact]
+    public void ASavedSlotBringsTheContinueEntryWhichShowsThatSlotSaved()
+    {
+        SaveLoadScreen();
+        NewGame();
+        _game.Save(1);
+        Assert.False(GameObject.Find("_buttonContinue"));
+        Press("_buttonNewGame");
+        Press("_buttonReturnTitle_C/_button");
+
+        Press("_buttonContinue");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.SAVELOAD }, _game.CURRENT_SCREENs);
+        var slots = Object.FindObjectsOfType<SaveLoadSlotManager>();
+        Assert.Equal(new[] { false, true, true }, System.Array.ConvertAll(slots, slot => slot.GetNewGameFlg()));
+    }
+
+    // The option screen, its list laid out in a scroll view.
+    void OptionScreen()
+    {
+        var option = ScreenFlowPrefabs.Prefab<CALBETEC.OptionSceneController>("ScreenOption");
+        var content = ScreenFlowPrefabs.Part(option, "_optionList/_content");
+        content.AddComponent<VerticalLayoutGroup>();
+        ScreenFlowPrefabs.Part(option, "_optionList/_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
+        MainScene.Set(_game, "_screenOptionPrefab", option.gameObject);
+    }
+
+    [Fact]
+    public void OptionsOpenOverTheTitleAndCloseBackToIt()
+    {
+        OptionScreen();
+
+        Press("_buttonOption");
+        Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.OPTION }, _game.CURRENT_SCREENs);
+        Assert.False(Object.FindObjectOfType<TitleManager>().GetComponent<CanvasGroup>().interactable);
+
+        Press("_closeButton/_button");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.TITLE }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<CALBETEC.OptionSceneController>());
+        Assert.True(Object.FindObjectOfType<TitleManager>().GetComponent<CanvasGroup>().interactable);
+    }
+
+    [Fact]
+    public void ASecondOptionRequestWhileTheOptionsAreOpenPushesNothing()
+    {
+        OptionScreen();
+        Press("_buttonOption");
+
+        _game.OpenOptionScreen();
+        FrameLoop.Run(90);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.OPTION }, _game.CURRENT_SCREENs);
+        Assert.Single(Object.FindObjectsOfType<CALBETEC.OptionSceneController>());
+    }
+
+    [Fact]
+    public void LanguageChosenFromTheTitleSwitchesTheGameLanguage()
+    {
+        var defaults = typeof(CALBETEC.SystemSaveDataManager).GetField("_defaultOptionData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        MainScene.Set(defaults.GetValue(CALBETEC.SystemSaveDataManager.Ins), "_ELANGs", new List<ELANG> { ELANG.JAPANESE, ELANG.ENGLISH });
+        var select = ScreenFlowPrefabs.Prefab<CALBETEC.LanguageSelectManager>("ScreenLanguageSelect",
+            m => ScreenFlowPrefabs.Attach<CALBETEC.UI.CommonButtonController>(ScreenFlowPrefabs.Part(m, "_languageUIController/_buttonPrefab")));
+        MainScene.Set(_game, "_screenLanguageSelectPrefab", select.gameObject);
+
+        Press("_buttonLanguage");
+        Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.SELECT_LANG }, _game.CURRENT_SCREENs);
+        var english = ScreenFlowPrefabs.Part(Object.FindObjectOfType<CALBETEC.LanguageUIController>(), "_buttonParent").transform.GetChild(1);
+        english.GetComponent<Button>().Select();
+        english.GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(90);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(ELANG.ENGLISH, _game.LANG);
+        Assert.Equal("ENGLISH", CALBETEC.SystemSaveDataManager.Ins.systemData.LangSetting);
+        Assert.Equal(new[] { ESCREEN.TITLE }, _game.CURRENT_SCREENs);
+        Assert.True(Object.FindObjectOfType<TitleManager>().GetComponent<CanvasGroup>().interactable);
+    }
+
+    // A new game's save data in slot 1: the masters as empty asset files, with the starting character and guild.
+    void NewGame()
+    {
+        foreach (var field in typeof(GameManager).GetFields())
+            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(_game) == null)
+                field.SetValue(_game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
+        _game.charaMaster.Charas.Add(ScreenFlowPrefabs.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
+        _game.guildMaster.Guilds.Add(ScreenFlowPrefabs.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        _game.NewGame(1);
+    }
+
+    [Fact]
+    public void TutorialHelpOpensOnTheAskedPageAndPagesAndClosesBack()
+    {
+        NewGame();
+        _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_BATTLE_001, SortKey = 2 });
+        _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_BATTLE_002, SortKey = 1 });
+        UtilityManager.Ins.AddTutorial(new List<TUT.TUTORIALID> { TUT.TUTORIALID.TR_BATTLE_001, TUT.TUTORIALID.TR_BATTLE_002 });
+        MainScene.Set(_game, "_screenTutorialPrefab", ScreenFlowPrefabs.Prefab<TUT.TutorialManager>("ScreenTutorial").gameObject);
+        bool ended = false;
+        var end = new UnityEngine.Events.UnityEvent();
+        end.AddListener(() => ended = true);
+
+        UtilityManager.Ins.OpenTutorial(TUT.TUTORIALID.TR_BATTLE_001, end);
+        FrameLoop.Run(90);
+        Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.TUTORIAL }, _game.CURRENT_SCREENs);
+        Assert.Equal("2/2", GameObject.Find("_textPage").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.True(_game.GetSaveData().tutorials.Find(t => t.ID == TUT.TUTORIALID.TR_BATTLE_001).Read);
+
+        Press("_button_Right");
+        Assert.Equal("1/2", GameObject.Find("_textPage").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.True(_game.GetSaveData().tutorials.Find(t => t.ID == TUT.TUTORIALID.TR_BATTLE_002).Read);
+
+        Press("_button_Cancel");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.TITLE }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<TUT.TutorialManager>());
+        Assert.True(ended);
+    }
+
+    [Fact]
+    public void QuitAsksTheApplicationToQuit()
+    {
+        Press("_buttonQuit");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.True(FrameLoop.QuitRequested);
+    }
+}
