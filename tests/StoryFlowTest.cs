@@ -1,0 +1,250 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CHAR;
+using COMDATA;
+using CUT;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Localization.Tables;
+using UnityEngine.UI;
+using Xunit;
+
+// The story side as the program joins it: a cut scene played by GameManager, the guild a new game
+// opens and the screen its bookshelf entry opens, and a reward screen taken into the save data.
+public class StoryFlowTest : SceneTest
+{
+    readonly GameManager _game;
+    readonly StringTable _text = ScriptableObject.CreateInstance<StringTable>();
+
+    public StoryFlowTest()
+    {
+        ScreenFlowPrefabs.SceneManagers();
+        // The hold prompt's blinker, which the talk's skip prompt plays.
+        Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Test/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
+        _game = MainScene.Build();
+        // The scene's cinema bars and talk, and its dialog, which MainScene leaves out.
+        ScreenFlowPrefabs.SceneObject<CINEMA.CinematicUiManager>(m =>
+        {
+            Add<Image>(m, "_faceRight", "_faceLeft");
+            Add<Coffee.UIExtensions.UIGradient>(m, "_faceRight", "_faceLeft");
+        });
+        _game.DialogContainer = ScreenFlowPrefabs.SceneObject<DialogContainerManager>().gameObject;
+        // The main camera's post volumes (SwithcDepth), which MainScene leaves out.
+        var camera = GameObject.Find("Main Camera");
+        var volumes = camera.AddComponent<PostVolumeManager>();
+        MainScene.Set(volumes, "_volume", camera.GetComponent<UnityEngine.Rendering.Volume>());
+        MainScene.Set(volumes, "_depthVolume", camera.AddComponent<UnityEngine.Rendering.Volume>());
+        AssetRegistry.Register("INPUT", _text);
+        // Every master as its file holds it when it lists nothing, then the starting character and guild.
+        foreach (var field in typeof(GameManager).GetFields())
+            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(_game) == null)
+                field.SetValue(_game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
+        _game.charaMaster.Charas.Add(Entry(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
+        _game.guildMaster.Guilds.Add(Entry(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        MainScene.Set(_game, "_screenCutScenePrefab", CutScenePrefab());
+        FrameLoop.Run(60);
+        // A new game, the title gone as the save/load screen leaves it.
+        _game.CloseTitleScreen();
+        _game.NewGame(1);
+    }
+
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic;
+
+    // A master entry as its asset file holds it: no serialized list or string left null.
+    static T Entry<T>(T entry)
+    {
+        typeof(MainScene).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { entry, 0 });
+        return entry;
+    }
+
+    // The component T on each named placeholder part of owner.
+    static void Add<T>(Component owner, params string[] parts) where T : Component
+    {
+        foreach (var part in parts) ScreenFlowPrefabs.Part(owner, part).AddComponent<T>();
+    }
+
+    // An entry of owner's private serialized list, of its private entry class, with two of its fields set.
+    static void ListEntry(Component owner, string list, string type, string key, object keyValue, string field, object value)
+    {
+        var entry = System.Activator.CreateInstance(owner.GetType().GetNestedType(type, Any));
+        MainScene.Set(entry, key, keyValue);
+        MainScene.Set(entry, field, value);
+        ((System.Collections.IList)owner.GetType().GetField(list, Any).GetValue(owner)).Add(entry);
+    }
+
+    // The cut scene screen: its fade, the actor and shadow it places on stage, its cut-in banner and background.
+    static GameObject CutScenePrefab()
+    {
+        var fade = ScreenFlowPrefabs.Prefab<FadeManager>("Fade");
+        var actor = ScreenFlowPrefabs.Prefab<CAM.CutSceneActionManager>("BChar");
+        actor.gameObject.AddComponent<Animator>();
+        actor.gameObject.AddComponent<SpriteRenderer>();
+        actor.gameObject.AddComponent<Image>();
+        var shadow = ScreenFlowPrefabs.Prefab<CutSceneShadowManager>("Shadow");
+        shadow.gameObject.AddComponent<SpriteRenderer>();
+        var banner = ScreenFlowPrefabs.Prefab<CutInTextManager>("CutInText");
+        Add<Image>(banner, "_imageBG");
+        return ScreenFlowPrefabs.Prefab<CutSceneManager>("ScreenCutScene", m =>
+        {
+            m.FadePrefab = fade.gameObject;
+            m.ShadowPrefab = shadow.gameObject;
+            MainScene.Set(m, "BcharPrefab", actor.gameObject);
+            MainScene.Set(m, "_cutInTextPrefab", banner.gameObject);
+            // The scrolling background, one layer.
+            var back = ScreenFlowPrefabs.Part(m, "_scrollBackPanel").AddComponent<ParallaxBackgroundManager>();
+            var layer = new GameObject("Layer").AddComponent<SpriteRenderer>();
+            layer.transform.SetParent(back.transform);
+            ListEntry(back, "_layers", "Layer", "RENDERER", layer, "FACTOR", 1f);
+        }).gameObject;
+    }
+
+    static Behavior Step(EBHAVIORTYPE type) => Entry(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
+
+    void Cut(ECUTID id, params Behavior[] steps) =>
+        _game.cutSceneMaster.CSs.Add(new CutScene { ID = id, NAME = id.ToString(), BEHAVIORs = new List<Behavior>(steps) });
+
+    static void Press(string entry)
+    {
+        GameObject.Find(entry).GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(90);
+    }
+
+    [Fact]
+    public void ACutSceneShowsItsTalkAndClosesIntoItsEndEvent()
+    {
+        var banner = Step(EBHAVIORTYPE.CUTIN_TEXT);
+        banner.CUTINTEXT.CUTINTEXT = ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_FLOOR_TITLE;
+        _text.AddEntry("SYSTEM_FLOOR_TITLE", "Chapter 1");
+        var background = Step(EBHAVIORTYPE.BACKGROUND);
+        background.BG = new Sprite();
+        // Natsu steps on stage, then says a line.
+        var natsu = new ID_DATA { OBJIDTYPE = EOBJIDTYPE.PLAYER, CHARAID = ECHARAID.CH_Natsu };
+        var enter = Step(EBHAVIORTYPE.INSTANTIATE_PLAYER);
+        enter.INSTANTIATE_ID = natsu;
+        var talk = Step(EBHAVIORTYPE.TALK);
+        talk.TALK_ID = natsu;
+        talk.eCUTTALK = ECUTTALK.CUTTALK_AUTO_SAVE_001;
+        _text.AddEntry("CUTTALK_AUTO_SAVE_001_CH_Natsu", "Let's go!");
+        Cut(ECUTID.OPENING_01, background, banner, enter, talk, Step(EBHAVIORTYPE.TERMINATE));
+        var ended = 0;
+        var end = new UnityEvent();
+        end.AddListener(() => ended++);
+
+        _game.OpenCutScene(new CutSceneManager_in { eCUTID1 = ECUTID.OPENING_01, EndEvent = end });
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.CUT }, _game.CURRENT_SCREENs);
+        Assert.Equal("Let's go!", ScreenFlowPrefabs.Part(CINEMA.CinematicUiManager.Ins, "_textTalk").GetComponent<TextMeshProUGUI>().text);
+        Assert.NotNull(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_Natsu"));
+        Assert.Equal("Chapter 1", GameObject.Find("CutInText(Clone)/_Text").GetComponent<TextMeshProUGUI>().text);
+        Assert.Same(background.BG, GameObject.Find("ScreenCutScene0/_scrollBackPanel/Layer").GetComponent<SpriteRenderer>().sprite);
+        Assert.Equal(0, ended);
+
+        Press("_buttonEvent");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(1, ended);
+        Assert.Empty(_game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<CutSceneManager>());
+        Assert.Contains(ECUTID.OPENING_01, _game.GetSaveData().archiverecord.eCLREARCUTIDs);
+    }
+
+    // The guild's story cut, its background cut, and the character info screen its bookshelf entry opens.
+    void GuildScreens()
+    {
+        Cut(ECUTID.OPENING_01, Step(EBHAVIORTYPE.TERMINATE));
+        Cut(ECUTID.OPENING_02);
+        _game.storySeqMaster.STORYSEQS.Add(Entry(new SSEQ.StorySeq { eCUTID = ECUTID.OPENING_01, eADDRES = EADDRES.Guild, OpenGuildScreenFlg = true }));
+        _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = ECUTID.OPENING_01, PLAYCUT = ECUTID.OPENING_02 });
+        _game.systemVariableMaster.ScreenGuild.CHARA_INFO = ECUTID.OPENING_01;
+        foreach (var camera in new[] { _game.mainCameraObject, _game.uiCameraObject })
+            camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>().gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DZoomToFitTargets>();
+        var guild = ScreenFlowPrefabs.Prefab<GuildManager>("ScreenGuild", m => Add<GridLayoutGroup>(m, "_menuContent"));
+        MainScene.Set(_game, "_screenGuildPrefab", guild.gameObject);
+        var charaButton = ScreenFlowPrefabs.Prefab<Image>("CharaButton", b => b.gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Button>());
+        var charaInfo = ScreenFlowPrefabs.Prefab<CHARAINFO.CharaInfoManager>("ScreenCharaInfo",
+            m => MainScene.Set(m, "_charaButtonPrefab", charaButton.gameObject));
+        MainScene.Set(_game, "_screenCharaInfoPrefab", charaInfo.gameObject);
+    }
+
+    [Fact]
+    public void ANewGamesGuildPlaysItsStoryAndItsBookshelfOpensTheCharacters()
+    {
+        GuildScreens();
+
+        _game.OpenGuildScrean();
+        FrameLoop.Run(90);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.GUILD }, _game.CURRENT_SCREENs);
+        Assert.Contains(ECUTID.OPENING_01, _game.GetSaveData().archiverecord.eCLREARCUTIDs);
+        Assert.Equal("ScreenCutScene0", Object.FindObjectOfType<CutSceneManager>().name);
+
+        Press("_character");
+        Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.CHARAINFO }, _game.CURRENT_SCREENs);
+        Assert.NotNull(GameObject.Find("ScreenCharaInfo/_content/CharaButton(Clone)"));
+        Assert.Equal(0, ScreenFlowPrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
+
+        Press("ScreenCharaInfo/_button_Cancel");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.GUILD }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<CHARAINFO.CharaInfoManager>());
+        Assert.Equal(1, ScreenFlowPrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
+    }
+
+    // The BDUI screen with the panels the reward screen reads (its items, lacrima and system message).
+    static GameObject BDUIPrefab() => ScreenFlowPrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+    {
+        foreach (var id in new[] { EUIOBJ.ITEM, EUIOBJ.LACRIMA, EUIOBJ.REWARD, EUIOBJ.SYSTEMMESSAGE })
+        {
+            var panel = new GameObject(id.ToString());
+            panel.transform.SetParent(bdui.transform);
+            panel.AddComponent<CanvasGroup>();
+            if (id == EUIOBJ.SYSTEMMESSAGE) ScreenFlowPrefabs.Attach<BDUISystemMessage>(panel);
+            ListEntry(bdui, "_uiObjects", "UIObject", "eUIOBJ", id, "OBJ", panel);
+        }
+    }).gameObject;
+
+    [Fact]
+    public void TakingAllOfAJewelRewardAddsItToTheSaveAndClosesTheScreen()
+    {
+        var panel = ScreenFlowPrefabs.Prefab<RewardPanelManager>("RewardPanel");
+        panel.gameObject.AddComponent<Button>();
+        panel.gameObject.AddComponent<CustomButton>();
+        Add<Image>(panel, "_imageItemIcon", "_imageLine", "_imageBackGround");
+        Add<ParticleSystem>(panel, "_effect");
+        var reward = ScreenFlowPrefabs.Prefab<RewardManager>("ScreenReward", m =>
+        {
+            MainScene.Set(m, "_rewardPabelPrefab", panel.gameObject);
+            Add<Image>(m, "_imageTitleBase_L_Select", "_imageTitleBase_R_Select", "_imageTitleBase_L_Select_B", "_imageTitleBase_R_Select_B", "_ButtonAllGet");
+            Add<GridLayoutGroup>(m, "_layoutReward");
+            Add<ParticleSystem>(m, "_rewardTwinkleFXPrefab");
+        });
+        MainScene.Set(_game, "_screenRewardPrefab", reward.gameObject);
+        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
+        // The dungeon screen the reward is given over, on the screen stack (its floor is not needed here).
+        MainScene.Set(_game, "_screenDungeon", new GameObject("ScreenDungeon").AddComponent<DUNGEON.DungeonManager>().gameObject);
+        _game.OpenScreenTemp(ESCREEN.DUGEON);
+        _game.OpenBDUIScreen();
+        _game.GetSaveData().JEWEL = 20;
+        var closed = 0;
+        var input = new RewardManager_In { eRewardType = eRewardType.Nomal, rewardDatas = new List<QUEST.RewardData> { new QUEST.RewardData { eREWARDTYPE = QUEST.EREWARDTYPE.JEWEL, NUM = 50 } } };
+        input.EndEvent.AddListener(() => closed++);
+
+        _game.OpenReward(input);
+        FrameLoop.Run(30);
+        Assert.Equal(new[] { ESCREEN.DUGEON, ESCREEN.REWARD }, _game.CURRENT_SCREENs);
+        Assert.NotNull(GameObject.Find("ScreenReward/_layoutReward/RewardPanel0"));
+
+        Press("ScreenReward/_ButtonAllGet");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(70, _game.GetSaveData().JEWEL);
+        Assert.Equal(1, closed);
+        Assert.Equal(new[] { ESCREEN.DUGEON }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<RewardManager>());
+    }
+}
