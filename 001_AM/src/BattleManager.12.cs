@@ -373,7 +373,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 
     /// <summary>
     /// End-of-turn upkeep for one actor: it ticks buffs and cooldowns, then either starts ReStart
-    /// or marks the actor as done.
+    /// or marks the actor as done and hands the turn to the next actor (NextCharaAction).
     /// </summary>
     public IEnumerator TurnEndProgressNomal(GameObject game)
     {
@@ -518,5 +518,6 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
 
         yield return null;
+        StartCoroutine(NextCharaAction(bam));
     }
 }
