@@ -102,12 +102,11 @@ public static class MainScene
         canvas.AddComponent<CanvasGroup>();
         var easySave = new GameObject("Easy Save 3 Manager");
         easySave.AddComponent<ES3AutoSaveMgr>();
-        var mainCamera = new GameObject("Main Camera");
-        mainCamera.AddComponent<Camera>();
-        mainCamera.AddComponent<Volume>();
-        var uiCamera = new GameObject("UI Camera");
-        uiCamera.AddComponent<Camera>();
-        uiCamera.AddComponent<Volume>();
+        var mainCamera = Camera("Main Camera");
+        var uiCamera = Camera("UI Camera");
+        var volumes = mainCamera.AddComponent<PostVolumeManager>();
+        Set(volumes, "_volume", mainCamera.GetComponent<Volume>());
+        Set(volumes, "_depthVolume", mainCamera.AddComponent<Volume>());
 
         Set(game, "easySaveObject", easySave);
         Set(game, "_mastarCanvas", canvas);
@@ -121,12 +120,26 @@ public static class MainScene
         Set(game, "mainCameraObject", mainCamera);
         Set(game, "uiCameraObject", uiCamera);
         Set(game, "systemVariableMaster", variables);
-        Set(game, "audioMaster", Asset<AUDIO.AudioMaster>());
+        // Every other master, as its asset file holds it when it lists nothing.
+        foreach (var field in typeof(GameManager).GetFields())
+            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(game) == null)
+                field.SetValue(game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
         Set(game, "_screenTitlePrefab", TitlePrefab());
 
         system.SetActive(true);
         root.SetActive(true);
         return game;
+    }
+
+    // A camera with its post-processing volume and the camera follow that the battle and dungeon drive.
+    static GameObject Camera(string name)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<UnityEngine.Camera>();
+        go.AddComponent<Volume>();
+        go.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
+        go.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DZoomToFitTargets>();
+        return go;
     }
 
     static GameObject Child(string name, GameObject parent)

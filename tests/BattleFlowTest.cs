@@ -5,11 +5,9 @@ using System.Reflection;
 using AM;
 using CHAR;
 using COMDATA;
-using Com.LuisPedroFonseca.ProCamera2D;
 using ENEMY;
 using MAGIC;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -30,20 +28,11 @@ public class BattleFlowTest : SceneTest
     {
         ScreenFlowPrefabs.SceneManagers();
         _game = MainScene.Build();
-        // What the main scene's camera carries besides MainScene's: post volumes and the camera follow.
-        var camera = GameObject.Find("Main Camera");
-        var volumes = camera.AddComponent<PostVolumeManager>();
-        MainScene.Set(volumes, "_volume", camera.GetComponent<Volume>());
-        MainScene.Set(volumes, "_depthVolume", camera.AddComponent<Volume>());
-        camera.AddComponent<ProCamera2D>(); camera.AddComponent<ProCamera2DZoomToFitTargets>();
         _game.DialogContainer = new GameObject("DialogContainer");
         Attach<CINEMA.CinematicUiManager>(Inactive("CinematicUi")).gameObject.SetActive(true);
         PrefabFor<CutInTextManager>(UtilityManager.Ins, "_CutInVictoryTextPrefab");
         FrameLoop.Run(30);
 
-        foreach (var f in typeof(GameManager).GetFields())
-            if (typeof(ScriptableObject).IsAssignableFrom(f.FieldType) && f.GetValue(_game) == null)
-                f.SetValue(_game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(f.FieldType).Invoke(null, null));
         var fx = Asset(Part("Fx", null), "Fx");
         var magic = Fill(new Magic { ID = EMAGICID.MG_FireDash_1, MAIN_MAGICKIND = EMAGICKIND.DMG, TOTALHIT = 1, MAGLISTs = new List<int> { 30 }, ACT = "attack" }, fx: fx);
         Fill(_game.systemVariableMaster, fx: fx);

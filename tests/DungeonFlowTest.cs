@@ -34,19 +34,7 @@ public class DungeonFlowTest : SceneTest
         ScreenFlowPrefabs.SceneManagers();
         MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScreenFlowPrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
         _game = MainScene.Build();
-        foreach (var name in new[] { "Main Camera", "UI Camera" })
-        {
-            var camera = GameObject.Find(name);
-            camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
-            camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DZoomToFitTargets>();
-        }
-        var main = GameObject.Find("Main Camera");
-        var volumes = main.AddComponent<PostVolumeManager>();
-        MainScene.Set(volumes, "_volume", main.GetComponent<UnityEngine.Rendering.Volume>());
-        MainScene.Set(volumes, "_depthVolume", main.AddComponent<UnityEngine.Rendering.Volume>());
         ScreenFlowPrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
-        foreach (var field in typeof(GameManager).GetFields().Where(f => typeof(ScriptableObject).IsAssignableFrom(f.FieldType) && f.GetValue(_game) == null))
-            field.SetValue(_game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
         _game.charaMaster.Charas.Add(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5, eABILITIEs = new(), MAGIC_LIST = new(), EAMULETIDs = new() });
         _game.guildMaster.Guilds.Add(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
         _game.questMaster.Quests.Add(_quest);

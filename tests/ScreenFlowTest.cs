@@ -14,11 +14,6 @@ public class ScreenFlowTest : SceneTest
     {
         ScreenFlowPrefabs.SceneManagers();
         _game = MainScene.Build();
-        // The main camera's post volumes (SwithcDepth), which MainScene leaves out.
-        var camera = GameObject.Find("Main Camera");
-        var volumes = camera.AddComponent<PostVolumeManager>();
-        MainScene.Set(volumes, "_volume", camera.GetComponent<UnityEngine.Rendering.Volume>());
-        MainScene.Set(volumes, "_depthVolume", camera.AddComponent<UnityEngine.Rendering.Volume>());
         FrameLoop.Run(90);
     }
 
@@ -144,9 +139,6 @@ public class ScreenFlowTest : SceneTest
     // A new game's save data in slot 1: the masters as empty asset files, with the starting character and guild.
     void NewGame()
     {
-        foreach (var field in typeof(GameManager).GetFields())
-            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(_game) == null)
-                field.SetValue(_game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
         _game.charaMaster.Charas.Add(ScreenFlowPrefabs.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
         _game.guildMaster.Guilds.Add(ScreenFlowPrefabs.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.NewGame(1);

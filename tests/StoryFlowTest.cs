@@ -30,16 +30,8 @@ public class StoryFlowTest : SceneTest
             Add<Coffee.UIExtensions.UIGradient>(m, "_faceRight", "_faceLeft");
         });
         _game.DialogContainer = ScreenFlowPrefabs.SceneObject<DialogContainerManager>().gameObject;
-        // The main camera's post volumes (SwithcDepth), which MainScene leaves out.
-        var camera = GameObject.Find("Main Camera");
-        var volumes = camera.AddComponent<PostVolumeManager>();
-        MainScene.Set(volumes, "_volume", camera.GetComponent<UnityEngine.Rendering.Volume>());
-        MainScene.Set(volumes, "_depthVolume", camera.AddComponent<UnityEngine.Rendering.Volume>());
         AssetRegistry.Register("INPUT", _text);
         // Every master as its file holds it when it lists nothing, then the starting character and guild.
-        foreach (var field in typeof(GameManager).GetFields())
-            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(_game) == null)
-                field.SetValue(_game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
         _game.charaMaster.Charas.Add(Entry(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(Entry(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         MainScene.Set(_game, "_screenCutScenePrefab", CutScenePrefab());
@@ -159,8 +151,6 @@ public class StoryFlowTest : SceneTest
         _game.storySeqMaster.STORYSEQS.Add(Entry(new SSEQ.StorySeq { eCUTID = ECUTID.OPENING_01, eADDRES = EADDRES.Guild, OpenGuildScreenFlg = true }));
         _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = ECUTID.OPENING_01, PLAYCUT = ECUTID.OPENING_02 });
         _game.systemVariableMaster.ScreenGuild.CHARA_INFO = ECUTID.OPENING_01;
-        foreach (var camera in new[] { _game.mainCameraObject, _game.uiCameraObject })
-            camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>().gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DZoomToFitTargets>();
         var guild = ScreenFlowPrefabs.Prefab<GuildManager>("ScreenGuild", m => Add<GridLayoutGroup>(m, "_menuContent"));
         MainScene.Set(_game, "_screenGuildPrefab", guild.gameObject);
         var charaButton = ScreenFlowPrefabs.Prefab<Image>("CharaButton", b => b.gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Button>());
