@@ -30,6 +30,13 @@ public static class MainScene
         return asset;
     }
 
+    // A master entry as its asset file holds it.
+    public static T Filled<T>(T entry)
+    {
+        Fill(entry, 0);
+        return entry;
+    }
+
     static void Fill(object target, int depth)
     {
         for (var type = target.GetType(); type != null && type != typeof(ScriptableObject); type = type.BaseType)

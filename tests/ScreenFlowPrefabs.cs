@@ -24,13 +24,6 @@ public static class ScreenFlowPrefabs
         return manager;
     }
 
-    // A master entry as its asset file holds it: no serialized list or class left null (as MainScene.Asset does).
-    public static T Filled<T>(T entry)
-    {
-        typeof(MainScene).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { entry, 0 });
-        return entry;
-    }
-
     // Adds the manager T to a placeholder child, its fields filled the same way.
     public static T Attach<T>(GameObject go) where T : Component
     {

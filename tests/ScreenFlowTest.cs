@@ -139,8 +139,8 @@ public class ScreenFlowTest : SceneTest
     // A new game's save data in slot 1: the masters as empty asset files, with the starting character and guild.
     void NewGame()
     {
-        _game.charaMaster.Charas.Add(ScreenFlowPrefabs.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
-        _game.guildMaster.Guilds.Add(ScreenFlowPrefabs.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        _game.charaMaster.Charas.Add(MainScene.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
+        _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.NewGame(1);
     }
 

@@ -32,8 +32,8 @@ public class StoryFlowTest : SceneTest
         _game.DialogContainer = ScreenFlowPrefabs.SceneObject<DialogContainerManager>().gameObject;
         AssetRegistry.Register("INPUT", _text);
         // Every master as its file holds it when it lists nothing, then the starting character and guild.
-        _game.charaMaster.Charas.Add(Entry(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
-        _game.guildMaster.Guilds.Add(Entry(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
+        _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         MainScene.Set(_game, "_screenCutScenePrefab", CutScenePrefab());
         FrameLoop.Run(60);
         // A new game, the title gone as the save/load screen leaves it.
@@ -42,13 +42,6 @@ public class StoryFlowTest : SceneTest
     }
 
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic;
-
-    // A master entry as its asset file holds it: no serialized list or string left null.
-    static T Entry<T>(T entry)
-    {
-        typeof(MainScene).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { entry, 0 });
-        return entry;
-    }
 
     // The component T on each named placeholder part of owner.
     static void Add<T>(Component owner, params string[] parts) where T : Component
@@ -91,7 +84,7 @@ public class StoryFlowTest : SceneTest
         }).gameObject;
     }
 
-    static Behavior Step(EBHAVIORTYPE type) => Entry(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
+    static Behavior Step(EBHAVIORTYPE type) => MainScene.Filled(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
 
     void Cut(ECUTID id, params Behavior[] steps) =>
         _game.cutSceneMaster.CSs.Add(new CutScene { ID = id, NAME = id.ToString(), BEHAVIORs = new List<Behavior>(steps) });
@@ -148,7 +141,7 @@ public class StoryFlowTest : SceneTest
     {
         Cut(ECUTID.OPENING_01, Step(EBHAVIORTYPE.TERMINATE));
         Cut(ECUTID.OPENING_02);
-        _game.storySeqMaster.STORYSEQS.Add(Entry(new SSEQ.StorySeq { eCUTID = ECUTID.OPENING_01, eADDRES = EADDRES.Guild, OpenGuildScreenFlg = true }));
+        _game.storySeqMaster.STORYSEQS.Add(MainScene.Filled(new SSEQ.StorySeq { eCUTID = ECUTID.OPENING_01, eADDRES = EADDRES.Guild, OpenGuildScreenFlg = true }));
         _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = ECUTID.OPENING_01, PLAYCUT = ECUTID.OPENING_02 });
         _game.systemVariableMaster.ScreenGuild.CHARA_INFO = ECUTID.OPENING_01;
         var guild = ScreenFlowPrefabs.Prefab<GuildManager>("ScreenGuild", m => Add<GridLayoutGroup>(m, "_menuContent"));
