@@ -49,7 +49,7 @@ public class DungeonFlowTest : SceneTest
     }
 
     // The BDUI screen: a panel for each EUIOBJ the dungeon reads, with the manager it asks of that panel.
-    static GameObject BDUIPrefab()
+    internal static GameObject BDUIPrefab()
     {
         var panels = new (EUIOBJ id, System.Type manager)[]
         {
@@ -80,7 +80,7 @@ public class DungeonFlowTest : SceneTest
         }).gameObject;
     }
 
-    static GameObject DungeonPrefab()
+    internal static GameObject DungeonPrefab()
     {
         var room = ScreenFlowPrefabs.Prefab<DungeonRoomManager>("Room", m =>
         {

@@ -1,0 +1,228 @@
+using System.Collections.Generic;
+using ACH;
+using COMDATA;
+using DUNRANK;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The record screens a new game's save data opens, as the program joins them through GameManager's Open*/Close*:
+// the rank bonus, the achievements, the library and the log, each shown from one or two master entries and closed back.
+public class RecordScreensTest : SceneTest
+{
+    readonly GameManager _game;
+    int _ended;
+
+    public RecordScreensTest()
+    {
+        ScreenFlowPrefabs.SceneManagers();
+        _game = MainScene.Build();
+        _game.charaMaster.Charas.Add(MainScene.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
+        _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        FrameLoop.Run(60);
+        _game.CloseTitleScreen();
+        _game.NewGame(1);
+    }
+
+    // An entry's pointer click, as the screens hook it (UtilityManager.AddEventListenerOnButton).
+    static void Click(string entry)
+    {
+        GameObject.Find(entry).GetComponent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current));
+        FrameLoop.Run(30);
+    }
+
+    // A tutorial in the master, already taken into the save data, so that the screen opens without it.
+    void Seen(TUT.TUTORIALID id)
+    {
+        _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = id });
+        UtilityManager.Ins.AddTutorial(new List<TUT.TUTORIALID> { id });
+    }
+
+    static void Press(string entry)
+    {
+        GameObject.Find(entry).GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+    }
+
+    // The screen closed back to none, its end event run once.
+    void Closed<T>() where T : Object
+    {
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(1, _ended);
+        Assert.Empty(_game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<T>());
+    }
+
+    static string Text(string entry) => GameObject.Find(entry).GetComponent<TextMeshProUGUI>().text;
+
+    // An icon or bar entry: a button with a select hook and an image.
+    static void Entry(Component m)
+    {
+        m.gameObject.AddComponent<Button>();
+        m.gameObject.AddComponent<CustomButton>();
+        m.gameObject.AddComponent<Image>();
+    }
+
+    [Fact]
+    public void RankBonusShowsThePointsToTheNextRankAndItsRewardsAndClosesBack()
+    {
+        // Rank 2 is reached at 100 points and rank 3 at 250; rank 2 and rank 3 give an amulet slot.
+        var table = _game.dungeonRankTableMaster;
+        table.RankTables.Add(new DungeonRankTable { RANK = 1, DCost = 100 });
+        table.RankTables.Add(new DungeonRankTable { RANK = 2, DCost = 150 });
+        table.RewadTable.Add(new RewadTable { RANK = 2, rANK_REWARD_TYPEl = RANK_REWARD_TYPE.SLOT });
+        table.RewadTable.Add(new RewadTable { RANK = 3, rANK_REWARD_TYPEl = RANK_REWARD_TYPE.SLOT });
+        _game.GetSaveData().Rank = 2;
+        _game.GetSaveData().RankPoint = 180;
+        Seen(TUT.TUTORIALID.TR_QUEST_002);
+        // The board that a selected reward shows.
+        var board = ScreenFlowPrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
+            m => ScreenFlowPrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>());
+        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", board.gameObject);
+        var icon = ScreenFlowPrefabs.Prefab<ICON.IconManager>("RankBonusIcon", Entry);
+        MainScene.Set(_game, "_screenRankBonusPrefab", ScreenFlowPrefabs.Prefab<RankBonusManager>("ScreenRankBonus", m =>
+        {
+            MainScene.Set(m, "_RankBonusIconPrefab", icon.gameObject);
+            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, "_button_OK"));
+            ScreenFlowPrefabs.Part(m, "_imageRankReward").AddComponent<Image>();
+        }).gameObject);
+        var input = new RankBonusManager_In();
+        input.EndEvent.AddListener(() => _ended++);
+
+        _game.OpenRankBonusScreen(input);
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.RANKBONUS }, _game.CURRENT_SCREENs);
+        Assert.Equal("2", Text("ScreenRankBonus/_textRank"));
+        Assert.Equal("70", Text("ScreenRankBonus/_textNextRankPoint"));
+        var bar = ScreenFlowPrefabs.Part(RankBonusManager.Ins, "_uiDPSlider").GetComponent<Slider>();
+        Assert.Equal((150f, 80f), (bar.maxValue, bar.value));
+        var icons = Object.FindObjectsOfType<ICON.IconManager>();
+        Assert.Equal(new[] { ICON.EICONSTATUS.OPEND, ICON.EICONSTATUS.EARNED }, System.Array.ConvertAll(icons, i => i.IconViewData.Status));
+        Assert.Same(icons[1].gameObject, EventSystem.current.currentSelectedGameObject);
+
+        Click("ScreenRankBonus/_button_OK");
+
+        Closed<RankBonusManager>();
+    }
+
+    static Achieve Achievement(EACHIEVE id, int target) =>
+        MainScene.Filled(new Achieve { ID = id, eCONDITION = ECONDITION.PLAY_TIME, RankValue = new List<AchieveRankValue> { MainScene.Filled(new AchieveRankValue { Value = target }) } });
+
+    [Fact]
+    public void AchievementsListTheShownEntriesCountTheAchievedAndCloseBack()
+    {
+        // Two achievements, the first held at its only level.
+        _game.achieveMaster.Achieves.Add(Achievement(EACHIEVE.AC_SEVENTH, 10));
+        _game.achieveMaster.Achieves.Add(Achievement(EACHIEVE.AC_QUEST_SUCSESS_DENSOLO, 5));
+        _game.GetSaveData().AcquiredAchieveRecods.Add(new AcquiredAchieveRecod { eACHIEVE = EACHIEVE.AC_SEVENTH, ACHIVE_LEVEL = 1 });
+        Seen(TUT.TUTORIALID.TR_QUEST_004);
+        var bar = ScreenFlowPrefabs.Prefab<AchivementBarManager>("AchieveBar", m =>
+        {
+            Entry(m);
+            ScreenFlowPrefabs.Part(m, "_imageToropy").AddComponent<Image>();
+        });
+        MainScene.Set(_game, "_screenAchievePrefab", ScreenFlowPrefabs.Prefab<AchieveManager>("ScreenAchieve", m =>
+        {
+            MainScene.Set(m, "_archivePrefab", bar.gameObject);
+            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, "_buttonCancel"));
+            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, "_buttonFiliter"));
+        }).gameObject);
+        var input = new AchieveManager_in();
+        input.EndEvent.AddListener(() => _ended++);
+
+        _game.OpenAchieveScreen(input);
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.ARCHIV }, _game.CURRENT_SCREENs);
+        Assert.Equal("1/2", Text("ScreenAchieve/_textTotal"));
+        var bars = Object.FindObjectsOfType<AchivementBarManager>();
+        Assert.Equal(new[] { true, false }, System.Array.ConvertAll(bars, b => b.GetSuccess()));
+        Assert.Same(bars[0].gameObject, EventSystem.current.currentSelectedGameObject);
+
+        Click("ScreenAchieve/_buttonCancel");
+
+        Closed<AchieveManager>();
+    }
+
+    [Fact]
+    public void TheLibraryListsTheItemsShowsHowManyWereFoundAndClosesBack()
+    {
+        // Two items, the first found; a row of the list holds one item slot.
+        _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_goldenlabyrinthfish }));
+        _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Meet_B }));
+        _game.GetSaveData().archiverecord.ITEMRECORD.Add(ITEM.EITEMID.IT_goldenlabyrinthfish);
+        var row = ScreenFlowPrefabs.Prefab<CALBETEC.UI.CellView>("LibraryRow", m =>
+        {
+            var slot = new GameObject("Slot");
+            slot.transform.SetParent(m.transform);
+            slot.AddComponent<CanvasGroup>();
+            Entry(ScreenFlowPrefabs.Attach<ITEM.ItemObjManager>(slot));
+            ScreenFlowPrefabs.Part(slot.GetComponent<ITEM.ItemObjManager>(), "_imageItemIcon").AddComponent<Image>().gameObject.AddComponent<ClipRectToTarget>();
+            MainScene.Set(m, "_slots", new List<GameObject> { slot });
+        });
+        MainScene.Set(_game, "_screenlibraryPrefab", ScreenFlowPrefabs.Prefab<LIB.LibraryManager>("ScreenLibrary", m =>
+        {
+            m.gameObject.AddComponent<CALBETEC.UI.Scroll.Controller>();
+            var view = ScreenFlowPrefabs.Part(m, "_itemContainer");
+            var scroll = view.AddComponent<ScrollRect>();
+            scroll.content = (RectTransform)ScreenFlowPrefabs.Part(m, "_book").transform;
+            var tab = ScreenFlowPrefabs.Part(m, "_panelTab");
+            tab.AddComponent<Image>();
+            MainScene.Set(m, "_libraryTables", new List<LIB.LibraryTable> { new LIB.LibraryTable { eTABLE_TYPE = LIB.ETABLE_TYPE.Item, TabButton = tab, ScroollView = view, ReturnCount = 1, cellView = row } });
+        }).gameObject);
+        var input = new LIB.LibraryManager_in();
+        input.EndEvent.AddListener(() => _ended++);
+
+        _game.OpenLibraryScreen(input);
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.LIBRARY }, _game.CURRENT_SCREENs);
+        Assert.Equal("1/2", Text("ScreenLibrary/_textTotal"));
+        Assert.Equal(2, Object.FindObjectsOfType<ITEM.ItemObjManager>().Length);
+
+        Press("ScreenLibrary/_button_Cancel");
+
+        Closed<LIB.LibraryManager>();
+    }
+
+    [Fact]
+    public void TheLogRanksTheSavedClearsOfTheFirstQuestAndClosesBack()
+    {
+        // The first quest at one difficulty, cleared once by Natsu for 300 points.
+        _game.questMaster.Quests.Add(MainScene.Filled(new QUEST.Quest { ID = QUEST.EQUESTID.QS_LABYRINTH, DEFAULT_DIFFICULTY = DIFF.EDEFFID.DF_A_Default, eDEFFIDs = { DIFF.EDEFFID.DF_A_Default } }));
+        _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty { ID = DIFF.EDEFFID.DF_A_Default }));
+        _game.GetSaveData().archiverecord.clearInfoDatas.Add(new ClearInfoData { eQUESTID = QUEST.EQUESTID.QS_LABYRINTH, eDEFFID = DIFF.EDEFFID.DF_A_Default, eCHARAID = CHAR.ECHARAID.CH_Natsu, ResultPoint = 300 });
+        var record = ScreenFlowPrefabs.Prefab<RecordManager>("Record", m =>
+        {
+            m.gameObject.AddComponent<Image>();
+            ScreenFlowPrefabs.Part(m, "_imageCrown").AddComponent<Image>();
+            ScreenFlowPrefabs.Part(m, "_imageChara").AddComponent<Image>();
+        });
+        MainScene.Set(_game, "_screenLogPrefab", ScreenFlowPrefabs.Prefab<LOG.LogManager>("ScreenLog", m =>
+        {
+            MainScene.Set(m, "_recordPrefab", record.gameObject);
+            ScreenFlowPrefabs.Part(m, "_tabPoint").AddComponent<Image>();
+            ScreenFlowPrefabs.Part(m, "_tabTime").AddComponent<Image>();
+            ScreenFlowPrefabs.Part(m, "_soloContent").AddComponent<GridLayoutGroup>();
+        }).gameObject);
+        var input = new LOG.LogManager_in();
+        input.EndEvent.AddListener(() => _ended++);
+
+        _game.OpenLogfScreen(input);
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.LOG }, _game.CURRENT_SCREENs);
+        Assert.Equal(("1", "300"), (Text("ScreenLog/_soloPanel/Record(Clone)/_textRank"), Text("ScreenLog/_soloPanel/Record(Clone)/_textPointTime")));
+
+        Press("ScreenLog/_button_Cancel");
+
+        Closed<LOG.LogManager>();
+    }
+}

@@ -1,0 +1,226 @@
+using System.Collections.Generic;
+using System.Linq;
+using CALBETEC.UI;
+using CHAR;
+using COMDATA;
+using DUNRANK;
+using QUEST;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+
+// The screens a dungeon ends on, as GameManager opens them: the result screen, which counts the finished
+// dungeon's points into the rank and its rewards, and the rest screen.
+public class RestResultTest : SceneTest
+{
+    readonly GameManager _game;
+    readonly SaveData _save;
+
+    public RestResultTest()
+    {
+        ScreenFlowPrefabs.SceneManagers();
+        MainScene.Set(UtilityManager.Ins, "_CutInTextClearPrefab", ScreenFlowPrefabs.Prefab<CutInTextClearManager>("CutInTextClear").gameObject);
+        _game = MainScene.Build();
+        _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
+        _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty()));
+        FrameLoop.Run(60);
+        _game.CloseTitleScreen();
+        _game.NewGame(1);
+        _save = _game.GetSaveData();
+        UtilityManager.Ins.CharaInit(_save.PlayableCharacters);
+        _save.charaDatas = _save.PlayableCharacters;
+    }
+
+    const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
+    static void Add<T>(Component owner, params string[] parts) where T : Component
+    {
+        foreach (var part in parts) ScreenFlowPrefabs.Part(owner, part).AddComponent<T>();
+    }
+
+    // The BDUI screen with the panels the result screen reads.
+    static GameObject BDUIPrefab() => ScreenFlowPrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+    {
+        var entries = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui);
+        foreach (var id in new[] { EUIOBJ.MENU, EUIOBJ.LACRIMA, EUIOBJ.SYSTEMMESSAGE, EUIOBJ.CHARASTATUS })
+        {
+            var panel = new GameObject(id.ToString());
+            panel.transform.SetParent(bdui.transform);
+            panel.AddComponent<CanvasGroup>();
+            if (id == EUIOBJ.LACRIMA) ScreenFlowPrefabs.Attach<BDUILacrimaManager>(panel);
+            if (id == EUIOBJ.SYSTEMMESSAGE) ScreenFlowPrefabs.Attach<BDUISystemMessage>(panel);
+            var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", Any));
+            MainScene.Set(entry, "eUIOBJ", id);
+            MainScene.Set(entry, "OBJ", panel);
+            entries.Add(entry);
+        }
+    }).gameObject;
+
+    static GameObject ResultPrefab()
+    {
+        var row = ScreenFlowPrefabs.Prefab<ResultTextManager>("ResultText", m => Add<ParticleSystem>(m, "_fx"));
+        var fx = ScreenFlowPrefabs.Prefab<ParticleSystem>("Fx");
+        return ScreenFlowPrefabs.Prefab<ResultManager>("ScreenResult", m =>
+        {
+            MainScene.Set(m, "_resultTextPrefab", row.gameObject);
+            MainScene.Set(m, "_rewardGetPrefab", fx.gameObject);
+            MainScene.Set(m, "_resultLevelUpFxPrefab", fx.gameObject);
+            Add<Image>(m, "_image_DialogBody", "_imageRankReward", "_imageRankRewardRankUpPanel", "_imageRankReward_Sub");
+        }).gameObject;
+    }
+
+    // A team quest cleared with 3 lanterns left, each worth 10 points: rank 1 ends at 20 points, rank 2 at 40
+    // and gives an amulet slot. The 30 points take the rank to 2 with 10 into it, and the slot is given.
+    [Fact]
+    public void AClearedDungeonsResultCountsItsPointsIntoTheRankAndReturns()
+    {
+        _game.questMaster.Quests.Add(MainScene.Filled(new Quest { ID = EQUESTID.QS_GATE, eQUESTTYPE = EQUESTTYPE.MULTI }));
+        var ranks = _game.dungeonRankTableMaster;
+        ranks.RankTables.Add(new DungeonRankTable { RANK = 1, DCost = 20 });
+        ranks.RewadTable.Add(new RewadTable { RANK = 2, rANK_REWARD_TYPEl = RANK_REWARD_TYPE.SLOT });
+        ranks.dPointTables.Add(new DPointTable { ID = EGUNGEONPOINTID.DR_REST_LANTAN, POINT = 10 });
+        _game.systemVariableMaster.ScreenResult.MULTI_RankBounus.Add(EGUNGEONPOINTID.DR_REST_LANTAN);
+        var dungeon = _save.currentDungeon;
+        (dungeon.qUESTID, dungeon.eQUESTTYPE, dungeon.CurrentLantan) = (EQUESTID.QS_GATE, EQUESTTYPE.MULTI, 3);
+        dungeon.dPoints.Add(ranks.dPointTables[0].DCounterInit(ranks.dPointTables[0]));
+        _save.CleraDungeonDatas.Add(dungeon);
+        _save.lacrimaDatas = new List<LacrimaData> { new LacrimaData { eLACRIMAID = LA.ELACRIMAID.LIFE } };
+        _save.tmpQuestData = new TempQuestData { Difficulty = _game.difficultyMaster.Difficultys[0] };
+        var slots = _save.AmuletSlot;
+        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
+        MainScene.Set(_game, "_screenResultPrefab", ResultPrefab());
+        _game.OpenBDUIScreen();
+        var closed = 0;
+        var input = new ResultManager_in { GameResult = true, EndEvent = new UnityEvent() };
+        input.EndEvent.AddListener(() => closed++);
+
+        _game.OpenResultScreen(input);
+        FrameLoop.Run(900);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.RESULT }, _game.CURRENT_SCREENs);
+        Assert.Equal(2, _save.Rank);
+        Assert.Equal(30, _save.RankPoint);
+        Assert.Equal(slots + 1, _save.AmuletSlot);
+        Assert.Equal(30, _save.tmpQuestData.ResultPoint);
+        Assert.Equal("2", ScreenFlowPrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_textRank").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+        // The OK shortcut, as its input presses the OK button.
+        ScreenFlowPrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_button_OK").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(10);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(1, closed);
+        Assert.Empty(_game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<ResultManager>());
+    }
+
+    // The scene holds the utility manager on the GameManager object, where the ability grid looks for it.
+    void UtilityOnGameManager()
+    {
+        var scene = UtilityManager.Ins;
+        var moved = _game.gameObject.AddComponent<UtilityManager>();
+        for (var type = typeof(UtilityManager); type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (var f in type.GetFields(Any | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
+                f.SetValue(moved, f.GetValue(scene));
+        Object.DestroyImmediate(scene);
+    }
+
+    // A button's input prompt, pressing its own button.
+    static void Indicator<T>(GameObject button) where T : ButtonIndicatorControllerBase =>
+        MainScene.Set(ScreenFlowPrefabs.Attach<T>(button), "_button", button.GetComponent<Button>());
+
+    // The rest screen with a 13-cell ability grid (its centre, cell 13, an HP ability) and an empty deck list.
+    static GameObject RestPrefab() => ScreenFlowPrefabs.Prefab<RestManager>("ScreenRest", m =>
+    {
+        foreach (var button in new[] { "_buttonFocusMagic", "_buttonFocusAbility", "_buttonClose", "_buttonCommit" })
+            Indicator<ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, button));
+        Add<Image>(m, "_buttonStatusTab", "_buttonAbilityTab");
+        m.gameObject.AddComponent<Canvas>();
+        var fx = ScreenFlowPrefabs.Prefab<ParticleSystem>("Fx");
+        var grid = ScreenFlowPrefabs.Attach<AbilityMatrixManager>(ScreenFlowPrefabs.Part(m, "_abilityMatrix"));
+        for (int i = 0; i < 13; i++)
+        {
+            var cell = new GameObject("Cell" + i);
+            cell.transform.SetParent(ScreenFlowPrefabs.Part(grid, "_content").transform);
+            cell.AddComponent<CanvasGroup>();
+            cell.AddComponent<Canvas>();
+            cell.AddComponent<Button>();
+            cell.AddComponent<CustomButton>();
+            Indicator<ButtonIndicatorControllerCustomClick>(cell);
+            cell.AddComponent<LongPressButtonManager>();
+            var icon = ScreenFlowPrefabs.Attach<ABILITYICON.AbilityIconManager>(cell);
+            Add<Image>(icon, "_imageAbilityIcon", "_imageAbilityIcon_Main", "_imageAbilityIcon_A", "_imageAbilityIcon_B", "_imageAbilityIconBase", "_imageBase", "_imageHold");
+            Add<Coffee.UIExtensions.UIShiny>(icon, "_imageAbilityIconBase");
+            MainScene.Set(icon, "_earndFxPrefab", fx.gameObject);
+            MainScene.Set(icon, "_openFxPrefab", fx.gameObject);
+            Indicator<ButtonIndicatorHoldController>(ScreenFlowPrefabs.Part(icon, "_buttonGet"));
+            grid.GetIcons().Add(cell);
+        }
+        ScreenFlowPrefabs.Attach<MagicListManager>(ScreenFlowPrefabs.Part(m, "_MagicList"));
+    }).gameObject;
+
+    // Learning the grid's open centre in the rest screen after a fight: the ability is the hero's, its HP
+    // raised by the ability's value and its lacrima cost paid; closing hands back to the screen below.
+    [Fact]
+    public void LearningAnAbilityInTheRestScreenRaisesTheHerosHpAndPaysItsCost()
+    {
+        UtilityOnGameManager();
+        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScreenFlowPrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
+            m => ScreenFlowPrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
+        var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(13).ToArray();
+        foreach (var id in abilities)
+            _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = id, COST = 4, VALUE = 10, eVALUTYPE = ABILITY.EABILITYTYPE.HP }));
+        // A player who has read the rest screen's tutorial pages.
+        var read = new[] { TUT.TUTORIALID.TR_DUNGEON_007, TUT.TUTORIALID.TR_DUNGEON_010 };
+        _game.tutorialMaster.Tutorials.AddRange(read.Select(id => new TUT.Tutorial { ID = id }));
+        _save.tutorials.AddRange(read.Select(id => new SaveData.TutorialState { ID = id, Read = true }));
+        var hero = _save.charaDatas[0];
+        var lacryma = hero.PlayerData.currentLacryma;
+        for (int i = 0; i < 13; i++) lacryma.AbilityMatrices.Add(new ABILITY.AbilityMatrix { MATRIX_ID = i + 1, ID = abilities[i] });
+        _save.lacrimaDatas = new List<LacrimaData> { new LacrimaData { eLACRIMAID = LA.ELACRIMAID.LIFE, Number = 6 } };
+        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
+        MainScene.Set(_game, "_screenRestPrefab", RestPrefab());
+        _game.OpenBDUIScreen();
+        // The hero's status panel that the dungeon put on the BDUI screen.
+        var status = ScreenFlowPrefabs.SceneObject<BDUIStatusManager>(m =>
+        {
+            ScreenFlowPrefabs.Attach<BDUIMpManager>(ScreenFlowPrefabs.Part(m, "_uiMpGridLayout"));
+            Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
+            Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
+            Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
+            Add<Canvas>(m, "_baffDebuffIconArea");
+            MainScene.Set(m, "_hpGlowFxPrefab", AssetRegistry.Get<GameObject>("Assets/Test/Fx.prefab"));
+        });
+        status.Init(EQUESTTYPE.SOLO, hero);
+        BDUIManager.Ins.GetBDUIStatusPrefabs().Add(status.gameObject);
+        var hp = hero.Hp;
+        var closed = 0;
+        var input = new RestManager.RestViewData { ViewMode = RestManager.EVIEW_MODE.EDITMODE, EndEvent = new UnityEvent() };
+        input.CharaDatas.Add(hero);
+        input.EndEvent.AddListener(() => closed++);
+
+        _game.OpenRestScreen(input);
+        FrameLoop.Run(30);
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.REST }, _game.CURRENT_SCREENs);
+
+        var centre = Object.FindObjectOfType<AbilityMatrixManager>().GetIcons()[12];
+        centre.GetComponent<ABILITYICON.AbilityIconManager>().GetGetButton().onClick.Invoke();
+        FrameLoop.Run(60);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Contains(abilities[12], lacryma.AbilityIds);
+        Assert.Equal(hp + 10, hero.Hp);
+        Assert.Equal(2, _save.lacrimaDatas[0].Number);
+
+        ScreenFlowPrefabs.Part(Object.FindObjectOfType<RestManager>(), "_buttonClose").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(10);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(1, closed);
+        Assert.Empty(_game.CURRENT_SCREENs);
+    }
+}
