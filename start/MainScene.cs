@@ -1,10 +1,13 @@
 // The main scene, built as Unity loads it: objects are made inactive, their serialized fields are set, and then
-// they are activated, so Awake sees the scene's references. Only what GameManager's Awake and the title read.
+// they are activated, so Awake sees the scene's references: the scene objects, the screens' prefabs and the masters.
 using System.Collections.Generic;
 using System.Reflection;
 using CALBETEC;
+using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 
@@ -90,6 +93,7 @@ public static class MainScene
 
     public static GameManager Build()
     {
+        new GameObject("EventSystem").AddComponent<EventSystem>();
         var resolutions = new List<Vector2Int> { new Vector2Int(Screen.width, Screen.height) };
 
         var system = Inactive("SystemSaveDataManager");
@@ -105,6 +109,8 @@ public static class MainScene
 
         var root = Inactive("GameManager");
         var game = root.AddComponent<GameManager>();
+        ScenePrefabs.Attach<UtilityManager>(root);
+        SceneManagers();
         var canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasGroup>();
         var easySave = new GameObject("Easy Save 3 Manager");
@@ -132,10 +138,43 @@ public static class MainScene
             if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(game) == null)
                 field.SetValue(game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
         Set(game, "_screenTitlePrefab", TitlePrefab());
+        TitleScreens.Build(game);
+        GuildScreens.Build(game);
+        SelectScreens.Build(game);
+        DungeonScreens.Build(game);
+        BattleScreens.Build(game);
+        CutScreens.Build(game);
+        Masters.Load(game);
 
         system.SetActive(true);
         root.SetActive(true);
         return game;
+    }
+
+    // The scene's managers beside GameManager, made before it wakes so that Ins finds them: the shortcut prompts, the
+    // controller icon sets (with their input actions) that the button prompts read, and the vibration settings that
+    // sound effects read.
+    static void SceneManagers()
+    {
+        var icon = ScenePrefabs.Prefab<ShortCutIconManager>("ShortCutIcon");
+        ScenePrefabs.SceneObject<CALBETEC.UI.ShortCutUIManager>(m => Set(m, "_shortCutIconPrefab", icon.gameObject));
+        foreach (var set in new[] { "Icons_PS4", "Icons_PS5", "Icons_Switch", "Icons_Xbox" })
+            AssetRegistry.Register(set, Asset<Controller.GamePadObject>());
+        AssetRegistry.Register("Icons_Keyboard", Asset<Controller.KeyboardObject>());
+        ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", ScriptableObject.CreateInstance<InputActionAsset>()))
+            .Load().Forget();
+        ScenePrefabs.SceneObject<Common.VibrationManager>(m => Set(m, "_setting", ScriptableObject.CreateInstance<NoVibrations>()));
+    }
+
+    // The vibration settings as their asset file holds them with no entries: the (empty) list is there before
+    // OnEnable reads it, as when Unity loads the file (Asset fills its fields only after OnEnable).
+    class NoVibrations : Common.VibrationSetting
+    {
+        public NoVibrations()
+        {
+            var list = typeof(Common.VibrationSetting).GetField("_settingMetaData", BindingFlags.Instance | BindingFlags.NonPublic);
+            list.SetValue(this, System.Array.CreateInstance(list.FieldType.GetElementType(), 0));
+        }
     }
 
     // A camera with its post-processing volume and the camera follow that the battle and dungeon drive.

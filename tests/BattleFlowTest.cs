@@ -26,7 +26,6 @@ public class BattleFlowTest : SceneTest
 
     public BattleFlowTest()
     {
-        ScreenFlowPrefabs.SceneManagers();
         _game = MainScene.Build();
         _game.DialogContainer = new GameObject("DialogContainer");
         Attach<CINEMA.CinematicUiManager>(Inactive("CinematicUi")).gameObject.SetActive(true);

@@ -31,10 +31,9 @@ public class DungeonFlowTest : SceneTest
     // every master the game holds as its asset file holds it when it lists nothing, but for the few entries used.
     void Boot()
     {
-        ScreenFlowPrefabs.SceneManagers();
-        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScreenFlowPrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
         _game = MainScene.Build();
-        ScreenFlowPrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
+        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
+        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
         _game.charaMaster.Charas.Add(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5, eABILITIEs = new(), MAGIC_LIST = new(), EAMULETIDs = new() });
         _game.guildMaster.Guilds.Add(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
         _game.questMaster.Quests.Add(_quest);
@@ -59,7 +58,7 @@ public class DungeonFlowTest : SceneTest
             (EUIOBJ.LANTERN, typeof(LANTAN.BDUILantanManager)),
             (EUIOBJ.CAMERA, typeof(CAM.BDUICameraControlManager)), (EUIOBJ.SYSTEMMESSAGE, typeof(BDUISystemMessage)),
         };
-        return ScreenFlowPrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+        return ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
         {
             var list = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui);
             var entryType = typeof(BDUIManager).GetNestedType("UIObject", Any);
@@ -70,7 +69,7 @@ public class DungeonFlowTest : SceneTest
                 panel.AddComponent<CanvasGroup>();
                 panel.AddComponent<Button>();
                 var part = manager == null ? null
-                    : (Component)typeof(ScreenFlowPrefabs).GetMethod("Attach").MakeGenericMethod(manager).Invoke(null, new object[] { panel });
+                    : (Component)typeof(ScenePrefabs).GetMethod("Attach").MakeGenericMethod(manager).Invoke(null, new object[] { panel });
                 if (part is BDUIItemManager) Add<Image>(part, "_imageBackGround");
                 var entry = System.Activator.CreateInstance(entryType);
                 MainScene.Set(entry, "eUIOBJ", id);
@@ -82,22 +81,22 @@ public class DungeonFlowTest : SceneTest
 
     internal static GameObject DungeonPrefab()
     {
-        var room = ScreenFlowPrefabs.Prefab<DungeonRoomManager>("Room", m =>
+        var room = ScenePrefabs.Prefab<DungeonRoomManager>("Room", m =>
         {
             m.gameObject.AddComponent<Button>();
             m.gameObject.AddComponent<CustomButton>();
             Add<Image>(m, "_actionPanel");
             Add<ParticleSystem>(m, "_landing_fx");
         });
-        var status = ScreenFlowPrefabs.Prefab<BDUIStatusManager>("BDUIStatus", m =>
+        var status = ScenePrefabs.Prefab<BDUIStatusManager>("BDUIStatus", m =>
         {
-            ScreenFlowPrefabs.Attach<BDUIMpManager>(ScreenFlowPrefabs.Part(m, "_uiMpGridLayout"));
+            ScenePrefabs.Attach<BDUIMpManager>(ScenePrefabs.Part(m, "_uiMpGridLayout"));
             Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
             Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
             Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
             Add<Canvas>(m, "_baffDebuffIconArea");
         });
-        return ScreenFlowPrefabs.Prefab<DungeonManager>("ScreenDungeon", m =>
+        return ScenePrefabs.Prefab<DungeonManager>("ScreenDungeon", m =>
         {
             MainScene.Set(m, "_roomPrefab", room.gameObject);
             MainScene.Set(m, "_bDUIStatusPrefab", status.gameObject);
@@ -106,7 +105,7 @@ public class DungeonFlowTest : SceneTest
 
     static void Add<T>(Component owner, params string[] parts) where T : Component
     {
-        foreach (var part in parts) ScreenFlowPrefabs.Part(owner, part).AddComponent<T>();
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
     const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;

@@ -17,7 +17,6 @@ public class RecordScreensTest : SceneTest
 
     public RecordScreensTest()
     {
-        ScreenFlowPrefabs.SceneManagers();
         _game = MainScene.Build();
         _game.charaMaster.Charas.Add(MainScene.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
@@ -78,15 +77,15 @@ public class RecordScreensTest : SceneTest
         _game.GetSaveData().RankPoint = 180;
         Seen(TUT.TUTORIALID.TR_QUEST_002);
         // The board that a selected reward shows.
-        var board = ScreenFlowPrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m => ScreenFlowPrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>());
+        var board = ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
+            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>());
         MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", board.gameObject);
-        var icon = ScreenFlowPrefabs.Prefab<ICON.IconManager>("RankBonusIcon", Entry);
-        MainScene.Set(_game, "_screenRankBonusPrefab", ScreenFlowPrefabs.Prefab<RankBonusManager>("ScreenRankBonus", m =>
+        var icon = ScenePrefabs.Prefab<ICON.IconManager>("RankBonusIcon", Entry);
+        MainScene.Set(_game, "_screenRankBonusPrefab", ScenePrefabs.Prefab<RankBonusManager>("ScreenRankBonus", m =>
         {
             MainScene.Set(m, "_RankBonusIconPrefab", icon.gameObject);
-            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, "_button_OK"));
-            ScreenFlowPrefabs.Part(m, "_imageRankReward").AddComponent<Image>();
+            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, "_button_OK"));
+            ScenePrefabs.Part(m, "_imageRankReward").AddComponent<Image>();
         }).gameObject);
         var input = new RankBonusManager_In();
         input.EndEvent.AddListener(() => _ended++);
@@ -98,7 +97,7 @@ public class RecordScreensTest : SceneTest
         Assert.Equal(new[] { ESCREEN.RANKBONUS }, _game.CURRENT_SCREENs);
         Assert.Equal("2", Text("ScreenRankBonus/_textRank"));
         Assert.Equal("70", Text("ScreenRankBonus/_textNextRankPoint"));
-        var bar = ScreenFlowPrefabs.Part(RankBonusManager.Ins, "_uiDPSlider").GetComponent<Slider>();
+        var bar = ScenePrefabs.Part(RankBonusManager.Ins, "_uiDPSlider").GetComponent<Slider>();
         Assert.Equal((150f, 80f), (bar.maxValue, bar.value));
         var icons = Object.FindObjectsOfType<ICON.IconManager>();
         Assert.Equal(new[] { ICON.EICONSTATUS.OPEND, ICON.EICONSTATUS.EARNED }, System.Array.ConvertAll(icons, i => i.IconViewData.Status));
@@ -120,16 +119,16 @@ public class RecordScreensTest : SceneTest
         _game.achieveMaster.Achieves.Add(Achievement(EACHIEVE.AC_QUEST_SUCSESS_DENSOLO, 5));
         _game.GetSaveData().AcquiredAchieveRecods.Add(new AcquiredAchieveRecod { eACHIEVE = EACHIEVE.AC_SEVENTH, ACHIVE_LEVEL = 1 });
         Seen(TUT.TUTORIALID.TR_QUEST_004);
-        var bar = ScreenFlowPrefabs.Prefab<AchivementBarManager>("AchieveBar", m =>
+        var bar = ScenePrefabs.Prefab<AchivementBarManager>("AchieveBar", m =>
         {
             Entry(m);
-            ScreenFlowPrefabs.Part(m, "_imageToropy").AddComponent<Image>();
+            ScenePrefabs.Part(m, "_imageToropy").AddComponent<Image>();
         });
-        MainScene.Set(_game, "_screenAchievePrefab", ScreenFlowPrefabs.Prefab<AchieveManager>("ScreenAchieve", m =>
+        MainScene.Set(_game, "_screenAchievePrefab", ScenePrefabs.Prefab<AchieveManager>("ScreenAchieve", m =>
         {
             MainScene.Set(m, "_archivePrefab", bar.gameObject);
-            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, "_buttonCancel"));
-            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, "_buttonFiliter"));
+            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonCancel"));
+            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonFiliter"));
         }).gameObject);
         var input = new AchieveManager_in();
         input.EndEvent.AddListener(() => _ended++);
@@ -156,22 +155,22 @@ public class RecordScreensTest : SceneTest
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_goldenlabyrinthfish }));
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Meet_B }));
         _game.GetSaveData().archiverecord.ITEMRECORD.Add(ITEM.EITEMID.IT_goldenlabyrinthfish);
-        var row = ScreenFlowPrefabs.Prefab<CALBETEC.UI.CellView>("LibraryRow", m =>
+        var row = ScenePrefabs.Prefab<CALBETEC.UI.CellView>("LibraryRow", m =>
         {
             var slot = new GameObject("Slot");
             slot.transform.SetParent(m.transform);
             slot.AddComponent<CanvasGroup>();
-            Entry(ScreenFlowPrefabs.Attach<ITEM.ItemObjManager>(slot));
-            ScreenFlowPrefabs.Part(slot.GetComponent<ITEM.ItemObjManager>(), "_imageItemIcon").AddComponent<Image>().gameObject.AddComponent<ClipRectToTarget>();
+            Entry(ScenePrefabs.Attach<ITEM.ItemObjManager>(slot));
+            ScenePrefabs.Part(slot.GetComponent<ITEM.ItemObjManager>(), "_imageItemIcon").AddComponent<Image>().gameObject.AddComponent<ClipRectToTarget>();
             MainScene.Set(m, "_slots", new List<GameObject> { slot });
         });
-        MainScene.Set(_game, "_screenlibraryPrefab", ScreenFlowPrefabs.Prefab<LIB.LibraryManager>("ScreenLibrary", m =>
+        MainScene.Set(_game, "_screenlibraryPrefab", ScenePrefabs.Prefab<LIB.LibraryManager>("ScreenLibrary", m =>
         {
             m.gameObject.AddComponent<CALBETEC.UI.Scroll.Controller>();
-            var view = ScreenFlowPrefabs.Part(m, "_itemContainer");
+            var view = ScenePrefabs.Part(m, "_itemContainer");
             var scroll = view.AddComponent<ScrollRect>();
-            scroll.content = (RectTransform)ScreenFlowPrefabs.Part(m, "_book").transform;
-            var tab = ScreenFlowPrefabs.Part(m, "_panelTab");
+            scroll.content = (RectTransform)ScenePrefabs.Part(m, "_book").transform;
+            var tab = ScenePrefabs.Part(m, "_panelTab");
             tab.AddComponent<Image>();
             MainScene.Set(m, "_libraryTables", new List<LIB.LibraryTable> { new LIB.LibraryTable { eTABLE_TYPE = LIB.ETABLE_TYPE.Item, TabButton = tab, ScroollView = view, ReturnCount = 1, cellView = row } });
         }).gameObject);
@@ -198,18 +197,18 @@ public class RecordScreensTest : SceneTest
         _game.questMaster.Quests.Add(MainScene.Filled(new QUEST.Quest { ID = QUEST.EQUESTID.QS_LABYRINTH, DEFAULT_DIFFICULTY = DIFF.EDEFFID.DF_A_Default, eDEFFIDs = { DIFF.EDEFFID.DF_A_Default } }));
         _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty { ID = DIFF.EDEFFID.DF_A_Default }));
         _game.GetSaveData().archiverecord.clearInfoDatas.Add(new ClearInfoData { eQUESTID = QUEST.EQUESTID.QS_LABYRINTH, eDEFFID = DIFF.EDEFFID.DF_A_Default, eCHARAID = CHAR.ECHARAID.CH_Natsu, ResultPoint = 300 });
-        var record = ScreenFlowPrefabs.Prefab<RecordManager>("Record", m =>
+        var record = ScenePrefabs.Prefab<RecordManager>("Record", m =>
         {
             m.gameObject.AddComponent<Image>();
-            ScreenFlowPrefabs.Part(m, "_imageCrown").AddComponent<Image>();
-            ScreenFlowPrefabs.Part(m, "_imageChara").AddComponent<Image>();
+            ScenePrefabs.Part(m, "_imageCrown").AddComponent<Image>();
+            ScenePrefabs.Part(m, "_imageChara").AddComponent<Image>();
         });
-        MainScene.Set(_game, "_screenLogPrefab", ScreenFlowPrefabs.Prefab<LOG.LogManager>("ScreenLog", m =>
+        MainScene.Set(_game, "_screenLogPrefab", ScenePrefabs.Prefab<LOG.LogManager>("ScreenLog", m =>
         {
             MainScene.Set(m, "_recordPrefab", record.gameObject);
-            ScreenFlowPrefabs.Part(m, "_tabPoint").AddComponent<Image>();
-            ScreenFlowPrefabs.Part(m, "_tabTime").AddComponent<Image>();
-            ScreenFlowPrefabs.Part(m, "_soloContent").AddComponent<GridLayoutGroup>();
+            ScenePrefabs.Part(m, "_tabPoint").AddComponent<Image>();
+            ScenePrefabs.Part(m, "_tabTime").AddComponent<Image>();
+            ScenePrefabs.Part(m, "_soloContent").AddComponent<GridLayoutGroup>();
         }).gameObject);
         var input = new LOG.LogManager_in();
         input.EndEvent.AddListener(() => _ended++);

@@ -19,9 +19,8 @@ public class RestResultTest : SceneTest
 
     public RestResultTest()
     {
-        ScreenFlowPrefabs.SceneManagers();
-        MainScene.Set(UtilityManager.Ins, "_CutInTextClearPrefab", ScreenFlowPrefabs.Prefab<CutInTextClearManager>("CutInTextClear").gameObject);
         _game = MainScene.Build();
+        MainScene.Set(UtilityManager.Ins, "_CutInTextClearPrefab", ScenePrefabs.Prefab<CutInTextClearManager>("CutInTextClear").gameObject);
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty()));
@@ -37,11 +36,11 @@ public class RestResultTest : SceneTest
 
     static void Add<T>(Component owner, params string[] parts) where T : Component
     {
-        foreach (var part in parts) ScreenFlowPrefabs.Part(owner, part).AddComponent<T>();
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
     // The BDUI screen with the panels the result screen reads.
-    static GameObject BDUIPrefab() => ScreenFlowPrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+    static GameObject BDUIPrefab() => ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
     {
         var entries = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui);
         foreach (var id in new[] { EUIOBJ.MENU, EUIOBJ.LACRIMA, EUIOBJ.SYSTEMMESSAGE, EUIOBJ.CHARASTATUS })
@@ -49,8 +48,8 @@ public class RestResultTest : SceneTest
             var panel = new GameObject(id.ToString());
             panel.transform.SetParent(bdui.transform);
             panel.AddComponent<CanvasGroup>();
-            if (id == EUIOBJ.LACRIMA) ScreenFlowPrefabs.Attach<BDUILacrimaManager>(panel);
-            if (id == EUIOBJ.SYSTEMMESSAGE) ScreenFlowPrefabs.Attach<BDUISystemMessage>(panel);
+            if (id == EUIOBJ.LACRIMA) ScenePrefabs.Attach<BDUILacrimaManager>(panel);
+            if (id == EUIOBJ.SYSTEMMESSAGE) ScenePrefabs.Attach<BDUISystemMessage>(panel);
             var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", Any));
             MainScene.Set(entry, "eUIOBJ", id);
             MainScene.Set(entry, "OBJ", panel);
@@ -60,9 +59,9 @@ public class RestResultTest : SceneTest
 
     static GameObject ResultPrefab()
     {
-        var row = ScreenFlowPrefabs.Prefab<ResultTextManager>("ResultText", m => Add<ParticleSystem>(m, "_fx"));
-        var fx = ScreenFlowPrefabs.Prefab<ParticleSystem>("Fx");
-        return ScreenFlowPrefabs.Prefab<ResultManager>("ScreenResult", m =>
+        var row = ScenePrefabs.Prefab<ResultTextManager>("ResultText", m => Add<ParticleSystem>(m, "_fx"));
+        var fx = ScenePrefabs.Prefab<ParticleSystem>("Fx");
+        return ScenePrefabs.Prefab<ResultManager>("ScreenResult", m =>
         {
             MainScene.Set(m, "_resultTextPrefab", row.gameObject);
             MainScene.Set(m, "_rewardGetPrefab", fx.gameObject);
@@ -105,10 +104,10 @@ public class RestResultTest : SceneTest
         Assert.Equal(30, _save.RankPoint);
         Assert.Equal(slots + 1, _save.AmuletSlot);
         Assert.Equal(30, _save.tmpQuestData.ResultPoint);
-        Assert.Equal("2", ScreenFlowPrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_textRank").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("2", ScenePrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_textRank").GetComponent<TMPro.TextMeshProUGUI>().text);
 
         // The OK shortcut, as its input presses the OK button.
-        ScreenFlowPrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_button_OK").GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_button_OK").GetComponent<Button>().onClick.Invoke();
         FrameLoop.Run(10);
 
         Assert.Null(FrameLoop.LastException);
@@ -130,36 +129,36 @@ public class RestResultTest : SceneTest
 
     // A button's input prompt, pressing its own button.
     static void Indicator<T>(GameObject button) where T : ButtonIndicatorControllerBase =>
-        MainScene.Set(ScreenFlowPrefabs.Attach<T>(button), "_button", button.GetComponent<Button>());
+        MainScene.Set(ScenePrefabs.Attach<T>(button), "_button", button.GetComponent<Button>());
 
     // The rest screen with a 13-cell ability grid (its centre, cell 13, an HP ability) and an empty deck list.
-    static GameObject RestPrefab() => ScreenFlowPrefabs.Prefab<RestManager>("ScreenRest", m =>
+    static GameObject RestPrefab() => ScenePrefabs.Prefab<RestManager>("ScreenRest", m =>
     {
         foreach (var button in new[] { "_buttonFocusMagic", "_buttonFocusAbility", "_buttonClose", "_buttonCommit" })
-            Indicator<ButtonIndicatorController>(ScreenFlowPrefabs.Part(m, button));
+            Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, button));
         Add<Image>(m, "_buttonStatusTab", "_buttonAbilityTab");
         m.gameObject.AddComponent<Canvas>();
-        var fx = ScreenFlowPrefabs.Prefab<ParticleSystem>("Fx");
-        var grid = ScreenFlowPrefabs.Attach<AbilityMatrixManager>(ScreenFlowPrefabs.Part(m, "_abilityMatrix"));
+        var fx = ScenePrefabs.Prefab<ParticleSystem>("Fx");
+        var grid = ScenePrefabs.Attach<AbilityMatrixManager>(ScenePrefabs.Part(m, "_abilityMatrix"));
         for (int i = 0; i < 13; i++)
         {
             var cell = new GameObject("Cell" + i);
-            cell.transform.SetParent(ScreenFlowPrefabs.Part(grid, "_content").transform);
+            cell.transform.SetParent(ScenePrefabs.Part(grid, "_content").transform);
             cell.AddComponent<CanvasGroup>();
             cell.AddComponent<Canvas>();
             cell.AddComponent<Button>();
             cell.AddComponent<CustomButton>();
             Indicator<ButtonIndicatorControllerCustomClick>(cell);
             cell.AddComponent<LongPressButtonManager>();
-            var icon = ScreenFlowPrefabs.Attach<ABILITYICON.AbilityIconManager>(cell);
+            var icon = ScenePrefabs.Attach<ABILITYICON.AbilityIconManager>(cell);
             Add<Image>(icon, "_imageAbilityIcon", "_imageAbilityIcon_Main", "_imageAbilityIcon_A", "_imageAbilityIcon_B", "_imageAbilityIconBase", "_imageBase", "_imageHold");
             Add<Coffee.UIExtensions.UIShiny>(icon, "_imageAbilityIconBase");
             MainScene.Set(icon, "_earndFxPrefab", fx.gameObject);
             MainScene.Set(icon, "_openFxPrefab", fx.gameObject);
-            Indicator<ButtonIndicatorHoldController>(ScreenFlowPrefabs.Part(icon, "_buttonGet"));
+            Indicator<ButtonIndicatorHoldController>(ScenePrefabs.Part(icon, "_buttonGet"));
             grid.GetIcons().Add(cell);
         }
-        ScreenFlowPrefabs.Attach<MagicListManager>(ScreenFlowPrefabs.Part(m, "_MagicList"));
+        ScenePrefabs.Attach<MagicListManager>(ScenePrefabs.Part(m, "_MagicList"));
     }).gameObject;
 
     // Learning the grid's open centre in the rest screen after a fight: the ability is the hero's, its HP
@@ -168,8 +167,8 @@ public class RestResultTest : SceneTest
     public void LearningAnAbilityInTheRestScreenRaisesTheHerosHpAndPaysItsCost()
     {
         UtilityOnGameManager();
-        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScreenFlowPrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m => ScreenFlowPrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
+        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
+            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
         var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(13).ToArray();
         foreach (var id in abilities)
             _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = id, COST = 4, VALUE = 10, eVALUTYPE = ABILITY.EABILITYTYPE.HP }));
@@ -185,14 +184,14 @@ public class RestResultTest : SceneTest
         MainScene.Set(_game, "_screenRestPrefab", RestPrefab());
         _game.OpenBDUIScreen();
         // The hero's status panel that the dungeon put on the BDUI screen.
-        var status = ScreenFlowPrefabs.SceneObject<BDUIStatusManager>(m =>
+        var status = ScenePrefabs.SceneObject<BDUIStatusManager>(m =>
         {
-            ScreenFlowPrefabs.Attach<BDUIMpManager>(ScreenFlowPrefabs.Part(m, "_uiMpGridLayout"));
+            ScenePrefabs.Attach<BDUIMpManager>(ScenePrefabs.Part(m, "_uiMpGridLayout"));
             Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
             Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
             Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
             Add<Canvas>(m, "_baffDebuffIconArea");
-            MainScene.Set(m, "_hpGlowFxPrefab", AssetRegistry.Get<GameObject>("Assets/Test/Fx.prefab"));
+            MainScene.Set(m, "_hpGlowFxPrefab", AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/Fx.prefab"));
         });
         status.Init(EQUESTTYPE.SOLO, hero);
         BDUIManager.Ins.GetBDUIStatusPrefabs().Add(status.gameObject);
@@ -216,7 +215,7 @@ public class RestResultTest : SceneTest
         Assert.Equal(hp + 10, hero.Hp);
         Assert.Equal(2, _save.lacrimaDatas[0].Number);
 
-        ScreenFlowPrefabs.Part(Object.FindObjectOfType<RestManager>(), "_buttonClose").GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(Object.FindObjectOfType<RestManager>(), "_buttonClose").GetComponent<Button>().onClick.Invoke();
         FrameLoop.Run(10);
 
         Assert.Null(FrameLoop.LastException);

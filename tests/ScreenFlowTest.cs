@@ -12,7 +12,6 @@ public class ScreenFlowTest : SceneTest
 
     public ScreenFlowTest()
     {
-        ScreenFlowPrefabs.SceneManagers();
         _game = MainScene.Build();
         FrameLoop.Run(90);
     }
@@ -26,13 +25,13 @@ public class ScreenFlowTest : SceneTest
     // The save/load screen; its slot entry is a button with a hold-to-delete prompt.
     void SaveLoadScreen()
     {
-        var slot = ScreenFlowPrefabs.Prefab<SaveLoadSlotManager>("SaveLoadSlot", m =>
+        var slot = ScenePrefabs.Prefab<SaveLoadSlotManager>("SaveLoadSlot", m =>
         {
             m.gameObject.AddComponent<Button>();
             m.gameObject.AddComponent<CustomButton>();
-            ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorHoldController>(ScreenFlowPrefabs.Part(m, "_deleteButton"));
+            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_deleteButton"));
         });
-        var saveLoad = ScreenFlowPrefabs.Prefab<SaveLoadManager>("ScreenSaveLoad", m => MainScene.Set(m, "_slotPleatPrefab", slot.gameObject));
+        var saveLoad = ScenePrefabs.Prefab<SaveLoadManager>("ScreenSaveLoad", m => MainScene.Set(m, "_slotPleatPrefab", slot.gameObject));
         MainScene.Set(_game, "_screenSaveLoadPrefab", saveLoad.gameObject);
     }
 
@@ -75,10 +74,10 @@ public class ScreenFlowTest : SceneTest
     // The option screen, its list laid out in a scroll view.
     void OptionScreen()
     {
-        var option = ScreenFlowPrefabs.Prefab<CALBETEC.OptionSceneController>("ScreenOption");
-        var content = ScreenFlowPrefabs.Part(option, "_optionList/_content");
+        var option = ScenePrefabs.Prefab<CALBETEC.OptionSceneController>("ScreenOption");
+        var content = ScenePrefabs.Part(option, "_optionList/_content");
         content.AddComponent<VerticalLayoutGroup>();
-        ScreenFlowPrefabs.Part(option, "_optionList/_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
+        ScenePrefabs.Part(option, "_optionList/_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
         MainScene.Set(_game, "_screenOptionPrefab", option.gameObject);
     }
 
@@ -118,13 +117,13 @@ public class ScreenFlowTest : SceneTest
     {
         var defaults = typeof(CALBETEC.SystemSaveDataManager).GetField("_defaultOptionData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         MainScene.Set(defaults.GetValue(CALBETEC.SystemSaveDataManager.Ins), "_ELANGs", new List<ELANG> { ELANG.JAPANESE, ELANG.ENGLISH });
-        var select = ScreenFlowPrefabs.Prefab<CALBETEC.LanguageSelectManager>("ScreenLanguageSelect",
-            m => ScreenFlowPrefabs.Attach<CALBETEC.UI.CommonButtonController>(ScreenFlowPrefabs.Part(m, "_languageUIController/_buttonPrefab")));
+        var select = ScenePrefabs.Prefab<CALBETEC.LanguageSelectManager>("ScreenLanguageSelect",
+            m => ScenePrefabs.Attach<CALBETEC.UI.CommonButtonController>(ScenePrefabs.Part(m, "_languageUIController/_buttonPrefab")));
         MainScene.Set(_game, "_screenLanguageSelectPrefab", select.gameObject);
 
         Press("_buttonLanguage");
         Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.SELECT_LANG }, _game.CURRENT_SCREENs);
-        var english = ScreenFlowPrefabs.Part(Object.FindObjectOfType<CALBETEC.LanguageUIController>(), "_buttonParent").transform.GetChild(1);
+        var english = ScenePrefabs.Part(Object.FindObjectOfType<CALBETEC.LanguageUIController>(), "_buttonParent").transform.GetChild(1);
         english.GetComponent<Button>().Select();
         english.GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(90);
@@ -151,7 +150,7 @@ public class ScreenFlowTest : SceneTest
         _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_BATTLE_001, SortKey = 2 });
         _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_BATTLE_002, SortKey = 1 });
         UtilityManager.Ins.AddTutorial(new List<TUT.TUTORIALID> { TUT.TUTORIALID.TR_BATTLE_001, TUT.TUTORIALID.TR_BATTLE_002 });
-        MainScene.Set(_game, "_screenTutorialPrefab", ScreenFlowPrefabs.Prefab<TUT.TutorialManager>("ScreenTutorial").gameObject);
+        MainScene.Set(_game, "_screenTutorialPrefab", ScenePrefabs.Prefab<TUT.TutorialManager>("ScreenTutorial").gameObject);
         bool ended = false;
         var end = new UnityEngine.Events.UnityEvent();
         end.AddListener(() => ended = true);

@@ -28,19 +28,18 @@ public class SelectFlowTest : SceneTest
     // holding one solo quest, an amulet anyone may wear, and the cut scene's stage with the party on it.
     public SelectFlowTest()
     {
-        ScreenFlowPrefabs.SceneManagers();
-        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScreenFlowPrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
-        MainScene.Set(UtilityManager.Ins, "_nameBoardPrefab", ScreenFlowPrefabs.Prefab<NameBoardManager>("NameBoard").gameObject);
         _game = MainScene.Build();
+        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
+        MainScene.Set(UtilityManager.Ins, "_nameBoardPrefab", ScenePrefabs.Prefab<NameBoardManager>("NameBoard").gameObject);
         // The board a selected quest or amulet shows, its parts wired before it wakes.
-        var boardPart = ScreenFlowPrefabs.Part(UtilityManager.Ins, "_magicDescriptionBoardPrefab");
+        var boardPart = (GameObject)typeof(UtilityManager).GetField("_magicDescriptionBoardPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UtilityManager.Ins);
         boardPart.SetActive(false);
-        var board = ScreenFlowPrefabs.Attach<DBOARD.DescriptionBoardManager>(boardPart);
+        var board = ScenePrefabs.Attach<DBOARD.DescriptionBoardManager>(boardPart);
         Add<VerticalLayoutGroup>(board, "_imageBoard");
         Add<RectTransform>(board, "_imageBoard", "_imageBoardShadow", "_imageLine");
         Add<Image>(board, "_imageBoard", "_imageBoardShadow", "_imageLine");
         boardPart.SetActive(true);
-        ScreenFlowPrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
+        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, GUILDID = GUILD.EGUILDID.GL_FAIRYTAIL, HP = 40, MP = 5 }));
         var guild = MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
         guild.SOLOQUEST.Add(_quest.ID);
@@ -71,7 +70,7 @@ public class SelectFlowTest : SceneTest
 
     static void Add<T>(Component owner, params string[] parts) where T : Component
     {
-        foreach (var part in parts) ScreenFlowPrefabs.Part(owner, part).AddComponent<T>();
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
     // What a selectable entry carries: its input group, the select hook and the button.
@@ -85,28 +84,28 @@ public class SelectFlowTest : SceneTest
 
     static GameObject CharaSelectPrefab()
     {
-        var icon = ScreenFlowPrefabs.Prefab<DungeonIconManager>("DungeonIcon", m => Clickable(m.gameObject));
-        var slot = ScreenFlowPrefabs.Prefab<CharaSelectAmuletSlotManager>("AmuletSlot", m => Clickable(m.gameObject));
+        var icon = ScenePrefabs.Prefab<DungeonIconManager>("DungeonIcon", m => Clickable(m.gameObject));
+        var slot = ScenePrefabs.Prefab<CharaSelectAmuletSlotManager>("AmuletSlot", m => Clickable(m.gameObject));
         Add<Image>(slot, "_imageIcon", "_imageIconSub");
         Add<RectTransform>(slot, "_imageIcon");
-        return ScreenFlowPrefabs.Prefab<CharaSelectManager>("ScreenCharaSelect", m =>
+        return ScenePrefabs.Prefab<CharaSelectManager>("ScreenCharaSelect", m =>
         {
             MainScene.Set(m, "_dungeonIconPrefab", icon.gameObject);
             MainScene.Set(m, "_amuletButtonPrefab", slot.gameObject);
-            MainScene.Set(m, "_buttonDungeonStart_C", ScreenFlowPrefabs.Attach<CALBETEC.UI.ButtonIndicatorHoldController>(ScreenFlowPrefabs.Part(m, "_buttonDungeonStart")));
+            MainScene.Set(m, "_buttonDungeonStart_C", ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_buttonDungeonStart")));
         }).gameObject;
     }
 
     static GameObject AmuletIcon()
     {
-        var icon = ScreenFlowPrefabs.Prefab<AmuletIconManager>("AmuletIcon", m => Clickable(m.gameObject).AddComponent<Image>());
+        var icon = ScenePrefabs.Prefab<AmuletIconManager>("AmuletIcon", m => Clickable(m.gameObject).AddComponent<Image>());
         Add<Image>(icon, "_imageAbilityIcon", "_imageBase", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
         Add<Canvas>(icon, "_imageAbilityIcon", "_imageMagi", "_imageMagiBack");
         return icon.gameObject;
     }
 
     static GameObject AmuletSelectPrefab() =>
-        ScreenFlowPrefabs.Prefab<AmuletSelectManager>("ScreenAmuletSelect", m => MainScene.Set(m, "_amuletIconPrefab", AmuletIcon())).gameObject;
+        ScenePrefabs.Prefab<AmuletSelectManager>("ScreenAmuletSelect", m => MainScene.Set(m, "_amuletIconPrefab", AmuletIcon())).gameObject;
 
     // The BDUI screen's amulet panel, which shows the amulets the party took in.
     static GameObject AmuletPanel(GameObject bdui)
@@ -114,7 +113,7 @@ public class SelectFlowTest : SceneTest
         var panel = new GameObject(EUIOBJ.AMULET.ToString());
         panel.transform.SetParent(bdui.transform);
         panel.AddComponent<CanvasGroup>();
-        MainScene.Set(ScreenFlowPrefabs.Attach<BDUIAmuletManager>(panel), "_amuletIconPrefab", AmuletIcon());
+        MainScene.Set(ScenePrefabs.Attach<BDUIAmuletManager>(panel), "_amuletIconPrefab", AmuletIcon());
         var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic));
         MainScene.Set(entry, "eUIOBJ", EUIOBJ.AMULET);
         MainScene.Set(entry, "OBJ", panel);
@@ -125,7 +124,7 @@ public class SelectFlowTest : SceneTest
     // The guild's cut scene, its stage holding the playable characters' figures that the select makes its panels of.
     void Stage()
     {
-        var cut = ScreenFlowPrefabs.SceneObject<CutSceneManager>();
+        var cut = ScenePrefabs.SceneObject<CutSceneManager>();
         var figure = Clickable(new GameObject("Natsu"));
         figure.transform.SetParent(cut.transform);
         var list = (System.Collections.IList)typeof(CutSceneManager).GetField("OBJLISTs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cut);
@@ -161,7 +160,7 @@ public class SelectFlowTest : SceneTest
     {
         _game.charaMaster.Charas[0].EAMULETIDs.Add(EAMULETID.AM_046);
         ChooseNatsu();
-        var hold = ScreenFlowPrefabs.Part(CharaSelectManager.Ins, "_buttonDungeonStart").GetComponent<CALBETEC.UI.ButtonIndicatorHoldController>();
+        var hold = ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDungeonStart").GetComponent<CALBETEC.UI.ButtonIndicatorHoldController>();
         var action = ((InputActionReference)typeof(CALBETEC.UI.ButtonIndicatorControllerBase).GetField("_inputActionRef", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hold)).action;
         action.Enable();
         action.SetValue(1f);

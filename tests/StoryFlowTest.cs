@@ -19,17 +19,16 @@ public class StoryFlowTest : SceneTest
 
     public StoryFlowTest()
     {
-        ScreenFlowPrefabs.SceneManagers();
         // The hold prompt's blinker, which the talk's skip prompt plays.
-        Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Test/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
         _game = MainScene.Build();
+        Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
         // The scene's cinema bars and talk, and its dialog, which MainScene leaves out.
-        ScreenFlowPrefabs.SceneObject<CINEMA.CinematicUiManager>(m =>
+        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m =>
         {
             Add<Image>(m, "_faceRight", "_faceLeft");
             Add<Coffee.UIExtensions.UIGradient>(m, "_faceRight", "_faceLeft");
         });
-        _game.DialogContainer = ScreenFlowPrefabs.SceneObject<DialogContainerManager>().gameObject;
+        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>().gameObject;
         AssetRegistry.Register("INPUT", _text);
         // Every master as its file holds it when it lists nothing, then the starting character and guild.
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
@@ -46,7 +45,7 @@ public class StoryFlowTest : SceneTest
     // The component T on each named placeholder part of owner.
     static void Add<T>(Component owner, params string[] parts) where T : Component
     {
-        foreach (var part in parts) ScreenFlowPrefabs.Part(owner, part).AddComponent<T>();
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
     // An entry of owner's private serialized list, of its private entry class, with two of its fields set.
@@ -61,23 +60,23 @@ public class StoryFlowTest : SceneTest
     // The cut scene screen: its fade, the actor and shadow it places on stage, its cut-in banner and background.
     static GameObject CutScenePrefab()
     {
-        var fade = ScreenFlowPrefabs.Prefab<FadeManager>("Fade");
-        var actor = ScreenFlowPrefabs.Prefab<CAM.CutSceneActionManager>("BChar");
+        var fade = ScenePrefabs.Prefab<FadeManager>("Fade");
+        var actor = ScenePrefabs.Prefab<CAM.CutSceneActionManager>("BChar");
         actor.gameObject.AddComponent<Animator>();
         actor.gameObject.AddComponent<SpriteRenderer>();
         actor.gameObject.AddComponent<Image>();
-        var shadow = ScreenFlowPrefabs.Prefab<CutSceneShadowManager>("Shadow");
+        var shadow = ScenePrefabs.Prefab<CutSceneShadowManager>("Shadow");
         shadow.gameObject.AddComponent<SpriteRenderer>();
-        var banner = ScreenFlowPrefabs.Prefab<CutInTextManager>("CutInText");
+        var banner = ScenePrefabs.Prefab<CutInTextManager>("CutInText");
         Add<Image>(banner, "_imageBG");
-        return ScreenFlowPrefabs.Prefab<CutSceneManager>("ScreenCutScene", m =>
+        return ScenePrefabs.Prefab<CutSceneManager>("ScreenCutScene", m =>
         {
             m.FadePrefab = fade.gameObject;
             m.ShadowPrefab = shadow.gameObject;
             MainScene.Set(m, "BcharPrefab", actor.gameObject);
             MainScene.Set(m, "_cutInTextPrefab", banner.gameObject);
             // The scrolling background, one layer.
-            var back = ScreenFlowPrefabs.Part(m, "_scrollBackPanel").AddComponent<ParallaxBackgroundManager>();
+            var back = ScenePrefabs.Part(m, "_scrollBackPanel").AddComponent<ParallaxBackgroundManager>();
             var layer = new GameObject("Layer").AddComponent<SpriteRenderer>();
             layer.transform.SetParent(back.transform);
             ListEntry(back, "_layers", "Layer", "RENDERER", layer, "FACTOR", 1f);
@@ -121,7 +120,7 @@ public class StoryFlowTest : SceneTest
 
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { ESCREEN.CUT }, _game.CURRENT_SCREENs);
-        Assert.Equal("Let's go!", ScreenFlowPrefabs.Part(CINEMA.CinematicUiManager.Ins, "_textTalk").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("Let's go!", ScenePrefabs.Part(CINEMA.CinematicUiManager.Ins, "_textTalk").GetComponent<TextMeshProUGUI>().text);
         Assert.NotNull(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_Natsu"));
         Assert.Equal("Chapter 1", GameObject.Find("CutInText(Clone)/_Text").GetComponent<TextMeshProUGUI>().text);
         Assert.Same(background.BG, GameObject.Find("ScreenCutScene0/_scrollBackPanel/Layer").GetComponent<SpriteRenderer>().sprite);
@@ -144,10 +143,10 @@ public class StoryFlowTest : SceneTest
         _game.storySeqMaster.STORYSEQS.Add(MainScene.Filled(new SSEQ.StorySeq { eCUTID = ECUTID.OPENING_01, eADDRES = EADDRES.Guild, OpenGuildScreenFlg = true }));
         _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = ECUTID.OPENING_01, PLAYCUT = ECUTID.OPENING_02 });
         _game.systemVariableMaster.ScreenGuild.CHARA_INFO = ECUTID.OPENING_01;
-        var guild = ScreenFlowPrefabs.Prefab<GuildManager>("ScreenGuild", m => Add<GridLayoutGroup>(m, "_menuContent"));
+        var guild = ScenePrefabs.Prefab<GuildManager>("ScreenGuild", m => Add<GridLayoutGroup>(m, "_menuContent"));
         MainScene.Set(_game, "_screenGuildPrefab", guild.gameObject);
-        var charaButton = ScreenFlowPrefabs.Prefab<Image>("CharaButton", b => b.gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Button>());
-        var charaInfo = ScreenFlowPrefabs.Prefab<CHARAINFO.CharaInfoManager>("ScreenCharaInfo",
+        var charaButton = ScenePrefabs.Prefab<Image>("CharaButton", b => b.gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Button>());
+        var charaInfo = ScenePrefabs.Prefab<CHARAINFO.CharaInfoManager>("ScreenCharaInfo",
             m => MainScene.Set(m, "_charaButtonPrefab", charaButton.gameObject));
         MainScene.Set(_game, "_screenCharaInfoPrefab", charaInfo.gameObject);
     }
@@ -168,25 +167,25 @@ public class StoryFlowTest : SceneTest
         Press("_character");
         Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.CHARAINFO }, _game.CURRENT_SCREENs);
         Assert.NotNull(GameObject.Find("ScreenCharaInfo/_content/CharaButton(Clone)"));
-        Assert.Equal(0, ScreenFlowPrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(0, ScenePrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
 
         Press("ScreenCharaInfo/_button_Cancel");
 
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { ESCREEN.GUILD }, _game.CURRENT_SCREENs);
         Assert.Null(Object.FindObjectOfType<CHARAINFO.CharaInfoManager>());
-        Assert.Equal(1, ScreenFlowPrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1, ScenePrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
     }
 
     // The BDUI screen with the panels the reward screen reads (its items, lacrima and system message).
-    static GameObject BDUIPrefab() => ScreenFlowPrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+    static GameObject BDUIPrefab() => ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
     {
         foreach (var id in new[] { EUIOBJ.ITEM, EUIOBJ.LACRIMA, EUIOBJ.REWARD, EUIOBJ.SYSTEMMESSAGE })
         {
             var panel = new GameObject(id.ToString());
             panel.transform.SetParent(bdui.transform);
             panel.AddComponent<CanvasGroup>();
-            if (id == EUIOBJ.SYSTEMMESSAGE) ScreenFlowPrefabs.Attach<BDUISystemMessage>(panel);
+            if (id == EUIOBJ.SYSTEMMESSAGE) ScenePrefabs.Attach<BDUISystemMessage>(panel);
             ListEntry(bdui, "_uiObjects", "UIObject", "eUIOBJ", id, "OBJ", panel);
         }
     }).gameObject;
@@ -194,12 +193,12 @@ public class StoryFlowTest : SceneTest
     [Fact]
     public void TakingAllOfAJewelRewardAddsItToTheSaveAndClosesTheScreen()
     {
-        var panel = ScreenFlowPrefabs.Prefab<RewardPanelManager>("RewardPanel");
+        var panel = ScenePrefabs.Prefab<RewardPanelManager>("RewardPanel");
         panel.gameObject.AddComponent<Button>();
         panel.gameObject.AddComponent<CustomButton>();
         Add<Image>(panel, "_imageItemIcon", "_imageLine", "_imageBackGround");
         Add<ParticleSystem>(panel, "_effect");
-        var reward = ScreenFlowPrefabs.Prefab<RewardManager>("ScreenReward", m =>
+        var reward = ScenePrefabs.Prefab<RewardManager>("ScreenReward", m =>
         {
             MainScene.Set(m, "_rewardPabelPrefab", panel.gameObject);
             Add<Image>(m, "_imageTitleBase_L_Select", "_imageTitleBase_R_Select", "_imageTitleBase_L_Select_B", "_imageTitleBase_R_Select_B", "_ButtonAllGet");

@@ -1,10 +1,11 @@
-// Placeholder screen prefabs and scene managers for the screen-flow tests (the art is not shipped). An object holds
-// its manager and a CanvasGroup; every serialized object field of the manager (and of the parts it is given) gets a
-// child that carries what the screens read from such fields: a GameObject gets a CanvasGroup, a label and a button,
-// a component field gets a child with that component, an input action reference an action; lists and arrays are
-// empty, as the serializer leaves them.
+// Placeholder prefabs and scene objects of the main scene (the art is not shipped). An object holds its manager and a
+// CanvasGroup; every serialized object field of the manager (and of the parts it is given) gets a child that carries
+// what the screens read from such fields: a GameObject gets a CanvasGroup, a label and a button, a component field
+// gets a child with that component, an input action reference an action; a field named for a prefab gets a
+// placeholder asset instead of a child; lists and arrays are empty, as the serializer leaves them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Cysharp.Threading.Tasks;
 using TMPro;
@@ -13,13 +14,13 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
-public static class ScreenFlowPrefabs
+public static class ScenePrefabs
 {
     // A prefab with the manager T, registered as an asset (out of the scene); set fields before it is used.
     public static T Prefab<T>(string name, Action<T> set = null) where T : Component
     {
         var manager = Build(name, set);
-        AssetRegistry.Register("Assets/Test/" + name + ".prefab", manager.gameObject);
+        AssetRegistry.Register("Assets/Resource/Prefab/" + name + ".prefab", manager.gameObject);
         manager.gameObject.SetActive(true);
         return manager;
     }
@@ -40,41 +41,13 @@ public static class ScreenFlowPrefabs
         return manager;
     }
 
-    // The scene's managers that MainScene leaves out, made before it so that Ins finds them: the event system, the
-    // utility manager's pointer and boards, the shortcut prompts, the controller icon sets (with their input
-    // actions) that the button prompts read, and the vibration settings that sound effects read.
-    public static void SceneManagers()
-    {
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        SceneObject<UtilityManager>();
-        var icon = Prefab<ShortCutIconManager>("ShortCutIcon");
-        SceneObject<CALBETEC.UI.ShortCutUIManager>(m => MainScene.Set(m, "_shortCutIconPrefab", icon.gameObject));
-        foreach (var set in new[] { "Icons_PS4", "Icons_PS5", "Icons_Switch", "Icons_Xbox" })
-            AssetRegistry.Register(set, MainScene.Asset<Controller.GamePadObject>());
-        AssetRegistry.Register("Icons_Keyboard", MainScene.Asset<Controller.KeyboardObject>());
-        SceneObject<GameControllerIconsManager>(m => MainScene.Set(m, "_inputActionAsset", ScriptableObject.CreateInstance<InputActionAsset>()))
-            .Load().Forget();
-        SceneObject<Common.VibrationManager>(m => MainScene.Set(m, "_setting", ScriptableObject.CreateInstance<NoVibrations>()));
-    }
-
-    // The vibration settings as their asset file holds them with no entries: the (empty) list is there before
-    // OnEnable reads it, as when Unity loads the file (MainScene.Asset fills its fields only after OnEnable).
-    class NoVibrations : Common.VibrationSetting
-    {
-        public NoVibrations()
-        {
-            var list = typeof(Common.VibrationSetting).GetField("_settingMetaData", BindingFlags.Instance | BindingFlags.NonPublic);
-            list.SetValue(this, Array.CreateInstance(list.FieldType.GetElementType(), 0));
-        }
-    }
-
-    // The placeholder child made for a field, by a path of field names ("_optionList/_content").
+    // The placeholder child or prefab made for a field, by a path of field names ("_optionList/_content").
     public static GameObject Part(Component owner, string path)
     {
         var t = owner.transform;
         foreach (var name in path.Split('/'))
-            for (int i = 0; ; i++)
-                if (t.GetChild(i).name == name) { t = t.GetChild(i); break; }
+            t = t.Find(name) ?? Array.ConvertAll(t.GetComponents<Component>(), c => c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c))
+                .OfType<UnityEngine.Object>().Select(o => o is GameObject go ? go.transform : ((Component)o).transform).First();
         return t.gameObject;
     }
 
@@ -97,7 +70,8 @@ public static class ScreenFlowPrefabs
             {
                 if (!(info.IsPublic || info.IsDefined(typeof(SerializeField))) || info.IsInitOnly || info.GetValue(owner) != null) continue;
                 var t = info.FieldType;
-                if (t == typeof(GameObject)) info.SetValue(owner, Element(info.Name, owner.transform));
+                var parent = info.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? null : owner.transform;
+                if (t == typeof(GameObject)) info.SetValue(owner, Asset(Element(info.Name, parent)));
                 else if (t == typeof(Transform)) info.SetValue(owner, Element(info.Name, owner.transform).transform);
                 else if (t == typeof(Selectable)) info.SetValue(owner, Element(info.Name, owner.transform).GetComponent<Button>());
                 else if (t == typeof(InputActionReference)) info.SetValue(owner, InputActionReference.Create(new InputAction(info.Name)));
@@ -105,18 +79,29 @@ public static class ScreenFlowPrefabs
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) info.SetValue(owner, Activator.CreateInstance(t));
                 else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 4)
                 {
-                    var go = Element(info.Name, owner.transform);
+                    var go = Element(info.Name, parent);
                     var part = Array.Find(go.GetComponents<Component>(), t.IsInstanceOfType)
                         ?? (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(go, null);
                     Wire(part, depth + 1);
                     info.SetValue(owner, part);
+                    Asset(go);
                 }
             }
+    }
+
+    // A part with no parent is a prefab: registered as an asset, out of the scene.
+    static GameObject Asset(GameObject go)
+    {
+        if (go.transform.parent != null) return go;
+        AssetRegistry.Register("Assets/Resource/Prefab/" + go.name + ".prefab", go);
+        go.SetActive(true);
+        return go;
     }
 
     static GameObject Element(string name, Transform parent)
     {
         var go = new GameObject(name);
+        if (parent == null) go.SetActive(false);
         go.transform.SetParent(parent);
         go.AddComponent<CanvasGroup>();
         go.AddComponent<TextMeshProUGUI>();
