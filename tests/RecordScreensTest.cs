@@ -56,14 +56,6 @@ public class RecordScreensTest : SceneTest
 
     static string Text(string entry) => GameObject.Find(entry).GetComponent<TextMeshProUGUI>().text;
 
-    // An icon or bar entry: a button with a select hook and an image.
-    static void Entry(Component m)
-    {
-        m.gameObject.AddComponent<Button>();
-        m.gameObject.AddComponent<CustomButton>();
-        m.gameObject.AddComponent<Image>();
-    }
-
     [Fact]
     public void RankBonusShowsThePointsToTheNextRankAndItsRewardsAndClosesBack()
     {
@@ -80,13 +72,6 @@ public class RecordScreensTest : SceneTest
         var board = ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
             m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>());
         MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", board.gameObject);
-        var icon = ScenePrefabs.Prefab<ICON.IconManager>("RankBonusIcon", Entry);
-        MainScene.Set(_game, "_screenRankBonusPrefab", ScenePrefabs.Prefab<RankBonusManager>("ScreenRankBonus", m =>
-        {
-            MainScene.Set(m, "_RankBonusIconPrefab", icon.gameObject);
-            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, "_button_OK"));
-            ScenePrefabs.Part(m, "_imageRankReward").AddComponent<Image>();
-        }).gameObject);
         var input = new RankBonusManager_In();
         input.EndEvent.AddListener(() => _ended++);
 
@@ -119,17 +104,6 @@ public class RecordScreensTest : SceneTest
         _game.achieveMaster.Achieves.Add(Achievement(EACHIEVE.AC_QUEST_SUCSESS_DENSOLO, 5));
         _game.GetSaveData().AcquiredAchieveRecods.Add(new AcquiredAchieveRecod { eACHIEVE = EACHIEVE.AC_SEVENTH, ACHIVE_LEVEL = 1 });
         Seen(TUT.TUTORIALID.TR_QUEST_004);
-        var bar = ScenePrefabs.Prefab<AchivementBarManager>("AchieveBar", m =>
-        {
-            Entry(m);
-            ScenePrefabs.Part(m, "_imageToropy").AddComponent<Image>();
-        });
-        MainScene.Set(_game, "_screenAchievePrefab", ScenePrefabs.Prefab<AchieveManager>("ScreenAchieve", m =>
-        {
-            MainScene.Set(m, "_archivePrefab", bar.gameObject);
-            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonCancel"));
-            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonFiliter"));
-        }).gameObject);
         var input = new AchieveManager_in();
         input.EndEvent.AddListener(() => _ended++);
 
@@ -155,25 +129,6 @@ public class RecordScreensTest : SceneTest
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_goldenlabyrinthfish }));
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Meet_B }));
         _game.GetSaveData().archiverecord.ITEMRECORD.Add(ITEM.EITEMID.IT_goldenlabyrinthfish);
-        var row = ScenePrefabs.Prefab<CALBETEC.UI.CellView>("LibraryRow", m =>
-        {
-            var slot = new GameObject("Slot");
-            slot.transform.SetParent(m.transform);
-            slot.AddComponent<CanvasGroup>();
-            Entry(ScenePrefabs.Attach<ITEM.ItemObjManager>(slot));
-            ScenePrefabs.Part(slot.GetComponent<ITEM.ItemObjManager>(), "_imageItemIcon").AddComponent<Image>().gameObject.AddComponent<ClipRectToTarget>();
-            MainScene.Set(m, "_slots", new List<GameObject> { slot });
-        });
-        MainScene.Set(_game, "_screenlibraryPrefab", ScenePrefabs.Prefab<LIB.LibraryManager>("ScreenLibrary", m =>
-        {
-            m.gameObject.AddComponent<CALBETEC.UI.Scroll.Controller>();
-            var view = ScenePrefabs.Part(m, "_itemContainer");
-            var scroll = view.AddComponent<ScrollRect>();
-            scroll.content = (RectTransform)ScenePrefabs.Part(m, "_book").transform;
-            var tab = ScenePrefabs.Part(m, "_panelTab");
-            tab.AddComponent<Image>();
-            MainScene.Set(m, "_libraryTables", new List<LIB.LibraryTable> { new LIB.LibraryTable { eTABLE_TYPE = LIB.ETABLE_TYPE.Item, TabButton = tab, ScroollView = view, ReturnCount = 1, cellView = row } });
-        }).gameObject);
         var input = new LIB.LibraryManager_in();
         input.EndEvent.AddListener(() => _ended++);
 
@@ -197,19 +152,6 @@ public class RecordScreensTest : SceneTest
         _game.questMaster.Quests.Add(MainScene.Filled(new QUEST.Quest { ID = QUEST.EQUESTID.QS_LABYRINTH, DEFAULT_DIFFICULTY = DIFF.EDEFFID.DF_A_Default, eDEFFIDs = { DIFF.EDEFFID.DF_A_Default } }));
         _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty { ID = DIFF.EDEFFID.DF_A_Default }));
         _game.GetSaveData().archiverecord.clearInfoDatas.Add(new ClearInfoData { eQUESTID = QUEST.EQUESTID.QS_LABYRINTH, eDEFFID = DIFF.EDEFFID.DF_A_Default, eCHARAID = CHAR.ECHARAID.CH_Natsu, ResultPoint = 300 });
-        var record = ScenePrefabs.Prefab<RecordManager>("Record", m =>
-        {
-            m.gameObject.AddComponent<Image>();
-            ScenePrefabs.Part(m, "_imageCrown").AddComponent<Image>();
-            ScenePrefabs.Part(m, "_imageChara").AddComponent<Image>();
-        });
-        MainScene.Set(_game, "_screenLogPrefab", ScenePrefabs.Prefab<LOG.LogManager>("ScreenLog", m =>
-        {
-            MainScene.Set(m, "_recordPrefab", record.gameObject);
-            ScenePrefabs.Part(m, "_tabPoint").AddComponent<Image>();
-            ScenePrefabs.Part(m, "_tabTime").AddComponent<Image>();
-            ScenePrefabs.Part(m, "_soloContent").AddComponent<GridLayoutGroup>();
-        }).gameObject);
         var input = new LOG.LogManager_in();
         input.EndEvent.AddListener(() => _ended++);
 

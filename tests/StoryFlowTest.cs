@@ -135,7 +135,7 @@ public class StoryFlowTest : SceneTest
         Assert.Contains(ECUTID.OPENING_01, _game.GetSaveData().archiverecord.eCLREARCUTIDs);
     }
 
-    // The guild's story cut, its background cut, and the character info screen its bookshelf entry opens.
+    // The guild's story cut, its background cut, and the cut that shows its bookshelf entry.
     void GuildScreens()
     {
         Cut(ECUTID.OPENING_01, Step(EBHAVIORTYPE.TERMINATE));
@@ -143,12 +143,6 @@ public class StoryFlowTest : SceneTest
         _game.storySeqMaster.STORYSEQS.Add(MainScene.Filled(new SSEQ.StorySeq { eCUTID = ECUTID.OPENING_01, eADDRES = EADDRES.Guild, OpenGuildScreenFlg = true }));
         _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = ECUTID.OPENING_01, PLAYCUT = ECUTID.OPENING_02 });
         _game.systemVariableMaster.ScreenGuild.CHARA_INFO = ECUTID.OPENING_01;
-        var guild = ScenePrefabs.Prefab<GuildManager>("ScreenGuild", m => Add<GridLayoutGroup>(m, "_menuContent"));
-        MainScene.Set(_game, "_screenGuildPrefab", guild.gameObject);
-        var charaButton = ScenePrefabs.Prefab<Image>("CharaButton", b => b.gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Button>());
-        var charaInfo = ScenePrefabs.Prefab<CHARAINFO.CharaInfoManager>("ScreenCharaInfo",
-            m => MainScene.Set(m, "_charaButtonPrefab", charaButton.gameObject));
-        MainScene.Set(_game, "_screenCharaInfoPrefab", charaInfo.gameObject);
     }
 
     [Fact]

@@ -1,9 +1,183 @@
 // The main scene's prefabs for the guild and the screens opened from it (the art is not shipped: placeholders holding the parts the code reads).
+using System.Collections.Generic;
+using CALBETEC.UI;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GuildScreens
 {
     public static void Build(GameManager game)
     {
+        MainScene.Set(game, "_screenGuildPrefab", ScenePrefabs.Prefab<GuildManager>("ScreenGuild", m => Add<GridLayoutGroup>(m, "_menuContent")).gameObject);
+        MainScene.Set(game, "_screenQuestBoardPrefab", QuestBoard());
+        MainScene.Set(game, "_screenQuestOrderPrefab", ScenePrefabs.Prefab<QuestOrderManager>("ScreenQuestOrder", m => Add<Image>(m, "_imagePaper")).gameObject);
+        MainScene.Set(game, "_screenSelectGuildPrefab", SelectGuild());
+        MainScene.Set(game, "_screenCharaInfoPrefab", CharaInfo());
+        MainScene.Set(game, "_screenBookShelfPrefab", BookShelf());
+        MainScene.Set(game, "_screenAmuletInfoPrefab", ScenePrefabs.Prefab<AMULET.AmuletInfoManager>("ScreenAmuletInfo",
+            m => MainScene.Set(m, "_amuletIconPrefab", AmuletIcon())).gameObject);
+        MainScene.Set(game, "_screenlibraryPrefab", Library());
+        MainScene.Set(game, "_screenAchievePrefab", Achieve());
+        MainScene.Set(game, "_screenLogPrefab", Log());
+        MainScene.Set(game, "_screenRankBonusPrefab", RankBonus());
+        MainScene.Set(game, "_screenInfomationPrefab", Infomation());
     }
+
+    // The component T on each named placeholder part of owner.
+    static void Add<T>(Component owner, params string[] parts) where T : Component
+    {
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
+    }
+
+    // A button prompt on a part of owner, pressing that part's own button.
+    static T Indicator<T>(Component owner, string part) where T : ButtonIndicatorControllerBase
+    {
+        var go = ScenePrefabs.Part(owner, part);
+        var indicator = ScenePrefabs.Attach<T>(go);
+        MainScene.Set(indicator, "_button", go.GetComponent<Button>());
+        return indicator;
+    }
+
+    // An icon, bar or slot entry: a button with a select hook and an image.
+    static void Entry(Component m)
+    {
+        m.gameObject.AddComponent<Button>();
+        m.gameObject.AddComponent<CustomButton>();
+        m.gameObject.AddComponent<Image>();
+    }
+
+    // The quest board and the posters it pins, one per quest taken on.
+    static GameObject QuestBoard()
+    {
+        var poster = ScenePrefabs.Prefab<Image>("QuestPoster", b => b.gameObject.AddComponent<Button>());
+        return ScenePrefabs.Prefab<QuestBoardManager>("ScreenQuestBoard", m => MainScene.Set(m, "_questPosterPrefab", poster.gameObject)).gameObject;
+    }
+
+    // The guild select and its guild buttons (icon and name); its back entry is a button prompt.
+    static GameObject SelectGuild()
+    {
+        var button = ScenePrefabs.Prefab<GUILDBUTTAN.GiludButtanManager>("GuildButton", m =>
+        {
+            m.gameObject.AddComponent<Button>();
+            Add<Image>(m, "_imageIcon");
+        });
+        return ScenePrefabs.Prefab<SelectGuildManager>("ScreenSelectGuild", m =>
+        {
+            MainScene.Set(m, "_guildButtonPrefab", button.gameObject);
+            Indicator<ButtonIndicatorController>(m, "_buttonBack");
+        }).gameObject;
+    }
+
+    // The character info and its character buttons (face image, name, button).
+    static GameObject CharaInfo()
+    {
+        var charaButton = ScenePrefabs.Prefab<Image>("CharaButton", b => b.gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Button>());
+        return ScenePrefabs.Prefab<CHARAINFO.CharaInfoManager>("ScreenCharaInfo",
+            m => MainScene.Set(m, "_charaButtonPrefab", charaButton.gameObject)).gameObject;
+    }
+
+    // The bookshelf (its sorting canvas read by the book detail) and its memory slots, one per stored book: the
+    // cover images and the star effect a new cover plays.
+    static GameObject BookShelf()
+    {
+        var slot = ScenePrefabs.Prefab<BookShelfMemoryManager>("MemorySlot", m =>
+        {
+            m.gameObject.AddComponent<Button>();
+            m.gameObject.AddComponent<CustomButton>();
+            Add<Image>(m, "_imageBookIcon", "_magicIcon", "_enchantIcon");
+            Add<ParticleSystem>(m, "_starFxPrefab");
+        });
+        return ScenePrefabs.Prefab<BookShelfManager>("ScreenBookShelf", m =>
+        {
+            m.gameObject.AddComponent<Canvas>();
+            MainScene.Set(m, "_bookShelfPrefab", slot.gameObject);
+        }).gameObject;
+    }
+
+    // An amulet icon as the amulet info lists it: its images, and the canvases that sort them.
+    static GameObject AmuletIcon()
+    {
+        var icon = ScenePrefabs.Prefab<AMURETICON.AmuletIconManager>("AmuletInfoIcon", Entry);
+        Add<Image>(icon, "_imageAbilityIcon", "_imageBase", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
+        Add<Canvas>(icon, "_imageAbilityIcon", "_imageMagi", "_imageMagiBack");
+        return icon.gameObject;
+    }
+
+    // The library, its item table: a scroll view whose rows hold one item slot each.
+    static GameObject Library()
+    {
+        var row = ScenePrefabs.Prefab<CellView>("LibraryRow", m =>
+        {
+            var slot = new GameObject("Slot");
+            slot.transform.SetParent(m.transform);
+            slot.AddComponent<CanvasGroup>();
+            Entry(ScenePrefabs.Attach<ITEM.ItemObjManager>(slot));
+            ScenePrefabs.Part(slot.GetComponent<ITEM.ItemObjManager>(), "_imageItemIcon").AddComponent<Image>().gameObject.AddComponent<ClipRectToTarget>();
+            MainScene.Set(m, "_slots", new List<GameObject> { slot });
+        });
+        return ScenePrefabs.Prefab<LIB.LibraryManager>("ScreenLibrary", m =>
+        {
+            m.gameObject.AddComponent<CALBETEC.UI.Scroll.Controller>();
+            var view = ScenePrefabs.Part(m, "_itemContainer");
+            var scroll = view.AddComponent<ScrollRect>();
+            scroll.content = (RectTransform)ScenePrefabs.Part(m, "_book").transform;
+            var tab = ScenePrefabs.Part(m, "_panelTab");
+            tab.AddComponent<Image>();
+            MainScene.Set(m, "_libraryTables", new List<LIB.LibraryTable> { new LIB.LibraryTable { eTABLE_TYPE = LIB.ETABLE_TYPE.Item, TabButton = tab, ScroollView = view, ReturnCount = 1, cellView = row } });
+        }).gameObject;
+    }
+
+    // The achievements and their bars (trophy image); the cancel and filter entries are button prompts.
+    static GameObject Achieve()
+    {
+        var bar = ScenePrefabs.Prefab<ACH.AchivementBarManager>("AchieveBar", m =>
+        {
+            Entry(m);
+            Add<Image>(m, "_imageToropy");
+        });
+        return ScenePrefabs.Prefab<ACH.AchieveManager>("ScreenAchieve", m =>
+        {
+            MainScene.Set(m, "_archivePrefab", bar.gameObject);
+            Indicator<ButtonIndicatorController>(m, "_buttonCancel");
+            Indicator<ButtonIndicatorController>(m, "_buttonFiliter");
+            Add<ScrollRect>(m, "_scrollView");
+        }).gameObject;
+    }
+
+    // The log and its clear records (crown and character images), its tabs and its solo grid.
+    static GameObject Log()
+    {
+        var record = ScenePrefabs.Prefab<RecordManager>("Record", m =>
+        {
+            m.gameObject.AddComponent<Image>();
+            Add<Image>(m, "_imageCrown", "_imageChara");
+        });
+        return ScenePrefabs.Prefab<LOG.LogManager>("ScreenLog", m =>
+        {
+            MainScene.Set(m, "_recordPrefab", record.gameObject);
+            Add<Image>(m, "_tabPoint", "_tabTime");
+            Add<GridLayoutGroup>(m, "_soloContent");
+        }).gameObject;
+    }
+
+    // The rank bonus and its reward icons; the OK entry is a button prompt.
+    static GameObject RankBonus()
+    {
+        var icon = ScenePrefabs.Prefab<ICON.IconManager>("RankBonusIcon", Entry);
+        return ScenePrefabs.Prefab<RankBonusManager>("ScreenRankBonus", m =>
+        {
+            MainScene.Set(m, "_RankBonusIconPrefab", icon.gameObject);
+            Indicator<ButtonIndicatorController>(m, "_button_OK");
+            Add<Image>(m, "_imageRankReward", "_imageRankReward_Sub");
+        }).gameObject;
+    }
+
+    // The notices: the panel showing what was got, the effect a notice plays, and the close entry, a button prompt.
+    static GameObject Infomation() => ScenePrefabs.Prefab<INFO.InfomationManager>("ScreenInfomation", m =>
+    {
+        Add<Image>(m, "_panelGet");
+        Add<ParticleSystem>(m, "_fxPrefab", "_fxLost");
+        MainScene.Set(m, "_ButtonClose_I", Indicator<ButtonIndicatorController>(m, "_ButtonClose"));
+    }).gameObject;
 }
