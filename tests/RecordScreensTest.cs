@@ -9,7 +9,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // The record screens a new game's save data opens, as the program joins them through GameManager's Open*/Close*:
-// the rank bonus, the achievements, the library and the log, each shown from one or two master entries and closed back.
+// the rank bonus, the achievements, the library, the log and the quest board, each shown from one or two master
+// entries and closed back.
 public class RecordScreensTest : SceneTest
 {
     readonly GameManager _game;
@@ -165,5 +166,29 @@ public class RecordScreensTest : SceneTest
         Press("ScreenLog/_button_Cancel");
 
         Closed<LOG.LogManager>();
+    }
+
+    [Fact]
+    public void TheQuestBoardsPosterShowsItsOrderAndBothCloseBack()
+    {
+        // One quest taken on.
+        _game.questMaster.Quests.Add(MainScene.Filled(new QUEST.Quest { ID = QUEST.EQUESTID.QS_LABYRINTH, QUESTPAPER = new Sprite() }));
+        _game.GetSaveData().eQUESTIDs.Add(QUEST.EQUESTID.QS_LABYRINTH);
+
+        _game.OpenQuestBoardScrean();
+        FrameLoop.Run(30);
+        var poster = GameObject.Find("ScreenQuestBoard(Clone)/_board/QuestPoster(Clone)");
+        Assert.Same(poster, EventSystem.current.currentSelectedGameObject);
+        Press("ScreenQuestBoard(Clone)/_board/QuestPoster(Clone)");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Same(_game.questMaster.Quests[0].QUESTPAPER, GameObject.Find("ScreenQuestOrder/_imagePaper").GetComponent<Image>().sprite);
+
+        Press("ScreenQuestOrder/_button_Cancel");
+        Assert.Null(Object.FindObjectOfType<QuestOrderManager>());
+        Press("ScreenQuestBoard(Clone)/_button_Cancel");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Null(Object.FindObjectOfType<QuestBoardManager>());
     }
 }

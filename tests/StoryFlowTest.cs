@@ -6,6 +6,7 @@ using CUT;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.Localization.Tables;
 using UnityEngine.UI;
 using Xunit;
@@ -169,6 +170,114 @@ public class StoryFlowTest : SceneTest
         Assert.Equal(new[] { ESCREEN.GUILD }, _game.CURRENT_SCREENs);
         Assert.Null(Object.FindObjectOfType<CHARAINFO.CharaInfoManager>());
         Assert.Equal(1, ScenePrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
+    }
+
+    // The guild opened, its story played, and the guild back.
+    void OpenGuild()
+    {
+        _game.OpenGuildScrean();
+        FrameLoop.Run(90);
+    }
+
+    static void Back(string entry)
+    {
+        Press(entry);
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(1, ScenePrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_menuPanel").GetComponent<CanvasGroup>().alpha);
+    }
+
+    [Fact]
+    public void ACharactersBookshelfShowsItsBooksAndClosesBackToTheCharacters()
+    {
+        GuildScreens();
+        // Natsu keeps one book in the first of two places; the shelf's tutorial was read.
+        var natsu = _game.GetSaveData().PlayableCharacters[0].PlayerData;
+        natsu.StorageLacryma = 2;
+        natsu.memoryLacrymas.Add(new MemoryLacryma { slotNo = 0, Hp = 40, Mp = 5 });
+        _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_QUEST_001 });
+        UtilityManager.Ins.AddTutorial(new List<TUT.TUTORIALID> { TUT.TUTORIALID.TR_QUEST_001 });
+        OpenGuild();
+        Press("_character");
+
+        Press("ScreenCharaInfo/_content/CharaButton(Clone)");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.CHARAINFO, ESCREEN.BOOKSHELF }, _game.CURRENT_SCREENs);
+        Assert.Equal(2, Object.FindObjectsOfType<BookShelfMemoryManager>().Length);
+        Assert.Equal("40", GameObject.Find("ScreenBookShelf/_textHP").GetComponent<TextMeshProUGUI>().text);
+
+        Press("ScreenBookShelf/_button_Cancel");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.CHARAINFO }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<BookShelfManager>());
+    }
+
+    [Fact]
+    public void TheGuildSelectOpensTheChosenGuild()
+    {
+        GuildScreens();
+        _game.systemVariableMaster.ScreenGuild.GUILD_SELECT = ECUTID.OPENING_01;
+        OpenGuild();
+        Press("_guildSelect");
+        Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.SELECTGUILD }, _game.CURRENT_SCREENs);
+
+        Object.FindObjectOfType<GUILDBUTTAN.GiludButtanManager>().GetComponent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current));
+        FrameLoop.Run(90);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.GUILD }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<SelectGuildManager>());
+        Assert.Equal(GUILD.EGUILDID.GL_FAIRYTAIL, _game.GetSaveData().EGUILDADDR);
+    }
+
+    [Fact]
+    public void TheAmuletInfoListsTheAcquiredAmuletsAndClosesBack()
+    {
+        GuildScreens();
+        _game.systemVariableMaster.ScreenGuild.AMULET_INFO = ECUTID.OPENING_01;
+        var amulet = MainScene.Filled(new AMULET.Amulet { ID = AMULET.EAMULETID.AM_046, ICON = new Sprite() });
+        amulet.AMULETVALUES.Add(MainScene.Filled(new AMULET.AmuletValue { eAMULETYTYPE = AMULET.EAMULETYTYPE.LUCKY }));
+        _game.amuletMaster.Amulets.Add(amulet);
+        _game.amuletMaster.Amulets.Add(MainScene.Filled(new AMULET.Amulet { ID = AMULET.EAMULETID.AM_000_01 }));
+        _game.GetSaveData().AcquiredAmulets.Add(amulet.ID);
+        // The board a selected amulet shows: UtilityManager's, which MainScene does not hold yet.
+        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
+            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
+        OpenGuild();
+
+        Press("_amulet");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.AMULETINFO }, _game.CURRENT_SCREENs);
+        var icon = Object.FindObjectOfType<AMURETICON.AmuletIconManager>();
+        Assert.Same(amulet.ICON, ScenePrefabs.Part(icon, "_imageAbilityIcon").GetComponent<Image>().sprite);
+        Assert.Same(icon.gameObject, EventSystem.current.currentSelectedGameObject);
+
+        Back("ScreenAmuletInfo/_button_Cancel");
+
+        Assert.Equal(new[] { ESCREEN.GUILD }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<AMULET.AmuletInfoManager>());
+    }
+
+    [Fact]
+    public void TheGuildShowsItsNoticesOneAPressAndClosesThem()
+    {
+        GuildScreens();
+        _game.GetSaveData().AddInfomation(INFO.EINFO_TYPE.ADD_CHARA, ECHARAID.CH_Natsu);
+        _text.AddEntry("SYSTEM_INFO_ADD_CHARA_DESC", "A new member");
+
+        OpenGuild();
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.INFO }, _game.CURRENT_SCREENs);
+        Assert.Equal("A new member", GameObject.Find("ScreenInfomation/_TextDescription").GetComponent<TextMeshProUGUI>().text);
+        Assert.Empty(_game.GetSaveData().infomationDatas);
+
+        Back("ScreenInfomation/_ButtonClose");
+
+        Assert.Equal(new[] { ESCREEN.GUILD }, _game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<INFO.InfomationManager>());
     }
 
     // The BDUI screen with the panels the reward screen reads (its items, lacrima and system message).
