@@ -264,7 +264,12 @@ public class StoryFlowTest : SceneTest
     public void TheGuildShowsItsNoticesOneAPressAndClosesThem()
     {
         GuildScreens();
+        // A new member and the amulet that came with it.
+        var amulet = MainScene.Filled(new AMULET.Amulet { ID = AMULET.EAMULETID.AM_046, ICON = new Sprite() });
+        amulet.AMULETVALUES.Add(MainScene.Filled(new AMULET.AmuletValue { eAMULETYTYPE = AMULET.EAMULETYTYPE.LUCKY }));
+        _game.amuletMaster.Amulets.Add(amulet);
         _game.GetSaveData().AddInfomation(INFO.EINFO_TYPE.ADD_CHARA, ECHARAID.CH_Natsu);
+        _game.GetSaveData().AddInfomation(INFO.EINFO_TYPE.ADD_AMULET, ECHARAID.CH_None, amulet.ID);
         _text.AddEntry("SYSTEM_INFO_ADD_CHARA_DESC", "A new member");
 
         OpenGuild();
@@ -272,6 +277,12 @@ public class StoryFlowTest : SceneTest
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { ESCREEN.GUILD, ESCREEN.INFO }, _game.CURRENT_SCREENs);
         Assert.Equal("A new member", GameObject.Find("ScreenInfomation/_TextDescription").GetComponent<TextMeshProUGUI>().text);
+        Assert.Single(_game.GetSaveData().infomationDatas);
+
+        Press("ScreenInfomation/_ButtonClose");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Same(amulet.ICON, ScenePrefabs.Part(Object.FindObjectOfType<AMURETICON.AmuletIconManager>(), "_imageAbilityIcon").GetComponent<Image>().sprite);
         Assert.Empty(_game.GetSaveData().infomationDatas);
 
         Back("ScreenInfomation/_ButtonClose");

@@ -15,13 +15,20 @@ public static class GuildScreens
         MainScene.Set(game, "_screenSelectGuildPrefab", SelectGuild());
         MainScene.Set(game, "_screenCharaInfoPrefab", CharaInfo());
         MainScene.Set(game, "_screenBookShelfPrefab", BookShelf());
+        var amuletIcon = AmuletIcon();
         MainScene.Set(game, "_screenAmuletInfoPrefab", ScenePrefabs.Prefab<AMULET.AmuletInfoManager>("ScreenAmuletInfo",
-            m => MainScene.Set(m, "_amuletIconPrefab", AmuletIcon())).gameObject);
+            m => MainScene.Set(m, "_amuletIconPrefab", amuletIcon)).gameObject);
         MainScene.Set(game, "_screenlibraryPrefab", Library());
         MainScene.Set(game, "_screenAchievePrefab", Achieve());
         MainScene.Set(game, "_screenLogPrefab", Log());
         MainScene.Set(game, "_screenRankBonusPrefab", RankBonus());
         MainScene.Set(game, "_screenInfomationPrefab", Infomation());
+        // The system master's prefabs that these screens instantiate: the amulet icon a notice shows, an achievement's
+        // stars and the log's difficulty stars (shared with other screens: the first that builds one sets it).
+        var shared = game.systemVariableMaster.generalPrefab;
+        shared.AmuletIcon ??= amuletIcon;
+        shared.AchiveStar ??= ScenePrefabs.Prefab<AchiveStarManager>("AchiveStar").gameObject;
+        shared.Star ??= ScenePrefabs.Prefab<Image>("Star").gameObject;
     }
 
     // The component T on each named placeholder part of owner.
@@ -95,12 +102,12 @@ public static class GuildScreens
         }).gameObject;
     }
 
-    // An amulet icon as the amulet info lists it: its images, and the canvases that sort them.
+    // An amulet icon as the amulet info and the notices show it: its images, and the canvases that sort them.
     static GameObject AmuletIcon()
     {
         var icon = ScenePrefabs.Prefab<AMURETICON.AmuletIconManager>("AmuletInfoIcon", Entry);
         Add<Image>(icon, "_imageAbilityIcon", "_imageBase", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
-        Add<Canvas>(icon, "_imageAbilityIcon", "_imageMagi", "_imageMagiBack");
+        Add<Canvas>(icon, "_imageAbilityIcon", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
         return icon.gameObject;
     }
 
