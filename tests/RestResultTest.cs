@@ -57,19 +57,6 @@ public class RestResultTest : SceneTest
         }
     }).gameObject;
 
-    static GameObject ResultPrefab()
-    {
-        var row = ScenePrefabs.Prefab<ResultTextManager>("ResultText", m => Add<ParticleSystem>(m, "_fx"));
-        var fx = ScenePrefabs.Prefab<ParticleSystem>("Fx");
-        return ScenePrefabs.Prefab<ResultManager>("ScreenResult", m =>
-        {
-            MainScene.Set(m, "_resultTextPrefab", row.gameObject);
-            MainScene.Set(m, "_rewardGetPrefab", fx.gameObject);
-            MainScene.Set(m, "_resultLevelUpFxPrefab", fx.gameObject);
-            Add<Image>(m, "_image_DialogBody", "_imageRankReward", "_imageRankRewardRankUpPanel", "_imageRankReward_Sub");
-        }).gameObject;
-    }
-
     // A team quest cleared with 3 lanterns left, each worth 10 points: rank 1 ends at 20 points, rank 2 at 40
     // and gives an amulet slot. The 30 points take the rank to 2 with 10 into it, and the slot is given.
     [Fact]
@@ -89,7 +76,6 @@ public class RestResultTest : SceneTest
         _save.tmpQuestData = new TempQuestData { Difficulty = _game.difficultyMaster.Difficultys[0] };
         var slots = _save.AmuletSlot;
         MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
-        MainScene.Set(_game, "_screenResultPrefab", ResultPrefab());
         _game.OpenBDUIScreen();
         var closed = 0;
         var input = new ResultManager_in { GameResult = true, EndEvent = new UnityEvent() };
@@ -116,60 +102,14 @@ public class RestResultTest : SceneTest
         Assert.Null(Object.FindObjectOfType<ResultManager>());
     }
 
-    // The scene holds the utility manager on the GameManager object, where the ability grid looks for it.
-    void UtilityOnGameManager()
-    {
-        var scene = UtilityManager.Ins;
-        var moved = _game.gameObject.AddComponent<UtilityManager>();
-        for (var type = typeof(UtilityManager); type != typeof(MonoBehaviour); type = type.BaseType)
-            foreach (var f in type.GetFields(Any | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
-                f.SetValue(moved, f.GetValue(scene));
-        Object.DestroyImmediate(scene);
-    }
-
-    // A button's input prompt, pressing its own button.
-    static void Indicator<T>(GameObject button) where T : ButtonIndicatorControllerBase =>
-        MainScene.Set(ScenePrefabs.Attach<T>(button), "_button", button.GetComponent<Button>());
-
-    // The rest screen with a 13-cell ability grid (its centre, cell 13, an HP ability) and an empty deck list.
-    static GameObject RestPrefab() => ScenePrefabs.Prefab<RestManager>("ScreenRest", m =>
-    {
-        foreach (var button in new[] { "_buttonFocusMagic", "_buttonFocusAbility", "_buttonClose", "_buttonCommit" })
-            Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, button));
-        Add<Image>(m, "_buttonStatusTab", "_buttonAbilityTab");
-        m.gameObject.AddComponent<Canvas>();
-        var fx = ScenePrefabs.Prefab<ParticleSystem>("Fx");
-        var grid = ScenePrefabs.Attach<AbilityMatrixManager>(ScenePrefabs.Part(m, "_abilityMatrix"));
-        for (int i = 0; i < 13; i++)
-        {
-            var cell = new GameObject("Cell" + i);
-            cell.transform.SetParent(ScenePrefabs.Part(grid, "_content").transform);
-            cell.AddComponent<CanvasGroup>();
-            cell.AddComponent<Canvas>();
-            cell.AddComponent<Button>();
-            cell.AddComponent<CustomButton>();
-            Indicator<ButtonIndicatorControllerCustomClick>(cell);
-            cell.AddComponent<LongPressButtonManager>();
-            var icon = ScenePrefabs.Attach<ABILITYICON.AbilityIconManager>(cell);
-            Add<Image>(icon, "_imageAbilityIcon", "_imageAbilityIcon_Main", "_imageAbilityIcon_A", "_imageAbilityIcon_B", "_imageAbilityIconBase", "_imageBase", "_imageHold");
-            Add<Coffee.UIExtensions.UIShiny>(icon, "_imageAbilityIconBase");
-            MainScene.Set(icon, "_earndFxPrefab", fx.gameObject);
-            MainScene.Set(icon, "_openFxPrefab", fx.gameObject);
-            Indicator<ButtonIndicatorHoldController>(ScenePrefabs.Part(icon, "_buttonGet"));
-            grid.GetIcons().Add(cell);
-        }
-        ScenePrefabs.Attach<MagicListManager>(ScenePrefabs.Part(m, "_MagicList"));
-    }).gameObject;
-
     // Learning the grid's open centre in the rest screen after a fight: the ability is the hero's, its HP
     // raised by the ability's value and its lacrima cost paid; closing hands back to the screen below.
     [Fact]
     public void LearningAnAbilityInTheRestScreenRaisesTheHerosHpAndPaysItsCost()
     {
-        UtilityOnGameManager();
         MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
             m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
-        var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(13).ToArray();
+        var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(25).ToArray();
         foreach (var id in abilities)
             _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = id, COST = 4, VALUE = 10, eVALUTYPE = ABILITY.EABILITYTYPE.HP }));
         // A player who has read the rest screen's tutorial pages.
@@ -178,10 +118,9 @@ public class RestResultTest : SceneTest
         _save.tutorials.AddRange(read.Select(id => new SaveData.TutorialState { ID = id, Read = true }));
         var hero = _save.charaDatas[0];
         var lacryma = hero.PlayerData.currentLacryma;
-        for (int i = 0; i < 13; i++) lacryma.AbilityMatrices.Add(new ABILITY.AbilityMatrix { MATRIX_ID = i + 1, ID = abilities[i] });
+        for (int i = 0; i < 25; i++) lacryma.AbilityMatrices.Add(new ABILITY.AbilityMatrix { MATRIX_ID = i + 1, ID = abilities[i] });
         _save.lacrimaDatas = new List<LacrimaData> { new LacrimaData { eLACRIMAID = LA.ELACRIMAID.LIFE, Number = 6 } };
         MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
-        MainScene.Set(_game, "_screenRestPrefab", RestPrefab());
         _game.OpenBDUIScreen();
         // The hero's status panel that the dungeon put on the BDUI screen.
         var status = ScenePrefabs.SceneObject<BDUIStatusManager>(m =>
@@ -191,7 +130,7 @@ public class RestResultTest : SceneTest
             Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
             Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
             Add<Canvas>(m, "_baffDebuffIconArea");
-            MainScene.Set(m, "_hpGlowFxPrefab", AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/Fx.prefab"));
+            Add<ParticleSystem>(m, "_hpGlowFxPrefab");
         });
         status.Init(EQUESTTYPE.SOLO, hero);
         BDUIManager.Ins.GetBDUIStatusPrefabs().Add(status.gameObject);

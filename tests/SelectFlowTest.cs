@@ -58,8 +58,6 @@ public class SelectFlowTest : SceneTest
         // The BDUI and dungeon screens as DungeonFlowTest builds them, the BDUI with its amulet panel.
         MainScene.Set(_game, "_screenBDUIPrefab", AmuletPanel(DungeonFlowTest.BDUIPrefab()));
         MainScene.Set(_game, "_screenDungeonPrefab", DungeonFlowTest.DungeonPrefab());
-        MainScene.Set(_game, "_screenCharaSelectPrefab", CharaSelectPrefab());
-        MainScene.Set(_game, "_screenAmuletSelectPrefab", AmuletSelectPrefab());
         FrameLoop.Run(60);
         _game.NewGame(1);
         var save = _game.GetSaveData();
@@ -82,38 +80,13 @@ public class SelectFlowTest : SceneTest
         return go;
     }
 
-    static GameObject CharaSelectPrefab()
-    {
-        var icon = ScenePrefabs.Prefab<DungeonIconManager>("DungeonIcon", m => Clickable(m.gameObject));
-        var slot = ScenePrefabs.Prefab<CharaSelectAmuletSlotManager>("AmuletSlot", m => Clickable(m.gameObject));
-        Add<Image>(slot, "_imageIcon", "_imageIconSub");
-        Add<RectTransform>(slot, "_imageIcon");
-        return ScenePrefabs.Prefab<CharaSelectManager>("ScreenCharaSelect", m =>
-        {
-            MainScene.Set(m, "_dungeonIconPrefab", icon.gameObject);
-            MainScene.Set(m, "_amuletButtonPrefab", slot.gameObject);
-            MainScene.Set(m, "_buttonDungeonStart_C", ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_buttonDungeonStart")));
-        }).gameObject;
-    }
-
-    static GameObject AmuletIcon()
-    {
-        var icon = ScenePrefabs.Prefab<AmuletIconManager>("AmuletIcon", m => Clickable(m.gameObject).AddComponent<Image>());
-        Add<Image>(icon, "_imageAbilityIcon", "_imageBase", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
-        Add<Canvas>(icon, "_imageAbilityIcon", "_imageMagi", "_imageMagiBack");
-        return icon.gameObject;
-    }
-
-    static GameObject AmuletSelectPrefab() =>
-        ScenePrefabs.Prefab<AmuletSelectManager>("ScreenAmuletSelect", m => MainScene.Set(m, "_amuletIconPrefab", AmuletIcon())).gameObject;
-
     // The BDUI screen's amulet panel, which shows the amulets the party took in.
     static GameObject AmuletPanel(GameObject bdui)
     {
         var panel = new GameObject(EUIOBJ.AMULET.ToString());
         panel.transform.SetParent(bdui.transform);
         panel.AddComponent<CanvasGroup>();
-        MainScene.Set(ScenePrefabs.Attach<BDUIAmuletManager>(panel), "_amuletIconPrefab", AmuletIcon());
+        MainScene.Set(ScenePrefabs.Attach<BDUIAmuletManager>(panel), "_amuletIconPrefab", AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/AmuletIcon.prefab"));
         var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic));
         MainScene.Set(entry, "eUIOBJ", EUIOBJ.AMULET);
         MainScene.Set(entry, "OBJ", panel);

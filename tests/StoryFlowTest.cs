@@ -193,19 +193,6 @@ public class StoryFlowTest : SceneTest
     [Fact]
     public void TakingAllOfAJewelRewardAddsItToTheSaveAndClosesTheScreen()
     {
-        var panel = ScenePrefabs.Prefab<RewardPanelManager>("RewardPanel");
-        panel.gameObject.AddComponent<Button>();
-        panel.gameObject.AddComponent<CustomButton>();
-        Add<Image>(panel, "_imageItemIcon", "_imageLine", "_imageBackGround");
-        Add<ParticleSystem>(panel, "_effect");
-        var reward = ScenePrefabs.Prefab<RewardManager>("ScreenReward", m =>
-        {
-            MainScene.Set(m, "_rewardPabelPrefab", panel.gameObject);
-            Add<Image>(m, "_imageTitleBase_L_Select", "_imageTitleBase_R_Select", "_imageTitleBase_L_Select_B", "_imageTitleBase_R_Select_B", "_ButtonAllGet");
-            Add<GridLayoutGroup>(m, "_layoutReward");
-            Add<ParticleSystem>(m, "_rewardTwinkleFXPrefab");
-        });
-        MainScene.Set(_game, "_screenRewardPrefab", reward.gameObject);
         MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
         // The dungeon screen the reward is given over, on the screen stack (its floor is not needed here).
         MainScene.Set(_game, "_screenDungeon", new GameObject("ScreenDungeon").AddComponent<DUNGEON.DungeonManager>().gameObject);
