@@ -39,17 +39,18 @@ public class RestResultTest : SceneTest
         foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
-    // The BDUI screen with the panels the result screen reads.
-    static GameObject BDUIPrefab() => ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+    // The BDUI screen with the panels the result, rest and deck edit screens read.
+    internal static GameObject BDUIPrefab() => ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
     {
         var entries = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui);
-        foreach (var id in new[] { EUIOBJ.MENU, EUIOBJ.LACRIMA, EUIOBJ.SYSTEMMESSAGE, EUIOBJ.CHARASTATUS })
+        foreach (var id in new[] { EUIOBJ.MENU, EUIOBJ.LACRIMA, EUIOBJ.SYSTEMMESSAGE, EUIOBJ.CHARASTATUS, EUIOBJ.ITEM })
         {
             var panel = new GameObject(id.ToString());
             panel.transform.SetParent(bdui.transform);
             panel.AddComponent<CanvasGroup>();
             if (id == EUIOBJ.LACRIMA) ScenePrefabs.Attach<BDUILacrimaManager>(panel);
             if (id == EUIOBJ.SYSTEMMESSAGE) ScenePrefabs.Attach<BDUISystemMessage>(panel);
+            if (id == EUIOBJ.CHARASTATUS) panel.AddComponent<Canvas>();
             var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", Any));
             MainScene.Set(entry, "eUIOBJ", id);
             MainScene.Set(entry, "OBJ", panel);
@@ -102,6 +103,23 @@ public class RestResultTest : SceneTest
         Assert.Null(Object.FindObjectOfType<ResultManager>());
     }
 
+    // The hero's status panel that the dungeon put on the BDUI screen's status panel.
+    internal static void Status(CharaData hero)
+    {
+        var status = ScenePrefabs.SceneObject<BDUIStatusManager>(m =>
+        {
+            ScenePrefabs.Attach<BDUIMpManager>(ScenePrefabs.Part(m, "_uiMpGridLayout"));
+            Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
+            Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
+            Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
+            Add<Canvas>(m, "_baffDebuffIconArea");
+            Add<ParticleSystem>(m, "_hpGlowFxPrefab");
+        });
+        status.Init(EQUESTTYPE.SOLO, hero);
+        status.transform.SetParent(BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
+        BDUIManager.Ins.GetBDUIStatusPrefabs().Add(status.gameObject);
+    }
+
     // Learning the grid's open centre in the rest screen after a fight: the ability is the hero's, its HP
     // raised by the ability's value and its lacrima cost paid; closing hands back to the screen below.
     [Fact]
@@ -122,18 +140,7 @@ public class RestResultTest : SceneTest
         _save.lacrimaDatas = new List<LacrimaData> { new LacrimaData { eLACRIMAID = LA.ELACRIMAID.LIFE, Number = 6 } };
         MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
         _game.OpenBDUIScreen();
-        // The hero's status panel that the dungeon put on the BDUI screen.
-        var status = ScenePrefabs.SceneObject<BDUIStatusManager>(m =>
-        {
-            ScenePrefabs.Attach<BDUIMpManager>(ScenePrefabs.Part(m, "_uiMpGridLayout"));
-            Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
-            Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
-            Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
-            Add<Canvas>(m, "_baffDebuffIconArea");
-            Add<ParticleSystem>(m, "_hpGlowFxPrefab");
-        });
-        status.Init(EQUESTTYPE.SOLO, hero);
-        BDUIManager.Ins.GetBDUIStatusPrefabs().Add(status.gameObject);
+        Status(hero);
         var hp = hero.Hp;
         var closed = 0;
         var input = new RestManager.RestViewData { ViewMode = RestManager.EVIEW_MODE.EDITMODE, EndEvent = new UnityEvent() };

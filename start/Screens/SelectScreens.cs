@@ -136,7 +136,11 @@ public static class SelectScreens
             slot.transform.SetParent(slots);
             slot.AddComponent<CanvasGroup>();
         }
-        Add<Image>(m, "_oWCheckImage", "_rerollImageIcon", "_enIcon_L", "_enIcon_R", "_enBotton_L", "_enBotton_R");
+        Add<Image>(m, "_oWCheckImage", "_rerollImageIcon", "_enIcon_L", "_enIcon_R", "_enBotton_L", "_enBotton_R", "_rerollButton");
+        // The enchant panel's buttons, by the names its decision reads.
+        ScenePrefabs.Part(m, "_enBotton_L").name = "SelectEnchantButton_L";
+        ScenePrefabs.Part(m, "_enBotton_R").name = "SelectEnchantButton_R";
+        ScenePrefabs.Part(m, "_rerollButton").name = "RerollButton";
         Add<ParticleSystem>(m, "_enFX_L", "_enFX_R", "_magicGetFXPrefab");
     }).gameObject;
 
