@@ -203,6 +203,17 @@ public static class SelectScreens
         Add<Animator>(m, "_calbetec_book_animation");
         Add<ParticleSystem>(m, "_starFxPrefab");
         MainScene.Set(m, "_amuletPrefab", amuletIcon);
+        // The deck bonus icons, one per bonus entry of a character (three here).
+        var bonuses = (System.Collections.Generic.List<GameObject>)typeof(RestManager).GetField("_deckBonusIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m);
+        for (int i = 0; i < 3; i++)
+        {
+            var bonus = ScenePrefabs.Attach<DeckBonusIconManager>(new GameObject("DeckBonusIcon" + i));
+            bonus.transform.SetParent(ScenePrefabs.Part(m, "_deckBonusIconPanel").transform);
+            bonus.gameObject.AddComponent<Button>().gameObject.AddComponent<CustomButton>();
+            Add<Image>(bonus, "_imageIcon");
+            Add<Coffee.UIExtensions.UIShiny>(bonus, "_imageIcon");
+            bonuses.Add(bonus.gameObject);
+        }
         var grid = ScenePrefabs.Attach<AbilityMatrixManager>(ScenePrefabs.Part(m, "_abilityMatrix"));
         MainScene.Set(grid, "_abilityIconPrefab", AbilityIcon("AbilityIconEvent", null));
         for (int i = 0; i < 25; i++) grid.GetIcons().Add(AbilityIcon("Cell" + i, ScenePrefabs.Part(grid, "_content").transform));
