@@ -33,7 +33,6 @@ public class StoryFlowTest : SceneTest
         // Every master as its file holds it when it lists nothing, then the starting character and guild.
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
-        MainScene.Set(_game, "_screenCutScenePrefab", CutScenePrefab());
         FrameLoop.Run(60);
         // A new game, the title gone as the save/load screen leaves it.
         _game.CloseTitleScreen();
@@ -55,32 +54,6 @@ public class StoryFlowTest : SceneTest
         MainScene.Set(entry, key, keyValue);
         MainScene.Set(entry, field, value);
         ((System.Collections.IList)owner.GetType().GetField(list, Any).GetValue(owner)).Add(entry);
-    }
-
-    // The cut scene screen: its fade, the actor and shadow it places on stage, its cut-in banner and background.
-    static GameObject CutScenePrefab()
-    {
-        var fade = ScenePrefabs.Prefab<FadeManager>("Fade");
-        var actor = ScenePrefabs.Prefab<CAM.CutSceneActionManager>("BChar");
-        actor.gameObject.AddComponent<Animator>();
-        actor.gameObject.AddComponent<SpriteRenderer>();
-        actor.gameObject.AddComponent<Image>();
-        var shadow = ScenePrefabs.Prefab<CutSceneShadowManager>("Shadow");
-        shadow.gameObject.AddComponent<SpriteRenderer>();
-        var banner = ScenePrefabs.Prefab<CutInTextManager>("CutInText");
-        Add<Image>(banner, "_imageBG");
-        return ScenePrefabs.Prefab<CutSceneManager>("ScreenCutScene", m =>
-        {
-            m.FadePrefab = fade.gameObject;
-            m.ShadowPrefab = shadow.gameObject;
-            MainScene.Set(m, "BcharPrefab", actor.gameObject);
-            MainScene.Set(m, "_cutInTextPrefab", banner.gameObject);
-            // The scrolling background, one layer.
-            var back = ScenePrefabs.Part(m, "_scrollBackPanel").AddComponent<ParallaxBackgroundManager>();
-            var layer = new GameObject("Layer").AddComponent<SpriteRenderer>();
-            layer.transform.SetParent(back.transform);
-            ListEntry(back, "_layers", "Layer", "RENDERER", layer, "FACTOR", 1f);
-        }).gameObject;
     }
 
     static Behavior Step(EBHAVIORTYPE type) => MainScene.Filled(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
