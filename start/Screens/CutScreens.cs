@@ -17,10 +17,10 @@ public static class CutScreens
         foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
-    // A button prompt on the placeholder part, answering through that part's own button.
+    // The button prompt T on the placeholder part (added when it has none), answering through the part's own button.
     static T Indicator<T>(GameObject part) where T : ButtonIndicatorControllerBase
     {
-        var indicator = ScenePrefabs.Attach<T>(part);
+        var indicator = part.GetComponent<T>() ?? ScenePrefabs.Attach<T>(part);
         MainScene.Set(indicator, "_button", part.GetComponent<Button>());
         return indicator;
     }
@@ -46,6 +46,33 @@ public static class CutScreens
             m.ShadowPrefab = shadow.gameObject;
             MainScene.Set(m, "BcharPrefab", actor.gameObject);
             MainScene.Set(m, "_cutInTextPrefab", banner.gameObject);
+            // The hold-to-skip and next prompts answer through the buttons they sit on.
+            MainScene.Set(m, "_buttonNextCut_C", Indicator<ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_buttonNextCut")));
+            MainScene.Set(m, "_buttonEvent_C", Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonEvent")));
+            Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_skipButton_C"));
+            Add<SpriteRenderer>(m, "_blackPanel");
+            // The bonfire's menu: its animated buttons, the lantern's hold button and its gauge.
+            Add<Animator>(m, "_buttonBonfireRest", "_buttonBonfireEnhance", "_buttonBonfireRemove", "_buttonBonfireTalk");
+            Add<Image>(m, "_buttonRest");
+            // The choice buttons of an event and its timing button: a base image, an icon, a cost icon, and the gauge.
+            foreach (var prefab in new[] { "_qaButtonPrefab", "_qaButtonTimingPrefab" })
+            {
+                Add<Image>(ScenePrefabs.Attach<CutButtonManager>(ScenePrefabs.Part(m, prefab)), "_imageButtonBase", "_imageIcon", "_imageCost");
+                ScenePrefabs.Part(m, prefab).AddComponent<Animator>();
+            }
+            // A shop's ware (with the spell command that shows a spell on sale) and its name and description panel.
+            var ware = ScenePrefabs.Attach<CutShopButtonManager>(ScenePrefabs.Part(m, "_buttonCutSceneShop"));
+            Add<Image>(ware, "_imageIcon", "_imageCost");
+            Add<Image>(ScenePrefabs.Attach<MagicCommandManager>(ScenePrefabs.Part(ware, "_magicCommand")), "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B");
+            ScenePrefabs.Attach<CutShopTextManager>(ScenePrefabs.Part(m, "_shopTextPrefab"));
+            // The credit lines, the closing roll and the comic frame it rolls in.
+            Add<Image>(ScenePrefabs.Attach<CREDIT.CreditUIManager>(ScenePrefabs.Part(m, "_CreditUIPrefab")), "_imageLogo");
+            ScenePrefabs.Attach<CREDIT.EndCreditUIManager>(ScenePrefabs.Part(m, "_EndCreditUIPrefab"));
+            ScenePrefabs.Attach<ComicFrameManager>(ScenePrefabs.Part(m, "_ComicFramePrefab"));
+            // The talk balloon and the cut-in, each drawn on a canvas of its own.
+            ScenePrefabs.Attach<FukidashiManager>(ScenePrefabs.Part(m, "_fukidashiPrefab")).gameObject.AddComponent<Canvas>();
+            Add<Canvas>(m, "CUTIN");
+            Indicator<ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_buttonBonfirebuttonLantern"));
             // The scrolling background, one layer.
             var back = ScenePrefabs.Part(m, "_scrollBackPanel").AddComponent<ParallaxBackgroundManager>();
             var layer = new GameObject("Layer").AddComponent<SpriteRenderer>();

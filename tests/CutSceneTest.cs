@@ -1,0 +1,262 @@
+using System.Collections.Generic;
+using System.Linq;
+using CHAR;
+using COMDATA;
+using CUT;
+using EV;
+using QUEST;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The dungeon's cut scenes as the game opens them: the party walks into a room whose event plays a cut
+// (the bonfire, the shop, an event with a choice), and the credits play to their end.
+public class CutSceneTest : SceneTest
+{
+    readonly GameManager _game;
+    readonly Quest _quest = new Quest { ID = EQUESTID.QS_GATE, eQUESTTYPE = EQUESTTYPE.SOLO, StartFloor = 1, MaxFloor = 1 };
+    static readonly TUT.TUTORIALID[] ReadTutorials =
+        { TUT.TUTORIALID.TR_DUNGEON_003, TUT.TUTORIALID.TR_QUEST_006, TUT.TUTORIALID.TR_DUNGEON_009, TUT.TUTORIALID.TR_DUNGEON_010 };
+
+    // A new game of a player who has read the dungeon's tutorial pages.
+    public CutSceneTest()
+    {
+        _game = MainScene.Build();
+        // The scene's floor banner, cinema bars and dialog, and the BDUI and dungeon screens, which MainScene leaves out.
+        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
+        Add<VerticalLayoutGroup>(ScenePrefabs.Attach<DBOARD.DescriptionBoardManager>(ScenePrefabs.Part(UtilityManager.Ins, "_magicDescriptionBoardPrefab")), "_imageBoard");
+        Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
+        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
+        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;
+        MainScene.Set(_game, "_screenBDUIPrefab", Panel(DungeonFlowTest.BDUIPrefab(), EUIOBJ.MENU));
+        MainScene.Set(_game, "_screenDungeonPrefab", DungeonFlowTest.DungeonPrefab());
+        _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
+        _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        _game.questMaster.Quests.Add(MainScene.Filled(_quest));
+        _game.roomEventMaster.EVENTs.Add(new RoomEvent { ID = EROOMTYPE.NONE });
+        _game.dungeonMaster.DGs.Add(MainScene.Filled(new DUN.Dungeon()));
+        _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty { Rest = 0.5f }));
+        _game.lacrimaMaster.Lacrimas.Add(MainScene.Filled(new LA.Lacrima { ID = LA.ELACRIMAID.LIFE }));
+        foreach (var id in ReadTutorials) _game.tutorialMaster.Tutorials.Add(MainScene.Filled(new TUT.Tutorial { ID = id }));
+        FrameLoop.Run(60);
+        _game.NewGame(1);
+        foreach (var id in ReadTutorials) _game.GetSaveData().tutorials.Add(new SaveData.TutorialState { ID = id, Read = true });
+    }
+
+    static void Add<T>(Component owner, params string[] parts) where T : Component
+    {
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
+    }
+
+    // The BDUI with one more panel (the menu, which the bonfire and the shop lock while they are busy).
+    static GameObject Panel(GameObject bdui, EUIOBJ id)
+    {
+        var panel = new GameObject(id.ToString());
+        panel.transform.SetParent(bdui.transform);
+        panel.AddComponent<CanvasGroup>();
+        var any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", any));
+        MainScene.Set(entry, "eUIOBJ", id);
+        MainScene.Set(entry, "OBJ", panel);
+        ((System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", any).GetValue(bdui.GetComponent<BDUIManager>())).Add(entry);
+        return bdui;
+    }
+
+    static Behavior Step(EBHAVIORTYPE type) => MainScene.Filled(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
+
+    static CutScene Scene(ECUTID id, params Behavior[] steps) =>
+        MainScene.Filled(new CutScene { ID = id, NAME = id.ToString(), BEHAVIORs = new List<Behavior>(steps) });
+
+    void Cut(ECUTID id, params Behavior[] steps) => _game.cutSceneMaster.CSs.Add(Scene(id, steps));
+
+    static void Press(GameObject button)
+    {
+        button.GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(120);
+    }
+
+    // The quest's one floor, whose rooms off the road take the room type; the party enters the dungeon as the
+    // character select leaves it, walks the road two rooms north and then into a room of that type beside it.
+    void WalkInto(EROOMTYPE type, params EventCut[] eventCuts)
+    {
+        var floor = MainScene.Filled(new QuestDetails { FloorNumber = 1, MAXSTEPS = 5, MaxLacrima = 99 });
+        floor.eROOMTYPEs.Add(MainScene.Filled(new QuestRoomTypeDetails { eROOMTYPE = EROOMTYPE.NONE }));
+        floor.eROOMTYPEs.Add(MainScene.Filled(new QuestRoomTypeDetails { eROOMTYPE = type, ROOMSPROB = 1, EventCuts = new List<EventCut>(eventCuts) }));
+        _game.roomEventMaster.EVENTs.Add(new RoomEvent { ID = type, ROOMLIFEMAX = 1 });
+        _quest.QUESTDETAILs.Add(floor);
+        var save = _game.GetSaveData();
+        UtilityManager.Ins.CharaInit(save.PlayableCharacters);
+        save.charaDatas = save.PlayableCharacters;
+        _game.OpenBDUIScreen();
+        _game.OpenDungeonScreen(new DUNGEON.DungeonManager_In { eQUESTID = _quest.ID, startfloor = _quest.StartFloor });
+        FrameLoop.Run(180);
+        Assert.Null(FrameLoop.LastException);
+        foreach (var step in new[] { CommonData.RoomDataPos_N, 2 * CommonData.RoomDataPos_N })
+            Walk(Object.FindObjectsOfType<DungeonRoomManager>().Single(r => r.RoomData.Id == step));
+        // The rooms offered off the road (how many is drawn with the floor) all take the type.
+        Walk(Object.FindObjectsOfType<DungeonRoomManager>().First(r => r.GetComponent<CanvasGroup>().interactable && r.RoomData.eROOMTYPE == type));
+    }
+
+    static void Walk(DungeonRoomManager room)
+    {
+        room.GetButton().OnSubmit(null);
+        FrameLoop.Run(300);
+    }
+
+    CutSceneManager CutScene() => Object.FindObjectOfType<CutSceneManager>();
+
+    // The bonfire's rest: asked once, it takes the bonfire's one action and heals the party by the difficulty's
+    // share, and the cut closes back into the dungeon.
+    [Fact]
+    public void TheBonfiresRestHealsThePartyAndClosesTheCut()
+    {
+        Cut(ECUTID.BORNFIRE, Step(EBHAVIORTYPE.BONFIRE));
+        WalkInto(EROOMTYPE.REST);
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(ESCREEN.CUT, _game.CURRENT_SCREENs.Last());
+        var natsu = _game.GetSaveData().charaDatas[0];
+        natsu.currentHp = 10;
+
+        Press(GameObject.Find("REST"));
+        Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(30, natsu.currentHp);
+        Assert.Equal(0, _game.GetSaveData().currentDungeon.SelectCost);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        Assert.Null(CutScene());
+    }
+
+    // The bonfire's talk: asked once, it takes the bonfire's one action and plays the quest's talk cut over the
+    // bonfire; the talk's end closes both cuts back into the dungeon.
+    [Fact]
+    public void TheBonfiresTalkPlaysTheQuestsTalkAndClosesTheCut()
+    {
+        Cut(ECUTID.BORNFIRE, Step(EBHAVIORTYPE.BONFIRE));
+        var natsu = new ID_DATA { OBJIDTYPE = EOBJIDTYPE.PLAYER, CHARAID = ECHARAID.CH_Natsu };
+        var enter = Step(EBHAVIORTYPE.INSTANTIATE_PLAYER);
+        enter.INSTANTIATE_ID = natsu;
+        var talk = Step(EBHAVIORTYPE.TALK);
+        talk.TALK_ID = natsu;
+        talk.eCUTTALK = ECUTTALK.CUTTALK_AUTO_SAVE_001;
+        _game.cutSceneMaster_Labi.CSs.Add(Scene(ECUTID.LABI_01, enter, talk, Step(EBHAVIORTYPE.TERMINATE)));
+        _quest.QUEST_LABI_TALK.Add(new QuestTalk { eCUTID = ECUTID.LABI_01, PROB = 1 });
+        WalkInto(EROOMTYPE.REST);
+
+        Press(GameObject.Find("TALK"));
+        Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(0, _game.GetSaveData().currentDungeon.SelectCost);
+        Assert.NotNull(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_Natsu"));
+
+        Press(GameObject.Find("_buttonEvent"));
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Contains(ECUTID.LABI_01, _game.GetSaveData().archiverecord.eCLREARCUTIDs);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        Assert.Null(CutScene());
+    }
+
+    // An event room's cut asks a two-way question; each answer plays its own sub cut (here each marks a cut of
+    // its own as seen) and the event ends back in the dungeon.
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void AnEventsChoiceLeadsWhereItSays(int answer)
+    {
+        var marks = new[] { ECUTID.CLEAR_FLG_A00, ECUTID.CLEAR_FLG_B00 };
+        var subCuts = new[] { ECUTID.PT_ADD_CUT_CHOICE_01, ECUTID.PT_ADD_CUT_CHOICE_02 };
+        var ask = Step(EBHAVIORTYPE.QABUTTON);
+        for (var i = 0; i < 2; i++)
+        {
+            ask.CUTQABUTTONDATAS.Add(MainScene.Filled(new CutButtonData { EBUTTONPOS = BUTTONPOS.CENTER }));
+            ask.CUTQABUTTONDATAS[i].SUBCUTPROBs.Add(new SubCutProb { SUBCUTID = subCuts[i], PROB = 1 });
+            var mark = Step(EBHAVIORTYPE.ADD_CUTID);
+            mark.ADD_CUTID = marks[i];
+            Cut(subCuts[i], mark);
+        }
+        Cut(ECUTID.EVENT_STONE, ask, Step(EBHAVIORTYPE.TERMINATE));
+        WalkInto(EROOMTYPE.EVENT, new EventCut { eCUTID = ECUTID.EVENT_STONE, prob = 1 });
+        var answers = ScenePrefabs.Part(CutScene(), "_buttonLayoutCenter").transform;
+        Assert.Equal(2, answers.childCount);
+
+        Press(answers.GetChild(answer).gameObject);
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        var seen = _game.GetSaveData().archiverecord.eCLREARCUTIDs;
+        Assert.Contains(marks[answer], seen);
+        Assert.DoesNotContain(marks[1 - answer], seen);
+        Assert.Contains(ECUTID.EVENT_STONE, seen);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        Assert.Null(CutScene());
+    }
+
+    // The shop stocks one of two wares of the same price, drawn at random, and shows it selected; bought, it goes
+    // into the item bag for its price in lacrima, whichever was drawn, and shows as bought.
+    [Fact]
+    public void TheShopSellsItsWareForItsPrice()
+    {
+        Cut(ECUTID.SHOP, Step(EBHAVIORTYPE.SHOP));
+        var wares = new[] { ITEM.EITEMID.IT_Meet_B, ITEM.EITEMID.IT_Exball };
+        var table = new SHOP.ItemShopTable { iTEMPROBs = new List<SHOP.ITEMPROB>() };
+        foreach (var id in wares)
+        {
+            _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = id, BUYC = 3 }));
+            table.iTEMPROBs.Add(new SHOP.ITEMPROB { ID = id, Num = 1 });
+        }
+        _game.shopTableMaster.SHOPTABLES.Add(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, itemShopTable = table });
+        _game.systemVariableMaster.SystemPrm.DefultItemSlot_Solo = 3;
+        WalkInto(EROOMTYPE.SHOP);
+        var save = _game.GetSaveData();
+        save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number = 10;
+
+        Press(GameObject.Find("_buttonShopBuy"));
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(7, save.GetLacrimaNum());
+        Assert.Contains(save.itemDatas.Single().eITEMID, wares);
+        Assert.Equal(0.3f, Object.FindObjectsOfType<CutShopButtonManager>().Single(w => w.CurrentSaleData != null).GetComponent<CanvasGroup>().alpha);
+    }
+
+    // The credits: a frame, two credit lines and the closing roll play through, and the cut closes into its
+    // end event.
+    [Fact]
+    public void TheCreditsRollToTheirEnd()
+    {
+        var text = ScriptableObject.CreateInstance<UnityEngine.Localization.Tables.StringTable>();
+        AssetRegistry.Register("INPUT", text);
+        text.AddEntry("CUTTALK_CREDIT_T_OriginalAuthor", "Original author");
+        text.AddEntry("CUTTALK_END_MESSAGE_001", "Thanks");
+        var frame = Step(EBHAVIORTYPE.COMIC_FRAME);
+        frame.FRAME_ENABLE = true;
+        var lines = Step(EBHAVIORTYPE.CREDIT);
+        lines.CREDIT_DURATION = 1;
+        lines.CREDITs.Add(new CREDIT.CreditViewData { TITLE_ECUTTALK = ECUTTALK.CUTTALK_CREDIT_T_OriginalAuthor, NAME_ECUTTALKs = new List<ECUTTALK> { ECUTTALK.CUTTALK_END_MESSAGE_001 } });
+        lines.CREDITs.Add(new CREDIT.CreditViewData { TITLE_ECUTTALK = ECUTTALK.CUTTALK_END_MESSAGE_001 });
+        var roll = Step(EBHAVIORTYPE.END_CREDIT);
+        roll.END_CREDIT_DURATION = 2;
+        roll.END_CREDITs.Add(new CREDIT.EndCreditViewData { NextDuration = 1 });
+        Cut(ECUTID.ENDING, frame, lines, roll, Step(EBHAVIORTYPE.TERMINATE));
+        var ended = 0;
+        var end = new UnityEngine.Events.UnityEvent();
+        end.AddListener(() => ended++);
+
+        _game.OpenCutScene(new CutSceneManager_in { eCUTID1 = ECUTID.ENDING, EndEvent = end });
+        FrameLoop.Run(60);
+        Assert.Null(FrameLoop.LastException);
+        var credit = Object.FindObjectOfType<CREDIT.CreditUIManager>();
+        Assert.Equal("Thanks", ScenePrefabs.Part(credit, "_textName").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("Original author", ScenePrefabs.Part(Object.FindObjectOfType<CREDIT.EndCreditUIManager>(), "_textTitle").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal(0, ended);
+
+        FrameLoop.Run(600);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(1, ended);
+        Assert.Null(CutScene());
+        Assert.Contains(ECUTID.ENDING, _game.GetSaveData().archiverecord.eCLREARCUTIDs);
+    }
+}
