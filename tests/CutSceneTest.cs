@@ -105,8 +105,8 @@ public class CutSceneTest : SceneTest
 
     CutSceneManager CutScene() => Object.FindObjectOfType<CutSceneManager>();
 
-    // The bonfire's rest: asked once, it takes the bonfire's one action and heals the party by the difficulty's
-    // share, and the cut closes back into the dungeon.
+    // The bonfire leaves the item bag in use; its rest, asked once, takes the bonfire's one action and heals the
+    // party by the difficulty's share, and the cut closes back into the dungeon.
     [Fact]
     public void TheBonfiresRestHealsThePartyAndClosesTheCut()
     {
@@ -114,6 +114,7 @@ public class CutSceneTest : SceneTest
         WalkInto(EROOMTYPE.REST);
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(ESCREEN.CUT, _game.CURRENT_SCREENs.Last());
+        Assert.True(BDUIManager.Ins.GetUIObject(EUIOBJ.ITEM).GetComponent<CanvasGroup>().interactable);
         var natsu = _game.GetSaveData().charaDatas[0];
         natsu.currentHp = 10;
 

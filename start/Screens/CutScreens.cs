@@ -1,4 +1,5 @@
 // The main scene's prefabs for the cut scene screen (the art is not shipped: placeholders holding the parts the code reads).
+using System.Collections.Generic;
 using System.Reflection;
 using CALBETEC.UI;
 using UnityEngine;
@@ -51,9 +52,13 @@ public static class CutScreens
             MainScene.Set(m, "_buttonEvent_C", Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonEvent")));
             Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_skipButton_C"));
             Add<SpriteRenderer>(m, "_blackPanel");
+            // The BDUI panels that stay in use while the bonfire or the shop is open, and while the shop's detail view is.
+            MainScene.Set(m, "ShopAccseceUIOBJs", new List<EUIOBJ> { EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.NAVI });
+            MainScene.Set(m, "_accseceDetailScreenUIOBJs", new List<EUIOBJ> { EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.NAVI });
             // The bonfire's menu: its animated buttons, the lantern's hold button and its gauge.
             Add<Animator>(m, "_buttonBonfireRest", "_buttonBonfireEnhance", "_buttonBonfireRemove", "_buttonBonfireTalk");
             Add<Image>(m, "_buttonRest");
+            Indicator<ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_buttonBonfirebuttonLantern"));
             // The choice buttons of an event and its timing button: a base image, an icon, a cost icon, and the gauge.
             foreach (var prefab in new[] { "_qaButtonPrefab", "_qaButtonTimingPrefab" })
             {
@@ -72,7 +77,6 @@ public static class CutScreens
             // The talk balloon and the cut-in, each drawn on a canvas of its own.
             ScenePrefabs.Attach<FukidashiManager>(ScenePrefabs.Part(m, "_fukidashiPrefab")).gameObject.AddComponent<Canvas>();
             Add<Canvas>(m, "CUTIN");
-            Indicator<ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_buttonBonfirebuttonLantern"));
             // The scrolling background, one layer.
             var back = ScenePrefabs.Part(m, "_scrollBackPanel").AddComponent<ParallaxBackgroundManager>();
             var layer = new GameObject("Layer").AddComponent<SpriteRenderer>();
