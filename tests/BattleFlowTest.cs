@@ -28,17 +28,18 @@ public class BattleFlowTest : SceneTest
     {
         _game = MainScene.Build();
         _game.DialogContainer = new GameObject("DialogContainer");
-        Attach<CINEMA.CinematicUiManager>(Inactive("CinematicUi")).gameObject.SetActive(true);
-        PrefabFor<CutInTextManager>(UtilityManager.Ins, "_CutInVictoryTextPrefab");
+        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => { ScenePrefabs.Part(m, "_faceRight").AddComponent<Image>(); ScenePrefabs.Part(m, "_faceLeft").AddComponent<Image>(); });
+        ScenePrefabs.Attach<CutInTextManager>(ScenePrefabs.Part(UtilityManager.Ins, "_CutInVictoryTextPrefab"));
         FrameLoop.Run(30);
 
-        var fx = Asset(Part("Fx", null), "Fx");
-        var magic = Fill(new Magic { ID = EMAGICID.MG_FireDash_1, MAIN_MAGICKIND = EMAGICKIND.DMG, TOTALHIT = 1, MAGLISTs = new List<int> { 30 }, ACT = "attack" }, fx: fx);
-        Fill(_game.systemVariableMaster, fx: fx);
+        // The magic's effects are the battle's placeholder effect.
+        var fx = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab.FX_DRAW;
+        var magic = MainScene.Filled(new Magic { ID = EMAGICID.MG_FireDash_1, MAIN_MAGICKIND = EMAGICKIND.DMG, TOTALHIT = 1, MAGLISTs = new List<int> { 30 }, ACT = "attack" });
+        magic.FX = magic.FX_Range = magic.COMMAND_FX = magic.SUB_KIND_SELF_FX.Fx = fx;
         _game.magicMaster.MAGICs.Add(magic);
-        _game.charaMaster.Charas.Add(Fill(new Chara { ID = ECHARAID.CH_Natsu, HP = 50, MP = 5, MPGAIN = 3, SPD = 5, MAGIC_LIST = Enumerable.Repeat(magic.ID, 4).ToList() }));
+        _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 50, MP = 5, MPGAIN = 3, SPD = 5, MAGIC_LIST = Enumerable.Repeat(magic.ID, 4).ToList() }));
         var reply = new ActionList { ePATTERN = EPATTERN.NOMAL, PROB = 10, MAGICIDs = new List<EMAGICID> { magic.ID } };
-        _game.enemyMaster.ENEMYs.Add(Fill(new Enemy { ID = EENEMYID.EN_TURTLE, HP = 50, ActionList = new List<ActionList> { reply } }));
+        _game.enemyMaster.ENEMYs.Add(MainScene.Filled(new Enemy { ID = EENEMYID.EN_TURTLE, HP = 50, ActionList = new List<ActionList> { reply } }));
         _game.dungeonMaster.DGs.Add(new DUN.Dungeon());
         _game.questMaster.Quests.Add(new QUEST.Quest());
         _game.guildMaster.Guilds.Add(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
@@ -55,53 +56,35 @@ public class BattleFlowTest : SceneTest
         UtilityManager.Ins.CharaInit(_save.charaDatas);
 
         // The BDUI screen with a panel for each EUIOBJ, and the party's status panel as the dungeon adds it.
-        var bdui = Inactive("ScreenBDUI");
-        var panels = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui.AddComponent<BDUIManager>());
-        var entry = typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic);
-        foreach (EUIOBJ id in Enum.GetValues(typeof(EUIOBJ)).Cast<EUIOBJ>().Skip(1))
+        var bdui = ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", m =>
         {
-            var ui = Activator.CreateInstance(entry);
-            entry.GetField("eUIOBJ").SetValue(ui, id);
-            entry.GetField("OBJ").SetValue(ui, Part(id.ToString(), bdui.transform));
-            panels.Add(ui);
-        }
-        GameObject Panel(EUIOBJ id) => bdui.transform.Find(id.ToString()).gameObject;
-        Attach<BDUIItemManager>(Panel(EUIOBJ.ITEM)); Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
-        Attach<BUIHitCounterManager>(Panel(EUIOBJ.HITCOUNTER)); Attach<BUIActionOrderList>(Panel(EUIOBJ.OUDERLIST));
-        Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI));
-        MainScene.Set(_game, "_screenBDUIPrefab", Asset(bdui, "ScreenBDUI"));
+            var panels = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(m);
+            var entry = typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic);
+            foreach (EUIOBJ id in Enum.GetValues(typeof(EUIOBJ)).Cast<EUIOBJ>().Skip(1))
+            {
+                var panel = new GameObject(id.ToString());
+                panel.transform.SetParent(m.transform);
+                panel.AddComponent<CanvasGroup>(); panel.AddComponent<Image>(); panel.AddComponent<Button>();
+                var ui = Activator.CreateInstance(entry);
+                entry.GetField("eUIOBJ").SetValue(ui, id);
+                entry.GetField("OBJ").SetValue(ui, panel);
+                panels.Add(ui);
+            }
+            GameObject Panel(EUIOBJ id) => m.transform.Find(id.ToString()).gameObject;
+            ScenePrefabs.Part(ScenePrefabs.Attach<BDUIItemManager>(Panel(EUIOBJ.ITEM)), "_imageBackGround").AddComponent<Image>(); ScenePrefabs.Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
+            ScenePrefabs.Attach<BUIHitCounterManager>(Panel(EUIOBJ.HITCOUNTER)); ScenePrefabs.Part(ScenePrefabs.Attach<BUIActionOrderList>(Panel(EUIOBJ.OUDERLIST)), "_orderObjectPrefab").AddComponent<Image>();
+            ScenePrefabs.Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI));
+        });
+        MainScene.Set(_game, "_screenBDUIPrefab", bdui.gameObject);
         _game.OpenBDUIScreen();
-        var status = Prefab<BDUIStatusManager>("BDUIStatus", m => { On<BDUIMpManager>(m, "_uiMpGridLayout"); On<GridLayoutGroup>(m, "_baffDebuffIconArea"); });
-        var statusPanel = Object.Instantiate(status.gameObject, BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
+        var status = ScenePrefabs.Part(DungeonFlowTest.DungeonPrefab().GetComponent<DUNGEON.DungeonManager>(), "_bDUIStatusPrefab");
+        var statusPanel = Object.Instantiate(status, BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
         BDUIManager.Ins.GetBDUIStatusPrefabs().Add(statusPanel);
         statusPanel.GetComponent<BDUIStatusManager>().Init(QUEST.EQUESTTYPE.SOLO, _save.charaDatas[0]);
 
         // The dungeon screen the battle hands back to.
-        _dungeon = Inactive("ScreenDungeon");
-        MainScene.Set(_dungeon.AddComponent<DUNGEON.DungeonManager>(), "AccseceUIOBJs", new List<EUIOBJ>());
-        _dungeon.SetActive(true);
+        _dungeon = ScenePrefabs.SceneObject<DUNGEON.DungeonManager>().gameObject;
         MainScene.Set(_game, "_screenDungeon", _dungeon);
-
-        // The battle screen: the fighter prefab, the effect, message, number and panel prefabs, the command panel.
-        var fighter = Inactive("BChar");
-        fighter.AddComponent<SpriteRenderer>(); fighter.AddComponent<Animator>(); fighter.AddComponent<Trail2D.SpriteTrail>();
-        Attach<BattleActionManager>(fighter); Attach<BattleEnemyManager>(fighter); Attach<BattleTargetManager>(fighter);
-        Asset(fighter, "BChar");
-        var battle = Prefab<BattleManager>("ScreenBattle", m =>
-        {
-            MainScene.Set(m, "BcharPrefab", fighter);
-            PrefabFor<FadeManager>(m, "FadePrefab");
-            PrefabFor<ShadowManager>(m, "ShadowPrefab").gameObject.AddComponent<SpriteRenderer>();
-            PrefabFor<MessageBattleInfoManager>(m, "_messageBattleinfoPrefab");
-            foreach (var message in new[] { "_messageBattleActionPrefab", "_messageAssistActionPrefab", "_messageBattleActionEnemyPrefab" })
-                PrefabFor<MessageManager>(m, message);
-            foreach (var number in new[] { "numberPrefab", "numberInjuryPrefab", "TextPrefab", "TextPrefabUI" })
-                PrefabFor<DamageNumbersPro.DamageNumber>(m, number);
-            PrefabFor<BehaviorPredictionPanelManager>(PrefabFor<BUIEnemyStatusPanelManager>(m, "_bUIEnemyStatusPanelPrefab"), "_behaviorPredictionPanelPrefab");
-            var command = PrefabFor<BUICommandManager>(m, "_bUiBattleCommandPrefab");
-            Attach<MagicIconData>(PrefabFor<MagicCommandManager>(command, "MagicIconPrefab").gameObject);
-        });
-        MainScene.Set(_game, "_screenBattlePrefab", battle.gameObject);
     }
 
     // As an enemy room of the dungeon opens it: the group's waves (one enemy each), the three endings, and the
@@ -196,78 +179,5 @@ public class BattleFlowTest : SceneTest
 
         Assert.Equal(2, temp.TotalEnemyCount);
         AssertHandedBackToTheDungeon("WIN");
-    }
-
-    // A placeholder part: the UI parts the screens read through a GameObject field. A prefab is an asset of its own.
-    static GameObject Part(string name, Transform parent, bool active = true)
-    {
-        var go = new GameObject(name);
-        go.SetActive(active);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent);
-        go.AddComponent<CanvasGroup>(); go.AddComponent<Canvas>(); go.AddComponent<Image>();
-        go.AddComponent<TMPro.TextMeshProUGUI>(); go.AddComponent<Button>(); go.AddComponent<CustomButton>();
-        go.AddComponent<ParticleSystem>();
-        return go;
-    }
-
-    static GameObject Inactive(string name) => Part(name, null, false);
-
-    static GameObject Asset(GameObject go, string name)
-    {
-        AssetRegistry.Register("Assets/Test/" + name + ".prefab", go);
-        go.SetActive(true);
-        return go;
-    }
-
-    static T Attach<T>(GameObject go) where T : Component => Fill(go.AddComponent<T>());
-
-    static T Prefab<T>(string name, Action<T> set = null) where T : Component
-    {
-        var part = Attach<T>(Inactive(name));
-        set?.Invoke(part);
-        Asset(part.gameObject, name);
-        return part;
-    }
-
-    static T PrefabFor<T>(Component owner, string field) where T : Component
-    {
-        var part = Prefab<T>(field);
-        var info = owner.GetType().GetField(field, Any);
-        info.SetValue(owner, info.FieldType == typeof(GameObject) ? part.gameObject : part);
-        return part;
-    }
-
-    // The component T on the part of a GameObject field that the manager reads through GetComponent<T>.
-    static void On<T>(Component owner, string field) where T : Component =>
-        Attach<T>((GameObject)owner.GetType().GetField(field, Any).GetValue(owner));
-
-    // Each serialized field as the scene or the serializer leaves it: a string, list or array empty, a serializable
-    // class filled; on a manager a GameObject field gets a part, a component field a child with that component. With
-    // fx, the master's effect prefabs: each unset GameObject field of it and of its entries gets fx.
-    static T Fill<T>(T owner, int depth = 0, GameObject fx = null)
-    {
-        var stops = new[] { typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Component), typeof(object) };
-        for (var type = owner.GetType(); !stops.Contains(type); type = type.BaseType)
-            foreach (var info in type.GetFields(Any | BindingFlags.DeclaredOnly))
-            {
-                if (!(info.IsPublic || info.IsDefined(typeof(SerializeField))) || info.IsInitOnly) continue;
-                var (t, value, parent) = (info.FieldType, info.GetValue(owner), (owner as Component)?.transform);
-                bool data = depth < 6 && t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(System.Collections.IEnumerable).IsAssignableFrom(t);
-                if (value != null) { if (fx != null && data) Fill(value, depth + 1, fx); }
-                else if (t == typeof(string)) info.SetValue(owner, "");
-                else if (t.IsArray) info.SetValue(owner, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) info.SetValue(owner, Activator.CreateInstance(t));
-                else if (t == typeof(GameObject)) info.SetValue(owner, parent != null ? Part(info.Name, parent) : fx);
-                else if (parent != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 4)
-                {
-                    var go = Part(info.Name, parent);
-                    var part = Array.Find(go.GetComponents<Component>(), t.IsInstanceOfType)
-                        ?? (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(go, null);
-                    info.SetValue(owner, Fill(part, depth + 1));
-                }
-                else if (data && t.GetConstructor(Type.EmptyTypes) != null) info.SetValue(owner, Fill(Activator.CreateInstance(t), depth + 1, fx));
-            }
-        return owner;
     }
 }

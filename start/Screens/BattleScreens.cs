@@ -1,9 +1,114 @@
 // The main scene's prefabs for the battle screen (the art is not shipped: placeholders holding the parts the code reads).
+using System.Collections.Generic;
+using AM;
 using UnityEngine;
+using UnityEngine.UI;
+using static ScenePrefabs;
 
 public static class BattleScreens
 {
     public static void Build(GameManager game)
     {
+        var battle = Prefab<BattleManager>("ScreenBattle", m =>
+        {
+            // A fighter: its rect, sprite, image, animation and trail, and the managers of either side.
+            var fighter = Part(m, "BcharPrefab");
+            fighter.AddComponent<RectTransform>(); fighter.AddComponent<SpriteRenderer>(); fighter.AddComponent<Image>();
+            fighter.AddComponent<Animator>(); fighter.AddComponent<Trail2D.SpriteTrail>();
+            var action = Attach<BattleActionManager>(fighter); Attach<BattleEnemyManager>(fighter); Attach<BattleTargetManager>(fighter);
+            Add<ParticleSystem>(action, "_dash_S_FxPrefab", "_dash_M_FxPrefab", "_dash_M2_FxPrefab", "_dash_L_Fx_Prefab", "_dash_S_FxPrefab_R",
+                "_dash_M_FxPrefab_R", "_dash_M2_FxPrefab_R", "_dash_L_Fx_Prefab_R", "_blockFxPrefab", "_blockBreakFxPrefab", "_blockBreakFxPrefabE",
+                "_gurdFxPrefab", "_enemyDeathEffect", "EnemyStandbyReadyFx", "_assistEffect");
+            Add<RectTransform>(action, "_buttonIndicator");
+            Add<Canvas>(action, "_fukidashiPrefab");
+            Attach<FukidashiManager>(Part(action, "_fukidashiPrefab"));
+            var summon = Attach<SummonManager>(Part(action, "_summonObjPrefab"));
+            Add<SpriteRenderer>(summon, "objSummon", "objShadow");
+            Add<ParticleSystem>(summon, "objFx");
+            Attach<FadeManager>(Part(m, "FadePrefab"));
+            var shadow = Part(m, "ShadowPrefab");
+            shadow.AddComponent<RectTransform>(); shadow.AddComponent<SpriteRenderer>();
+            Attach<ShadowManager>(shadow);
+            // The battle field: its backgrounds and scrolling panel, the special move effects, the rush gauge.
+            Add<Image>(m, "_backGroundFloor", "_backGroundWall", "_imgeBackGround");
+            Add<ParallaxBackgroundManager>(m, "_scrollBackPanel");
+            Add<ParticleSystem>(m, "_specialNormalfxPrefab", "_specialFadefxPrefab", "_specialFadefxPrefab_FIRE", "_specialFadefxPrefab_ICE",
+                "_specialFadefxPrefab_STAR", "_specialFadefxPrefab_WATER", "_specialFadefxPrefab_THUNDER", "_specialFadefxPrefab_SOWRD",
+                "_specialFadefxPrefab_WIND", "_specialFadefxPrefab_IRON", "_specialFadefxPrefab_TAKEOVER", "_specialFadefxPrefab_CRUSH",
+                "_specialFadefxPrefab_LIGHT", "_specialFadefxPrefab_ENEMY", "_specialFadefxPrefab_ENEMY_D", "_specialFadefxPrefab_ENEMY_Lav");
+            Add<ParticleSystem>(m, "AbilityActivateFXPrefab");
+            Add<RectTransform>(m, "_bUiRashgGugePrefab");
+            Attach<BDUIRashGaugeManager>(Part(m, "_bUiRashgGugePrefab"));
+            Attach<MessageBattleInfoManager>(Part(m, "_messageBattleinfoPrefab"));
+            foreach (var message in new[] { "_messageBattleActionPrefab", "_messageAssistActionPrefab", "_messageBattleActionEnemyPrefab" })
+                Attach<MessageManager>(Part(m, message));
+            var status = Attach<BUIEnemyStatusPanelManager>(Part(m, "_bUIEnemyStatusPanelPrefab"));
+            status.gameObject.AddComponent<RectTransform>();
+            Add<Image>(status, "_targetBoard");
+            Attach<BehaviorPredictionPanelManager>(Part(status, "_behaviorPredictionPanelPrefab"));
+            var buff = Attach<BuffDebuffIconManager>(Part(status, "_buffDebuffIconPrefab"));
+            Add<Image>(buff, "_imageBaseIcon", "_imageSubIcon");
+            Add<ParticleSystem>(buff, "_permanenceBuffFx", "_gimmikBuffFx", "_gimmikBuffFxCounter");
+            // The command panel and its magic command icons; the selected-command effect is drawn in the icon's order.
+            var command = Attach<BUICommandManager>(Part(m, "_bUiBattleCommandPrefab"));
+            command.gameObject.AddComponent<RectTransform>();
+            Add<ParticleSystem>(command, "_uiActionButton_Change_Attack_Focus_FX");
+            Add<Image>(command, "_LockOBJ");
+            var skip = Attach<SkipSkillIconManager>(Part(command, "_skipSkillIconPrefab"));
+            skip.gameObject.AddComponent<RectTransform>();
+            Add<Image>(skip, "iconimage");
+            MagicIcon(Part(command, "MagicIconPrefab"));
+            // The BDUI panels that take input while the battle waits for the party's command.
+            MainScene.Set(m, "AccseceUIOBJs", new List<EUIOBJ> { EUIOBJ.LACRIMA, EUIOBJ.AMULET, EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.CHARASTATUS });
+        });
+        MainScene.Set(game, "_screenBattlePrefab", battle.gameObject);
+        var fx = Prefab<ParticleSystem>("BattleFx").gameObject;
+        Effects(game.systemVariableMaster.ScreenBattle, fx);
+        // The shared effects that the battle plays: the ice lock on a card, the cost points, the description effects and
+        // the members' victory poses.
+        var shared = game.systemVariableMaster.generalPrefab;
+        shared.IceCommandLock ??= fx; shared.MagicPoint ??= fx; shared.CommandDescFX ??= fx; shared.BuffTypeiconDescFX ??= fx; shared.BuffTypeiconDescFX_UI ??= fx;
+        shared.NatsuWin ??= fx; shared.GrayWin ??= fx; shared.ErzaWin ??= fx; shared.WendyWin ??= fx; shared.LucyWin ??= fx;
+        shared.GajilWin ??= fx; shared.JubiaWin ??= fx; shared.MirajaneWin ??= fx; shared.LaxusWin ??= fx; shared.GildartsWin ??= fx;
+    }
+
+    // A magic command icon (a card): its images, canvases, labels and effects, and the icon data with its selection and
+    // level-up effects.
+    public static MagicCommandManager MagicIcon(GameObject icon)
+    {
+        icon.AddComponent<RectTransform>(); icon.AddComponent<Canvas>(); icon.AddComponent<Image>();
+        var m = Attach<MagicCommandManager>(icon);
+        Add<RectTransform>(m, "_ImageEnchantIcon", "_LockOBJ", "_costPanel", "_imageBase", "_imageFrame", "_imageMagicIcon", "_imageMagicIcon_B",
+            "_imageMagicIcon_C", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_magicCost", "_magicValue", "_magicValueSymbol");
+        Add<Image>(m, "_ImageEnchantIcon", "_LockOBJ", "_imageBase", "_imageFrame", "_imageHold", "_imageMagicIcon", "_imageMagicIcon_B",
+            "_imageMagicIcon_C", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B");
+        Add<Canvas>(m, "_ImageEnchantIcon", "_imageMagicIcon", "_imageMagicIcon_B", "_imageMagicIcon_C", "_imageMagicTypeIcon",
+            "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B");
+        Add<Coffee.UIExtensions.UIShiny>(m, "_imageBase", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A");
+        Add<ParticleSystem>(m, "_comboCHANCE_FXPrefab", "_comboSUCCES_FXPrefab", "_starFxPrefab", "_growFxPrefab");
+        Add<AdjustPosManager>(m, "_comboCHANCE_FXPrefab", "_comboSUCCES_FXPrefab", "_comboSIGNS_FXPrefab");
+        var data = Attach<MagicIconData>(icon);
+        Add<ParticleSystemRenderer>(data, "FxSelectedCommand");
+        Add<ParticleSystem>(data, "FxSLvUp");
+        return m;
+    }
+
+    // The component T on the parts made for the owner's fields.
+    static void Add<T>(Component owner, params string[] parts) where T : Component
+    {
+        foreach (var part in parts) Part(owner, part).AddComponent<T>();
+    }
+
+    // The battle's effect prefabs in the system variables (the battle, its fighters and its command panel): each gets
+    // the placeholder effect, a particle system.
+    static void Effects(object variables, GameObject fx)
+    {
+        foreach (var info in variables.GetType().GetFields())
+        {
+            var value = info.GetValue(variables);
+            if (info.FieldType == typeof(GameObject) && value == null) info.SetValue(variables, fx);
+            else if (value != null && info.FieldType.IsSerializable && info.FieldType.IsClass && !(value is Object) && !(value is System.Collections.IEnumerable))
+                Effects(value, fx);
+        }
     }
 }
