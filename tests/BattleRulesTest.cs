@@ -45,11 +45,11 @@ public class BattleRulesTest : SceneTest
     static Magic Spell(int hits, params int[] powers) =>
         new Magic { TOTALHIT = hits, MAGLISTs = powers.ToList(), STATUSCOMMITs = new List<STATUSCOMMIT>(), MAGICKINDs = new List<MagicSubKindData>() };
 
-    // A placeholder battle: the party, one living enemy, and the number prefabs the pop-ups use.
+    // A placeholder battle: the main scene's battle screen (with the number prefabs the pop-ups use), not opened, with
+    // the party and one living enemy.
     BattleActionManager[] Battle(params CharaData[] party)
     {
-        _battle = new GameObject("Battle").AddComponent<BattleManager>();
-        _battle.TextPrefab = _battle.numberPrefab = new GameObject("Text").AddComponent<DamageNumbersPro.DamageNumber>();
+        _battle = UnityEngine.Object.Instantiate(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ScreenBattle.prefab")).GetComponent<BattleManager>();
         var enemyObject = new GameObject("Enemy");
         enemyObject.AddComponent<Button>();
         _battle.TempBattleData = new TempBattleData();
