@@ -106,15 +106,21 @@ public class BattleFlowTest : SceneTest
         return BattleManager.Ins.TempBattleData;
     }
 
-    // The party's turn: the first card of the hand, the action button, then the attack clip's two events (the hit
-    // and the end), which the Animator stand-in does not play.
+    // The party's turn: the first card of the hand pressed by its slot's button, the action button, then the attack
+    // clip's two events (the hit and the end), which the Animator stand-in does not play.
     void PlayerAttacks()
     {
         var command = Object.FindObjectOfType<BUICommandManager>();
         Assert.NotNull(command);
-        BattleManager.Ins.OnMagicCommand(_save.charaDatas[0].PlayerData.HandCard.First(card => !card.EmptyFlg));
+        var slots = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
+        var slot = _save.charaDatas[0].PlayerData.HandCard.First(card => !card.EmptyFlg).cOMMANDID;
+        var press = (slot switch { COMMANDID.TOP => slots.IAR_TOP, COMMANDID.RIGHT => slots.IAR_RIGHT, COMMANDID.BOTTOM => slots.IAR_BOTTOM, _ => slots.IAR_LEFT }).action;
+        press.Enable();
+        press.SetValue(1f);
+        FrameLoop.Run(2);
+        press.SetValue(0f);
         FrameLoop.Run(10);
-        ((GameObject)typeof(BUICommandManager).GetField("_uiActionButton", Any).GetValue(command)).GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(command, "_uiActionButton").GetComponent<Button>().onClick.Invoke();
         FrameLoop.Run(60);
         var fighter = BattleManager.Ins.BCHARs[0].GetComponent<BattleActionManager>();
         fighter.Event_Effect();
@@ -149,6 +155,26 @@ public class BattleFlowTest : SceneTest
 
         Assert.True(enemy.DeathFlg);
         AssertHandedBackToTheDungeon("WIN");
+    }
+
+    // The redraw button: the cards not chosen are drawn anew (the hand is full again), for the HP cost, once in the
+    // battle.
+    [Fact]
+    public void TheRedrawButtonDrawsANewHandOnceForItsHpCost()
+    {
+        _game.systemVariableMaster.SystemPrm.ReloadHpCost = 0.1f;
+        Open(enemyHp: 50);
+        var member = _save.charaDatas[0];
+
+        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(60);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(45, member.currentHp);
+        Assert.Equal(1, _save.tmpBattleData.ReloadCount);
+        Assert.Contains(member.PlayerData.eCHARAID, _save.tmpBattleData.eRELOADs);
+        Assert.Equal(4, member.PlayerData.HandCard.Count(card => !card.EmptyFlg));
+        Assert.False(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").activeSelf);
     }
 
     [Fact]

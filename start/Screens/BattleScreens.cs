@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using AM;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using static ScenePrefabs;
 
@@ -100,13 +101,14 @@ public static class BattleScreens
     }
 
     // The battle's effect prefabs in the system variables (the battle, its fighters and its command panel): each gets
-    // the placeholder effect, a particle system.
+    // the placeholder effect, a particle system; the card slots' input actions get an action each.
     static void Effects(object variables, GameObject fx)
     {
         foreach (var info in variables.GetType().GetFields())
         {
             var value = info.GetValue(variables);
             if (info.FieldType == typeof(GameObject) && value == null) info.SetValue(variables, fx);
+            else if (info.FieldType == typeof(InputActionReference) && value == null) info.SetValue(variables, InputActionReference.Create(new InputAction(info.Name)));
             else if (value != null && info.FieldType.IsSerializable && info.FieldType.IsClass && !(value is Object) && !(value is System.Collections.IEnumerable))
                 Effects(value, fx);
         }
