@@ -27,9 +27,13 @@ public class BattleFlowTest : SceneTest
     public BattleFlowTest()
     {
         _game = MainScene.Build();
-        _game.DialogContainer = new GameObject("DialogContainer");
+        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m =>
+        {
+            ScenePrefabs.Part(m, "_image_OK").AddComponent<Image>(); ScenePrefabs.Part(m, "_image_Cancel").AddComponent<Image>();
+        }).gameObject;
         ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => { ScenePrefabs.Part(m, "_faceRight").AddComponent<Image>(); ScenePrefabs.Part(m, "_faceLeft").AddComponent<Image>(); });
         ScenePrefabs.Attach<CutInTextManager>(ScenePrefabs.Part(UtilityManager.Ins, "_CutInVictoryTextPrefab"));
+        ScenePrefabs.Attach<CutInTextManager>(ScenePrefabs.Part(UtilityManager.Ins, "_CutInTextEscapePrefab"));
         FrameLoop.Run(30);
 
         // The magic's effects are the battle's placeholder effect.
@@ -71,16 +75,25 @@ public class BattleFlowTest : SceneTest
                 panels.Add(ui);
             }
             GameObject Panel(EUIOBJ id) => m.transform.Find(id.ToString()).gameObject;
-            ScenePrefabs.Part(ScenePrefabs.Attach<BDUIItemManager>(Panel(EUIOBJ.ITEM)), "_imageBackGround").AddComponent<Image>(); ScenePrefabs.Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
+            var bag = ScenePrefabs.Attach<BDUIItemManager>(Panel(EUIOBJ.ITEM));
+            foreach (var image in new[] { "_imageBackGround", "_imageBag", "_imageTrashBox", "_LockOBJ" }) ScenePrefabs.Part(bag, image).AddComponent<Image>();
+            ScenePrefabs.Part(bag, "_imageBackGround").AddComponent<RectTransform>();
+            var item = ScenePrefabs.Part(bag, "_itemObjPrefab");
+            item.AddComponent<Image>();
+            ScenePrefabs.Part(ScenePrefabs.Attach<ITEM.ItemObjManager>(item), "_imageItemIcon").AddComponent<Image>();
+            var box = ScenePrefabs.Attach<BDUIDescriptionBoxManager>(ScenePrefabs.Part(m, "_itemDescriptionBoxPrefab"));
+            ScenePrefabs.Part(box, "_panelBackGround").AddComponent<RectTransform>(); ScenePrefabs.Part(box, "_textDescription").AddComponent<RectTransform>(); ScenePrefabs.Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
             ScenePrefabs.Attach<BUIHitCounterManager>(Panel(EUIOBJ.HITCOUNTER)); ScenePrefabs.Part(ScenePrefabs.Attach<BUIActionOrderList>(Panel(EUIOBJ.OUDERLIST)), "_orderObjectPrefab").AddComponent<Image>();
-            ScenePrefabs.Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI));
+            ScenePrefabs.Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI)); ScenePrefabs.Attach<BDUISystemMessage>(Panel(EUIOBJ.SYSTEMMESSAGE));
         });
         MainScene.Set(_game, "_screenBDUIPrefab", bdui.gameObject);
         _game.OpenBDUIScreen();
         var status = ScenePrefabs.Part(DungeonFlowTest.DungeonPrefab().GetComponent<DUNGEON.DungeonManager>(), "_bDUIStatusPrefab");
+        ScenePrefabs.Part(status.GetComponent<BDUIStatusManager>(), "_uiButton").AddComponent<Image>();
         var statusPanel = Object.Instantiate(status, BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
         BDUIManager.Ins.GetBDUIStatusPrefabs().Add(statusPanel);
         statusPanel.GetComponent<BDUIStatusManager>().Init(QUEST.EQUESTTYPE.SOLO, _save.charaDatas[0]);
+        BDUIManager.Ins.GetUIObject(EUIOBJ.ITEM).GetComponent<BDUIItemManager>().Init();
 
         // The dungeon screen the battle hands back to.
         _dungeon = ScenePrefabs.SceneObject<DUNGEON.DungeonManager>().gameObject;
@@ -126,6 +139,16 @@ public class BattleFlowTest : SceneTest
         fighter.Event_Effect();
         FrameLoop.Run(20);
         fighter.Event_NextAction();
+    }
+
+    // The item bag's button, then the bag's first item.
+    void PressTheBagsItem()
+    {
+        var bag = BDUIManager.Ins.GetUIObject(EUIOBJ.ITEM).GetComponent<BDUIItemManager>();
+        ScenePrefabs.Part(bag, "_buttonBug").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(10);
+        ScenePrefabs.Part(bag, "_gridLayoutItem").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(10);
     }
 
     void AssertHandedBackToTheDungeon(string ending)
@@ -175,6 +198,46 @@ public class BattleFlowTest : SceneTest
         Assert.Contains(member.PlayerData.eCHARAID, _save.tmpBattleData.eRELOADs);
         Assert.Equal(4, member.PlayerData.HandCard.Count(card => !card.EmptyFlg));
         Assert.False(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").activeSelf);
+    }
+
+    // The item bag in battle: the bag's button, the item, then the member it is used on; the item heals and leaves
+    // the bag.
+    [Fact]
+    public void AHealingItemFromTheBagHealsTheChosenMember()
+    {
+        var fx = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab.FX_DRAW;
+        _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Water, eITEMTYPE = ITEM.EITEMTYPE.ALLUSE, eTARGET = ITEM.ETARGET.PALYER,
+            ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.HP_HEAL, FIXED_VALUE_FLG = true, VALUE = 20 },
+            ITEMMAGIC = new ITEM.ItemMagic { MAIN_KIND = EMAGICKIND.HEAL, FX = fx } }));
+        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Water });
+        var member = _save.charaDatas[0];
+        member.currentHp = 20;
+        Open(enemyHp: 50);
+
+        PressTheBagsItem();
+        BDUIManager.Ins.GetBDUIStatusPrefabs()[0].GetComponent<BDUIStatusManager>().GetButtonObject().GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(120);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(40, member.currentHp);
+        Assert.Empty(_save.itemDatas);
+    }
+
+    // Escape: the escape item from the bag, confirmed in the dialog, ends the battle as escaped, back to the dungeon.
+    [Fact]
+    public void TheEscapeItemConfirmedEndsTheBattleBackToTheDungeon()
+    {
+        _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Exball, eITEMTYPE = ITEM.EITEMTYPE.BATTLE_ONLY, eTARGET = ITEM.ETARGET.OTHER,
+            ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.ESCAPE } }));
+        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Exball });
+        Open(enemyHp: 50);
+
+        PressTheBagsItem();
+        ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(400);
+
+        Assert.Empty(_save.itemDatas);
+        AssertHandedBackToTheDungeon("ESCAPE");
     }
 
     [Fact]
