@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 // A battle as a dungeon room opens it: GameManager opens the battle screen over the BDUI screen, BattleManager
 // sets up the party and the enemy group from the masters, the party's magic and the enemy's reply take their
 // turns, and the end hands the screen back to the dungeon. The masters hold one character, one magic and one
-// enemy; the placeholder prefabs hold what the battle reads (the art is not shipped).
+// enemy; the main scene's placeholder prefabs hold what the battle reads (the art is not shipped).
 public class BattleFlowTest : SceneTest
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -59,7 +59,8 @@ public class BattleFlowTest : SceneTest
         _save.charaDatas = new List<CharaData> { _save.PlayableCharacters[0] };
         UtilityManager.Ins.CharaInit(_save.charaDatas);
 
-        // The BDUI screen with a panel for each EUIOBJ, and the party's status panel as the dungeon adds it.
+        // The BDUI screen with a panel for each EUIOBJ, the party's status panel as the dungeon adds it, and the item
+        // bag as the dungeon sets it up.
         var bdui = ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", m =>
         {
             var panels = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(m);
@@ -82,7 +83,8 @@ public class BattleFlowTest : SceneTest
             item.AddComponent<Image>();
             ScenePrefabs.Part(ScenePrefabs.Attach<ITEM.ItemObjManager>(item), "_imageItemIcon").AddComponent<Image>();
             var box = ScenePrefabs.Attach<BDUIDescriptionBoxManager>(ScenePrefabs.Part(m, "_itemDescriptionBoxPrefab"));
-            ScenePrefabs.Part(box, "_panelBackGround").AddComponent<RectTransform>(); ScenePrefabs.Part(box, "_textDescription").AddComponent<RectTransform>(); ScenePrefabs.Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
+            ScenePrefabs.Part(box, "_panelBackGround").AddComponent<RectTransform>(); ScenePrefabs.Part(box, "_textDescription").AddComponent<RectTransform>();
+            ScenePrefabs.Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
             ScenePrefabs.Attach<BUIHitCounterManager>(Panel(EUIOBJ.HITCOUNTER)); ScenePrefabs.Part(ScenePrefabs.Attach<BUIActionOrderList>(Panel(EUIOBJ.OUDERLIST)), "_orderObjectPrefab").AddComponent<Image>();
             ScenePrefabs.Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI)); ScenePrefabs.Attach<BDUISystemMessage>(Panel(EUIOBJ.SYSTEMMESSAGE));
         });
