@@ -59,8 +59,11 @@ public static class BattleScreens
             skip.gameObject.AddComponent<RectTransform>();
             Add<Image>(skip, "iconimage");
             MagicIcon(Part(command, "MagicIconPrefab"));
-            // The BDUI panels that take input while the battle waits for the party's command.
-            MainScene.Set(m, "AccseceUIOBJs", new List<EUIOBJ> { EUIOBJ.LACRIMA, EUIOBJ.AMULET, EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.CHARASTATUS });
+            // The BDUI panels that take input while the battle waits for the party's command, and that the detail
+            // (navigation) screen shuts while it is open.
+            var panels = new List<EUIOBJ> { EUIOBJ.LACRIMA, EUIOBJ.AMULET, EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.CHARASTATUS };
+            MainScene.Set(m, "AccseceUIOBJs", panels);
+            MainScene.Set(m, "_accseceDetailScreenUIOBJs", new List<EUIOBJ>(panels));
         });
         MainScene.Set(game, "_screenBattlePrefab", battle.gameObject);
         var fx = Prefab<ParticleSystem>("BattleFx").gameObject;
