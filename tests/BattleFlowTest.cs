@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 // A battle as a dungeon room opens it: GameManager opens the battle screen over the BDUI screen, BattleManager
 // sets up the party and the enemy group from the masters, the party's magic and the enemy's reply take their
 // turns, and the end hands the screen back to the dungeon. The masters hold one character, one magic and one
-// enemy; the placeholder prefabs hold what the battle reads (the art is not shipped).
+// enemy; the main scene's placeholder prefabs hold what the battle reads (the art is not shipped).
 public class BattleFlowTest : SceneTest
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -27,18 +27,23 @@ public class BattleFlowTest : SceneTest
     public BattleFlowTest()
     {
         _game = MainScene.Build();
-        _game.DialogContainer = new GameObject("DialogContainer");
-        Attach<CINEMA.CinematicUiManager>(Inactive("CinematicUi")).gameObject.SetActive(true);
-        PrefabFor<CutInTextManager>(UtilityManager.Ins, "_CutInVictoryTextPrefab");
+        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m =>
+        {
+            ScenePrefabs.Part(m, "_image_OK").AddComponent<Image>(); ScenePrefabs.Part(m, "_image_Cancel").AddComponent<Image>();
+        }).gameObject;
+        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => { ScenePrefabs.Part(m, "_faceRight").AddComponent<Image>(); ScenePrefabs.Part(m, "_faceLeft").AddComponent<Image>(); });
+        ScenePrefabs.Attach<CutInTextManager>(ScenePrefabs.Part(UtilityManager.Ins, "_CutInVictoryTextPrefab"));
+        ScenePrefabs.Attach<CutInTextManager>(ScenePrefabs.Part(UtilityManager.Ins, "_CutInTextEscapePrefab"));
         FrameLoop.Run(30);
 
-        var fx = Asset(Part("Fx", null), "Fx");
-        var magic = Fill(new Magic { ID = EMAGICID.MG_FireDash_1, MAIN_MAGICKIND = EMAGICKIND.DMG, TOTALHIT = 1, MAGLISTs = new List<int> { 30 }, ACT = "attack" }, fx: fx);
-        Fill(_game.systemVariableMaster, fx: fx);
+        // The magic's effects are the battle's placeholder effect.
+        var fx = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab.FX_DRAW;
+        var magic = MainScene.Filled(new Magic { ID = EMAGICID.MG_FireDash_1, MAIN_MAGICKIND = EMAGICKIND.DMG, TOTALHIT = 1, MAGLISTs = new List<int> { 30 }, ACT = "attack" });
+        magic.FX = magic.FX_Range = magic.COMMAND_FX = magic.SUB_KIND_SELF_FX.Fx = fx;
         _game.magicMaster.MAGICs.Add(magic);
-        _game.charaMaster.Charas.Add(Fill(new Chara { ID = ECHARAID.CH_Natsu, HP = 50, MP = 5, MPGAIN = 3, SPD = 5, MAGIC_LIST = Enumerable.Repeat(magic.ID, 4).ToList() }));
+        _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 50, MP = 5, MPGAIN = 3, SPD = 5, MAGIC_LIST = Enumerable.Repeat(magic.ID, 4).ToList() }));
         var reply = new ActionList { ePATTERN = EPATTERN.NOMAL, PROB = 10, MAGICIDs = new List<EMAGICID> { magic.ID } };
-        _game.enemyMaster.ENEMYs.Add(Fill(new Enemy { ID = EENEMYID.EN_TURTLE, HP = 50, ActionList = new List<ActionList> { reply } }));
+        _game.enemyMaster.ENEMYs.Add(MainScene.Filled(new Enemy { ID = EENEMYID.EN_TURTLE, HP = 50, ActionList = new List<ActionList> { reply } }));
         _game.dungeonMaster.DGs.Add(new DUN.Dungeon());
         _game.questMaster.Quests.Add(new QUEST.Quest());
         _game.guildMaster.Guilds.Add(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
@@ -54,54 +59,47 @@ public class BattleFlowTest : SceneTest
         _save.charaDatas = new List<CharaData> { _save.PlayableCharacters[0] };
         UtilityManager.Ins.CharaInit(_save.charaDatas);
 
-        // The BDUI screen with a panel for each EUIOBJ, and the party's status panel as the dungeon adds it.
-        var bdui = Inactive("ScreenBDUI");
-        var panels = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui.AddComponent<BDUIManager>());
-        var entry = typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic);
-        foreach (EUIOBJ id in Enum.GetValues(typeof(EUIOBJ)).Cast<EUIOBJ>().Skip(1))
+        // The BDUI screen with a panel for each EUIOBJ, the party's status panel as the dungeon adds it, and the item
+        // bag as the dungeon sets it up.
+        var bdui = ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", m =>
         {
-            var ui = Activator.CreateInstance(entry);
-            entry.GetField("eUIOBJ").SetValue(ui, id);
-            entry.GetField("OBJ").SetValue(ui, Part(id.ToString(), bdui.transform));
-            panels.Add(ui);
-        }
-        GameObject Panel(EUIOBJ id) => bdui.transform.Find(id.ToString()).gameObject;
-        Attach<BDUIItemManager>(Panel(EUIOBJ.ITEM)); Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
-        Attach<BUIHitCounterManager>(Panel(EUIOBJ.HITCOUNTER)); Attach<BUIActionOrderList>(Panel(EUIOBJ.OUDERLIST));
-        Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI));
-        MainScene.Set(_game, "_screenBDUIPrefab", Asset(bdui, "ScreenBDUI"));
+            var panels = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(m);
+            var entry = typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic);
+            foreach (EUIOBJ id in Enum.GetValues(typeof(EUIOBJ)).Cast<EUIOBJ>().Skip(1))
+            {
+                var panel = new GameObject(id.ToString());
+                panel.transform.SetParent(m.transform);
+                panel.AddComponent<CanvasGroup>(); panel.AddComponent<Image>(); panel.AddComponent<Button>();
+                var ui = Activator.CreateInstance(entry);
+                entry.GetField("eUIOBJ").SetValue(ui, id);
+                entry.GetField("OBJ").SetValue(ui, panel);
+                panels.Add(ui);
+            }
+            GameObject Panel(EUIOBJ id) => m.transform.Find(id.ToString()).gameObject;
+            var bag = ScenePrefabs.Attach<BDUIItemManager>(Panel(EUIOBJ.ITEM));
+            foreach (var image in new[] { "_imageBackGround", "_imageBag", "_imageTrashBox", "_LockOBJ" }) ScenePrefabs.Part(bag, image).AddComponent<Image>();
+            ScenePrefabs.Part(bag, "_imageBackGround").AddComponent<RectTransform>();
+            var item = ScenePrefabs.Part(bag, "_itemObjPrefab");
+            item.AddComponent<Image>();
+            ScenePrefabs.Part(ScenePrefabs.Attach<ITEM.ItemObjManager>(item), "_imageItemIcon").AddComponent<Image>();
+            var box = ScenePrefabs.Attach<BDUIDescriptionBoxManager>(ScenePrefabs.Part(m, "_itemDescriptionBoxPrefab"));
+            ScenePrefabs.Part(box, "_panelBackGround").AddComponent<RectTransform>(); ScenePrefabs.Part(box, "_textDescription").AddComponent<RectTransform>();
+            ScenePrefabs.Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
+            ScenePrefabs.Attach<BUIHitCounterManager>(Panel(EUIOBJ.HITCOUNTER)); ScenePrefabs.Part(ScenePrefabs.Attach<BUIActionOrderList>(Panel(EUIOBJ.OUDERLIST)), "_orderObjectPrefab").AddComponent<Image>();
+            ScenePrefabs.Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI)); ScenePrefabs.Attach<BDUISystemMessage>(Panel(EUIOBJ.SYSTEMMESSAGE));
+        });
+        MainScene.Set(_game, "_screenBDUIPrefab", bdui.gameObject);
         _game.OpenBDUIScreen();
-        var status = Prefab<BDUIStatusManager>("BDUIStatus", m => { On<BDUIMpManager>(m, "_uiMpGridLayout"); On<GridLayoutGroup>(m, "_baffDebuffIconArea"); });
-        var statusPanel = Object.Instantiate(status.gameObject, BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
+        var status = ScenePrefabs.Part(DungeonFlowTest.DungeonPrefab().GetComponent<DUNGEON.DungeonManager>(), "_bDUIStatusPrefab");
+        ScenePrefabs.Part(status.GetComponent<BDUIStatusManager>(), "_uiButton").AddComponent<Image>();
+        var statusPanel = Object.Instantiate(status, BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
         BDUIManager.Ins.GetBDUIStatusPrefabs().Add(statusPanel);
         statusPanel.GetComponent<BDUIStatusManager>().Init(QUEST.EQUESTTYPE.SOLO, _save.charaDatas[0]);
+        BDUIManager.Ins.GetUIObject(EUIOBJ.ITEM).GetComponent<BDUIItemManager>().Init();
 
         // The dungeon screen the battle hands back to.
-        _dungeon = Inactive("ScreenDungeon");
-        MainScene.Set(_dungeon.AddComponent<DUNGEON.DungeonManager>(), "AccseceUIOBJs", new List<EUIOBJ>());
-        _dungeon.SetActive(true);
+        _dungeon = ScenePrefabs.SceneObject<DUNGEON.DungeonManager>().gameObject;
         MainScene.Set(_game, "_screenDungeon", _dungeon);
-
-        // The battle screen: the fighter prefab, the effect, message, number and panel prefabs, the command panel.
-        var fighter = Inactive("BChar");
-        fighter.AddComponent<SpriteRenderer>(); fighter.AddComponent<Animator>(); fighter.AddComponent<Trail2D.SpriteTrail>();
-        Attach<BattleActionManager>(fighter); Attach<BattleEnemyManager>(fighter); Attach<BattleTargetManager>(fighter);
-        Asset(fighter, "BChar");
-        var battle = Prefab<BattleManager>("ScreenBattle", m =>
-        {
-            MainScene.Set(m, "BcharPrefab", fighter);
-            PrefabFor<FadeManager>(m, "FadePrefab");
-            PrefabFor<ShadowManager>(m, "ShadowPrefab").gameObject.AddComponent<SpriteRenderer>();
-            PrefabFor<MessageBattleInfoManager>(m, "_messageBattleinfoPrefab");
-            foreach (var message in new[] { "_messageBattleActionPrefab", "_messageAssistActionPrefab", "_messageBattleActionEnemyPrefab" })
-                PrefabFor<MessageManager>(m, message);
-            foreach (var number in new[] { "numberPrefab", "numberInjuryPrefab", "TextPrefab", "TextPrefabUI" })
-                PrefabFor<DamageNumbersPro.DamageNumber>(m, number);
-            PrefabFor<BehaviorPredictionPanelManager>(PrefabFor<BUIEnemyStatusPanelManager>(m, "_bUIEnemyStatusPanelPrefab"), "_behaviorPredictionPanelPrefab");
-            var command = PrefabFor<BUICommandManager>(m, "_bUiBattleCommandPrefab");
-            Attach<MagicIconData>(PrefabFor<MagicCommandManager>(command, "MagicIconPrefab").gameObject);
-        });
-        MainScene.Set(_game, "_screenBattlePrefab", battle.gameObject);
     }
 
     // As an enemy room of the dungeon opens it: the group's waves (one enemy each), the three endings, and the
@@ -123,20 +121,36 @@ public class BattleFlowTest : SceneTest
         return BattleManager.Ins.TempBattleData;
     }
 
-    // The party's turn: the first card of the hand, the action button, then the attack clip's two events (the hit
-    // and the end), which the Animator stand-in does not play.
+    // The party's turn: the first card of the hand pressed by its slot's button, the action button, then the attack
+    // clip's two events (the hit and the end), which the Animator stand-in does not play.
     void PlayerAttacks()
     {
         var command = Object.FindObjectOfType<BUICommandManager>();
         Assert.NotNull(command);
-        BattleManager.Ins.OnMagicCommand(_save.charaDatas[0].PlayerData.HandCard.First(card => !card.EmptyFlg));
+        var slots = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
+        var slot = _save.charaDatas[0].PlayerData.HandCard.First(card => !card.EmptyFlg).cOMMANDID;
+        var press = (slot switch { COMMANDID.TOP => slots.IAR_TOP, COMMANDID.RIGHT => slots.IAR_RIGHT, COMMANDID.BOTTOM => slots.IAR_BOTTOM, _ => slots.IAR_LEFT }).action;
+        press.Enable();
+        press.SetValue(1f);
+        FrameLoop.Run(2);
+        press.SetValue(0f);
         FrameLoop.Run(10);
-        ((GameObject)typeof(BUICommandManager).GetField("_uiActionButton", Any).GetValue(command)).GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(command, "_uiActionButton").GetComponent<Button>().onClick.Invoke();
         FrameLoop.Run(60);
         var fighter = BattleManager.Ins.BCHARs[0].GetComponent<BattleActionManager>();
         fighter.Event_Effect();
         FrameLoop.Run(20);
         fighter.Event_NextAction();
+    }
+
+    // The item bag's button, then the bag's first item.
+    void PressTheBagsItem()
+    {
+        var bag = BDUIManager.Ins.GetUIObject(EUIOBJ.ITEM).GetComponent<BDUIItemManager>();
+        ScenePrefabs.Part(bag, "_buttonBug").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(10);
+        ScenePrefabs.Part(bag, "_gridLayoutItem").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(10);
     }
 
     void AssertHandedBackToTheDungeon(string ending)
@@ -168,6 +182,66 @@ public class BattleFlowTest : SceneTest
         AssertHandedBackToTheDungeon("WIN");
     }
 
+    // The redraw button: the cards not chosen are drawn anew (the hand is full again), for the HP cost, once in the
+    // battle.
+    [Fact]
+    public void TheRedrawButtonDrawsANewHandOnceForItsHpCost()
+    {
+        _game.systemVariableMaster.SystemPrm.ReloadHpCost = 0.1f;
+        Open(enemyHp: 50);
+        var member = _save.charaDatas[0];
+
+        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(60);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(45, member.currentHp);
+        Assert.Equal(1, _save.tmpBattleData.ReloadCount);
+        Assert.Contains(member.PlayerData.eCHARAID, _save.tmpBattleData.eRELOADs);
+        Assert.Equal(4, member.PlayerData.HandCard.Count(card => !card.EmptyFlg));
+        Assert.False(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").activeSelf);
+    }
+
+    // The item bag in battle: the bag's button, the item, then the member it is used on; the item heals and leaves
+    // the bag.
+    [Fact]
+    public void AHealingItemFromTheBagHealsTheChosenMember()
+    {
+        var fx = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab.FX_DRAW;
+        _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Water, eITEMTYPE = ITEM.EITEMTYPE.ALLUSE, eTARGET = ITEM.ETARGET.PALYER,
+            ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.HP_HEAL, FIXED_VALUE_FLG = true, VALUE = 20 },
+            ITEMMAGIC = new ITEM.ItemMagic { MAIN_KIND = EMAGICKIND.HEAL, FX = fx } }));
+        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Water });
+        var member = _save.charaDatas[0];
+        member.currentHp = 20;
+        Open(enemyHp: 50);
+
+        PressTheBagsItem();
+        BDUIManager.Ins.GetBDUIStatusPrefabs()[0].GetComponent<BDUIStatusManager>().GetButtonObject().GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(120);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(40, member.currentHp);
+        Assert.Empty(_save.itemDatas);
+    }
+
+    // Escape: the escape item from the bag, confirmed in the dialog, ends the battle as escaped, back to the dungeon.
+    [Fact]
+    public void TheEscapeItemConfirmedEndsTheBattleBackToTheDungeon()
+    {
+        _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Exball, eITEMTYPE = ITEM.EITEMTYPE.BATTLE_ONLY, eTARGET = ITEM.ETARGET.OTHER,
+            ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.ESCAPE } }));
+        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Exball });
+        Open(enemyHp: 50);
+
+        PressTheBagsItem();
+        ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(400);
+
+        Assert.Empty(_save.itemDatas);
+        AssertHandedBackToTheDungeon("ESCAPE");
+    }
+
     [Fact]
     public void TheEnemyFellingTheLastMemberLosesTheBattle()
     {
@@ -196,78 +270,5 @@ public class BattleFlowTest : SceneTest
 
         Assert.Equal(2, temp.TotalEnemyCount);
         AssertHandedBackToTheDungeon("WIN");
-    }
-
-    // A placeholder part: the UI parts the screens read through a GameObject field. A prefab is an asset of its own.
-    static GameObject Part(string name, Transform parent, bool active = true)
-    {
-        var go = new GameObject(name);
-        go.SetActive(active);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent);
-        go.AddComponent<CanvasGroup>(); go.AddComponent<Canvas>(); go.AddComponent<Image>();
-        go.AddComponent<TMPro.TextMeshProUGUI>(); go.AddComponent<Button>(); go.AddComponent<CustomButton>();
-        go.AddComponent<ParticleSystem>();
-        return go;
-    }
-
-    static GameObject Inactive(string name) => Part(name, null, false);
-
-    static GameObject Asset(GameObject go, string name)
-    {
-        AssetRegistry.Register("Assets/Test/" + name + ".prefab", go);
-        go.SetActive(true);
-        return go;
-    }
-
-    static T Attach<T>(GameObject go) where T : Component => Fill(go.AddComponent<T>());
-
-    static T Prefab<T>(string name, Action<T> set = null) where T : Component
-    {
-        var part = Attach<T>(Inactive(name));
-        set?.Invoke(part);
-        Asset(part.gameObject, name);
-        return part;
-    }
-
-    static T PrefabFor<T>(Component owner, string field) where T : Component
-    {
-        var part = Prefab<T>(field);
-        var info = owner.GetType().GetField(field, Any);
-        info.SetValue(owner, info.FieldType == typeof(GameObject) ? part.gameObject : part);
-        return part;
-    }
-
-    // The component T on the part of a GameObject field that the manager reads through GetComponent<T>.
-    static void On<T>(Component owner, string field) where T : Component =>
-        Attach<T>((GameObject)owner.GetType().GetField(field, Any).GetValue(owner));
-
-    // Each serialized field as the scene or the serializer leaves it: a string, list or array empty, a serializable
-    // class filled; on a manager a GameObject field gets a part, a component field a child with that component. With
-    // fx, the master's effect prefabs: each unset GameObject field of it and of its entries gets fx.
-    static T Fill<T>(T owner, int depth = 0, GameObject fx = null)
-    {
-        var stops = new[] { typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Component), typeof(object) };
-        for (var type = owner.GetType(); !stops.Contains(type); type = type.BaseType)
-            foreach (var info in type.GetFields(Any | BindingFlags.DeclaredOnly))
-            {
-                if (!(info.IsPublic || info.IsDefined(typeof(SerializeField))) || info.IsInitOnly) continue;
-                var (t, value, parent) = (info.FieldType, info.GetValue(owner), (owner as Component)?.transform);
-                bool data = depth < 6 && t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(System.Collections.IEnumerable).IsAssignableFrom(t);
-                if (value != null) { if (fx != null && data) Fill(value, depth + 1, fx); }
-                else if (t == typeof(string)) info.SetValue(owner, "");
-                else if (t.IsArray) info.SetValue(owner, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) info.SetValue(owner, Activator.CreateInstance(t));
-                else if (t == typeof(GameObject)) info.SetValue(owner, parent != null ? Part(info.Name, parent) : fx);
-                else if (parent != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 4)
-                {
-                    var go = Part(info.Name, parent);
-                    var part = Array.Find(go.GetComponents<Component>(), t.IsInstanceOfType)
-                        ?? (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(go, null);
-                    info.SetValue(owner, Fill(part, depth + 1));
-                }
-                else if (data && t.GetConstructor(Type.EmptyTypes) != null) info.SetValue(owner, Fill(Activator.CreateInstance(t), depth + 1, fx));
-            }
-        return owner;
     }
 }
