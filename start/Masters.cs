@@ -1,7 +1,64 @@
-// The masters' entries, read from the data files that ship with the program into the master assets.
+// The masters' entries, read from the data files that ship with the program into the master assets, as Unity
+// loads the asset files: one JSON file per master under Data/, named after GameManager's field, holding the
+// fields as the master serializes them (enum values by name). A field the file leaves out is filled as Unity's
+// serializer fills it (MainScene.Filled); sprites, sounds, prefabs and effects are not shipped and stay null.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
+using UnityEngine;
+
 public static class Masters
 {
+    public static readonly string Folder = Path.Combine(System.AppContext.BaseDirectory, "Data");
+
+    public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+    {
+        ContractResolver = new SerializedFields(),
+        Converters = { new StringEnumConverter() },
+        MissingMemberHandling = MissingMemberHandling.Error,
+    };
+
     public static void Load(GameManager game)
     {
+        foreach (var field in typeof(GameManager).GetFields())
+        {
+            var file = Path.Combine(Folder, field.Name + ".json");
+            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && File.Exists(file))
+                JsonConvert.PopulateObject(File.ReadAllText(file), field.GetValue(game), Settings);
+        }
+    }
+
+    // The fields Unity's serializer writes: public or [SerializeField], neither static, readonly nor [NonSerialized].
+    class SerializedFields : DefaultContractResolver
+    {
+        protected override List<MemberInfo> GetSerializableMembers(System.Type type)
+        {
+            var fields = new List<MemberInfo>();
+            for (var t = type; t != null && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+                fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
+            return fields;
+        }
+
+        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+        {
+            var property = base.CreateProperty(member, memberSerialization);
+            property.Readable = property.Writable = true;
+            // A list the file holds replaces the asset's; a nested class is filled in place, as Unity does.
+            if (typeof(System.Collections.IEnumerable).IsAssignableFrom(property.PropertyType) && property.PropertyType != typeof(string))
+                property.ObjectCreationHandling = ObjectCreationHandling.Replace;
+            return property;
+        }
+
+        protected override JsonObjectContract CreateObjectContract(System.Type type)
+        {
+            var contract = base.CreateObjectContract(type);
+            contract.OnDeserializedCallbacks.Add((entry, context) => MainScene.Filled(entry));
+            return contract;
+        }
     }
 }

@@ -26,7 +26,7 @@ public class BattleFlowTest : SceneTest
 
     public BattleFlowTest()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         _game.DialogContainer = new GameObject("DialogContainer");
         Attach<CINEMA.CinematicUiManager>(Inactive("CinematicUi")).gameObject.SetActive(true);
         PrefabFor<CutInTextManager>(UtilityManager.Ins, "_CutInVictoryTextPrefab");

@@ -31,7 +31,7 @@ public class DungeonFlowTest : SceneTest
     // every master the game holds as its asset file holds it when it lists nothing, but for the few entries used.
     void Boot()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
         ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
         _game.charaMaster.Charas.Add(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5, eABILITIEs = new(), MAGIC_LIST = new(), EAMULETIDs = new() });

@@ -17,7 +17,7 @@ public class RecordScreensTest : SceneTest
 
     public RecordScreensTest()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         _game.charaMaster.Charas.Add(MainScene.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         FrameLoop.Run(60);

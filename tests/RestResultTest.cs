@@ -19,7 +19,7 @@ public class RestResultTest : SceneTest
 
     public RestResultTest()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         MainScene.Set(UtilityManager.Ins, "_CutInTextClearPrefab", ScenePrefabs.Prefab<CutInTextClearManager>("CutInTextClear").gameObject);
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));

@@ -13,4 +13,14 @@ public abstract class SceneTest
         AssetRegistry.Clear();
         Application.persistentDataPath = Directory.CreateTempSubdirectory("am-test").FullName;
     }
+
+    // The masters' tables emptied of the shipped entries (the system variables kept), for a test that adds its own.
+    protected static GameManager OwnEntries(GameManager game)
+    {
+        foreach (var master in typeof(GameManager).GetFields())
+            if (master.GetValue(game) is ScriptableObject asset && !(asset is SYS.SystemVariableMaster))
+                foreach (var table in asset.GetType().GetFields())
+                    (table.GetValue(asset) as System.Collections.IList)?.Clear();
+        return game;
+    }
 }

@@ -12,7 +12,7 @@ public class ScreenFlowTest : SceneTest
 
     public ScreenFlowTest()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         FrameLoop.Run(90);
     }
 

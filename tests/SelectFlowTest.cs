@@ -28,7 +28,7 @@ public class SelectFlowTest : SceneTest
     // holding one solo quest, an amulet anyone may wear, and the cut scene's stage with the party on it.
     public SelectFlowTest()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
         MainScene.Set(UtilityManager.Ins, "_nameBoardPrefab", ScenePrefabs.Prefab<NameBoardManager>("NameBoard").gameObject);
         // The board a selected quest or amulet shows, its parts wired before it wakes.

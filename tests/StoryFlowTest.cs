@@ -20,7 +20,7 @@ public class StoryFlowTest : SceneTest
     public StoryFlowTest()
     {
         // The hold prompt's blinker, which the talk's skip prompt plays.
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
         // The scene's cinema bars and talk, and its dialog, which MainScene leaves out.
         ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m =>
