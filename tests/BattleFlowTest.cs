@@ -26,7 +26,7 @@ public class BattleFlowTest : SceneTest
 
     public BattleFlowTest()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m =>
         {
             ScenePrefabs.Part(m, "_image_OK").AddComponent<Image>(); ScenePrefabs.Part(m, "_image_Cancel").AddComponent<Image>();
