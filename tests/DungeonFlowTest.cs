@@ -165,7 +165,10 @@ public class DungeonFlowTest : SceneTest
         MoveTo(CommonData.RoomDataPos_N);
         MoveTo(2 * CommonData.RoomDataPos_N);
         Assert.Equal(0, save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number);
-        var side = 2 * CommonData.RoomDataPos_N + CommonData.RoomDataPos_W;
+        // A crossing may leave one of its branches out (CreateNextRoomCross), never both sides: the room beside the
+        // road is the west one, or the east one where the west is left out.
+        var side = new[] { CommonData.RoomDataPos_W, CommonData.RoomDataPos_E }.Select(d => 2 * CommonData.RoomDataPos_N + d)
+            .First(id => Object.FindObjectsOfType<DungeonRoomManager>().Any(r => r.RoomData.Id == id));
         Assert.Equal(EROOMTYPE.LACRIMA, Room(side).RoomData.eROOMTYPE);
         MoveTo(side);
 
