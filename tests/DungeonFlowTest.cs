@@ -27,8 +27,8 @@ public class DungeonFlowTest : SceneTest
         foreach (var id in ReadTutorials) _game.GetSaveData().tutorials.Add(new SaveData.TutorialState { ID = id, Read = true });
     }
 
-    // The main scene with the scene managers, camera parts and screen prefabs the dungeon reads, and
-    // every master the game holds as its asset file holds it when it lists nothing, but for the few entries used.
+    // The main scene with the scene managers the dungeon reads, and every master the game holds as its
+    // asset file holds it when it lists nothing, but for the few entries used.
     void Boot()
     {
         _game = MainScene.Build();
@@ -42,73 +42,17 @@ public class DungeonFlowTest : SceneTest
         _game.difficultyMaster.Difficultys.Add(new DIFF.Difficulty());
         _game.lacrimaMaster.Lacrimas.Add(new LA.Lacrima { ID = LA.ELACRIMAID.LIFE });
         foreach (var id in ReadTutorials) _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = id });
-        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
-        MainScene.Set(_game, "_screenDungeonPrefab", DungeonPrefab());
         FrameLoop.Run(60);
     }
 
-    // The BDUI screen: a panel for each EUIOBJ the dungeon reads, with the manager it asks of that panel.
-    internal static GameObject BDUIPrefab()
-    {
-        var panels = new (EUIOBJ id, System.Type manager)[]
-        {
-            (EUIOBJ.CHARASTATUS, null), (EUIOBJ.REWARD, null), (EUIOBJ.HELP, null),
-            (EUIOBJ.ITEM, typeof(BDUIItemManager)), (EUIOBJ.LACRIMA, typeof(BDUILacrimaManager)),
-            (EUIOBJ.NAVI, typeof(NAVI.BDUINavigateManager)), (EUIOBJ.DUNGEONINFO, typeof(BDUI.BDUIDungeonInfoManager)),
-            (EUIOBJ.LANTERN, typeof(LANTAN.BDUILantanManager)),
-            (EUIOBJ.CAMERA, typeof(CAM.BDUICameraControlManager)), (EUIOBJ.SYSTEMMESSAGE, typeof(BDUISystemMessage)),
-        };
-        return ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
-        {
-            var list = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui);
-            var entryType = typeof(BDUIManager).GetNestedType("UIObject", Any);
-            foreach (var (id, manager) in panels)
-            {
-                var panel = new GameObject(id.ToString());
-                panel.transform.SetParent(bdui.transform);
-                panel.AddComponent<CanvasGroup>();
-                panel.AddComponent<Button>();
-                var part = manager == null ? null
-                    : (Component)typeof(ScenePrefabs).GetMethod("Attach").MakeGenericMethod(manager).Invoke(null, new object[] { panel });
-                if (part is BDUIItemManager) Add<Image>(part, "_imageBackGround");
-                var entry = System.Activator.CreateInstance(entryType);
-                MainScene.Set(entry, "eUIOBJ", id);
-                MainScene.Set(entry, "OBJ", panel);
-                list.Add(entry);
-            }
-        }).gameObject;
-    }
-
-    internal static GameObject DungeonPrefab()
-    {
-        var room = ScenePrefabs.Prefab<DungeonRoomManager>("Room", m =>
-        {
-            m.gameObject.AddComponent<Button>();
-            m.gameObject.AddComponent<CustomButton>();
-            Add<Image>(m, "_actionPanel");
-            Add<ParticleSystem>(m, "_landing_fx");
-        });
-        var status = ScenePrefabs.Prefab<BDUIStatusManager>("BDUIStatus", m =>
-        {
-            ScenePrefabs.Attach<BDUIMpManager>(ScenePrefabs.Part(m, "_uiMpGridLayout"));
-            Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
-            Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
-            Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
-            Add<Canvas>(m, "_baffDebuffIconArea");
-        });
-        return ScenePrefabs.Prefab<DungeonManager>("ScreenDungeon", m =>
-        {
-            MainScene.Set(m, "_roomPrefab", room.gameObject);
-            MainScene.Set(m, "_bDUIStatusPrefab", status.gameObject);
-        }).gameObject;
-    }
+    // The start's BDUI and dungeon screens, for the tests that still ask them of this class.
+    internal static GameObject BDUIPrefab() => DungeonScreens.BDUIPrefab();
+    internal static GameObject DungeonPrefab() => DungeonScreens.DungeonPrefab();
 
     static void Add<T>(Component owner, params string[] parts) where T : Component
     {
         foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
-
-    const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
 
     // A floor of the quest with its lanterns and room types, drawn by their weights.
     QuestDetails Floor(int number, int lanterns, params (EROOMTYPE type, int prob)[] types)
