@@ -171,4 +171,30 @@ public class DungeonFlowTest : SceneTest
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(3, dungeon.CurrentLantan);
     }
+
+    // The item bag: its button opens it, a press on a healing item asks for whom, and a press on a
+    // member's status panel gives it to them and takes it from the bag.
+    [Fact]
+    public void AnItemFromTheBagHealsTheMemberItIsGivenTo()
+    {
+        Floor(1, 5, (EROOMTYPE.LACRIMA, 1));
+        _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Meet_B, eITEMTYPE = ITEM.EITEMTYPE.ALLUSE,
+            eTARGET = ITEM.ETARGET.PALYER, ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.HP_HEAL, FIXED_VALUE_FLG = true, VALUE = 10 } }));
+        var save = _game.GetSaveData();
+        Enter();
+        save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Meet_B, Number = 1 });
+        var member = save.charaDatas[0];
+        member.currentHp = 25;
+
+        ScenePrefabs.Part(Object.FindObjectOfType<BDUIItemManager>(), "_buttonBug").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+        Object.FindObjectOfType<ITEM.ItemObjManager>().GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+        Object.FindObjectOfType<BDUIStatusManager>().GetButtonObject().GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(60);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(35, member.currentHp);
+        Assert.Empty(save.itemDatas);
+    }
 }
