@@ -21,7 +21,7 @@ public class CutSceneTest : SceneTest
     // A new game of a player who has read the dungeon's tutorial pages.
     public CutSceneTest()
     {
-        _game = MainScene.Build();
+        _game = OwnEntries(MainScene.Build());
         // The scene's floor banner, cinema bars and dialog, and the BDUI and dungeon screens, which MainScene leaves out.
         MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
         Add<VerticalLayoutGroup>(ScenePrefabs.Attach<DBOARD.DescriptionBoardManager>(ScenePrefabs.Part(UtilityManager.Ins, "_magicDescriptionBoardPrefab")), "_imageBoard");
