@@ -109,10 +109,12 @@ public static class MainScene
 
         var root = Inactive("GameManager");
         var game = root.AddComponent<GameManager>();
-        ScenePrefabs.Attach<UtilityManager>(root);
-        SceneManagers();
         var canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasGroup>();
+        var canvasMain = Child("CanvasMain", canvas);
+        var canvasSub = Child("CanvasSub", canvas);
+        Utility(ScenePrefabs.Attach<UtilityManager>(root), canvasMain, canvasSub);
+        var cinema = SceneManagers(game);
         var easySave = new GameObject("Easy Save 3 Manager");
         easySave.AddComponent<ES3AutoSaveMgr>();
         var mainCamera = Camera("Main Camera");
@@ -123,8 +125,8 @@ public static class MainScene
 
         Set(game, "easySaveObject", easySave);
         Set(game, "_mastarCanvas", canvas);
-        Set(game, "_canvasMain", Child("CanvasMain", canvas));
-        Set(game, "_canvasSub", Child("CanvasSub", canvas));
+        Set(game, "_canvasMain", canvasMain);
+        Set(game, "_canvasSub", canvasSub);
         Set(game, "_canvasTutorial", Child("CanvasTutorial", canvas));
         Set(game, "_canvasSubDialog", Child("CanvasSubDialog", canvas));
         var optionButton = Child("OptionButton", canvas);
@@ -148,15 +150,66 @@ public static class MainScene
 
         system.SetActive(true);
         root.SetActive(true);
+        cinema.SetActive(true);
         return game;
     }
 
-    // The scene's managers beside GameManager, made before it wakes so that Ins finds them: the shortcut prompts, the
-    // controller icon sets (with their input actions) that the button prompts read, and the vibration settings that
-    // sound effects read.
-    static void SceneManagers()
+    // The component T on each named placeholder part of owner.
+    public static void Add<T>(Component owner, params string[] parts) where T : Component
     {
-        var icon = ScenePrefabs.Prefab<ShortCutIconManager>("ShortCutIcon");
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
+    }
+
+    // UtilityManager on the GameManager object: the scene's canvases, and the prefabs it instantiates, each with the
+    // parts that the code reads from it (the pointers and the two pop-up texts are the wired placeholder assets).
+    static void Utility(UtilityManager utility, GameObject canvasMain, GameObject canvasSub)
+    {
+        Set(utility, "_canvasMain", canvasMain);
+        Set(utility, "_canvasSub", canvasSub);
+        Set(utility, "_dungeonPointerPrefab", ScenePrefabs.Prefab<ParticleSystem>("DungeonPointer").gameObject);
+        Set(utility, "_descriptionBoardPrefab", DescriptionBoard("DescriptionBoard"));
+        Set(utility, "_magicDescriptionBoardPrefab", DescriptionBoard("MagicDescriptionBoard"));
+        Set(utility, "_achieveBoardPrefab", ScenePrefabs.Prefab<ABOARD.AchieveBoardManager>("AchieveBoard", m =>
+        {
+            Add<Image>(m, "_Icon");
+            Add<RectTransform>(m, "_Icon");
+        }).gameObject);
+        Set(utility, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText", m => Add<Image>(m, "_imageBG")).gameObject);
+        Set(utility, "_CutInTextEscapePrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInTextEscape", m => Add<Image>(m, "_imageBG")).gameObject);
+        Set(utility, "_CutInVictoryTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInVictoryText", m => Add<Image>(m, "_imageBG")).gameObject);
+        Set(utility, "_CutInTextClearPrefab", ScenePrefabs.Prefab<CutInTextClearManager>("CutInTextClear", m => Add<ParticleSystem>(m, "_fxPrefab")).gameObject);
+        Set(utility, "_nameBoardPrefab", ScenePrefabs.Prefab<NameBoardManager>("NameBoard").gameObject);
+        Set(utility, "_systemPopUIPrefab", ScenePrefabs.Prefab<SelfDestruct>("SystemPopUI").gameObject);
+        Set(utility, "_spotPanelPrefab", ScenePrefabs.Prefab<TutorialMaskManager>("SpotPanel").gameObject);
+        Set(utility, "_spotMaskPrefab", ScenePrefabs.Prefab<SpotManager>("SpotMask", m =>
+        {
+            m.gameObject.AddComponent<Image>();
+            Add<RectTransform>(m, "_arrowCircle", "_arrowCircle_sub", "_pressNaviIcon");
+        }).gameObject);
+    }
+
+    // A description board: its layout parts (Canvas, RectTransforms, Images, layout groups) and its grade star.
+    static GameObject DescriptionBoard(string name)
+    {
+        return ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>(name, m =>
+        {
+            m.gameObject.AddComponent<Canvas>();
+            Add<RectTransform>(m, "_imageBoard", "_imageBoardShadow", "_imageLine", "_imageEffect_sub", "_imageTextParent", "_panelGrade",
+                "_textDescription", "_textEffect", "_textName");
+            Add<Image>(m, "_imageBoard", "_imageBoardShadow", "_imageLine", "_commitButton", "_spriteGrade");
+            Add<Coffee.UIExtensions.UIShiny>(m, "_spriteGrade");
+            Add<VerticalLayoutGroup>(m, "_imageBoard");
+            Add<GridLayoutGroup>(m, "_panelGrade");
+        }).gameObject;
+    }
+
+    // The scene's managers beside GameManager, made before it wakes so that Ins finds them: the shortcut prompts (the
+    // hold prompt's blinker plays), the controller icon sets (with their input actions) that the button prompts read,
+    // the vibration settings that sound effects read, the language's locales and the dialog; and the cinema bars and
+    // talk, returned inactive: their Awake reads GameManager, so they wake after it.
+    static GameObject SceneManagers(GameManager game)
+    {
+        var icon = ScenePrefabs.Prefab<ShortCutIconManager>("ShortCutIcon", m => Add<ParticleSystem>(m, "_holdBlinker"));
         ScenePrefabs.SceneObject<CALBETEC.UI.ShortCutUIManager>(m => Set(m, "_shortCutIconPrefab", icon.gameObject));
         foreach (var set in new[] { "Icons_PS4", "Icons_PS5", "Icons_Switch", "Icons_Xbox" })
             AssetRegistry.Register(set, Asset<Controller.GamePadObject>());
@@ -164,6 +217,30 @@ public static class MainScene
         ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", ScriptableObject.CreateInstance<InputActionAsset>()))
             .Load().Forget();
         ScenePrefabs.SceneObject<Common.VibrationManager>(m => Set(m, "_setting", ScriptableObject.CreateInstance<NoVibrations>()));
+        ScenePrefabs.SceneObject<LocalizationManager>(m => Locales(m));
+        game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;
+        var cinema = Inactive("CinematicUi");
+        cinema.AddComponent<CanvasGroup>();
+        var talk = ScenePrefabs.Attach<CINEMA.CinematicUiManager>(cinema);
+        Add<Image>(talk, "_faceRight", "_faceLeft");
+        Add<Coffee.UIExtensions.UIGradient>(talk, "_faceRight", "_faceLeft");
+        Add<RectTransform>(talk, "_topBar", "_bottomBar", "_textStory");
+        return cinema;
+    }
+
+    // A locale for each language, as the language manager's list holds them.
+    static void Locales(LocalizationManager manager)
+    {
+        var list = (System.Collections.IList)typeof(LocalizationManager).GetField("_locales", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+        foreach (COMDATA.ELANG lang in System.Enum.GetValues(typeof(COMDATA.ELANG)))
+        {
+            var entry = System.Activator.CreateInstance(typeof(LocalizationManager).GetNestedType("LangLocale", BindingFlags.NonPublic));
+            Set(entry, "lang", lang);
+            var locale = ScriptableObject.CreateInstance<UnityEngine.Localization.Locale>();
+            locale.name = lang.ToString();
+            Set(entry, "locale", locale);
+            list.Add(entry);
+        }
     }
 
     // The vibration settings as their asset file holds them with no entries: the (empty) list is there before

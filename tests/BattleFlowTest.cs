@@ -27,9 +27,6 @@ public class BattleFlowTest : SceneTest
     public BattleFlowTest()
     {
         _game = MainScene.Build();
-        _game.DialogContainer = new GameObject("DialogContainer");
-        Attach<CINEMA.CinematicUiManager>(Inactive("CinematicUi")).gameObject.SetActive(true);
-        PrefabFor<CutInTextManager>(UtilityManager.Ins, "_CutInVictoryTextPrefab");
         FrameLoop.Run(30);
 
         var fx = Asset(Part("Fx", null), "Fx");

@@ -76,10 +76,6 @@ public class RecordScreensTest : SceneTest
         _game.GetSaveData().Rank = 2;
         _game.GetSaveData().RankPoint = 180;
         Seen(TUT.TUTORIALID.TR_QUEST_002);
-        // The board that a selected reward shows.
-        var board = ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>());
-        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", board.gameObject);
         var icon = ScenePrefabs.Prefab<ICON.IconManager>("RankBonusIcon", Entry);
         MainScene.Set(_game, "_screenRankBonusPrefab", ScenePrefabs.Prefab<RankBonusManager>("ScreenRankBonus", m =>
         {

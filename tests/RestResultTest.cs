@@ -20,7 +20,6 @@ public class RestResultTest : SceneTest
     public RestResultTest()
     {
         _game = MainScene.Build();
-        MainScene.Set(UtilityManager.Ins, "_CutInTextClearPrefab", ScenePrefabs.Prefab<CutInTextClearManager>("CutInTextClear").gameObject);
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty()));
@@ -116,17 +115,6 @@ public class RestResultTest : SceneTest
         Assert.Null(Object.FindObjectOfType<ResultManager>());
     }
 
-    // The scene holds the utility manager on the GameManager object, where the ability grid looks for it.
-    void UtilityOnGameManager()
-    {
-        var scene = UtilityManager.Ins;
-        var moved = _game.gameObject.AddComponent<UtilityManager>();
-        for (var type = typeof(UtilityManager); type != typeof(MonoBehaviour); type = type.BaseType)
-            foreach (var f in type.GetFields(Any | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
-                f.SetValue(moved, f.GetValue(scene));
-        Object.DestroyImmediate(scene);
-    }
-
     // A button's input prompt, pressing its own button.
     static void Indicator<T>(GameObject button) where T : ButtonIndicatorControllerBase =>
         MainScene.Set(ScenePrefabs.Attach<T>(button), "_button", button.GetComponent<Button>());
@@ -166,9 +154,6 @@ public class RestResultTest : SceneTest
     [Fact]
     public void LearningAnAbilityInTheRestScreenRaisesTheHerosHpAndPaysItsCost()
     {
-        UtilityOnGameManager();
-        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
         var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(13).ToArray();
         foreach (var id in abilities)
             _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = id, COST = 4, VALUE = 10, eVALUTYPE = ABILITY.EABILITYTYPE.HP }));

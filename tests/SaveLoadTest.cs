@@ -14,7 +14,6 @@ public class SaveLoadTest : SceneTest
     static GameManager Boot()
     {
         var game = MainScene.Build();
-        new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
         var charas = MainScene.Asset<CharaMaster>();
         charas.Charas.Add(new Chara
         {

@@ -165,7 +165,7 @@ public class ScreenFlowTest : SceneTest
         Assert.Equal("1/2", GameObject.Find("_textPage").GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.True(_game.GetSaveData().tutorials.Find(t => t.ID == TUT.TUTORIALID.TR_BATTLE_002).Read);
 
-        Press("_button_Cancel");
+        Press("ScreenTutorial/_button_Cancel");
 
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { ESCREEN.TITLE }, _game.CURRENT_SCREENs);

@@ -29,17 +29,6 @@ public class SelectFlowTest : SceneTest
     public SelectFlowTest()
     {
         _game = MainScene.Build();
-        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
-        MainScene.Set(UtilityManager.Ins, "_nameBoardPrefab", ScenePrefabs.Prefab<NameBoardManager>("NameBoard").gameObject);
-        // The board a selected quest or amulet shows, its parts wired before it wakes.
-        var boardPart = (GameObject)typeof(UtilityManager).GetField("_magicDescriptionBoardPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UtilityManager.Ins);
-        boardPart.SetActive(false);
-        var board = ScenePrefabs.Attach<DBOARD.DescriptionBoardManager>(boardPart);
-        Add<VerticalLayoutGroup>(board, "_imageBoard");
-        Add<RectTransform>(board, "_imageBoard", "_imageBoardShadow", "_imageLine");
-        Add<Image>(board, "_imageBoard", "_imageBoardShadow", "_imageLine");
-        boardPart.SetActive(true);
-        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, GUILDID = GUILD.EGUILDID.GL_FAIRYTAIL, HP = 40, MP = 5 }));
         var guild = MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
         guild.SOLOQUEST.Add(_quest.ID);

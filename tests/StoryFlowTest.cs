@@ -19,16 +19,7 @@ public class StoryFlowTest : SceneTest
 
     public StoryFlowTest()
     {
-        // The hold prompt's blinker, which the talk's skip prompt plays.
         _game = MainScene.Build();
-        Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
-        // The scene's cinema bars and talk, and its dialog, which MainScene leaves out.
-        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m =>
-        {
-            Add<Image>(m, "_faceRight", "_faceLeft");
-            Add<Coffee.UIExtensions.UIGradient>(m, "_faceRight", "_faceLeft");
-        });
-        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>().gameObject;
         AssetRegistry.Register("INPUT", _text);
         // Every master as its file holds it when it lists nothing, then the starting character and guild.
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
