@@ -67,30 +67,6 @@ public static class MainScene
         return go;
     }
 
-    // A title entry: a Button with a CustomButton and a label.
-    static GameObject TitleEntry(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        go.AddComponent<Button>();
-        go.AddComponent<CustomButton>();
-        go.AddComponent<TextMeshProUGUI>();
-        return go;
-    }
-
-    // The title screen prefab (the art is not shipped: a placeholder with the objects TitleManager reads).
-    public static GameObject TitlePrefab()
-    {
-        var prefab = Inactive("ScreenTitlePrefab");
-        prefab.AddComponent<CanvasGroup>();
-        var title = prefab.AddComponent<TitleManager>();
-        foreach (var entry in new[] { "_buttonNewGame", "_buttonContinue", "_buttonOption", "_buttonLanguage", "_buttonQuit" })
-            Set(title, entry, TitleEntry(entry, prefab.transform));
-        AssetRegistry.Register("Assets/Resource/Prefab/ScreenTitlePrefab.prefab", prefab);
-        prefab.SetActive(true);
-        return prefab;
-    }
-
     public static GameManager Build()
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -139,7 +115,6 @@ public static class MainScene
         foreach (var field in typeof(GameManager).GetFields())
             if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(game) == null)
                 field.SetValue(game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
-        Set(game, "_screenTitlePrefab", TitlePrefab());
         TitleScreens.Build(game);
         GuildScreens.Build(game);
         SelectScreens.Build(game);

@@ -22,24 +22,9 @@ public class ScreenFlowTest : SceneTest
         FrameLoop.Run(90);
     }
 
-    // The save/load screen; its slot entry is a button with a hold-to-delete prompt.
-    void SaveLoadScreen()
-    {
-        var slot = ScenePrefabs.Prefab<SaveLoadSlotManager>("SaveLoadSlot", m =>
-        {
-            m.gameObject.AddComponent<Button>();
-            m.gameObject.AddComponent<CustomButton>();
-            ScenePrefabs.Attach<CALBETEC.UI.ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_deleteButton"));
-        });
-        var saveLoad = ScenePrefabs.Prefab<SaveLoadManager>("ScreenSaveLoad", m => MainScene.Set(m, "_slotPleatPrefab", slot.gameObject));
-        MainScene.Set(_game, "_screenSaveLoadPrefab", saveLoad.gameObject);
-    }
-
     [Fact]
     public void NewGameOpensTheSaveLoadScreenAndItsReturnBringsTheTitleBack()
     {
-        SaveLoadScreen();
-
         Press("_buttonNewGame");
         Assert.Equal(new[] { ESCREEN.SAVELOAD }, _game.CURRENT_SCREENs);
         Assert.Null(Object.FindObjectOfType<TitleManager>());
@@ -56,7 +41,6 @@ public class ScreenFlowTest : SceneTest
     [Fact]
     public void ASavedSlotBringsTheContinueEntryWhichShowsThatSlotSaved()
     {
-        SaveLoadScreen();
         NewGame();
         _game.Save(1);
         Assert.False(GameObject.Find("_buttonContinue"));
@@ -71,21 +55,9 @@ public class ScreenFlowTest : SceneTest
         Assert.Equal(new[] { false, true, true }, System.Array.ConvertAll(slots, slot => slot.GetNewGameFlg()));
     }
 
-    // The option screen, its list laid out in a scroll view.
-    void OptionScreen()
-    {
-        var option = ScenePrefabs.Prefab<CALBETEC.OptionSceneController>("ScreenOption");
-        var content = ScenePrefabs.Part(option, "_optionList/_content");
-        content.AddComponent<VerticalLayoutGroup>();
-        ScenePrefabs.Part(option, "_optionList/_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
-        MainScene.Set(_game, "_screenOptionPrefab", option.gameObject);
-    }
-
     [Fact]
     public void OptionsOpenOverTheTitleAndCloseBackToIt()
     {
-        OptionScreen();
-
         Press("_buttonOption");
         Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.OPTION }, _game.CURRENT_SCREENs);
         Assert.False(Object.FindObjectOfType<TitleManager>().GetComponent<CanvasGroup>().interactable);
@@ -101,7 +73,6 @@ public class ScreenFlowTest : SceneTest
     [Fact]
     public void ASecondOptionRequestWhileTheOptionsAreOpenPushesNothing()
     {
-        OptionScreen();
         Press("_buttonOption");
 
         _game.OpenOptionScreen();
@@ -117,9 +88,6 @@ public class ScreenFlowTest : SceneTest
     {
         var defaults = typeof(CALBETEC.SystemSaveDataManager).GetField("_defaultOptionData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         MainScene.Set(defaults.GetValue(CALBETEC.SystemSaveDataManager.Ins), "_ELANGs", new List<ELANG> { ELANG.JAPANESE, ELANG.ENGLISH });
-        var select = ScenePrefabs.Prefab<CALBETEC.LanguageSelectManager>("ScreenLanguageSelect",
-            m => ScenePrefabs.Attach<CALBETEC.UI.CommonButtonController>(ScenePrefabs.Part(m, "_languageUIController/_buttonPrefab")));
-        MainScene.Set(_game, "_screenLanguageSelectPrefab", select.gameObject);
 
         Press("_buttonLanguage");
         Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.SELECT_LANG }, _game.CURRENT_SCREENs);
@@ -150,7 +118,6 @@ public class ScreenFlowTest : SceneTest
         _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_BATTLE_001, SortKey = 2 });
         _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_BATTLE_002, SortKey = 1 });
         UtilityManager.Ins.AddTutorial(new List<TUT.TUTORIALID> { TUT.TUTORIALID.TR_BATTLE_001, TUT.TUTORIALID.TR_BATTLE_002 });
-        MainScene.Set(_game, "_screenTutorialPrefab", ScenePrefabs.Prefab<TUT.TutorialManager>("ScreenTutorial").gameObject);
         bool ended = false;
         var end = new UnityEngine.Events.UnityEvent();
         end.AddListener(() => ended = true);

@@ -1,9 +1,55 @@
 // The main scene's prefabs for the title, save/load, options, language, tutorial, logo and clear data screens (the art is not shipped: placeholders holding the parts the code reads).
+using CALBETEC;
+using CALBETEC.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class TitleScreens
 {
     public static void Build(GameManager game)
     {
+        MainScene.Set(game, "_screenLogoPrefab", Plain("ScreenLogo"));
+        MainScene.Set(game, "_screenTitlePrefab", ScenePrefabs.Prefab<TitleManager>("ScreenTitlePrefab").gameObject);
+        MainScene.Set(game, "_screenSaveLoadPrefab", SaveLoad());
+        MainScene.Set(game, "_screenOptionPrefab", Option());
+        MainScene.Set(game, "_screenLanguageSelectPrefab", ScenePrefabs.Prefab<LanguageSelectManager>("ScreenLanguageSelect",
+            m => ScenePrefabs.Attach<CommonButtonController>(ScenePrefabs.Part(m, "_languageUIController/_buttonPrefab"))).gameObject);
+        MainScene.Set(game, "_screenTutorialPrefab", ScenePrefabs.Prefab<TUT.TutorialManager>("ScreenTutorial").gameObject);
+        MainScene.Set(game, "_screenClearDataPrefab", Plain("ScreenClearData"));
+    }
+
+    // A screen the code only places (no manager is read from it).
+    static GameObject Plain(string name)
+    {
+        var prefab = new GameObject(name);
+        prefab.SetActive(false);
+        prefab.AddComponent<RectTransform>();
+        prefab.AddComponent<CanvasGroup>();
+        AssetRegistry.Register("Assets/Resource/Prefab/" + name + ".prefab", prefab);
+        prefab.SetActive(true);
+        return prefab;
+    }
+
+    // The save/load screen; its slot entry is a button with a hold-to-delete prompt.
+    static GameObject SaveLoad()
+    {
+        var slot = ScenePrefabs.Prefab<SAVELOAD.SaveLoadSlotManager>("SaveLoadSlot", m =>
+        {
+            m.gameObject.AddComponent<Button>();
+            m.gameObject.AddComponent<CustomButton>();
+            ScenePrefabs.Attach<ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_deleteButton"));
+        });
+        return ScenePrefabs.Prefab<SAVELOAD.SaveLoadManager>("ScreenSaveLoad", m => MainScene.Set(m, "_slotPleatPrefab", slot.gameObject)).gameObject;
+    }
+
+    // The option screen, its list laid out in a scroll view.
+    static GameObject Option()
+    {
+        return ScenePrefabs.Prefab<OptionSceneController>("ScreenOption", m =>
+        {
+            var content = ScenePrefabs.Part(m, "_optionList/_content");
+            content.AddComponent<VerticalLayoutGroup>();
+            ScenePrefabs.Part(m, "_optionList/_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
+        }).gameObject;
     }
 }
