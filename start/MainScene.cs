@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using CALBETEC;
-using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -40,6 +39,19 @@ public static class MainScene
         return entry;
     }
 
+    // A master asset, made once: assets outlive the scene, so a reload of the scene finds the same masters.
+    static ScriptableObject Master(System.Type type)
+    {
+        var key = "Assets/Resource/Master/" + type.FullName;
+        var asset = AssetRegistry.Get<ScriptableObject>(key);
+        if (asset == null)
+        {
+            asset = (ScriptableObject)typeof(MainScene).GetMethod("Asset").MakeGenericMethod(type).Invoke(null, null);
+            AssetRegistry.Register(key, asset);
+        }
+        return asset;
+    }
+
     static void Fill(object target, int depth)
     {
         for (var type = target.GetType(); type != null && type != typeof(ScriptableObject); type = type.BaseType)
@@ -69,6 +81,8 @@ public static class MainScene
 
     public static GameManager Build()
     {
+        // The main scene by name: returning to the title reloads it, and the load builds it again.
+        UnityEngine.SceneManagement.SceneManager.SetActiveSceneContent("MainScene", () => Build());
         new GameObject("EventSystem").AddComponent<EventSystem>();
         var resolutions = new List<Vector2Int> { new Vector2Int(Screen.width, Screen.height) };
 
@@ -80,7 +94,7 @@ public static class MainScene
         Set(systemSave, "_defaultOptionData", optionDefaults);
         Set(systemSave, "_defaultSystemData", new SystemSaveData());
 
-        var variables = Asset<SYS.SystemVariableMaster>();
+        var variables = (SYS.SystemVariableMaster)Master(typeof(SYS.SystemVariableMaster));
         variables.SystemPrm.TargetResolutions = resolutions;
 
         var root = Inactive("GameManager");
@@ -107,6 +121,7 @@ public static class MainScene
         Set(game, "_canvasSubDialog", Child("CanvasSubDialog", canvas));
         var optionButton = Child("OptionButton", canvas);
         optionButton.AddComponent<OptionButtonManager>();
+        optionButton.AddComponent<Button>().onClick.AddListener(() => game.OpenOptionScreen());
         Set(game, "_optionButton", optionButton);
         Set(game, "mainCameraObject", mainCamera);
         Set(game, "uiCameraObject", uiCamera);
@@ -114,7 +129,7 @@ public static class MainScene
         // Every other master, as its asset file holds it when it lists nothing.
         foreach (var field in typeof(GameManager).GetFields())
             if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(game) == null)
-                field.SetValue(game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
+                field.SetValue(game, Master(field.FieldType));
         TitleScreens.Build(game);
         GuildScreens.Build(game);
         SelectScreens.Build(game);
@@ -189,8 +204,11 @@ public static class MainScene
         foreach (var set in new[] { "Icons_PS4", "Icons_PS5", "Icons_Switch", "Icons_Xbox" })
             AssetRegistry.Register(set, Asset<Controller.GamePadObject>());
         AssetRegistry.Register("Icons_Keyboard", Asset<Controller.KeyboardObject>());
-        ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", ScriptableObject.CreateInstance<InputActionAsset>()))
-            .Load().Forget();
+        // The UI map's actions, enabled as the input module enables them: a press of any tells the device in use.
+        var actions = ScriptableObject.CreateInstance<InputActionAsset>();
+        var ui = actions.AddActionMap("UI");
+        foreach (var action in new[] { "Navigate", "Submit", "Cancel" }) ui.AddAction(action).Enable();
+        ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", actions));
         ScenePrefabs.SceneObject<Common.VibrationManager>(m => Set(m, "_setting", ScriptableObject.CreateInstance<NoVibrations>()));
         ScenePrefabs.SceneObject<LocalizationManager>(m => Locales(m));
         game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;

@@ -7,10 +7,10 @@ int frames = 600;
 for (int i = 0; i + 1 < args.Length; i++)
     if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
 
-var game = MainScene.Build();
+MainScene.Build();
 FrameLoop.Run(frames);
 
-Console.WriteLine($"{Time.frameCount} frames, screens: {string.Join(", ", game.CURRENT_SCREENs)}");
+Console.WriteLine($"{Time.frameCount} frames, screens: {string.Join(", ", GameManager.Ins.CURRENT_SCREENs)}");
 if (FrameLoop.LastException != null)
 {
     Console.WriteLine(FrameLoop.LastException);

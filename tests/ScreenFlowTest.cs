@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using COMDATA;
 using SAVELOAD;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -103,11 +104,13 @@ public class ScreenFlowTest : SceneTest
         Assert.True(Object.FindObjectOfType<TitleManager>().GetComponent<CanvasGroup>().interactable);
     }
 
-    // A new game's save data in slot 1: the masters as empty asset files, with the starting character and guild.
+    // A new game's save data in slot 1: the masters as empty asset files, with the starting character and guild and
+    // the tutorial that the options in play look up.
     void NewGame()
     {
         _game.charaMaster.Charas.Add(MainScene.Filled(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
+        _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_QUEST_040 });
         _game.NewGame(1);
     }
 
@@ -147,5 +150,71 @@ public class ScreenFlowTest : SceneTest
 
         Assert.Null(FrameLoop.LastException);
         Assert.True(FrameLoop.QuitRequested);
+    }
+
+    // The scene's option button, shown by a screen in play as the guild and the dungeon show it.
+    [Fact]
+    public void TheOptionButtonClickedInPlayOpensTheOptions()
+    {
+        NewGame();
+        Press("_buttonNewGame");
+        OptionButtonManager.Ins.ForceSwitchOptionButton(true);
+
+        OptionButtonManager.Ins.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+        FrameLoop.Run(90);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.SAVELOAD, ESCREEN.OPTION }, _game.CURRENT_SCREENs);
+        Assert.NotNull(Object.FindObjectOfType<CALBETEC.OptionSceneController>());
+    }
+
+    // Return to title from the options in play, confirmed in the dialog: the main scene loads again.
+    [Fact]
+    public void ReturnToTitleBringsAFreshTitleWhoseContinueListsTheSavedSlot()
+    {
+        NewGame();
+        _game.Save(1);
+        Press("_buttonNewGame");
+        _game.OpenOptionScreen();
+        FrameLoop.Run(90);
+
+        Press("_buttonReturnTitle/_button");
+        Press("DialogContainerManager/_button_OK");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.False(_game);
+        Assert.Equal(new[] { ESCREEN.TITLE }, GameManager.Ins.CURRENT_SCREENs);
+        Press("_buttonContinue");
+        var slots = Object.FindObjectsOfType<SaveLoadSlotManager>();
+        Assert.Equal(new[] { false, true, true }, System.Array.ConvertAll(slots, slot => slot.GetNewGameFlg()));
+    }
+
+    // A button prompt's icon from the keyboard's icon set, then from the pad's after a pad press.
+    [Fact]
+    public void ButtonPromptsShowTheKeyboardsIconsThenAPadsAfterAPadPress()
+    {
+        var key = new Sprite();
+        var pad = new Sprite();
+        Icon("Icons_Keyboard", key);
+        Icon("Icons_PS4", pad);
+        Press("_buttonNewGame");
+        var icon = ScenePrefabs.Part(GameObject.Find("_buttonReturnTitle_C").GetComponent<CALBETEC.UI.ButtonIndicatorController>(), "_iconImage").GetComponent<Image>();
+        Assert.Same(key, icon.sprite);
+
+        var actions = (UnityEngine.InputSystem.InputActionAsset)typeof(GameControllerIconsManager).GetField("_inputActionAsset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameControllerIconsManager.Ins);
+        actions.actionMaps[0].actions[1].Trigger("/DualShockGamepad/buttonSouth");
+        FrameLoop.Run(2);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(GameControllerIconsManager.dualShockGamepadName, GameControllerIconsManager.Ins.DeviceLayoutName);
+        Assert.Same(pad, icon.sprite);
+    }
+
+    // An icon set's entry for the prompts' action (the placeholder prompt's action is named for its field).
+    static void Icon(string set, Sprite sprite)
+    {
+        var entry = new Controller.ControllerObjectBase.IconData { path = "_inputActionRef", sprite = sprite };
+        var icons = typeof(Controller.ControllerObjectBase).GetField("_icons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        ((List<Controller.ControllerObjectBase.IconData>)icons.GetValue(AssetRegistry.Get<Controller.ControllerObjectBase>(set))).Add(entry);
     }
 }

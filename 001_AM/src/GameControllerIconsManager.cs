@@ -114,6 +114,9 @@ public class GameControllerIconsManager : SingletonMonoBehaviour<GameControllerI
 
     }	
 
+	// The icon sets start loading as the scene wakes, before any prompt asks for an icon.
+	private void Awake() => Load().Forget();
+
 	private void Start()
 	{
 		var regex = new Regex(@"\d");

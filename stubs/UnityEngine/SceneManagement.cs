@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.SceneManagement and UnityEngine.AsyncOperation (the engine is not here).
-// Scenes are not written here, so a loaded scene is empty; loads and unloads complete on FrameLoop.
+// Scenes are not written here: the host names a scene and gives the builder of its content, which a load of that
+// name runs (any other scene loads empty); loads and unloads complete on FrameLoop.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -62,6 +63,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         static readonly List<SceneData> _loaded = new List<SceneData>();
+        static readonly Dictionary<string, Action> _contents = new Dictionary<string, Action>();
         internal static SceneData ActiveSceneData;
         internal static SceneData DontDestroyOnLoadScene = new SceneData("DontDestroyOnLoad") { isLoaded = true };
 
@@ -71,12 +73,21 @@ namespace UnityEngine.SceneManagement
         internal static void ResetScenes()
         {
             _loaded.Clear();
+            _contents.Clear();
             ActiveSceneData = new SceneData("") { isLoaded = true };
             _loaded.Add(ActiveSceneData);
             DontDestroyOnLoadScene = new SceneData("DontDestroyOnLoad") { isLoaded = true };
         }
 
         public static Scene GetActiveScene() { return new Scene(ActiveSceneData); }
+
+        // Host side: the active scene is the scene named name, whose content content builds (as Unity reads a scene's
+        // file), so that loading that name builds it again.
+        public static void SetActiveSceneContent(string name, Action content)
+        {
+            ActiveSceneData.name = name;
+            _contents[name] = content;
+        }
 
         // As in Unity, the load happens on the next frame.
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
@@ -90,6 +101,7 @@ namespace UnityEngine.SceneManagement
                 var scene = new SceneData(sceneName) { isLoaded = true };
                 _loaded.Add(scene);
                 if (mode == LoadSceneMode.Single) ActiveSceneData = scene;
+                if (_contents.TryGetValue(sceneName, out var content)) content();
             });
             FrameLoop.AddOperation(op);
             return op;
