@@ -119,6 +119,9 @@ public static class MainScene
         Set(game, "_canvasSub", canvasSub);
         Set(game, "_canvasTutorial", Child("CanvasTutorial", canvas));
         Set(game, "_canvasSubDialog", Child("CanvasSubDialog", canvas));
+        // The fades that cut scenes find by name.
+        Child("ImageNomalFadeUp", canvas).AddComponent<Image>();
+        Child("FxSpecialFade", canvas).AddComponent<ParticleSystem>();
         var optionButton = Child("OptionButton", canvas);
         optionButton.AddComponent<OptionButtonManager>();
         optionButton.AddComponent<Button>().onClick.AddListener(() => game.OpenOptionScreen());
