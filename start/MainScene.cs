@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using CALBETEC;
-using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -40,6 +39,19 @@ public static class MainScene
         return entry;
     }
 
+    // A master asset, made once: assets outlive the scene, so a reload of the scene finds the same masters.
+    static ScriptableObject Master(System.Type type)
+    {
+        var key = "Assets/Resource/Master/" + type.FullName;
+        var asset = AssetRegistry.Get<ScriptableObject>(key);
+        if (asset == null)
+        {
+            asset = (ScriptableObject)typeof(MainScene).GetMethod("Asset").MakeGenericMethod(type).Invoke(null, null);
+            AssetRegistry.Register(key, asset);
+        }
+        return asset;
+    }
+
     static void Fill(object target, int depth)
     {
         for (var type = target.GetType(); type != null && type != typeof(ScriptableObject); type = type.BaseType)
@@ -67,32 +79,10 @@ public static class MainScene
         return go;
     }
 
-    // A title entry: a Button with a CustomButton and a label.
-    static GameObject TitleEntry(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        go.AddComponent<Button>();
-        go.AddComponent<CustomButton>();
-        go.AddComponent<TextMeshProUGUI>();
-        return go;
-    }
-
-    // The title screen prefab (the art is not shipped: a placeholder with the objects TitleManager reads).
-    public static GameObject TitlePrefab()
-    {
-        var prefab = Inactive("ScreenTitlePrefab");
-        prefab.AddComponent<CanvasGroup>();
-        var title = prefab.AddComponent<TitleManager>();
-        foreach (var entry in new[] { "_buttonNewGame", "_buttonContinue", "_buttonOption", "_buttonLanguage", "_buttonQuit" })
-            Set(title, entry, TitleEntry(entry, prefab.transform));
-        AssetRegistry.Register("Assets/Resource/Prefab/ScreenTitlePrefab.prefab", prefab);
-        prefab.SetActive(true);
-        return prefab;
-    }
-
     public static GameManager Build()
     {
+        // The main scene by name: returning to the title reloads it, and the load builds it again.
+        UnityEngine.SceneManagement.SceneManager.SetActiveSceneContent("MainScene", () => Build());
         new GameObject("EventSystem").AddComponent<EventSystem>();
         var resolutions = new List<Vector2Int> { new Vector2Int(Screen.width, Screen.height) };
 
@@ -104,15 +94,17 @@ public static class MainScene
         Set(systemSave, "_defaultOptionData", optionDefaults);
         Set(systemSave, "_defaultSystemData", new SystemSaveData());
 
-        var variables = Asset<SYS.SystemVariableMaster>();
+        var variables = (SYS.SystemVariableMaster)Master(typeof(SYS.SystemVariableMaster));
         variables.SystemPrm.TargetResolutions = resolutions;
 
         var root = Inactive("GameManager");
         var game = root.AddComponent<GameManager>();
-        ScenePrefabs.Attach<UtilityManager>(root);
-        SceneManagers();
         var canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasGroup>();
+        var canvasMain = Child("CanvasMain", canvas);
+        var canvasSub = Child("CanvasSub", canvas);
+        Utility(ScenePrefabs.Attach<UtilityManager>(root), canvasMain, canvasSub);
+        var cinema = SceneManagers(game);
         var easySave = new GameObject("Easy Save 3 Manager");
         easySave.AddComponent<ES3AutoSaveMgr>();
         var mainCamera = Camera("Main Camera");
@@ -123,12 +115,16 @@ public static class MainScene
 
         Set(game, "easySaveObject", easySave);
         Set(game, "_mastarCanvas", canvas);
-        Set(game, "_canvasMain", Child("CanvasMain", canvas));
-        Set(game, "_canvasSub", Child("CanvasSub", canvas));
+        Set(game, "_canvasMain", canvasMain);
+        Set(game, "_canvasSub", canvasSub);
         Set(game, "_canvasTutorial", Child("CanvasTutorial", canvas));
         Set(game, "_canvasSubDialog", Child("CanvasSubDialog", canvas));
+        // The fades that cut scenes find by name.
+        Child("ImageNomalFadeUp", canvas).AddComponent<Image>();
+        Child("FxSpecialFade", canvas).AddComponent<ParticleSystem>();
         var optionButton = Child("OptionButton", canvas);
         optionButton.AddComponent<OptionButtonManager>();
+        optionButton.AddComponent<Button>().onClick.AddListener(() => game.OpenOptionScreen());
         Set(game, "_optionButton", optionButton);
         Set(game, "mainCameraObject", mainCamera);
         Set(game, "uiCameraObject", uiCamera);
@@ -136,8 +132,7 @@ public static class MainScene
         // Every other master, as its asset file holds it when it lists nothing.
         foreach (var field in typeof(GameManager).GetFields())
             if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(game) == null)
-                field.SetValue(game, typeof(MainScene).GetMethod("Asset").MakeGenericMethod(field.FieldType).Invoke(null, null));
-        Set(game, "_screenTitlePrefab", TitlePrefab());
+                field.SetValue(game, Master(field.FieldType));
         TitleScreens.Build(game);
         GuildScreens.Build(game);
         SelectScreens.Build(game);
@@ -148,22 +143,100 @@ public static class MainScene
 
         system.SetActive(true);
         root.SetActive(true);
+        cinema.SetActive(true);
         return game;
     }
 
-    // The scene's managers beside GameManager, made before it wakes so that Ins finds them: the shortcut prompts, the
-    // controller icon sets (with their input actions) that the button prompts read, and the vibration settings that
-    // sound effects read.
-    static void SceneManagers()
+    // The component T on each named placeholder part of owner.
+    public static void Add<T>(Component owner, params string[] parts) where T : Component
     {
-        var icon = ScenePrefabs.Prefab<ShortCutIconManager>("ShortCutIcon");
+        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
+    }
+
+    // UtilityManager on the GameManager object: the scene's canvases, and the prefabs it instantiates, each with the
+    // parts that the code reads from it (the pointers and the two pop-up texts are the wired placeholder assets).
+    static void Utility(UtilityManager utility, GameObject canvasMain, GameObject canvasSub)
+    {
+        Set(utility, "_canvasMain", canvasMain);
+        Set(utility, "_canvasSub", canvasSub);
+        Set(utility, "_dungeonPointerPrefab", ScenePrefabs.Prefab<ParticleSystem>("DungeonPointer").gameObject);
+        Set(utility, "_descriptionBoardPrefab", DescriptionBoard("DescriptionBoard"));
+        Set(utility, "_magicDescriptionBoardPrefab", DescriptionBoard("MagicDescriptionBoard"));
+        Set(utility, "_achieveBoardPrefab", ScenePrefabs.Prefab<ABOARD.AchieveBoardManager>("AchieveBoard", m =>
+        {
+            Add<Image>(m, "_Icon");
+            Add<RectTransform>(m, "_Icon");
+        }).gameObject);
+        Set(utility, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText", m => Add<Image>(m, "_imageBG")).gameObject);
+        Set(utility, "_CutInTextEscapePrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInTextEscape", m => Add<Image>(m, "_imageBG")).gameObject);
+        Set(utility, "_CutInVictoryTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInVictoryText", m => Add<Image>(m, "_imageBG")).gameObject);
+        Set(utility, "_CutInTextClearPrefab", ScenePrefabs.Prefab<CutInTextClearManager>("CutInTextClear", m => Add<ParticleSystem>(m, "_fxPrefab")).gameObject);
+        Set(utility, "_nameBoardPrefab", ScenePrefabs.Prefab<NameBoardManager>("NameBoard").gameObject);
+        Set(utility, "_systemPopUIPrefab", ScenePrefabs.Prefab<SelfDestruct>("SystemPopUI").gameObject);
+        Set(utility, "_spotPanelPrefab", ScenePrefabs.Prefab<TutorialMaskManager>("SpotPanel").gameObject);
+        Set(utility, "_spotMaskPrefab", ScenePrefabs.Prefab<SpotManager>("SpotMask", m =>
+        {
+            m.gameObject.AddComponent<Image>();
+            Add<RectTransform>(m, "_arrowCircle", "_arrowCircle_sub", "_pressNaviIcon");
+        }).gameObject);
+    }
+
+    // A description board: its layout parts (Canvas, RectTransforms, Images, layout groups) and its grade star.
+    static GameObject DescriptionBoard(string name)
+    {
+        return ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>(name, m =>
+        {
+            m.gameObject.AddComponent<Canvas>();
+            Add<RectTransform>(m, "_imageBoard", "_imageBoardShadow", "_imageLine", "_imageEffect_sub", "_imageTextParent", "_panelGrade",
+                "_textDescription", "_textEffect", "_textName");
+            Add<Image>(m, "_imageBoard", "_imageBoardShadow", "_imageLine", "_commitButton", "_spriteGrade");
+            Add<Coffee.UIExtensions.UIShiny>(m, "_spriteGrade");
+            Add<VerticalLayoutGroup>(m, "_imageBoard");
+            Add<GridLayoutGroup>(m, "_panelGrade");
+        }).gameObject;
+    }
+
+    // The scene's managers beside GameManager, made before it wakes so that Ins finds them: the shortcut prompts (the
+    // hold prompt's blinker plays), the controller icon sets (with their input actions) that the button prompts read,
+    // the vibration settings that sound effects read, the language's locales and the dialog; and the cinema bars and
+    // talk, returned inactive: their Awake reads GameManager, so they wake after it.
+    static GameObject SceneManagers(GameManager game)
+    {
+        var icon = ScenePrefabs.Prefab<ShortCutIconManager>("ShortCutIcon", m => Add<ParticleSystem>(m, "_holdBlinker"));
         ScenePrefabs.SceneObject<CALBETEC.UI.ShortCutUIManager>(m => Set(m, "_shortCutIconPrefab", icon.gameObject));
         foreach (var set in new[] { "Icons_PS4", "Icons_PS5", "Icons_Switch", "Icons_Xbox" })
             AssetRegistry.Register(set, Asset<Controller.GamePadObject>());
         AssetRegistry.Register("Icons_Keyboard", Asset<Controller.KeyboardObject>());
-        ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", ScriptableObject.CreateInstance<InputActionAsset>()))
-            .Load().Forget();
+        // The UI map's actions, enabled as the input module enables them: a press of any tells the device in use.
+        var actions = ScriptableObject.CreateInstance<InputActionAsset>();
+        var ui = actions.AddActionMap("UI");
+        foreach (var action in new[] { "Navigate", "Submit", "Cancel" }) ui.AddAction(action).Enable();
+        ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", actions));
         ScenePrefabs.SceneObject<Common.VibrationManager>(m => Set(m, "_setting", ScriptableObject.CreateInstance<NoVibrations>()));
+        ScenePrefabs.SceneObject<LocalizationManager>(m => Locales(m));
+        game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;
+        var cinema = Inactive("CinematicUi");
+        cinema.AddComponent<CanvasGroup>();
+        var talk = ScenePrefabs.Attach<CINEMA.CinematicUiManager>(cinema);
+        Add<Image>(talk, "_faceRight", "_faceLeft");
+        Add<Coffee.UIExtensions.UIGradient>(talk, "_faceRight", "_faceLeft");
+        Add<RectTransform>(talk, "_topBar", "_bottomBar", "_textStory");
+        return cinema;
+    }
+
+    // A locale for each language, as the language manager's list holds them.
+    static void Locales(LocalizationManager manager)
+    {
+        var list = (System.Collections.IList)typeof(LocalizationManager).GetField("_locales", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+        foreach (COMDATA.ELANG lang in System.Enum.GetValues(typeof(COMDATA.ELANG)))
+        {
+            var entry = System.Activator.CreateInstance(typeof(LocalizationManager).GetNestedType("LangLocale", BindingFlags.NonPublic));
+            Set(entry, "lang", lang);
+            var locale = ScriptableObject.CreateInstance<UnityEngine.Localization.Locale>();
+            locale.name = lang.ToString();
+            Set(entry, "locale", locale);
+            list.Add(entry);
+        }
     }
 
     // The vibration settings as their asset file holds them with no entries: the (empty) list is there before

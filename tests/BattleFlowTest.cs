@@ -27,13 +27,6 @@ public class BattleFlowTest : SceneTest
     public BattleFlowTest()
     {
         _game = OwnEntries(MainScene.Build());
-        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m =>
-        {
-            ScenePrefabs.Part(m, "_image_OK").AddComponent<Image>(); ScenePrefabs.Part(m, "_image_Cancel").AddComponent<Image>();
-        }).gameObject;
-        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => { ScenePrefabs.Part(m, "_faceRight").AddComponent<Image>(); ScenePrefabs.Part(m, "_faceLeft").AddComponent<Image>(); });
-        ScenePrefabs.Attach<CutInTextManager>(ScenePrefabs.Part(UtilityManager.Ins, "_CutInVictoryTextPrefab"));
-        ScenePrefabs.Attach<CutInTextManager>(ScenePrefabs.Part(UtilityManager.Ins, "_CutInTextEscapePrefab"));
         FrameLoop.Run(30);
 
         // The magic's effects are the battle's placeholder effect.

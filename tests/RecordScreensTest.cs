@@ -69,10 +69,6 @@ public class RecordScreensTest : SceneTest
         _game.GetSaveData().Rank = 2;
         _game.GetSaveData().RankPoint = 180;
         Seen(TUT.TUTORIALID.TR_QUEST_002);
-        // The board that a selected reward shows.
-        var board = ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>());
-        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", board.gameObject);
         var input = new RankBonusManager_In();
         input.EndEvent.AddListener(() => _ended++);
 

@@ -20,7 +20,6 @@ public class RestResultTest : SceneTest
     public RestResultTest()
     {
         _game = OwnEntries(MainScene.Build());
-        MainScene.Set(UtilityManager.Ins, "_CutInTextClearPrefab", ScenePrefabs.Prefab<CutInTextClearManager>("CutInTextClear").gameObject);
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty()));
@@ -125,8 +124,6 @@ public class RestResultTest : SceneTest
     [Fact]
     public void LearningAnAbilityInTheRestScreenRaisesTheHerosHpAndPaysItsCost()
     {
-        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
         var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(25).ToArray();
         foreach (var id in abilities)
             _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = id, COST = 4, VALUE = 10, eVALUTYPE = ABILITY.EABILITYTYPE.HP }));
