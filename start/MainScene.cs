@@ -9,6 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
+using static ScenePrefabs;
 
 public static class MainScene
 {
@@ -145,12 +146,6 @@ public static class MainScene
         root.SetActive(true);
         cinema.SetActive(true);
         return game;
-    }
-
-    // The component T on each named placeholder part of owner.
-    public static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
     // UtilityManager on the GameManager object: the scene's canvases, and the prefabs it instantiates, each with the

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using CALBETEC.UI;
 using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
@@ -49,6 +50,26 @@ public static class ScenePrefabs
             t = t.Find(name) ?? Array.ConvertAll(t.GetComponents<Component>(), c => c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c))
                 .OfType<UnityEngine.Object>().Select(o => o is GameObject go ? go.transform : ((Component)o).transform).First();
         return t.gameObject;
+    }
+
+    // The component T on each named placeholder part (or placeholder prefab) of owner.
+    public static void Add<T>(Component owner, params string[] parts) where T : Component
+    {
+        foreach (var part in parts) Part(owner, part).AddComponent<T>();
+    }
+
+    // A button prompt of the given type on a button part, pressing that part's own button (the prompt's own
+    // placeholder button is dropped).
+    public static T Indicator<T>(GameObject button) where T : ButtonIndicatorControllerBase => (T)Indicator(button, typeof(T));
+
+    public static ButtonIndicatorControllerBase Indicator(GameObject button, Type type)
+    {
+        var prompt = (ButtonIndicatorControllerBase)Array.Find(button.GetComponents<Component>(), type.IsInstanceOfType)
+            ?? (ButtonIndicatorControllerBase)typeof(ScenePrefabs).GetMethod("Attach").MakeGenericMethod(type).Invoke(null, new object[] { button });
+        var stray = prompt.transform.Find("_button");
+        if (stray != null) UnityEngine.Object.DestroyImmediate(stray.gameObject);
+        MainScene.Set(prompt, "_button", button.GetComponent<Button>());
+        return prompt;
     }
 
     static T Build<T>(string name, Action<T> set) where T : Component

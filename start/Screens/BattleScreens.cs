@@ -58,7 +58,7 @@ public static class BattleScreens
             var skip = Attach<SkipSkillIconManager>(Part(command, "_skipSkillIconPrefab"));
             skip.gameObject.AddComponent<RectTransform>();
             Add<Image>(skip, "iconimage");
-            MagicIcon(Part(command, "MagicIconPrefab"));
+            MainScene.Set(command, "MagicIconPrefab", SelectScreens.MagicCommand("MagicIcon"));
             // The BDUI panels that take input while the battle waits for the party's command, and that the detail
             // (navigation) screen shuts while it is open.
             var panels = new List<EUIOBJ> { EUIOBJ.LACRIMA, EUIOBJ.AMULET, EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.CHARASTATUS };
@@ -74,33 +74,6 @@ public static class BattleScreens
         shared.IceCommandLock ??= fx; shared.MagicPoint ??= fx; shared.CommandDescFX ??= fx; shared.BuffTypeiconDescFX ??= fx; shared.BuffTypeiconDescFX_UI ??= fx;
         shared.NatsuWin ??= fx; shared.GrayWin ??= fx; shared.ErzaWin ??= fx; shared.WendyWin ??= fx; shared.LucyWin ??= fx;
         shared.GajilWin ??= fx; shared.JubiaWin ??= fx; shared.MirajaneWin ??= fx; shared.LaxusWin ??= fx; shared.GildartsWin ??= fx;
-    }
-
-    // A magic command icon (a card): its images, canvases, labels and effects, and the icon data with its selection and
-    // level-up effects.
-    public static MagicCommandManager MagicIcon(GameObject icon)
-    {
-        icon.AddComponent<RectTransform>(); icon.AddComponent<Canvas>(); icon.AddComponent<Image>();
-        var m = Attach<MagicCommandManager>(icon);
-        Add<RectTransform>(m, "_ImageEnchantIcon", "_LockOBJ", "_costPanel", "_imageBase", "_imageFrame", "_imageMagicIcon", "_imageMagicIcon_B",
-            "_imageMagicIcon_C", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_magicCost", "_magicValue", "_magicValueSymbol");
-        Add<Image>(m, "_ImageEnchantIcon", "_LockOBJ", "_imageBase", "_imageFrame", "_imageHold", "_imageMagicIcon", "_imageMagicIcon_B",
-            "_imageMagicIcon_C", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B");
-        Add<Canvas>(m, "_ImageEnchantIcon", "_imageMagicIcon", "_imageMagicIcon_B", "_imageMagicIcon_C", "_imageMagicTypeIcon",
-            "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B");
-        Add<Coffee.UIExtensions.UIShiny>(m, "_imageBase", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A");
-        Add<ParticleSystem>(m, "_comboCHANCE_FXPrefab", "_comboSUCCES_FXPrefab", "_starFxPrefab", "_growFxPrefab");
-        Add<AdjustPosManager>(m, "_comboCHANCE_FXPrefab", "_comboSUCCES_FXPrefab", "_comboSIGNS_FXPrefab");
-        var data = Attach<MagicIconData>(icon);
-        Add<ParticleSystemRenderer>(data, "FxSelectedCommand");
-        Add<ParticleSystem>(data, "FxSLvUp");
-        return m;
-    }
-
-    // The component T on the parts made for the owner's fields.
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) Part(owner, part).AddComponent<T>();
     }
 
     // The battle's effect prefabs in the system variables (the battle, its fighters and its command panel): each gets

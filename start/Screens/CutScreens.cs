@@ -4,26 +4,13 @@ using System.Reflection;
 using CALBETEC.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using static ScenePrefabs;
 
 public static class CutScreens
 {
     public static void Build(GameManager game)
     {
         MainScene.Set(game, "_screenCutScenePrefab", CutScenePrefab());
-    }
-
-    // The component T on each named placeholder part of owner.
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
-    // The button prompt T on the placeholder part (added when it has none), answering through the part's own button.
-    static T Indicator<T>(GameObject part) where T : ButtonIndicatorControllerBase
-    {
-        var indicator = part.GetComponent<T>() ?? ScenePrefabs.Attach<T>(part);
-        MainScene.Set(indicator, "_button", part.GetComponent<Button>());
-        return indicator;
     }
 
     // The cut scene screen (the story cuts, the title cut, the bonfire, the shop, the events and the credits): its fade,

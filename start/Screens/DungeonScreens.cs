@@ -6,6 +6,7 @@ using Coffee.UIExtensions;
 using DUNGEON;
 using UnityEngine;
 using UnityEngine.UI;
+using static ScenePrefabs;
 
 public static class DungeonScreens
 {
@@ -57,7 +58,7 @@ public static class DungeonScreens
         {
             case EUIOBJ.ITEM: ItemBag(panel); break;
             case EUIOBJ.AMULET:
-                MainScene.Set(ScenePrefabs.Attach<BDUIAmuletManager>(panel), "_amuletIconPrefab", AmuletIcon());
+                MainScene.Set(ScenePrefabs.Attach<BDUIAmuletManager>(panel), "_amuletIconPrefab", GuildScreens.AmuletIcon());
                 break;
             case EUIOBJ.SYSTEMMESSAGE: ScenePrefabs.Attach<BDUISystemMessage>(panel); break;
             case EUIOBJ.NAVI: ScenePrefabs.Attach<NAVI.BDUINavigateManager>(panel); break;
@@ -106,20 +107,6 @@ public static class DungeonScreens
         Add<ParticleSystem>(bag, "_LockOBJ_FX");
     }
 
-    // An amulet the party took in, as the BDUI's amulet panel shows it.
-    static GameObject AmuletIcon()
-    {
-        var icon = ScenePrefabs.Prefab<AMURETICON.AmuletIconManager>("BDUIAmuletIcon", m =>
-        {
-            m.gameObject.AddComponent<Image>();
-            m.gameObject.AddComponent<Button>();
-            m.gameObject.AddComponent<CustomButton>();
-        });
-        Add<Image>(icon, "_imageAbilityIcon", "_imageBase", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
-        Add<Canvas>(icon, "_imageAbilityIcon", "_imageMagi", "_imageMagiBack");
-        return icon.gameObject;
-    }
-
     // The dungeon screen: the room tiles it lays out and the party's status panels it adds to the BDUI.
     public static GameObject DungeonPrefab()
     {
@@ -158,10 +145,5 @@ public static class DungeonScreens
             Add<Canvas>(m, "_baffDebuffIconArea");
             Add<ParticleSystem>(m, "_hpGlowFxPrefab", "_hpDownFxPrefab", "_mpGlowFxPrefab", "_blockBreakFx");
         }).gameObject;
-    }
-
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 }

@@ -4,6 +4,7 @@ using CALBETEC.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static ScenePrefabs;
 
 public static class GuildScreens
 {
@@ -29,21 +30,6 @@ public static class GuildScreens
         shared.AmuletIcon ??= amuletIcon;
         shared.AchiveStar ??= ScenePrefabs.Prefab<AchiveStarManager>("AchiveStar").gameObject;
         shared.Star ??= ScenePrefabs.Prefab<Image>("Star").gameObject;
-    }
-
-    // The component T on each named placeholder part of owner.
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
-    // A button prompt on a part of owner, pressing that part's own button.
-    static T Indicator<T>(Component owner, string part) where T : ButtonIndicatorControllerBase
-    {
-        var go = ScenePrefabs.Part(owner, part);
-        var indicator = ScenePrefabs.Attach<T>(go);
-        MainScene.Set(indicator, "_button", go.GetComponent<Button>());
-        return indicator;
     }
 
     // An icon, bar or slot entry: a button with a select hook and an image.
@@ -72,7 +58,7 @@ public static class GuildScreens
         return ScenePrefabs.Prefab<SelectGuildManager>("ScreenSelectGuild", m =>
         {
             MainScene.Set(m, "_guildButtonPrefab", button.gameObject);
-            Indicator<ButtonIndicatorController>(m, "_buttonBack");
+            Indicator<ButtonIndicatorController>(Part(m, "_buttonBack"));
         }).gameObject;
     }
 
@@ -102,9 +88,12 @@ public static class GuildScreens
         }).gameObject;
     }
 
-    // An amulet icon as the amulet info and the notices show it: its images, and the canvases that sort them.
-    static GameObject AmuletIcon()
+    // An amulet icon as the amulet info, the notices and the BDUI's amulet panel show it: its images, and the canvases
+    // that sort them (one prefab, made once).
+    public static GameObject AmuletIcon()
     {
+        var made = AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/AmuletInfoIcon.prefab");
+        if (made != null) return made;
         var icon = ScenePrefabs.Prefab<AMURETICON.AmuletIconManager>("AmuletInfoIcon", Entry);
         Add<Image>(icon, "_imageAbilityIcon", "_imageBase", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
         Add<Canvas>(icon, "_imageAbilityIcon", "_imageMagi", "_imageMagiBack", "_imageAmuletIcon_Sub");
@@ -146,8 +135,8 @@ public static class GuildScreens
         return ScenePrefabs.Prefab<ACH.AchieveManager>("ScreenAchieve", m =>
         {
             MainScene.Set(m, "_archivePrefab", bar.gameObject);
-            Indicator<ButtonIndicatorController>(m, "_buttonCancel");
-            Indicator<ButtonIndicatorController>(m, "_buttonFiliter");
+            Indicator<ButtonIndicatorController>(Part(m, "_buttonCancel"));
+            Indicator<ButtonIndicatorController>(Part(m, "_buttonFiliter"));
             Add<ScrollRect>(m, "_scrollView");
         }).gameObject;
     }
@@ -175,7 +164,7 @@ public static class GuildScreens
         return ScenePrefabs.Prefab<RankBonusManager>("ScreenRankBonus", m =>
         {
             MainScene.Set(m, "_RankBonusIconPrefab", icon.gameObject);
-            Indicator<ButtonIndicatorController>(m, "_button_OK");
+            Indicator<ButtonIndicatorController>(Part(m, "_button_OK"));
             Add<Image>(m, "_imageRankReward", "_imageRankReward_Sub");
         }).gameObject;
     }
@@ -185,6 +174,6 @@ public static class GuildScreens
     {
         Add<Image>(m, "_panelGet");
         Add<ParticleSystem>(m, "_fxPrefab", "_fxLost");
-        MainScene.Set(m, "_ButtonClose_I", Indicator<ButtonIndicatorController>(m, "_ButtonClose"));
+        MainScene.Set(m, "_ButtonClose_I", Indicator<ButtonIndicatorController>(Part(m, "_ButtonClose")));
     }).gameObject;
 }

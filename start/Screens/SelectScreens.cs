@@ -5,6 +5,7 @@ using AMURETICON;
 using CALBETEC.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using static ScenePrefabs;
 
 public static class SelectScreens
 {
@@ -25,12 +26,6 @@ public static class SelectScreens
         MainScene.Set(game, "_screenResultPrefab", Result(amuletIcon));
     }
 
-    // The component T on each named placeholder part (or placeholder prefab) of owner.
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
     // Each button prompt field "X_C" sits on its button "X" and presses that button, as the screens
     // read it there (GetComponent on the button) and through the prompt's button.
     static void Indicators(Component owner)
@@ -42,15 +37,6 @@ public static class SelectScreens
             var go = (GameObject)button.GetValue(owner);
             info.SetValue(owner, Indicator(go, info.FieldType));
         }
-    }
-
-    // A button prompt of the given type on a button, pressing it.
-    static ButtonIndicatorControllerBase Indicator(GameObject button, Type type)
-    {
-        var prompt = (ButtonIndicatorControllerBase)typeof(ScenePrefabs).GetMethod("Attach").MakeGenericMethod(type).Invoke(null, new object[] { button });
-        UnityEngine.Object.DestroyImmediate(prompt.transform.Find("_button").gameObject);
-        MainScene.Set(prompt, "_button", button.GetComponent<Button>());
-        return prompt;
     }
 
     // An effect prefab: a particle system.
@@ -83,14 +69,18 @@ public static class SelectScreens
         return icon.gameObject;
     }
 
-    // A magic card's icon (the deck list's pool, the reward and select screens): selectable, its
-    // images and the canvases its layers sort on, and its effects (MagicIconData).
+    // A magic card's icon (the deck list's pool, the reward and select screens, the battle's command panel): selectable,
+    // its images and the canvases its layers sort on, and its effects (MagicIconData, the selected-command effect drawn
+    // in the icon's order).
     public static GameObject MagicCommand(string name, Transform parent = null)
     {
         var go = new GameObject(name);
         go.SetActive(false);
         go.transform.SetParent(parent);
+        go.AddComponent<RectTransform>();
         go.AddComponent<CanvasGroup>();
+        go.AddComponent<Canvas>();
+        go.AddComponent<Image>();
         go.AddComponent<Button>();
         go.AddComponent<CustomButton>();
         var data = ScenePrefabs.Attach<MagicIconData>(go);
@@ -99,12 +89,15 @@ public static class SelectScreens
         var m = ScenePrefabs.Attach<MagicCommandManager>(go);
         UnityEngine.Object.DestroyImmediate(go.transform.Find("Button").gameObject);
         m.Button = go.GetComponent<Button>();
+        Add<RectTransform>(m, "_ImageEnchantIcon", "_LockOBJ", "_costPanel", "_imageBase", "_imageFrame", "_imageMagicIcon", "_imageMagicIcon_B",
+            "_imageMagicIcon_C", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_magicCost", "_magicValue", "_magicValueSymbol");
         Add<Image>(m, "_imageBase", "_imageFrame", "_imageHold", "_imageMagicIcon", "_imageMagicIcon_B", "_imageMagicIcon_C", "_imageMagicTypeIcon",
             "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B", "_ImageEnchantIcon", "_LockOBJ");
         Add<Canvas>(m, "_imageMagicIcon", "_imageMagicIcon_B", "_imageMagicIcon_C", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B",
             "_ImageEnchantIcon", "_imageStar");
         Add<Coffee.UIExtensions.UIShiny>(m, "_imageBase", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A");
-        Add<ParticleSystem>(m, "_starFxPrefab", "_growFxPrefab");
+        Add<ParticleSystem>(m, "_starFxPrefab", "_growFxPrefab", "_comboCHANCE_FXPrefab", "_comboSUCCES_FXPrefab");
+        Add<AdjustPosManager>(m, "_comboCHANCE_FXPrefab", "_comboSUCCES_FXPrefab", "_comboSIGNS_FXPrefab");
         if (parent == null) AssetRegistry.Register("Assets/Resource/Prefab/" + name + ".prefab", go);
         go.SetActive(true);
         return go;

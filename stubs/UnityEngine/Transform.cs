@@ -86,6 +86,8 @@ namespace UnityEngine
             {
                 p._children.Add(this);
                 gameObject.MoveToScene(p.gameObject._scene);
+                // A child put into a prefab is part of that asset.
+                if (p.gameObject._isAsset) FrameLoop.MarkAsset(gameObject);
             }
         }
 
