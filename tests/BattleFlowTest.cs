@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AM;
 using CHAR;
 using COMDATA;
@@ -18,7 +17,6 @@ using Object = UnityEngine.Object;
 // enemy; the main scene's placeholder prefabs hold what the battle reads (the art is not shipped).
 public class BattleFlowTest : SceneTest
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     readonly GameManager _game;
     readonly SaveData _save;
     readonly GameObject _dungeon;
@@ -38,61 +36,28 @@ public class BattleFlowTest : SceneTest
         var reply = new ActionList { ePATTERN = EPATTERN.NOMAL, PROB = 10, MAGICIDs = new List<EMAGICID> { magic.ID } };
         _game.enemyMaster.ENEMYs.Add(MainScene.Filled(new Enemy { ID = EENEMYID.EN_TURTLE, HP = 50, ActionList = new List<ActionList> { reply } }));
         _game.dungeonMaster.DGs.Add(new DUN.Dungeon());
-        _game.questMaster.Quests.Add(new QUEST.Quest());
         _game.guildMaster.Guilds.Add(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
 
-        // A new game's save, in a dungeon run past the tutorials, with the starting character in the party.
-        _save = new GameObject("SaveData").AddComponent<SaveData>();
-        MainScene.Set(_game, "_saveData", _save);
-        _save.Initialized();
+        // A new game's save past the tutorials, with the starting character in the party.
+        _game.NewGame(1);
+        _save = _game.GetSaveData();
         var tutorials = Enum.GetValues(typeof(TUT.TUTORIALID)).Cast<TUT.TUTORIALID>();
         _game.tutorialMaster.Tutorials.AddRange(tutorials.Select(id => new TUT.Tutorial { ID = id }));
         _save.tutorials.AddRange(tutorials.Select(id => new SaveData.TutorialState { ID = id, Read = true }));
-        _save.tmpQuestData = new TempQuestData { Difficulty = new DIFF.Difficulty() };
         _save.charaDatas = new List<CharaData> { _save.PlayableCharacters[0] };
         UtilityManager.Ins.CharaInit(_save.charaDatas);
 
-        // The BDUI screen with a panel for each EUIOBJ, the party's status panel as the dungeon adds it, and the item
-        // bag as the dungeon sets it up.
-        var bdui = ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", m =>
-        {
-            var panels = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(m);
-            var entry = typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic);
-            foreach (EUIOBJ id in Enum.GetValues(typeof(EUIOBJ)).Cast<EUIOBJ>().Skip(1))
-            {
-                var panel = new GameObject(id.ToString());
-                panel.transform.SetParent(m.transform);
-                panel.AddComponent<CanvasGroup>(); panel.AddComponent<Image>(); panel.AddComponent<Button>();
-                var ui = Activator.CreateInstance(entry);
-                entry.GetField("eUIOBJ").SetValue(ui, id);
-                entry.GetField("OBJ").SetValue(ui, panel);
-                panels.Add(ui);
-            }
-            GameObject Panel(EUIOBJ id) => m.transform.Find(id.ToString()).gameObject;
-            var bag = ScenePrefabs.Attach<BDUIItemManager>(Panel(EUIOBJ.ITEM));
-            foreach (var image in new[] { "_imageBackGround", "_imageBag", "_imageTrashBox", "_LockOBJ" }) ScenePrefabs.Part(bag, image).AddComponent<Image>();
-            ScenePrefabs.Part(bag, "_imageBackGround").AddComponent<RectTransform>();
-            var item = ScenePrefabs.Part(bag, "_itemObjPrefab");
-            item.AddComponent<Image>();
-            ScenePrefabs.Part(ScenePrefabs.Attach<ITEM.ItemObjManager>(item), "_imageItemIcon").AddComponent<Image>();
-            var box = ScenePrefabs.Attach<BDUIDescriptionBoxManager>(ScenePrefabs.Part(m, "_itemDescriptionBoxPrefab"));
-            ScenePrefabs.Part(box, "_panelBackGround").AddComponent<RectTransform>(); ScenePrefabs.Part(box, "_textDescription").AddComponent<RectTransform>();
-            ScenePrefabs.Attach<BUIWaveCountManager>(Panel(EUIOBJ.WAVECOUNTER));
-            ScenePrefabs.Attach<BUIHitCounterManager>(Panel(EUIOBJ.HITCOUNTER)); ScenePrefabs.Part(ScenePrefabs.Attach<BUIActionOrderList>(Panel(EUIOBJ.OUDERLIST)), "_orderObjectPrefab").AddComponent<Image>();
-            ScenePrefabs.Attach<NAVI.BDUINavigateManager>(Panel(EUIOBJ.NAVI)); ScenePrefabs.Attach<BDUISystemMessage>(Panel(EUIOBJ.SYSTEMMESSAGE));
-        });
-        MainScene.Set(_game, "_screenBDUIPrefab", bdui.gameObject);
+        // The quest's dungeon as GameManager opens it: the BDUI screen, then the dungeon screen, which adds the party's
+        // status panel and sets up the item bag. The battle's draws are seeded.
+        _game.questMaster.Quests.Add(new QUEST.Quest { ID = QUEST.EQUESTID.QS_GATE, StartFloor = 1, MaxFloor = 1,
+            QUESTDETAILs = { new QUEST.QuestDetails { FloorNumber = 1, MAXSTEPS = 5, eROOMTYPEs = { new QUEST.QuestRoomTypeDetails { eROOMTYPE = EV.EROOMTYPE.NONE } } } } });
+        _game.roomEventMaster.EVENTs.Add(new EV.RoomEvent { ID = EV.EROOMTYPE.NONE });
+        _game.difficultyMaster.Difficultys.Add(new DIFF.Difficulty());
         _game.OpenBDUIScreen();
-        var status = ScenePrefabs.Part(DungeonFlowTest.DungeonPrefab().GetComponent<DUNGEON.DungeonManager>(), "_bDUIStatusPrefab");
-        ScenePrefabs.Part(status.GetComponent<BDUIStatusManager>(), "_uiButton").AddComponent<Image>();
-        var statusPanel = Object.Instantiate(status, BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
-        BDUIManager.Ins.GetBDUIStatusPrefabs().Add(statusPanel);
-        statusPanel.GetComponent<BDUIStatusManager>().Init(QUEST.EQUESTTYPE.SOLO, _save.charaDatas[0]);
-        BDUIManager.Ins.GetUIObject(EUIOBJ.ITEM).GetComponent<BDUIItemManager>().Init();
-
-        // The dungeon screen the battle hands back to.
-        _dungeon = ScenePrefabs.SceneObject<DUNGEON.DungeonManager>().gameObject;
-        MainScene.Set(_game, "_screenDungeon", _dungeon);
+        _game.OpenDungeonScreen(new DUNGEON.DungeonManager_In { eQUESTID = QUEST.EQUESTID.QS_GATE, startfloor = 1 });
+        FrameLoop.Run(180);
+        CALBETECRandom.SetSeed(1);
+        _dungeon = _game.GetScreenDungeon();
     }
 
     // As an enemy room of the dungeon opens it: the group's waves (one enemy each), the three endings, and the
@@ -128,7 +93,7 @@ public class BattleFlowTest : SceneTest
         FrameLoop.Run(2);
         press.SetValue(0f);
         FrameLoop.Run(10);
-        ScenePrefabs.Part(command, "_uiActionButton").GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(command, "_uiActionButton").GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(60);
         var fighter = BattleManager.Ins.BCHARs[0].GetComponent<BattleActionManager>();
         fighter.Event_Effect();
@@ -140,9 +105,9 @@ public class BattleFlowTest : SceneTest
     void PressTheBagsItem()
     {
         var bag = BDUIManager.Ins.GetUIObject(EUIOBJ.ITEM).GetComponent<BDUIItemManager>();
-        ScenePrefabs.Part(bag, "_buttonBug").GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(bag, "_buttonBug").GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(10);
-        ScenePrefabs.Part(bag, "_gridLayoutItem").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(bag, "_gridLayoutItem").transform.GetChild(0).GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(10);
     }
 
@@ -184,7 +149,7 @@ public class BattleFlowTest : SceneTest
         Open(enemyHp: 50);
         var member = _save.charaDatas[0];
 
-        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(60);
 
         Assert.Null(FrameLoop.LastException);
@@ -210,7 +175,7 @@ public class BattleFlowTest : SceneTest
         Open(enemyHp: 50);
 
         PressTheBagsItem();
-        BDUIManager.Ins.GetBDUIStatusPrefabs()[0].GetComponent<BDUIStatusManager>().GetButtonObject().GetComponent<Button>().onClick.Invoke();
+        BDUIManager.Ins.GetBDUIStatusPrefabs()[0].GetComponent<BDUIStatusManager>().GetButtonObject().GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(120);
 
         Assert.Null(FrameLoop.LastException);
@@ -228,11 +193,30 @@ public class BattleFlowTest : SceneTest
         Open(enemyHp: 50);
 
         PressTheBagsItem();
-        ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK").GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK").GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(400);
 
         Assert.Empty(_save.itemDatas);
         AssertHandedBackToTheDungeon("ESCAPE");
+    }
+
+    // The encounter's cut-in banner as the battle opens, and an ability's pop-up: its icon over the member's status
+    // panel, gone once it has faded.
+    [Fact]
+    public void TheEncounterCutInAndAnAbilitysPopUpShow()
+    {
+        _game.systemVariableMaster.SystemPrm.CutinPrms.Add(new SYS.CutinPrm { eCUTINTEXTTIMING = SYS.ECUTINTEXTTIMING.ENCOUNT, cutInText = new CUT.CutInText() });
+        _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = ABILITY.EABILITID.AB_MAGE_DECKBONUS }));
+        Open(enemyHp: 50);
+        var status = BDUIManager.Ins.GetBDUIStatusPrefabs()[0];
+
+        BattleManager.Ins.BCHARs[0].GetComponent<BattleActionManager>().PopAbilityMessage(new ShowAbiltyData { bcuistatus = status, eABILITID = ABILITY.EABILITID.AB_MAGE_DECKBONUS });
+        FrameLoop.Run(5);
+        Assert.Single(status.GetComponentsInChildren<ABILITYICON.AbilityIconManager>());
+        FrameLoop.Run(300);
+
+        Assert.Empty(status.GetComponentsInChildren<ABILITYICON.AbilityIconManager>());
+        Assert.Null(FrameLoop.LastException);
     }
 
     [Fact]

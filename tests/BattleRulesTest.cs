@@ -8,28 +8,25 @@ using COMDATA;
 using CUT;
 using MAGIC;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using VT = BU.EVALUTYPE_BUFFDEBUFF;
 
 // The battle's rules as the battle runs them: power, buffs and their turns, damage over time, death.
-// A placeholder battle holds only what BattleManager and BattleActionManager read (no battle prefab).
+// The main scene's battle prefab and its fighter prefab, not opened.
 public class BattleRulesTest : SceneTest
 {
     GameManager _game;
     BattleManager _battle;
 
-    // The game with empty masters and a save in a dungeon; buff masters as the caller lists them.
+    // The game with empty masters and a new game's save in a dungeon; buff masters as the caller lists them.
     GameManager Game(params BuffDebuff[] buffs)
     {
         _game = MainScene.Build();
         _game.magicMaster = MainScene.Asset<MagicMaster>();
         _game.buffDebuffMaster = MainScene.Asset<BuffDebuffMaster>();
         _game.buffDebuffMaster.BuffDebuffs.AddRange(buffs);
-        var save = new GameObject("SaveData").AddComponent<SaveData>();
-        save.archiverecord = new ACH.ArchiveRecordData();
-        save.currentDungeon = new DungeonData();
-        MainScene.Set(_game, "_saveData", save);
+        _game.NewGame(1);
+        _game.GetSaveData().currentDungeon = new DungeonData();
         return _game;
     }
 
@@ -50,23 +47,22 @@ public class BattleRulesTest : SceneTest
     BattleActionManager[] Battle(params CharaData[] party)
     {
         _battle = UnityEngine.Object.Instantiate(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ScreenBattle.prefab")).GetComponent<BattleManager>();
-        var enemyObject = new GameObject("Enemy");
-        enemyObject.AddComponent<Button>();
         _battle.TempBattleData = new TempBattleData();
-        _battle.TempBattleData.EnemyDatas.Add(new EnemyDataGroup { charaData = Chara(ECHARATYPE.ENEMY, 0, 100), BCHARENEMY = enemyObject });
+        _battle.TempBattleData.EnemyDatas.Add(new EnemyDataGroup { charaData = Chara(ECHARATYPE.ENEMY, 0, 100), BCHARENEMY = UnityEngine.Object.Instantiate(Bchar()) });
         MainScene.Set(_battle, "_playerDatas", party.ToList());
         var fighters = party.Select(Fighter).ToArray();
         _battle.UPDLiveSEQ();
         return fighters;
     }
 
-    // A fighter on the battle, listed on its side as BattleManager's prefab lists them.
+    // The battle's fighter prefab.
+    GameObject Bchar() => ScenePrefabs.Part(_battle, "BcharPrefab");
+
+    // A fighter on the battle, made from the battle's fighter prefab as BattleManager makes them, and listed on its side.
     BattleActionManager Fighter(CharaData chara)
     {
-        var go = new GameObject("Chara" + chara.SEQ);
-        go.transform.SetParent(_battle.transform);
-        go.AddComponent<Animator>();
-        var fighter = go.AddComponent<BattleActionManager>();
+        var go = UnityEngine.Object.Instantiate(Bchar(), _battle.transform);
+        var fighter = go.GetComponent<BattleActionManager>();
         fighter.Init(DateTime.Now, _game, chara, null);
         (chara.eCHARATYPE == ECHARATYPE.PLAYER ? _battle.BCHARs : _battle.BCHARENEMYs).Add(go);
         return fighter;

@@ -59,18 +59,23 @@ public static class BattleScreens
             skip.gameObject.AddComponent<RectTransform>();
             Add<Image>(skip, "iconimage");
             MainScene.Set(command, "MagicIconPrefab", SelectScreens.MagicCommand("MagicIcon"));
-            // The BDUI panels that take input while the battle waits for the party's command, and that the detail
-            // (navigation) screen shuts while it is open.
-            var panels = new List<EUIOBJ> { EUIOBJ.LACRIMA, EUIOBJ.AMULET, EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.CHARASTATUS };
-            MainScene.Set(m, "AccseceUIOBJs", panels);
-            MainScene.Set(m, "_accseceDetailScreenUIOBJs", new List<EUIOBJ>(panels));
+            // The BDUI panels with input in the battle (BattleScreenControl turns them on while the party's command is
+            // awaited and off while actions, the camera pan or the detail mode run), and those that the detail mode
+            // shuts: not the status panels, amulets and lantern panel that it walks (OpenBDUINavigate), nor the
+            // detail button, which closes it.
+            MainScene.Set(m, "AccseceUIOBJs", new List<EUIOBJ> { EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.AMULET, EUIOBJ.CHARASTATUS,
+                EUIOBJ.NAVI, EUIOBJ.CAMERA, EUIOBJ.LANTERN, EUIOBJ.HELP });
+            MainScene.Set(m, "_accseceDetailScreenUIOBJs", new List<EUIOBJ> { EUIOBJ.ITEM, EUIOBJ.MENU, EUIOBJ.CAMERA, EUIOBJ.HELP });
         });
         MainScene.Set(game, "_screenBattlePrefab", battle.gameObject);
         var fx = Prefab<ParticleSystem>("BattleFx").gameObject;
         Effects(game.systemVariableMaster.ScreenBattle, fx);
-        // The shared effects that the battle plays: the ice lock on a card, the cost points, the description effects and
-        // the members' victory poses.
+        // The shared prefabs that the battle shows: the cut-in banner (UtilityManager's), the ability pop-up (an ability
+        // icon as the rest screen's), the ice lock on a card, the cost points, the description effects and the members'
+        // victory poses.
         var shared = game.systemVariableMaster.generalPrefab;
+        shared.CutinText ??= Part(game.GetComponent<UtilityManager>(), "_CutInTextPrefab");
+        shared.AbilityIcon ??= SelectScreens.AbilityIcon("AbilityIconPopUp", null);
         shared.IceCommandLock ??= fx; shared.MagicPoint ??= fx; shared.CommandDescFX ??= fx; shared.BuffTypeiconDescFX ??= fx; shared.BuffTypeiconDescFX_UI ??= fx;
         shared.NatsuWin ??= fx; shared.GrayWin ??= fx; shared.ErzaWin ??= fx; shared.WendyWin ??= fx; shared.LucyWin ??= fx;
         shared.GajilWin ??= fx; shared.JubiaWin ??= fx; shared.MirajaneWin ??= fx; shared.LaxusWin ??= fx; shared.GildartsWin ??= fx;

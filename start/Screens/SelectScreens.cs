@@ -164,7 +164,7 @@ public static class SelectScreens
 
     // An ability icon (a cell of the rest screen's grid, or a reward's skill): its button with a
     // click prompt, its hold-to-learn button, its images and effects.
-    static GameObject AbilityIcon(string name, Transform parent)
+    public static GameObject AbilityIcon(string name, Transform parent)
     {
         var cell = new GameObject(name);
         cell.SetActive(false);
