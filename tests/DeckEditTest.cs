@@ -19,18 +19,6 @@ public class DeckEditTest : SceneTest
     public DeckEditTest()
     {
         _game = MainScene.Build();
-        // The scene's dialog and the board a chosen card shows (scene objects that MainScene leaves out).
-        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m =>
-        {
-            foreach (var part in new[] { "_image_OK", "_image_Cancel" }) ScenePrefabs.Part(m, part).AddComponent<Image>();
-        }).gameObject;
-        _game.DialogContainer.SetActive(false);
-        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m =>
-            {
-                ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>();
-                ScenePrefabs.Part(m, "_spriteGrade").AddComponent<Image>().gameObject.AddComponent<Coffee.UIExtensions.UIShiny>();
-            }).gameObject);
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.difficultyMaster.Difficultys.Add(MainScene.Filled(new DIFF.Difficulty()));
@@ -49,7 +37,6 @@ public class DeckEditTest : SceneTest
         _deck.Clear();
         for (int uid = 1; uid <= 8; uid++)
             _deck.Add(new MagicSlotData { UID = uid, EMAGICID = uid <= 4 ? EMAGICID.MG_SummonAquarius_1 : EMAGICID.MG_SummonAries_1 });
-        MainScene.Set(_game, "_screenBDUIPrefab", RestResultTest.BDUIPrefab());
         _game.OpenBDUIScreen();
         RestResultTest.Status(hero);
     }

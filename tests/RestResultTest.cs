@@ -31,32 +31,6 @@ public class RestResultTest : SceneTest
         _save.charaDatas = _save.PlayableCharacters;
     }
 
-    const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
-    // The BDUI screen with the panels the result, rest and deck edit screens read.
-    internal static GameObject BDUIPrefab() => ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
-    {
-        var entries = (System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", Any).GetValue(bdui);
-        foreach (var id in new[] { EUIOBJ.MENU, EUIOBJ.LACRIMA, EUIOBJ.SYSTEMMESSAGE, EUIOBJ.CHARASTATUS, EUIOBJ.ITEM })
-        {
-            var panel = new GameObject(id.ToString());
-            panel.transform.SetParent(bdui.transform);
-            panel.AddComponent<CanvasGroup>();
-            if (id == EUIOBJ.LACRIMA) ScenePrefabs.Attach<BDUILacrimaManager>(panel);
-            if (id == EUIOBJ.SYSTEMMESSAGE) ScenePrefabs.Attach<BDUISystemMessage>(panel);
-            if (id == EUIOBJ.CHARASTATUS) panel.AddComponent<Canvas>();
-            var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", Any));
-            MainScene.Set(entry, "eUIOBJ", id);
-            MainScene.Set(entry, "OBJ", panel);
-            entries.Add(entry);
-        }
-    }).gameObject;
-
     // A team quest cleared with 3 lanterns left, each worth 10 points: rank 1 ends at 20 points, rank 2 at 40
     // and gives an amulet slot. The 30 points take the rank to 2 with 10 into it, and the slot is given.
     [Fact]
@@ -75,7 +49,6 @@ public class RestResultTest : SceneTest
         _save.lacrimaDatas = new List<LacrimaData> { new LacrimaData { eLACRIMAID = LA.ELACRIMAID.LIFE } };
         _save.tmpQuestData = new TempQuestData { Difficulty = _game.difficultyMaster.Difficultys[0] };
         var slots = _save.AmuletSlot;
-        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
         _game.OpenBDUIScreen();
         var closed = 0;
         var input = new ResultManager_in { GameResult = true, EndEvent = new UnityEvent() };
@@ -102,21 +75,16 @@ public class RestResultTest : SceneTest
         Assert.Null(Object.FindObjectOfType<ResultManager>());
     }
 
-    // The hero's status panel that the dungeon put on the BDUI screen's status panel.
+    // The hero's status panel, as the dungeon adds it to the BDUI screen's status panel (DungeonManager.InitBcUICharaStatusCanvas):
+    // the dungeon screen's status prefab, instantiated.
     internal static void Status(CharaData hero)
     {
-        var status = ScenePrefabs.SceneObject<BDUIStatusManager>(m =>
-        {
-            ScenePrefabs.Attach<BDUIMpManager>(ScenePrefabs.Part(m, "_uiMpGridLayout"));
-            Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj");
-            Add<Coffee.UIExtensions.UIGradient>(m, "_imageUiFace");
-            Add<GridLayoutGroup>(m, "_baffDebuffIconArea");
-            Add<Canvas>(m, "_baffDebuffIconArea");
-            Add<ParticleSystem>(m, "_hpGlowFxPrefab");
-        });
-        status.Init(EQUESTTYPE.SOLO, hero);
-        status.transform.SetParent(BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform);
-        BDUIManager.Ins.GetBDUIStatusPrefabs().Add(status.gameObject);
+        var dungeon = AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ScreenDungeon.prefab").GetComponent<DUNGEON.DungeonManager>();
+        var status = Object.Instantiate(ScenePrefabs.Part(dungeon, "_bDUIStatusPrefab"));
+        BDUIManager.Ins.GetBDUIStatusPrefabs().Add(status);
+        status.transform.SetParent(BDUIManager.Ins.GetUIObject(EUIOBJ.CHARASTATUS).transform, false);
+        status.transform.localPosition = Vector3.zero;
+        status.GetComponent<BDUIStatusManager>().Init(EQUESTTYPE.SOLO, hero);
     }
 
     // Learning the grid's open centre in the rest screen after a fight: the ability is the hero's, its HP
@@ -135,7 +103,6 @@ public class RestResultTest : SceneTest
         var lacryma = hero.PlayerData.currentLacryma;
         for (int i = 0; i < 25; i++) lacryma.AbilityMatrices.Add(new ABILITY.AbilityMatrix { MATRIX_ID = i + 1, ID = abilities[i] });
         _save.lacrimaDatas = new List<LacrimaData> { new LacrimaData { eLACRIMAID = LA.ELACRIMAID.LIFE, Number = 6 } };
-        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
         _game.OpenBDUIScreen();
         Status(hero);
         var hp = hero.Hp;

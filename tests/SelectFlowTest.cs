@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AMULET;
@@ -44,54 +45,18 @@ public class SelectFlowTest : SceneTest
         amulet.AMULETVALUES.Add(MainScene.Filled(new AmuletValue { eAMULETYTYPE = EAMULETYTYPE.LUCKY }));
         _game.amuletMaster.Amulets.Add(amulet);
         foreach (var id in ReadTutorials) _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = id });
-        // The BDUI and dungeon screens as DungeonFlowTest builds them, the BDUI with its amulet panel.
-        MainScene.Set(_game, "_screenBDUIPrefab", AmuletPanel(DungeonFlowTest.BDUIPrefab()));
-        MainScene.Set(_game, "_screenDungeonPrefab", DungeonFlowTest.DungeonPrefab());
+        // The guild's background cut: the stage with Natsu's figure, which the select makes its panel of.
+        var natsu = MainScene.Filled(new Behavior { TYPE = EBHAVIORTYPE.INSTANTIATE_PLAYER, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
+        natsu.INSTANTIATE_ID = new ID_DATA { OBJIDTYPE = EOBJIDTYPE.PLAYER, CHARAID = ECHARAID.CH_Natsu };
+        _game.cutSceneMaster.CSs.Add(new CutScene { ID = ECUTID.OPENING_02, NAME = "OPENING_02", BEHAVIORs = new List<Behavior> { natsu } });
+        guild.GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = ECUTID.OPENING_01, PLAYCUT = ECUTID.OPENING_02 });
         FrameLoop.Run(60);
         _game.NewGame(1);
         var save = _game.GetSaveData();
         foreach (var id in ReadTutorials) save.tutorials.Add(new SaveData.TutorialState { ID = id, Read = true });
         save.AcquiredAmulets.Add(amulet.ID);
-        Stage();
-    }
-
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
-    // What a selectable entry carries: its input group, the select hook and the button.
-    static GameObject Clickable(GameObject go)
-    {
-        go.AddComponent<CanvasGroup>();
-        go.AddComponent<CustomButton>();
-        go.AddComponent<Button>();
-        return go;
-    }
-
-    // The BDUI screen's amulet panel, which shows the amulets the party took in.
-    static GameObject AmuletPanel(GameObject bdui)
-    {
-        var panel = new GameObject(EUIOBJ.AMULET.ToString());
-        panel.transform.SetParent(bdui.transform);
-        panel.AddComponent<CanvasGroup>();
-        MainScene.Set(ScenePrefabs.Attach<BDUIAmuletManager>(panel), "_amuletIconPrefab", AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/AmuletIcon.prefab"));
-        var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", BindingFlags.NonPublic));
-        MainScene.Set(entry, "eUIOBJ", EUIOBJ.AMULET);
-        MainScene.Set(entry, "OBJ", panel);
-        ((System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bdui.GetComponent<BDUIManager>())).Add(entry);
-        return bdui;
-    }
-
-    // The guild's cut scene, its stage holding the playable characters' figures that the select makes its panels of.
-    void Stage()
-    {
-        var cut = ScenePrefabs.SceneObject<CutSceneManager>();
-        var figure = Clickable(new GameObject("Natsu"));
-        figure.transform.SetParent(cut.transform);
-        var list = (System.Collections.IList)typeof(CutSceneManager).GetField("OBJLISTs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cut);
-        list.Add(new ObjList { ID = (int)ECHARAID.CH_Natsu, OBJIDTYPE = EOBJIDTYPE.PLAYER, OBJ = figure });
-        MainScene.Set(_game, "_screenCutScene", cut.gameObject);
+        // A player past the opening, whose guild shows its background cut.
+        save.archiverecord.eCLREARCUTIDs.Add(ECUTID.OPENING_01);
     }
 
     static void Submit(GameObject go)
@@ -104,15 +69,18 @@ public class SelectFlowTest : SceneTest
         Assert.Null(FrameLoop.LastException);
     }
 
-    // GameManager opens the select for the guild; its solo quest is taken from the board and Natsu from the stage.
+    // The guild opens on its stage and its solo entry opens the select; its solo quest is taken from the board and
+    // Natsu from the stage.
     void ChooseNatsu()
     {
-        _game.OpenCharaSelectScreen(new CharaSelectManager_in { eGUILDID = GUILD.EGUILDID.GL_FAIRYTAIL });
+        _game.OpenGuildScrean();
+        FrameLoop.Run(90);
+        ScenePrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_buttonSolo").GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(60);
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(ESCREEN.CHARASELECT, _game.CURRENT_SCREENs.Last());
         Submit(Object.FindObjectOfType<DungeonIconManager>().gameObject);
-        Submit(GameObject.Find("Natsu"));
+        Submit(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_Natsu"));
     }
 
     // A solo party enters from the amulet panel: the start is held and the quest's dungeon opens with

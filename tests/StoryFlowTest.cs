@@ -31,21 +31,10 @@ public class StoryFlowTest : SceneTest
         _game.NewGame(1);
     }
 
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic;
-
     // The component T on each named placeholder part of owner.
     static void Add<T>(Component owner, params string[] parts) where T : Component
     {
         foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
-    // An entry of owner's private serialized list, of its private entry class, with two of its fields set.
-    static void ListEntry(Component owner, string list, string type, string key, object keyValue, string field, object value)
-    {
-        var entry = System.Activator.CreateInstance(owner.GetType().GetNestedType(type, Any));
-        MainScene.Set(entry, key, keyValue);
-        MainScene.Set(entry, field, value);
-        ((System.Collections.IList)owner.GetType().GetField(list, Any).GetValue(owner)).Add(entry);
     }
 
     static Behavior Step(EBHAVIORTYPE type) => MainScene.Filled(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
@@ -255,34 +244,43 @@ public class StoryFlowTest : SceneTest
         Assert.Null(Object.FindObjectOfType<INFO.InfomationManager>());
     }
 
-    // The BDUI screen with the panels the reward screen reads (its items, lacrima and system message).
-    static GameObject BDUIPrefab() => ScenePrefabs.Prefab<BDUIManager>("ScreenBDUI", bdui =>
+    // The dungeon a reward is given in, opened as the character select opens it: a solo quest of one floor of plain
+    // rooms, for a player who has read the dungeon's tutorial pages.
+    void Dungeon()
     {
-        foreach (var id in new[] { EUIOBJ.ITEM, EUIOBJ.LACRIMA, EUIOBJ.REWARD, EUIOBJ.SYSTEMMESSAGE })
+        var quest = MainScene.Filled(new QUEST.Quest { ID = QUEST.EQUESTID.QS_GATE, eQUESTTYPE = QUEST.EQUESTTYPE.SOLO, StartFloor = 1, MaxFloor = 1 });
+        quest.QUESTDETAILs.Add(new QUEST.QuestDetails { FloorNumber = 1, MAXSTEPS = 5, MaxLacrima = 99 });
+        quest.QUESTDETAILs[0].eROOMTYPEs.Add(new QUEST.QuestRoomTypeDetails { eROOMTYPE = EV.EROOMTYPE.NONE });
+        _game.questMaster.Quests.Add(quest);
+        _game.roomEventMaster.EVENTs.Add(new EV.RoomEvent { ID = EV.EROOMTYPE.NONE });
+        _game.dungeonMaster.DGs.Add(new DUN.Dungeon());
+        _game.difficultyMaster.Difficultys.Add(new DIFF.Difficulty());
+        _game.lacrimaMaster.Lacrimas.Add(new LA.Lacrima { ID = LA.ELACRIMAID.LIFE });
+        var save = _game.GetSaveData();
+        foreach (var id in new[] { TUT.TUTORIALID.TR_DUNGEON_003, TUT.TUTORIALID.TR_QUEST_006, TUT.TUTORIALID.TR_DUNGEON_009, TUT.TUTORIALID.TR_DUNGEON_010 })
         {
-            var panel = new GameObject(id.ToString());
-            panel.transform.SetParent(bdui.transform);
-            panel.AddComponent<CanvasGroup>();
-            if (id == EUIOBJ.SYSTEMMESSAGE) ScenePrefabs.Attach<BDUISystemMessage>(panel);
-            ListEntry(bdui, "_uiObjects", "UIObject", "eUIOBJ", id, "OBJ", panel);
+            _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = id });
+            save.tutorials.Add(new SaveData.TutorialState { ID = id, Read = true });
         }
-    }).gameObject;
+        UtilityManager.Ins.CharaInit(save.PlayableCharacters);
+        save.charaDatas = save.PlayableCharacters;
+        _game.OpenBDUIScreen();
+        _game.OpenDungeonScreen(new DUNGEON.DungeonManager_In { eQUESTID = quest.ID, startfloor = quest.StartFloor });
+        FrameLoop.Run(180);
+    }
 
     [Fact]
     public void TakingAllOfAJewelRewardAddsItToTheSaveAndClosesTheScreen()
     {
-        MainScene.Set(_game, "_screenBDUIPrefab", BDUIPrefab());
-        // The dungeon screen the reward is given over, on the screen stack (its floor is not needed here).
-        MainScene.Set(_game, "_screenDungeon", new GameObject("ScreenDungeon").AddComponent<DUNGEON.DungeonManager>().gameObject);
-        _game.OpenScreenTemp(ESCREEN.DUGEON);
-        _game.OpenBDUIScreen();
+        Dungeon();
         _game.GetSaveData().JEWEL = 20;
         var closed = 0;
         var input = new RewardManager_In { eRewardType = eRewardType.Nomal, rewardDatas = new List<QUEST.RewardData> { new QUEST.RewardData { eREWARDTYPE = QUEST.EREWARDTYPE.JEWEL, NUM = 50 } } };
         input.EndEvent.AddListener(() => closed++);
 
         _game.OpenReward(input);
-        FrameLoop.Run(30);
+        // Past the second's input lock that opening a screen sets.
+        FrameLoop.Run(90);
         Assert.Equal(new[] { ESCREEN.DUGEON, ESCREEN.REWARD }, _game.CURRENT_SCREENs);
         Assert.NotNull(GameObject.Find("ScreenReward/_layoutReward/RewardPanel0"));
 

@@ -23,6 +23,9 @@ public static class CutScreens
         actor.gameObject.AddComponent<Animator>();
         actor.gameObject.AddComponent<SpriteRenderer>();
         actor.gameObject.AddComponent<Image>();
+        // A player's figure is the character select's panel: its button and select hook.
+        actor.gameObject.AddComponent<Button>();
+        actor.gameObject.AddComponent<CustomButton>();
         Add<ParticleSystem>(actor, "_redEyePrefab");
         var shadow = ScenePrefabs.Prefab<CutSceneShadowManager>("Shadow");
         shadow.gameObject.AddComponent<SpriteRenderer>();

@@ -126,9 +126,12 @@ public static class DungeonScreens
         }).gameObject;
     }
 
-    // A party member's status panel: face, MP pips, buff icons and the glow effects.
-    static GameObject StatusPrefab()
+    // A party member's status panel: face, MP pips, buff icons and the glow effects, on a canvas of its own (the rest
+    // screen shows it on its own too; one prefab, made once).
+    public static GameObject StatusPrefab()
     {
+        var made = AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/BDUIStatus.prefab");
+        if (made != null) return made;
         var buff = ScenePrefabs.Prefab<BuffDebuffIconManager>("BuffDebuffIcon", m =>
         {
             m.gameObject.AddComponent<Button>();
@@ -137,6 +140,7 @@ public static class DungeonScreens
         });
         return ScenePrefabs.Prefab<BDUIStatusManager>("BDUIStatus", m =>
         {
+            m.gameObject.AddComponent<Canvas>();
             MainScene.Set(m, "_buffDebuffPrefab", buff.gameObject);
             ScenePrefabs.Attach<BDUIMpManager>(ScenePrefabs.Part(m, "_uiMpGridLayout"));
             Add<Image>(m, "_uiCharacterChangePanel", "_imageUiFace", "_imageUiFace_shadow_A", "_imageUiFace_shadow_B", "_SelectedObj", "_uiButton");

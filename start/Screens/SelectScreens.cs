@@ -196,6 +196,7 @@ public static class SelectScreens
         Add<Animator>(m, "_calbetec_book_animation");
         Add<ParticleSystem>(m, "_starFxPrefab");
         MainScene.Set(m, "_amuletPrefab", amuletIcon);
+        MainScene.Set(m, "_statusPrefab", DungeonScreens.StatusPrefab());
         // The deck bonus icons, one per bonus entry of a character (three here).
         var bonuses = (System.Collections.Generic.List<GameObject>)typeof(RestManager).GetField("_deckBonusIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m);
         for (int i = 0; i < 3; i++)
