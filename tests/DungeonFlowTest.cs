@@ -195,4 +195,34 @@ public class DungeonFlowTest : SceneTest
         Assert.Equal(35, member.currentHp);
         Assert.Empty(save.itemDatas);
     }
+
+    // In the dungeon the scene's option button, clicked, opens the options; their retire entry, confirmed in the
+    // dialog, leaves the dungeon for the guild, where the button stays shown (the guild is a screen the system
+    // variables list for it).
+    [Fact]
+    public void TheOptionButtonInTheDungeonOpensTheOptionsWhoseRetireReturnsToTheGuild()
+    {
+        Floor(1, 5, (EROOMTYPE.LACRIMA, 1));
+        _game.systemVariableMaster.OptionButtonPrm.SHOWOPTIONs.Add(ESCREEN.GUILD);
+        _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_QUEST_040 });
+        // The guild's background cut, played for the story reached.
+        _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = CUT.ECUTID.OPENING_01, PLAYCUT = CUT.ECUTID.OPENING_02 });
+        _game.cutSceneMaster.CSs.Add(new CUT.CutScene { ID = CUT.ECUTID.OPENING_02, NAME = "OPENING_02", BEHAVIORs = new() });
+        _game.GetSaveData().archiverecord.eCLREARCUTIDs.Add(CUT.ECUTID.OPENING_01);
+        Enter();
+
+        OptionButtonManager.Ins.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+        FrameLoop.Run(90);
+        Assert.Equal(ESCREEN.OPTION, _game.CURRENT_SCREENs.Last());
+        GameObject.Find("_buttonRetire_ind/_button").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+        GameObject.Find("DialogContainerManager/_button_OK").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(ESCREEN.GUILD, _game.CURRENT_SCREENs.Last());
+        Assert.Null(Object.FindObjectOfType<DungeonManager>());
+        Assert.Null(Object.FindObjectOfType<CALBETEC.OptionSceneController>());
+        Assert.True(OptionButtonManager.Ins.GetComponent<Button>().IsInteractable());
+    }
 }

@@ -1,16 +1,14 @@
-using System.Collections.Generic;
 using COMDATA;
 using UnityEngine;
 
 /// <summary>
-/// The on-screen option button. It is shown on the screens listed here and hidden on the others;
+/// The on-screen option button. It is shown on the screens that the system variables list
+/// (OptionButtonPrm.SHOWOPTIONs) and hidden on the others;
 /// hiding goes through its CanvasGroup so the object stays active.
 /// </summary>
 [RequireComponent(typeof(CanvasGroup))]
 public class OptionButtonManager : SingletonMonoBehaviour<OptionButtonManager>
 {
-    [SerializeField] private List<ESCREEN> _shownScreens = new List<ESCREEN>();
-
     private CanvasGroup _canvasGroup;
 
     private void Awake()
@@ -31,7 +29,7 @@ public class OptionButtonManager : SingletonMonoBehaviour<OptionButtonManager>
     /// </summary>
     public void SwitchOptionButton(ESCREEN screen)
     {
-        ForceSwitchOptionButton(_shownScreens.Contains(screen));
+        ForceSwitchOptionButton(SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.OptionButtonPrm.SHOWOPTIONs.Contains(screen));
     }
 
     /// <summary>
