@@ -17,7 +17,7 @@ public class DungeonFlowTest : SceneTest
     readonly Quest _quest = new Quest { ID = EQUESTID.QS_GATE, eQUESTTYPE = EQUESTTYPE.SOLO, StartFloor = 1, MaxFloor = 1 };
     readonly List<RoomEvent> _roomEvents = new List<RoomEvent> { new RoomEvent { ID = EROOMTYPE.NONE } };
     static readonly TUT.TUTORIALID[] ReadTutorials =
-        { TUT.TUTORIALID.TR_DUNGEON_003, TUT.TUTORIALID.TR_QUEST_006, TUT.TUTORIALID.TR_DUNGEON_009, TUT.TUTORIALID.TR_DUNGEON_010 };
+        { TUT.TUTORIALID.TR_DUNGEON_003, TUT.TUTORIALID.TR_QUEST_006, TUT.TUTORIALID.TR_DUNGEON_009, TUT.TUTORIALID.TR_DUNGEON_010, TUT.TUTORIALID.TR_QUEST_001 };
 
     // A new game of a player who has read the dungeon's tutorial pages (not the first dungeon).
     public DungeonFlowTest()
@@ -196,6 +196,14 @@ public class DungeonFlowTest : SceneTest
         Assert.Empty(save.itemDatas);
     }
 
+    // The guild's background cut, played for the story reached, for a test that goes back to the guild.
+    void GuildCut()
+    {
+        _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = CUT.ECUTID.OPENING_01, PLAYCUT = CUT.ECUTID.OPENING_02 });
+        _game.cutSceneMaster.CSs.Add(new CUT.CutScene { ID = CUT.ECUTID.OPENING_02, NAME = "OPENING_02", BEHAVIORs = new() });
+        _game.GetSaveData().archiverecord.eCLREARCUTIDs.Add(CUT.ECUTID.OPENING_01);
+    }
+
     // In the dungeon the scene's option button, clicked, opens the options; their retire entry, confirmed in the
     // dialog, leaves the dungeon for the guild, where the button stays shown (the guild is a screen the system
     // variables list for it).
@@ -205,10 +213,7 @@ public class DungeonFlowTest : SceneTest
         Floor(1, 5, (EROOMTYPE.LACRIMA, 1));
         _game.systemVariableMaster.OptionButtonPrm.SHOWOPTIONs.Add(ESCREEN.GUILD);
         _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_QUEST_040 });
-        // The guild's background cut, played for the story reached.
-        _game.guildMaster.Guilds[0].GUILDCUTs.Add(new GUILD.GuildCut { CLEARCUT = CUT.ECUTID.OPENING_01, PLAYCUT = CUT.ECUTID.OPENING_02 });
-        _game.cutSceneMaster.CSs.Add(new CUT.CutScene { ID = CUT.ECUTID.OPENING_02, NAME = "OPENING_02", BEHAVIORs = new() });
-        _game.GetSaveData().archiverecord.eCLREARCUTIDs.Add(CUT.ECUTID.OPENING_01);
+        GuildCut();
         Enter();
 
         OptionButtonManager.Ins.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
@@ -224,5 +229,29 @@ public class DungeonFlowTest : SceneTest
         Assert.Null(Object.FindObjectOfType<DungeonManager>());
         Assert.Null(Object.FindObjectOfType<CALBETEC.OptionSceneController>());
         Assert.True(OptionButtonManager.Ins.GetComponent<Button>().IsInteractable());
+    }
+
+    // A solo quest's end, past its result: the bookshelf opens to save the hero's book, and a press on an empty
+    // place saves it there and goes back to the guild.
+    [Fact]
+    public void ASoloQuestsEndSavesTheHerosBookInTheBookshelf()
+    {
+        Floor(1, 5);
+        GuildCut();
+        var hero = _game.GetSaveData().PlayableCharacters[0].PlayerData;
+        hero.StorageLacryma = 2;
+        Enter();
+
+        // What the result screen's end does in the dungeon.
+        DungeonManager.Ins.ReturnResultScreen();
+        FrameLoop.Run(60);
+        Assert.Equal(ESCREEN.BOOKSHELF, _game.CURRENT_SCREENs.Last());
+        GameObject.Find("ScreenBookShelf/_content/MemorySlot(Clone)").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(600);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(0, hero.memoryLacrymas.Single().slotNo);
+        Assert.Equal(ESCREEN.GUILD, _game.CURRENT_SCREENs.Last());
+        Assert.Null(Object.FindObjectOfType<BookShelfManager>());
     }
 }
