@@ -22,14 +22,6 @@ public class CutSceneTest : SceneTest
     public CutSceneTest()
     {
         _game = OwnEntries(MainScene.Build());
-        // The scene's floor banner, cinema bars and dialog, and the BDUI and dungeon screens, which MainScene leaves out.
-        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
-        Add<VerticalLayoutGroup>(ScenePrefabs.Attach<DBOARD.DescriptionBoardManager>(ScenePrefabs.Part(UtilityManager.Ins, "_magicDescriptionBoardPrefab")), "_imageBoard");
-        Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
-        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
-        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;
-        MainScene.Set(_game, "_screenBDUIPrefab", Panel(DungeonFlowTest.BDUIPrefab(), EUIOBJ.MENU));
-        MainScene.Set(_game, "_screenDungeonPrefab", DungeonFlowTest.DungeonPrefab());
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.questMaster.Quests.Add(MainScene.Filled(_quest));
@@ -41,25 +33,6 @@ public class CutSceneTest : SceneTest
         FrameLoop.Run(60);
         _game.NewGame(1);
         foreach (var id in ReadTutorials) _game.GetSaveData().tutorials.Add(new SaveData.TutorialState { ID = id, Read = true });
-    }
-
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
-    // The BDUI with one more panel (the menu, which the bonfire and the shop lock while they are busy).
-    static GameObject Panel(GameObject bdui, EUIOBJ id)
-    {
-        var panel = new GameObject(id.ToString());
-        panel.transform.SetParent(bdui.transform);
-        panel.AddComponent<CanvasGroup>();
-        var any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-        var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", any));
-        MainScene.Set(entry, "eUIOBJ", id);
-        MainScene.Set(entry, "OBJ", panel);
-        ((System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", any).GetValue(bdui.GetComponent<BDUIManager>())).Add(entry);
-        return bdui;
     }
 
     static Behavior Step(EBHAVIORTYPE type) => MainScene.Filled(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
