@@ -176,11 +176,13 @@ public static class MainScene
         }).gameObject);
     }
 
-    // A description board: its layout parts (Canvas, RectTransforms, Images, layout groups) and its grade star.
+    // A description board: its layout parts (Canvas, RectTransforms, Images, layout groups), its grade star and the
+    // magic card icon its chain and enhance views show.
     static GameObject DescriptionBoard(string name)
     {
         return ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>(name, m =>
         {
+            Set(m, "_magicCommandPrefab", SelectScreens.MagicCommand(name + "MagicCommand"));
             m.gameObject.AddComponent<Canvas>();
             Add<RectTransform>(m, "_imageBoard", "_imageBoardShadow", "_imageLine", "_imageEffect_sub", "_imageTextParent", "_panelGrade",
                 "_textDescription", "_textEffect", "_textName");

@@ -102,6 +102,54 @@ public class CutSceneTest : SceneTest
         Assert.Null(CutScene());
     }
 
+    // The bonfire's enchant: the deck edit screen opens over the bonfire; a card of the deck chosen and confirmed,
+    // and the left of the two traits offered, gives that card the trait (whichever the draw offered) and no other;
+    // it takes the bonfire's one action and the cut closes back into the dungeon.
+    [Fact]
+    public void TheBonfiresEnchantGivesTheChosenCardATraitAndClosesTheCut()
+    {
+        // The bonfire shows the party's status, its item bag and menu (a cut hides every BDUI panel it does not show).
+        var show = Step(EBHAVIORTYPE.DISPLAY_BDUI);
+        show.EUIOBJs.AddRange(new[] { EUIOBJ.CHARASTATUS, EUIOBJ.ITEM, EUIOBJ.MENU });
+        Cut(ECUTID.BORNFIRE, show, Step(EBHAVIORTYPE.BONFIRE));
+        _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, MPCOST = 2, TYPE = MAGIC.EMAGICTYPE.ATTACK }));
+        // The bonfire's traits, topped up by the game with three buffs (given here at the card's cost, with their icons).
+        var buffs = new[] { MAGIC.ESINGULAR.BUFF_DODGE, MAGIC.ESINGULAR.BUFF_HEAL, MAGIC.ESINGULAR.BUFF_CRITICAL };
+        var traits = _game.systemVariableMaster.SystemPrm.BornFierSingulars.Select(t => t.eSINGULAR).Concat(buffs).ToArray();
+        var buffIds = System.Enum.GetValues<BU.EBUFFDEBUFFID>().Skip(1).Take(3).ToArray();
+        for (int i = 0; i < 3; i++)
+        {
+            _game.systemVariableMaster.SystemImage.SingularImages.Add(new SYS.SingularImage { ID = buffs[i], ICONIMAGE = new Sprite() });
+            _game.magicMaster.MAG_SINGULARG_BUFFsC.Add(new MAGIC.MagicMaster.SingularBuffCOST { MP = 2, eSINGULAR = buffs[i], eBUFFDEBUFFID = buffIds[i] });
+            _game.buffDebuffMaster.BuffDebuffs.Add(MainScene.Filled(new BU.BuffDebuff { ID = buffIds[i] }));
+        }
+        _game.tutorialMaster.Tutorials.Add(MainScene.Filled(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_DUNGEON_008 }));
+        _game.GetSaveData().tutorials.Add(new SaveData.TutorialState { ID = TUT.TUTORIALID.TR_DUNGEON_008, Read = true });
+        WalkInto(EROOMTYPE.REST);
+        var deck = _game.GetSaveData().charaDatas[0].PlayerData.currentLacryma.MagicList;
+        deck.Clear();
+        for (int uid = 1; uid <= 8; uid++) deck.Add(new MAGIC.MagicSlotData { UID = uid, EMAGICID = MAGIC.EMAGICID.MG_SummonAquarius_1 });
+
+        Press(GameObject.Find("SINGULA"));
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(ESCREEN.SELECTMAGIC, _game.CURRENT_SCREENs.Last());
+        var card = Object.FindObjectOfType<MagicListManager>().GetIcons().Single(i => i.GetComponent<MagicCommandManager>().ViewData.UID == 6);
+        card.GetComponent<Button>().Select();
+        FrameLoop.Run(10);
+        Press(card);
+        Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+        Press(GameObject.Find("SelectEnchantButton_L"));
+        Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Contains(deck[5].ExMagic.eSINGULAR, traits);
+        Assert.All(deck.Where(m => m.UID != 6), m => Assert.Equal(MAGIC.ESINGULAR.NONE, m.ExMagic.eSINGULAR));
+        Assert.Equal(0, _game.GetSaveData().currentDungeon.SelectCost);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        Assert.Null(CutScene());
+    }
+
     // The bonfire's talk: asked once, it takes the bonfire's one action and plays the quest's talk cut over the
     // bonfire; the talk's end closes both cuts back into the dungeon.
     [Fact]
