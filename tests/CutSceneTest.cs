@@ -243,6 +243,30 @@ public class CutSceneTest : SceneTest
         Assert.Equal(0.3f, Object.FindObjectsOfType<CutShopButtonManager>().Single(w => w.CurrentSaleData != null).GetComponent<CanvasGroup>().alpha);
     }
 
+    // A spell ware: the shop draws its spell from the magic master (here one spell, whichever rarity is drawn);
+    // bought, the spell goes into the hero's deck for its price in lacrima, and the ware shows as bought.
+    [Fact]
+    public void TheShopSellsASpellIntoTheDeck()
+    {
+        Cut(ECUTID.SHOP, Step(EBHAVIORTYPE.SHOP));
+        _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, MPCOST = 2, TYPE = MAGIC.EMAGICTYPE.ATTACK, BUYC = 3 }));
+        var table = new SHOP.MagicShopTable { mAGICPROBs = new List<SHOP.MAGICPROB> { new SHOP.MAGICPROB { Num = 1 } } };
+        _game.shopTableMaster.SHOPTABLES.Add(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, magicShopTable = table });
+        WalkInto(EROOMTYPE.SHOP);
+        var save = _game.GetSaveData();
+        save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number = 10;
+        var deck = save.charaDatas[0].PlayerData.currentLacryma.MagicList;
+        var before = deck.Count;
+
+        Press(GameObject.Find("_buttonShopBuy"));
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(7, save.GetLacrimaNum());
+        Assert.Equal(before + 1, deck.Count);
+        Assert.Equal(MAGIC.EMAGICID.MG_SummonAquarius_1, deck.Last().EMAGICID);
+        Assert.Equal(0.3f, Object.FindObjectsOfType<CutShopButtonManager>().Single(w => w.CurrentSaleData != null).GetComponent<CanvasGroup>().alpha);
+    }
+
     // The credits: a frame, two credit lines and the closing roll play through, and the cut closes into its
     // end event.
     [Fact]
