@@ -22,14 +22,6 @@ public class CutSceneTest : SceneTest
     public CutSceneTest()
     {
         _game = OwnEntries(MainScene.Build());
-        // The scene's floor banner, cinema bars and dialog, and the BDUI and dungeon screens, which MainScene leaves out.
-        MainScene.Set(UtilityManager.Ins, "_CutInTextPrefab", ScenePrefabs.Prefab<CutInTextManager>("CutInText").gameObject);
-        Add<VerticalLayoutGroup>(ScenePrefabs.Attach<DBOARD.DescriptionBoardManager>(ScenePrefabs.Part(UtilityManager.Ins, "_magicDescriptionBoardPrefab")), "_imageBoard");
-        Add<ParticleSystem>(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ShortCutIcon.prefab").GetComponent<ShortCutIconManager>(), "_holdBlinker");
-        ScenePrefabs.SceneObject<CINEMA.CinematicUiManager>(m => Add<Image>(m, "_faceRight", "_faceLeft"));
-        _game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;
-        MainScene.Set(_game, "_screenBDUIPrefab", Panel(DungeonFlowTest.BDUIPrefab(), EUIOBJ.MENU));
-        MainScene.Set(_game, "_screenDungeonPrefab", DungeonFlowTest.DungeonPrefab());
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));
         _game.questMaster.Quests.Add(MainScene.Filled(_quest));
@@ -41,25 +33,6 @@ public class CutSceneTest : SceneTest
         FrameLoop.Run(60);
         _game.NewGame(1);
         foreach (var id in ReadTutorials) _game.GetSaveData().tutorials.Add(new SaveData.TutorialState { ID = id, Read = true });
-    }
-
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
-    // The BDUI with one more panel (the menu, which the bonfire and the shop lock while they are busy).
-    static GameObject Panel(GameObject bdui, EUIOBJ id)
-    {
-        var panel = new GameObject(id.ToString());
-        panel.transform.SetParent(bdui.transform);
-        panel.AddComponent<CanvasGroup>();
-        var any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-        var entry = System.Activator.CreateInstance(typeof(BDUIManager).GetNestedType("UIObject", any));
-        MainScene.Set(entry, "eUIOBJ", id);
-        MainScene.Set(entry, "OBJ", panel);
-        ((System.Collections.IList)typeof(BDUIManager).GetField("_uiObjects", any).GetValue(bdui.GetComponent<BDUIManager>())).Add(entry);
-        return bdui;
     }
 
     static Behavior Step(EBHAVIORTYPE type) => MainScene.Filled(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
@@ -124,6 +97,54 @@ public class CutSceneTest : SceneTest
 
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(30, natsu.currentHp);
+        Assert.Equal(0, _game.GetSaveData().currentDungeon.SelectCost);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        Assert.Null(CutScene());
+    }
+
+    // The bonfire's enchant: the deck edit screen opens over the bonfire; a card of the deck chosen and confirmed,
+    // and the left of the two traits offered, gives that card the trait (whichever the draw offered) and no other;
+    // it takes the bonfire's one action and the cut closes back into the dungeon.
+    [Fact]
+    public void TheBonfiresEnchantGivesTheChosenCardATraitAndClosesTheCut()
+    {
+        // The bonfire shows the party's status, its item bag and menu (a cut hides every BDUI panel it does not show).
+        var show = Step(EBHAVIORTYPE.DISPLAY_BDUI);
+        show.EUIOBJs.AddRange(new[] { EUIOBJ.CHARASTATUS, EUIOBJ.ITEM, EUIOBJ.MENU });
+        Cut(ECUTID.BORNFIRE, show, Step(EBHAVIORTYPE.BONFIRE));
+        _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, MPCOST = 2, TYPE = MAGIC.EMAGICTYPE.ATTACK }));
+        // The bonfire's traits, topped up by the game with three buffs (given here at the card's cost, with their icons).
+        var buffs = new[] { MAGIC.ESINGULAR.BUFF_DODGE, MAGIC.ESINGULAR.BUFF_HEAL, MAGIC.ESINGULAR.BUFF_CRITICAL };
+        var traits = _game.systemVariableMaster.SystemPrm.BornFierSingulars.Select(t => t.eSINGULAR).Concat(buffs).ToArray();
+        var buffIds = System.Enum.GetValues<BU.EBUFFDEBUFFID>().Skip(1).Take(3).ToArray();
+        for (int i = 0; i < 3; i++)
+        {
+            _game.systemVariableMaster.SystemImage.SingularImages.Add(new SYS.SingularImage { ID = buffs[i], ICONIMAGE = new Sprite() });
+            _game.magicMaster.MAG_SINGULARG_BUFFsC.Add(new MAGIC.MagicMaster.SingularBuffCOST { MP = 2, eSINGULAR = buffs[i], eBUFFDEBUFFID = buffIds[i] });
+            _game.buffDebuffMaster.BuffDebuffs.Add(MainScene.Filled(new BU.BuffDebuff { ID = buffIds[i] }));
+        }
+        _game.tutorialMaster.Tutorials.Add(MainScene.Filled(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_DUNGEON_008 }));
+        _game.GetSaveData().tutorials.Add(new SaveData.TutorialState { ID = TUT.TUTORIALID.TR_DUNGEON_008, Read = true });
+        WalkInto(EROOMTYPE.REST);
+        var deck = _game.GetSaveData().charaDatas[0].PlayerData.currentLacryma.MagicList;
+        deck.Clear();
+        for (int uid = 1; uid <= 8; uid++) deck.Add(new MAGIC.MagicSlotData { UID = uid, EMAGICID = MAGIC.EMAGICID.MG_SummonAquarius_1 });
+
+        Press(GameObject.Find("SINGULA"));
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(ESCREEN.SELECTMAGIC, _game.CURRENT_SCREENs.Last());
+        var card = Object.FindObjectOfType<MagicListManager>().GetIcons().Single(i => i.GetComponent<MagicCommandManager>().ViewData.UID == 6);
+        card.GetComponent<Button>().Select();
+        FrameLoop.Run(10);
+        Press(card);
+        Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+        Press(GameObject.Find("SelectEnchantButton_L"));
+        Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Contains(deck[5].ExMagic.eSINGULAR, traits);
+        Assert.All(deck.Where(m => m.UID != 6), m => Assert.Equal(MAGIC.ESINGULAR.NONE, m.ExMagic.eSINGULAR));
         Assert.Equal(0, _game.GetSaveData().currentDungeon.SelectCost);
         Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
         Assert.Null(CutScene());
@@ -219,6 +240,30 @@ public class CutSceneTest : SceneTest
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(7, save.GetLacrimaNum());
         Assert.Contains(save.itemDatas.Single().eITEMID, wares);
+        Assert.Equal(0.3f, Object.FindObjectsOfType<CutShopButtonManager>().Single(w => w.CurrentSaleData != null).GetComponent<CanvasGroup>().alpha);
+    }
+
+    // A spell ware: the shop draws its spell from the magic master (here one spell, whichever rarity is drawn);
+    // bought, the spell goes into the hero's deck for its price in lacrima, and the ware shows as bought.
+    [Fact]
+    public void TheShopSellsASpellIntoTheDeck()
+    {
+        Cut(ECUTID.SHOP, Step(EBHAVIORTYPE.SHOP));
+        _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, MPCOST = 2, TYPE = MAGIC.EMAGICTYPE.ATTACK, BUYC = 3 }));
+        var table = new SHOP.MagicShopTable { mAGICPROBs = new List<SHOP.MAGICPROB> { new SHOP.MAGICPROB { Num = 1 } } };
+        _game.shopTableMaster.SHOPTABLES.Add(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, magicShopTable = table });
+        WalkInto(EROOMTYPE.SHOP);
+        var save = _game.GetSaveData();
+        save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number = 10;
+        var deck = save.charaDatas[0].PlayerData.currentLacryma.MagicList;
+        var before = deck.Count;
+
+        Press(GameObject.Find("_buttonShopBuy"));
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(7, save.GetLacrimaNum());
+        Assert.Equal(before + 1, deck.Count);
+        Assert.Equal(MAGIC.EMAGICID.MG_SummonAquarius_1, deck.Last().EMAGICID);
         Assert.Equal(0.3f, Object.FindObjectsOfType<CutShopButtonManager>().Single(w => w.CurrentSaleData != null).GetComponent<CanvasGroup>().alpha);
     }
 
