@@ -43,15 +43,6 @@ public class DungeonFlowTest : SceneTest
         FrameLoop.Run(60);
     }
 
-    // The start's BDUI and dungeon screens, for the tests that still ask them of this class.
-    internal static GameObject BDUIPrefab() => DungeonScreens.BDUIPrefab();
-    internal static GameObject DungeonPrefab() => DungeonScreens.DungeonPrefab();
-
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
-    }
-
     // A floor of the quest with its lanterns and room types, drawn by their weights.
     QuestDetails Floor(int number, int lanterns, params (EROOMTYPE type, int prob)[] types)
     {

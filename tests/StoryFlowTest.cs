@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using CHAR;
 using COMDATA;
 using CUT;
@@ -29,12 +28,6 @@ public class StoryFlowTest : SceneTest
         // A new game, the title gone as the save/load screen leaves it.
         _game.CloseTitleScreen();
         _game.NewGame(1);
-    }
-
-    // The component T on each named placeholder part of owner.
-    static void Add<T>(Component owner, params string[] parts) where T : Component
-    {
-        foreach (var part in parts) ScenePrefabs.Part(owner, part).AddComponent<T>();
     }
 
     static Behavior Step(EBHAVIORTYPE type) => MainScene.Filled(new Behavior { TYPE = type, TALK_CHANGE_BSEQ_VALUE_NAME = -1, VOLUME = -1, PITCH = -1 });
@@ -194,9 +187,6 @@ public class StoryFlowTest : SceneTest
         _game.amuletMaster.Amulets.Add(amulet);
         _game.amuletMaster.Amulets.Add(MainScene.Filled(new AMULET.Amulet { ID = AMULET.EAMULETID.AM_000_01 }));
         _game.GetSaveData().AcquiredAmulets.Add(amulet.ID);
-        // The board a selected amulet shows: UtilityManager's, which MainScene does not hold yet.
-        MainScene.Set(UtilityManager.Ins, "_magicDescriptionBoardPrefab", ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>("DescriptionBoard",
-            m => ScenePrefabs.Part(m, "_imageBoard").AddComponent<VerticalLayoutGroup>()).gameObject);
         OpenGuild();
 
         Press("_amulet");

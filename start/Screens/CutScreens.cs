@@ -29,14 +29,14 @@ public static class CutScreens
         Add<ParticleSystem>(actor, "_redEyePrefab");
         var shadow = ScenePrefabs.Prefab<CutSceneShadowManager>("Shadow");
         shadow.gameObject.AddComponent<SpriteRenderer>();
-        var banner = ScenePrefabs.Prefab<CutInTextManager>("CutInText");
-        Add<Image>(banner, "_imageBG");
+        // The cut-in banner is UtilityManager's.
+        var banner = AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/CutInText.prefab");
         return ScenePrefabs.Prefab<CutSceneManager>("ScreenCutScene", m =>
         {
             m.FadePrefab = fade.gameObject;
             m.ShadowPrefab = shadow.gameObject;
             MainScene.Set(m, "BcharPrefab", actor.gameObject);
-            MainScene.Set(m, "_cutInTextPrefab", banner.gameObject);
+            MainScene.Set(m, "_cutInTextPrefab", banner);
             // The hold-to-skip and next prompts answer through the buttons they sit on.
             MainScene.Set(m, "_buttonNextCut_C", Indicator<ButtonIndicatorHoldController>(ScenePrefabs.Part(m, "_buttonNextCut")));
             MainScene.Set(m, "_buttonEvent_C", Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonEvent")));
