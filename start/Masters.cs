@@ -1,7 +1,8 @@
 // The masters' entries, read from the data files that ship with the program into the master assets, as Unity
 // loads the asset files: one JSON file per master under Data/, named after GameManager's field, holding the
 // fields as the master serializes them (enum values by name). A field the file leaves out is filled as Unity's
-// serializer fills it (MainScene.Filled); sprites, sounds, prefabs and effects are not shipped and stay null.
+// serializer fills it (MainScene.Filled); sprites, sounds and prefabs are not shipped and stay null. An effect an
+// entry names (a GameObject field holding a string, e.g. "FX": "FX") is the one blank effect prefab.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,7 +19,7 @@ public static class Masters
     public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
     {
         ContractResolver = new SerializedFields(),
-        Converters = { new StringEnumConverter() },
+        Converters = { new StringEnumConverter(), new Effect() },
         MissingMemberHandling = MissingMemberHandling.Error,
     };
 
@@ -30,6 +31,15 @@ public static class Masters
             if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && File.Exists(file))
                 JsonConvert.PopulateObject(File.ReadAllText(file), field.GetValue(game), Settings);
         }
+    }
+
+    // The blank effect prefab (a ParticleSystem, which the battle plays) for every effect an entry names.
+    class Effect : JsonConverter<GameObject>
+    {
+        public override GameObject ReadJson(JsonReader reader, System.Type type, GameObject existing, bool hasExisting, JsonSerializer serializer) =>
+            AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/FX.prefab") ?? ScenePrefabs.Prefab<ParticleSystem>("FX").gameObject;
+
+        public override void WriteJson(JsonWriter writer, GameObject value, JsonSerializer serializer) => throw new System.NotSupportedException();
     }
 
     // The fields Unity's serializer writes: public or [SerializeField], neither static, readonly nor [NonSerialized].

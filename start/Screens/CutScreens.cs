@@ -23,6 +23,9 @@ public static class CutScreens
         actor.gameObject.AddComponent<Animator>();
         actor.gameObject.AddComponent<SpriteRenderer>();
         actor.gameObject.AddComponent<Image>();
+        // The character select makes its character buttons of the actors on stage.
+        actor.gameObject.AddComponent<CustomButton>();
+        actor.gameObject.AddComponent<Button>();
         Add<ParticleSystem>(actor, "_redEyePrefab");
         var shadow = ScenePrefabs.Prefab<CutSceneShadowManager>("Shadow");
         shadow.gameObject.AddComponent<SpriteRenderer>();

@@ -52,6 +52,8 @@ public static class SelectScreens
             MainScene.Set(m, "_dungeonIconPrefab", icon.gameObject);
             MainScene.Set(m, "_amuletButtonPrefab", slot.gameObject);
             Add<Image>(m, "_bgAmuletInfo", "_bgBaseImage", "_bgMenuLabel");
+            // The spotlight on the dungeon start that the first entry's tutorial shows.
+            MainScene.Set(m, "_dungeonEntrySpot", new CUT.Tutorial_SpotShow());
             Indicators(m);
         }).gameObject;
     }
