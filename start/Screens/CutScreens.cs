@@ -55,10 +55,11 @@ public static class CutScreens
                 Add<Image>(ScenePrefabs.Attach<CutButtonManager>(ScenePrefabs.Part(m, prefab)), "_imageButtonBase", "_imageIcon", "_imageCost");
                 ScenePrefabs.Part(m, prefab).AddComponent<Animator>();
             }
-            // A shop's ware (with the spell command that shows a spell on sale) and its name and description panel.
+            // A shop's ware (with the one magic card icon, which shows a spell on sale) and its name and description panel.
             var ware = ScenePrefabs.Attach<CutShopButtonManager>(ScenePrefabs.Part(m, "_buttonCutSceneShop"));
             Add<Image>(ware, "_imageIcon", "_imageCost");
-            Add<Image>(ScenePrefabs.Attach<MagicCommandManager>(ScenePrefabs.Part(ware, "_magicCommand")), "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B");
+            Object.DestroyImmediate(ScenePrefabs.Part(ware, "_magicCommand"));
+            MainScene.Set(ware, "_magicCommand", SelectScreens.MagicCommand("_magicCommand", ware.transform));
             ScenePrefabs.Attach<CutShopTextManager>(ScenePrefabs.Part(m, "_shopTextPrefab"));
             // The credit lines, the closing roll and the comic frame it rolls in.
             Add<Image>(ScenePrefabs.Attach<CREDIT.CreditUIManager>(ScenePrefabs.Part(m, "_CreditUIPrefab")), "_imageLogo");
