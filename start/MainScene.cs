@@ -182,7 +182,7 @@ public static class MainScene
     {
         return ScenePrefabs.Prefab<DBOARD.DescriptionBoardManager>(name, m =>
         {
-            Set(m, "_magicCommandPrefab", SelectScreens.MagicCommand(name + "MagicCommand"));
+            Set(m, "_magicCommandPrefab", SelectScreens.MagicCommand("MagicCommand"));
             m.gameObject.AddComponent<Canvas>();
             Add<RectTransform>(m, "_imageBoard", "_imageBoardShadow", "_imageLine", "_imageEffect_sub", "_imageTextParent", "_panelGrade",
                 "_textDescription", "_textEffect", "_textName");

@@ -58,7 +58,7 @@ public static class BattleScreens
             var skip = Attach<SkipSkillIconManager>(Part(command, "_skipSkillIconPrefab"));
             skip.gameObject.AddComponent<RectTransform>();
             Add<Image>(skip, "iconimage");
-            MainScene.Set(command, "MagicIconPrefab", SelectScreens.MagicCommand("MagicIcon"));
+            MainScene.Set(command, "MagicIconPrefab", SelectScreens.MagicCommand("MagicCommand"));
             // The BDUI panels with input in the battle (BattleScreenControl turns them on while the party's command is
             // awaited and off while actions, the camera pan or the detail mode run), and those that the detail mode
             // shuts: not the status panels, amulets and lantern panel that it walks (OpenBDUINavigate), nor the

@@ -73,9 +73,11 @@ public static class SelectScreens
 
     // A magic card's icon (the deck list's pool, the reward and select screens, the battle's command panel): selectable,
     // its images and the canvases its layers sort on, and its effects (MagicIconData, the selected-command effect drawn
-    // in the icon's order).
+    // in the icon's order). As a prefab it is made once.
     public static GameObject MagicCommand(string name, Transform parent = null)
     {
+        var made = parent == null ? AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/" + name + ".prefab") : null;
+        if (made != null) return made;
         var go = new GameObject(name);
         go.SetActive(false);
         go.transform.SetParent(parent);
