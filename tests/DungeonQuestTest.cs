@@ -17,18 +17,34 @@ public class DungeonQuestTest : SceneTest
 {
     readonly GameManager game;
     readonly SaveData save;
+    readonly DungeonManager dungeon;
 
+    // A new game whose party has entered a plain one-floor quest of the test's own: GameManager opens the BDUI
+    // and the dungeon, which lays out its floor. The seed is set once the dungeon is up (it seeds itself from the clock).
     public DungeonQuestTest()
     {
-        game = MainScene.Build();
-        save = game.gameObject.AddComponent<SaveData>();
-        save.currentDungeon = new DungeonData();
-        save.tmpQuestData = new TempQuestData();
-        save.archiverecord = new ACH.ArchiveRecordData();
-        MainScene.Set(game, "_saveData", save);
-        game.questMaster = MainScene.Asset<QuestMaster>();
-        game.roomEventMaster = MainScene.Asset<RoomEventMaster>();
-        game.dungeonRankTableMaster = MainScene.Asset<DungeonRankTableMaster>();
+        game = OwnEntries(MainScene.Build());
+        game.charaMaster.Charas.Add(new CHAR.Chara { ID = CHAR.ECHARAID.CH_Natsu, eABILITIEs = new(), MAGIC_LIST = new(), EAMULETIDs = new() });
+        game.guildMaster.Guilds.Add(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL });
+        game.dungeonMaster.DGs.Add(new DUN.Dungeon());
+        game.difficultyMaster.Difficultys.Add(new DIFF.Difficulty());
+        game.roomEventMaster.EVENTs.Add(new RoomEvent { ID = EROOMTYPE.NONE });
+        var entered = new Quest { ID = EQUESTID.QS_ABYSS, eQUESTTYPE = EQUESTTYPE.SOLO, StartFloor = 1, MaxFloor = 1 };
+        entered.QUESTDETAILs.Add(new QuestDetails { FloorNumber = 1, MAXSTEPS = 5, eROOMTYPEs = { new QuestRoomTypeDetails() } });
+        game.questMaster.Quests.Add(entered);
+        game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_DUNGEON_003 });
+        FrameLoop.Run(60);
+
+        game.NewGame(1);
+        save = game.GetSaveData();
+        save.tutorials.Add(new SaveData.TutorialState { ID = TUT.TUTORIALID.TR_DUNGEON_003, Read = true });
+        UtilityManager.Ins.CharaInit(save.PlayableCharacters);
+        save.charaDatas = save.PlayableCharacters;
+        game.OpenBDUIScreen();
+        game.OpenDungeonScreen(new DungeonManager_In { eQUESTID = entered.ID, startfloor = entered.StartFloor });
+        FrameLoop.Run(180);
+        Assert.Null(FrameLoop.LastException);
+        dungeon = Object.FindObjectOfType<DungeonManager>();
         CALBETECRandom.SetSeed(7);
     }
 
@@ -37,13 +53,11 @@ public class DungeonQuestTest : SceneTest
         o.GetType().GetMethod(name, Any).Invoke(o, BindingFlags.DoNotWrapExceptions, null, args, null);
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
 
+    // The dungeon on the given quest and floor, as Init sets them.
     DungeonManager Dungeon(Quest quest, int floor = 1)
     {
-        var dungeon = new GameObject("ScreenDungeon").AddComponent<DungeonManager>();
         MainScene.Set(dungeon, "_quest", quest);
         MainScene.Set(dungeon, "_currentFloor", floor);
-        MainScene.Set(dungeon, "_roomEventMaster", game.roomEventMaster);
-        MainScene.Set(dungeon, "_saveData", save);
         dungeon.CurrentQuestDetails = quest.QUESTDETAILs.FirstOrDefault();
         return dungeon;
     }
@@ -262,7 +276,7 @@ public class DungeonQuestTest : SceneTest
         });
         save.currentDungeon.CurrentFloor = floor;
 
-        var shop = new GameObject("Room").AddComponent<DungeonRoomManager>().CreateShop();
+        var shop = Object.FindObjectOfType<DungeonRoomManager>().CreateShop();
         Assert.Equal(new[] { 0, 1 }, shop.ITEMIDs.Select(i => i.SHOPPOS));
         Assert.Equal(new[] { (ITEM.EITEMID.IT_goldenlabyrinthfish, 2), (ITEM.EITEMID.IT_Meet_B, 1) },
             shop.ITEMIDs.Select(i => (i.ID, i.Num)).OrderBy(i => i.ID));
