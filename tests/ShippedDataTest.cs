@@ -47,9 +47,10 @@ public class ShippedDataTest : SceneTest
     // From the title: a new game in slot 1 (its resume question answered for the guild), the opening story's talk and
     // the notices of the member who joined, the guild; its solo entry opens the character select, whose board holds the
     // guild's quests and whose stage holds both characters; the first quest with Natsu, held on the start, opens the
-    // quest's dungeon at its first room.
+    // quest's dungeon at its first room; the run goes through a battle, a treasure, a shop buy and a bonfire to the
+    // floor master, the result and the bookshelf, and back to the guild.
     [Fact]
-    public void ANewGameFromTheTitleReachesTheGuildAndEntersTheDungeonWithTheShippedData()
+    public void ANewGameFromTheTitleRunsASoloQuestBackToTheGuildWithTheShippedData()
     {
         var game = MainScene.Build();
         FrameLoop.Run(90);
@@ -85,5 +86,139 @@ public class ShippedDataTest : SceneTest
         Assert.Equal(EQUESTID.QS_GATE, save.currentDungeon.qUESTID);
         Assert.Equal(ECHARAID.CH_Natsu, save.charaDatas.Single().PlayerData.eCHARAID);
         Assert.Equal(4, Object.FindObjectsOfType<DungeonRoomManager>().Count(r => r.GetComponent<CanvasGroup>().interactable));
+
+        // The solo run, its draws seeded once the dungeon is open: room by room among those offered, to the result,
+        // the bookshelf and back to the guild.
+        CALBETECRandom.SetSeed(1);
+        Random.InitState(1);
+        var done = Walk(game);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.All(new[] { "battle", "treasure", "shop", "bonfire", "floor master", "result" }, what => Assert.Contains(what, done));
+        Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
+        Assert.Single(save.PlayableCharacters[0].PlayerData.memoryLacrymas);
+    }
+
+    // The rooms a walk takes when none offered is wanted, first to last.
+    static readonly EV.EROOMTYPE[] Detours = { EV.EROOMTYPE.NONE, EV.EROOMTYPE.LACRIMA, EV.EROOMTYPE.SHOP, EV.EROOMTYPE.REST, EV.EROOMTYPE.ITEM, EV.EROOMTYPE.ENEMY, EV.EROOMTYPE.EVENT };
+
+    // What a player does on each screen of the run, until the guild: in the dungeon the first room offered of a
+    // kind not yet seen (a shop once the lacrima pays for an item, a bonfire once the hero is hurt), else any but
+    // a battle or an event; in a battle the hand's first damage card; every reward taken; at the shop the first ware
+    // the lacrima pays for; at the bonfire a rest; the event's first answer; the result's steps and the bookshelf's
+    // first place. Returns what was done, in order.
+    static System.Collections.Generic.List<string> Walk(GameManager game)
+    {
+        var save = game.GetSaveData();
+        var hero = save.charaDatas[0];
+        var done = new System.Collections.Generic.List<string>();
+        void Did(string what) { if (!done.Contains(what)) done.Add(what); }
+        // A ware the lacrima pays for and that adds to what the hero holds: an item while the bag has room, a spell.
+        bool Buyable(SaleData sale) => sale != null && !sale.SOLDOUT && sale.BUYC <= save.GetLacrimaNum()
+            && (sale.TYPE == ESHOPLIST.MAGIC || sale.TYPE == ESHOPLIST.ITEM && save.itemDatas.Count < save.itemSlot);
+        for (var step = 0; step < 200 && game.CURRENT_SCREENs.Last() != ESCREEN.GUILD && FrameLoop.LastException == null; step++)
+        {
+            var last = game.CURRENT_SCREENs.Last();
+            var dialog = ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK");
+            var result = Object.FindObjectOfType<ResultManager>();
+            var cut = Object.FindObjectOfType<CutSceneManager>();
+            if (GameObject.Find("ScreenTutorial/_button_Cancel") is GameObject tutorial) Press(tutorial, 60);
+            else if (dialog.activeInHierarchy) Press(dialog, 300);
+            else if (last == ESCREEN.BATTLE) Attack(game, game.CURRENT_SCREENs.Contains(ESCREEN.CUT) ? "floor master" : "battle", Did);
+            else if (GameObject.Find("ScreenReward/_ButtonAllGet") is GameObject all)
+            {
+                var items = save.itemDatas.Count;
+                Press(all);
+                if (save.itemDatas.Count > items) Did("treasure");
+                // A full bag refuses an item: the reward is left.
+                if (GameObject.Find("ScreenReward/_ButtonClose") is GameObject close) Press(close);
+            }
+            else if (last == ESCREEN.REST) Press(ScenePrefabs.Part(Object.FindObjectOfType<RestManager>(), "_buttonClose"));
+            else if (last == ESCREEN.RESULT && !done.Contains("result"))
+            {
+                var toRank = ScenePrefabs.Part(result, "_Button_Cancel");
+                for (var i = 0; i < 600 && !toRank.activeInHierarchy; i++) FrameLoop.Run(1);
+                Press(toRank, 60);
+                Did("result");
+            }
+            else if (last == ESCREEN.RESULT)
+            {
+                // The rank's count runs to its end, then the result's shortcut presses its OK button.
+                FrameLoop.Run(600);
+                ScenePrefabs.Part(result, "_button_OK").GetComponent<Button>().onClick.Invoke();
+                FrameLoop.Run(120);
+            }
+            else if (last == ESCREEN.BOOKSHELF) Press(GameObject.Find("ScreenBookShelf/_content/MemorySlot(Clone)"), 600);
+            else if (last == ESCREEN.CUT && GameObject.Find("_buttonShopBuy") is GameObject buy)
+            {
+                var ware = Object.FindObjectsOfType<CutShopButtonManager>().Select(w => w.CurrentSaleData).FirstOrDefault(Buyable)?.Obj;
+                if (ware != null && !done.Contains("shop"))
+                {
+                    var (lacrima, items) = (save.GetLacrimaNum(), save.itemDatas.Count + hero.PlayerData.currentLacryma.MagicList.Count + save.currentAmulet.Count);
+                    var price = ware.GetComponent<CutShopButtonManager>().CurrentSaleData.BUYC;
+                    ware.GetComponent<Button>().Select();
+                    Press(buy);
+                    if (save.GetLacrimaNum() == lacrima - price && save.itemDatas.Count + hero.PlayerData.currentLacryma.MagicList.Count + save.currentAmulet.Count > items) Did("shop");
+                }
+                Press(GameObject.Find("_buttonShopClose"), 300);
+            }
+            else if (last == ESCREEN.CUT && GameObject.Find("REST") is GameObject rest)
+            {
+                if (hero.currentHp < hero.Hp && save.currentDungeon.SelectCost > 0)
+                {
+                    var hp = hero.currentHp;
+                    Press(rest);
+                    Press(dialog, 300);
+                    if (hero.currentHp > hp) Did("bonfire");
+                }
+                else Press(ScenePrefabs.Part(cut, "_buttonClose"), 300);
+            }
+            else if (last == ESCREEN.CUT && new[] { "_buttonLayoutLeft", "_buttonLayoutRight" }.Select(n => ScenePrefabs.Part(cut, n).transform).FirstOrDefault(t => t.childCount > 0) is Transform answers)
+                Press(answers.GetChild(0).gameObject, 300);
+            else if (last == ESCREEN.CUT && GameObject.Find("_buttonEvent") is GameObject next) Press(next, 300);
+            else if (last == ESCREEN.DUGEON && Object.FindObjectsOfType<DungeonRoomManager>().Where(r => r.GetComponent<CanvasGroup>().interactable).ToList() is var rooms && rooms.Count > 0)
+            {
+                bool Wanted(EV.EROOMTYPE type) => type switch
+                {
+                    EV.EROOMTYPE.SHOP => !done.Contains("shop") && save.GetLacrimaNum() >= (save.itemDatas.Count < save.itemSlot ? game.itemMaster.Items.Min(i => i.BUYC) : game.magicMaster.MAGICs.Where(m => m.BUYC > 0).Min(m => m.BUYC)),
+                    EV.EROOMTYPE.REST => !done.Contains("bonfire") && hero.currentHp < hero.Hp,
+                    EV.EROOMTYPE.ITEM => !done.Contains("treasure"),
+                    EV.EROOMTYPE.ENEMY => !done.Contains("battle"),
+                    _ => false,
+                };
+                var kinds = new[] { EV.EROOMTYPE.SHOP, EV.EROOMTYPE.REST, EV.EROOMTYPE.ITEM, EV.EROOMTYPE.ENEMY };
+                var room = kinds.Where(Wanted).Select(kind => rooms.FirstOrDefault(r => r.RoomData.eROOMTYPE == kind)).FirstOrDefault(r => r != null)
+                    ?? rooms.OrderBy(r => System.Array.IndexOf(Detours, r.RoomData.eROOMTYPE)).First();
+                room.GetButton().OnSubmit(null);
+                FrameLoop.Run(300);
+            }
+            else FrameLoop.Run(60);
+        }
+        return done;
+    }
+
+    // The party's turn in a battle, as BattleFlowTest plays it: the hand's first damage card (else its first card) by
+    // its slot's input, the action button, then the attack clip's two events. A battle ended won is noted.
+    static void Attack(GameManager game, string battle, System.Action<string> did)
+    {
+        var command = Object.FindObjectOfType<BUICommandManager>();
+        var hand = game.GetSaveData().charaDatas[0].PlayerData.HandCard.Where(c => !c.EmptyFlg).ToList();
+        if (command == null || hand.Count == 0) { FrameLoop.Run(60); return; }
+        var card = hand.FirstOrDefault(c => game.magicMaster.MAGICs.Find(m => m.ID == c.EMAGICID)?.MAIN_MAGICKIND == MAGIC.EMAGICKIND.DMG) ?? hand[0];
+        var slots = game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
+        var press = (card.cOMMANDID switch { COMMANDID.TOP => slots.IAR_TOP, COMMANDID.RIGHT => slots.IAR_RIGHT, COMMANDID.BOTTOM => slots.IAR_BOTTOM, _ => slots.IAR_LEFT }).action;
+        press.Enable();
+        press.SetValue(1f);
+        FrameLoop.Run(2);
+        press.SetValue(0f);
+        FrameLoop.Run(10);
+        ScenePrefabs.Part(command, "_uiActionButton").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(60);
+        var fighter = BattleManager.Ins.BCHARs[0].GetComponent<AM.BattleActionManager>();
+        fighter.Event_Effect();
+        FrameLoop.Run(20);
+        fighter.Event_NextAction();
+        FrameLoop.Run(300);
+        if (!game.CURRENT_SCREENs.Contains(ESCREEN.BATTLE) && !game.GetSaveData().charaDatas[0].DeathFlg) did(battle);
     }
 }
