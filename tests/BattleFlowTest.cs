@@ -79,26 +79,11 @@ public class BattleFlowTest : SceneTest
         return BattleManager.Ins.TempBattleData;
     }
 
-    // The party's turn: the first card of the hand pressed by its slot's button, the action button, then the attack
-    // clip's two events (the hit and the end), which the Animator stand-in does not play.
+    // The party's turn: the first card of the hand.
     void PlayerAttacks()
     {
-        var command = Object.FindObjectOfType<BUICommandManager>();
-        Assert.NotNull(command);
-        var slots = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
-        var slot = _save.charaDatas[0].PlayerData.HandCard.First(card => !card.EmptyFlg).cOMMANDID;
-        var press = (slot switch { COMMANDID.TOP => slots.IAR_TOP, COMMANDID.RIGHT => slots.IAR_RIGHT, COMMANDID.BOTTOM => slots.IAR_BOTTOM, _ => slots.IAR_LEFT }).action;
-        press.Enable();
-        press.SetValue(1f);
-        FrameLoop.Run(2);
-        press.SetValue(0f);
-        FrameLoop.Run(10);
-        ScenePrefabs.Part(command, "_uiActionButton").GetComponent<Button>().OnSubmit(null);
-        FrameLoop.Run(60);
-        var fighter = BattleManager.Ins.BCHARs[0].GetComponent<BattleActionManager>();
-        fighter.Event_Effect();
-        FrameLoop.Run(20);
-        fighter.Event_NextAction();
+        Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
+        PlayCard(_game, _save.charaDatas[0].PlayerData.HandCard.First(card => !card.EmptyFlg).cOMMANDID);
     }
 
     // The item bag's button, then the bag's first item.

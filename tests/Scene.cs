@@ -23,4 +23,26 @@ public abstract class SceneTest
                     (table.GetValue(asset) as System.Collections.IList)?.Clear();
         return game;
     }
+
+    // The party's turn: the card pressed by its slot's input action, the action button, then the attack clip's two
+    // events (the hit and the end), which the Animator stand-in does not play.
+    protected static void PlayCard(GameManager game, COMDATA.COMMANDID slot)
+    {
+        var slots = game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
+        var press = (slot switch
+        {
+            COMDATA.COMMANDID.TOP => slots.IAR_TOP, COMDATA.COMMANDID.RIGHT => slots.IAR_RIGHT, COMDATA.COMMANDID.BOTTOM => slots.IAR_BOTTOM, _ => slots.IAR_LEFT,
+        }).action;
+        press.Enable();
+        press.SetValue(1f);
+        FrameLoop.Run(2);
+        press.SetValue(0f);
+        FrameLoop.Run(10);
+        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiActionButton").GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+        FrameLoop.Run(60);
+        var fighter = BattleManager.Ins.BCHARs[0].GetComponent<AM.BattleActionManager>();
+        fighter.Event_Effect();
+        FrameLoop.Run(20);
+        fighter.Event_NextAction();
+    }
 }

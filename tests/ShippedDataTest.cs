@@ -197,27 +197,15 @@ public class ShippedDataTest : SceneTest
         return done;
     }
 
-    // The party's turn in a battle, as BattleFlowTest plays it: the hand's first damage card (else its first card) by
-    // its slot's input, the action button, then the attack clip's two events. A battle ended won is noted.
+    // The party's turn in a battle: the hand's first damage card (else its first card) played. A battle ended won is
+    // noted.
     static void Attack(GameManager game, string battle, System.Action<string> did)
     {
         var command = Object.FindObjectOfType<BUICommandManager>();
         var hand = game.GetSaveData().charaDatas[0].PlayerData.HandCard.Where(c => !c.EmptyFlg).ToList();
         if (command == null || hand.Count == 0) { FrameLoop.Run(60); return; }
         var card = hand.FirstOrDefault(c => game.magicMaster.MAGICs.Find(m => m.ID == c.EMAGICID)?.MAIN_MAGICKIND == MAGIC.EMAGICKIND.DMG) ?? hand[0];
-        var slots = game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
-        var press = (card.cOMMANDID switch { COMMANDID.TOP => slots.IAR_TOP, COMMANDID.RIGHT => slots.IAR_RIGHT, COMMANDID.BOTTOM => slots.IAR_BOTTOM, _ => slots.IAR_LEFT }).action;
-        press.Enable();
-        press.SetValue(1f);
-        FrameLoop.Run(2);
-        press.SetValue(0f);
-        FrameLoop.Run(10);
-        ScenePrefabs.Part(command, "_uiActionButton").GetComponent<Button>().OnSubmit(null);
-        FrameLoop.Run(60);
-        var fighter = BattleManager.Ins.BCHARs[0].GetComponent<AM.BattleActionManager>();
-        fighter.Event_Effect();
-        FrameLoop.Run(20);
-        fighter.Event_NextAction();
+        PlayCard(game, card.cOMMANDID);
         FrameLoop.Run(300);
         if (!game.CURRENT_SCREENs.Contains(ESCREEN.BATTLE) && !game.GetSaveData().charaDatas[0].DeathFlg) did(battle);
     }
