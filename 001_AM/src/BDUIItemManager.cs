@@ -640,7 +640,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
 
         SingletonMonoBehaviour<ShortCutUIManager>.Ins.ClearShortCut();
         if(!_hiddenCancelButton){
-            SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonBugClose, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_CLOSE.ToString()), eventExecute: () => SingletonMonoBehaviour<BDUIManager>.Ins.OnBDUIItemBag());
+            SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonBugClose, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_CLOSE.ToString()), onTouch: () => SingletonMonoBehaviour<BDUIManager>.Ins.OnBDUIItemBag());
         }
 
         // アイテムのタイプにより表示とボタンの処理を分岐させる。
@@ -648,7 +648,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
         {
             case ITEM.EITEMTYPE.ALLUSE :
                 //使用する処理を割り当てる
-                SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_USE.ToString()), eventExecute: onTouchSubmit);
+                SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_USE.ToString()), onTouch: onTouchSubmit);
                 
             break;
             
@@ -658,7 +658,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
                 if(SingletonMonoBehaviour<GameManager>.Ins.CURRENT_SCREENs.FindIndex(cs => cs == COMDATA.ESCREEN.BATTLE) != -1)
                 {
                     //戦闘中であれば使用する処理を割り当てる
-                    SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_USE.ToString()), eventExecute: onTouchSubmit);
+                    SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_USE.ToString()), onTouch: onTouchSubmit);
 
                 }
             break;
@@ -673,7 +673,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
             
             default:    
             //使用決定ボタンを表示する
-            SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SUBMIT.ToString()), eventExecute: onTouchSubmit);
+            SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SUBMIT.ToString()), onTouch: onTouchSubmit);
         
             break;
             
@@ -751,9 +751,9 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
                 SetPlayerNavi(index);
                 SingletonMonoBehaviour<ShortCutUIManager>.Ins.ClearShortCut();
                 if(!_hiddenCancelButton){
-                    SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonCancel.gameObject, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString()), eventExecute: () => { UseItemCancel(_items[index], index); });
+                    SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonCancel.gameObject, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString()), onTouch: () => { UseItemCancel(_items[index], index); });
                 }
-                SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SET.ToString()), eventExecute: onTouchStetus);
+                SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSubmit, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SET.ToString()), onTouch: onTouchStetus);
                 SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonSelectItem, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SELECTCHARA.ToString()));
                 SingletonMonoBehaviour<BDUIManager>.Ins.SetBDUIOrderInLayer(_bDUIItemVariable.statusOpen);
             break;
@@ -766,7 +766,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
                 
                 SingletonMonoBehaviour<ShortCutUIManager>.Ins.ClearShortCut();
                 if(!_hiddenCancelButton){
-                    SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonCancel.gameObject, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString()), eventExecute: () => { UseItemCancel(_items[index], index); });
+                    SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonCancel.gameObject, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString()), onTouch: () => { UseItemCancel(_items[index], index); });
                 }
                 
                 OnItemObjectUseSelect(index, _items[index]);
@@ -2524,7 +2524,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
         GetCanvasGroup(_imageTrashBox).interactable = false;
         GetCanvasGroup(_imageTrashBox).blocksRaycasts = false;
         SingletonMonoBehaviour<ShortCutUIManager>.Ins.ClearShortCut();
-        SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonBugClose, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_CLOSE.ToString()), eventExecute: () => SingletonMonoBehaviour<BDUIManager>.Ins.OnBDUIItemBag());
+        SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonBugClose, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_CLOSE.ToString()), onTouch: () => SingletonMonoBehaviour<BDUIManager>.Ins.OnBDUIItemBag());
 
         _tutorialActionCloseBag = () => TutorialCloseBagEnd(action);
         

@@ -309,14 +309,14 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 
         SingletonMonoBehaviour<OptionButtonManager>.Ins.ForceSwitchOptionButton(true);
 
-        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_bDUINavigate.GetComponent<BDUINavigateManager>().GetOpenNaviButtonObject() , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_DETAIL.ToString()) , eventExecute: () => OpenBDUINavigate());
-        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_dummyButtonEnemySelect , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SELECTENEMY.ToString()) , eventExecute: () => SelectEnemyTarget(true));
+        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_bDUINavigate.GetComponent<BDUINavigateManager>().GetOpenNaviButtonObject() , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_DETAIL.ToString()) , onTouch: () => OpenBDUINavigate());
+        SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_dummyButtonEnemySelect , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_SELECTENEMY.ToString()) , onTouch: () => SelectEnemyTarget(true));
 
         // Character switching is only offered for a party of two or more, and it cycles to the
         // right.
         if (_saveData.charaDatas.Count >= 2)
         {
-            SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_DummyButtonShoutCutCharaChange , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_BATTLE_CHARACTER_CHANGE.ToString()) , eventExecute: () => ActionCharaChange(E_S_DIRECTION.Right));
+            SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_DummyButtonShoutCutCharaChange , CALBETEC.UI.ESHORTCUTLAYOUT.TOP_L , SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_BATTLE_CHARACTER_CHANGE.ToString()) , onTouch: () => ActionCharaChange(E_S_DIRECTION.Right));
             SetCharacterChangePanel();
         }
 

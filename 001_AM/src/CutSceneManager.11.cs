@@ -742,7 +742,7 @@ public partial class CutSceneManager : MonoBehaviour
                     ESHORTCUTLAYOUT.BOTTOM_L,
                     SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_UPGRADE_BUTTON.ToString()),
                               false,
-                              eventExecute: () =>
+                              onTouch: () =>
                               {
                                   TouchBuy(true);
                               }

@@ -514,8 +514,8 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
 
         _buttonCommit.GetComponent<ButtonIndicatorController>().SetCallback(() => CommitFlexA());
 
-        ShortCutUIManager.Ins.SetConsole(_buttonClose, ESHORTCUTLAYOUT.BOTTOM_R, UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString()), eventExecute: () => SetNormalMode(false));
-        ShortCutUIManager.Ins.SetConsole(_buttonCommit, ESHORTCUTLAYOUT.BOTTOM_R, UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DECISION.ToString()), eventExecute: () => CommitFlexA());
+        ShortCutUIManager.Ins.SetConsole(_buttonClose, ESHORTCUTLAYOUT.BOTTOM_R, UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString()), onTouch: () => SetNormalMode(false));
+        ShortCutUIManager.Ins.SetConsole(_buttonCommit, ESHORTCUTLAYOUT.BOTTOM_R, UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DECISION.ToString()), onTouch: () => CommitFlexA());
         _buttonClose.GetComponent<ButtonIndicatorController>().SetCallback(() => SetNormalMode(false));
 
         foreach (GameObject mc in _MagicList.GetComponent<MagicListManager>().GetMagicComandList())
@@ -639,13 +639,13 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         ShortCutUIManager.Ins.SetConsole(_buttonClose
       , ESHORTCUTLAYOUT.BOTTOM_R
       , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString())
-      , eventExecute: () => SetFlexA(false)
+      , onTouch: () => SetFlexA(false)
       );
 
         ShortCutUIManager.Ins.SetConsole(_buttonCommit
       , ESHORTCUTLAYOUT.BOTTOM_R
       , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DECISION.ToString())
-      , eventExecute: () => CommitFlexB()
+      , onTouch: () => CommitFlexB()
       );
         _buttonClose.GetComponent<ButtonIndicatorController>().SetCallback(() => SetFlexA(false));
 
@@ -1226,7 +1226,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         ShortCutUIManager.Ins.SetConsole(_buttonClose
                                                     , ESHORTCUTLAYOUT.BOTTOM_R
                                                     , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString())
-                                                    , eventExecute: () => CloseScreen());
+                                                    , onTouch: () => CloseScreen());
         // Clears every ability icon's progress fill so a half-finished hold on a previously
         // focused icon does not stay drawn.
         foreach (var ai in _abilityMatrix.GetComponent<AbilityMatrixManager>().GetIcons())
@@ -1762,7 +1762,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
                     ShortCutUIManager.Ins.SetConsole(_prevCharaButton
                                 , ESHORTCUTLAYOUT.TOP_L
                                 , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_PREVIOUSPAGE.ToString())
-                                , eventExecute: () => NextChara(false));
+                                , onTouch: () => NextChara(false));
                 }
 
                 if (_currentPage != _pageMaxNum)
@@ -1770,7 +1770,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
                     ShortCutUIManager.Ins.SetConsole(_nextCharaButton
                                 , ESHORTCUTLAYOUT.TOP_R
                                 , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_NEXTPAGE.ToString())
-                                , eventExecute: () => NextChara(true));
+                                , onTouch: () => NextChara(true));
                 }
 
             }
@@ -1781,7 +1781,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
                     ShortCutUIManager.Ins.SetConsole(_prevCharaButton
                                 , ESHORTCUTLAYOUT.TOP_L
                                 , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_PREVIOUSPAGE_BOOK.ToString())
-                                , eventExecute: () => NextChara(false));
+                                , onTouch: () => NextChara(false));
                 }
 
                 if (_currentPage != _pageMaxNum)
@@ -1789,7 +1789,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
                     ShortCutUIManager.Ins.SetConsole(_nextCharaButton
                                 , ESHORTCUTLAYOUT.TOP_R
                                 , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_NEXTPAGE_BOOK.ToString())
-                                , eventExecute: () => NextChara(true));
+                                , onTouch: () => NextChara(true));
                 }
             }
             ShortCutUIManager.Ins.SetRestNP(true);
@@ -2152,7 +2152,7 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         ShortCutUIManager.Ins.SetConsole(_buttonClose
                                                     , ESHORTCUTLAYOUT.BOTTOM_R
                                                     , UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString())
-                                                    , eventExecute: () => CloseScreen());
+                                                    , onTouch: () => CloseScreen());
 
         _tutorialClose = () => TutorialCloseAction(@event);
 

@@ -39,7 +39,7 @@ namespace CAM
             SingletonMonoBehaviour<ShortCutUIManager>.Ins.ClearShortCut();
             SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonClose, ESHORTCUTLAYOUT.BOTTOM_R,
                 SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_CLOSE.ToString()),
-                eventExecute: ClosePanEvent);
+                onTouch: ClosePanEvent);
             EventSystem.current.SetSelectedGameObject(_buttonClose);
         }
 

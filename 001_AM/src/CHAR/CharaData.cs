@@ -8,6 +8,7 @@ using DG.Tweening;
 using LA;
 using ABILITY;
 using System;
+using System.Text.Json.Serialization;
 
 
 namespace CHAR

@@ -16,6 +16,7 @@ using UnityEngine.AddressableAssets;
 using Cysharp.Threading.Tasks.Triggers;
 using DG.Tweening;
 using COMDATA;
+using System.Text.Json;
 using UnityEngine.SceneManagement;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering;

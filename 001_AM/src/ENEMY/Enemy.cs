@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using ITEM;
 using static SaveData;
+using System.Text.Json.Serialization;
 
 namespace ENEMY
 {

@@ -1,3 +1,4 @@
+using System.Text.Json.Serialization;
 using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -134,7 +134,7 @@ namespace NAVI
         {
             SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonCloseNavi, ESHORTCUTLAYOUT.BOTTOM_R,
                 SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_CLOSE.ToString()),
-                eventExecute: CloseNavigateMode);
+                onTouch: CloseNavigateMode);
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace NAVI
             CreateCloseOnlyNavigateShortCut();
             SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_buttonOpenNavi, ESHORTCUTLAYOUT.TOP_L,
                 SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_CLOSE.ToString()),
-                eventExecute: CloseNavigateMode);
+                onTouch: CloseNavigateMode);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace CALBETEC.UI
 
         /// <summary>
         /// Adds the prompt of target's input action, named text, in a layout corner, and returns
-        /// the prompt object. With eventExecute, pressing target (or its action) runs it. _isHold
+        /// the prompt object. With onTouch, pressing target (or its action) runs it. _isHold
         /// shows the prompt's button background from the start, _is_K_B_M makes it a hold prompt
         /// with a progress gauge, _is_Firework lights it when the hold is full, _is_UI shows the
         /// background when the main player presses, _is_H_L adds the upgrade mark; _name names
@@ -48,13 +48,13 @@ namespace CALBETEC.UI
         public GameObject SetConsole(GameObject target, ESHORTCUTLAYOUT layout, string text,
                                      bool _isHold = false, bool _is_Firework = false, string _name = "",
                                      bool _is_K_B_M = false, bool _is_Quick = false, bool _is_New = false,
-                                     float size = 1f, UnityAction eventExecute = null,
+                                     float size = 1f, UnityAction onTouch = null,
                                      bool _is_UI = false, bool _is_H_M = false, bool _is_H_L = false)
         {
             var indicator = target.GetComponent<ButtonIndicatorControllerBase>();
-            if (eventExecute != null)
+            if (onTouch != null)
             {
-                HandAction(target, indicator, eventExecute);
+                HandAction(target, indicator, onTouch);
             }
 
             var action = indicator != null ? indicator.inputAction : null;
@@ -148,11 +148,11 @@ namespace CALBETEC.UI
         /// <summary>
         /// Gives target the action for its press, and keeps the way to take it back.
         /// </summary>
-        private void HandAction(GameObject target, ButtonIndicatorControllerBase indicator, UnityAction eventExecute)
+        private void HandAction(GameObject target, ButtonIndicatorControllerBase indicator, UnityAction onTouch)
         {
             if (indicator is ButtonIndicatorHoldController hold)
             {
-                hold.SetCallback(() => eventExecute());
+                hold.SetCallback(() => onTouch());
                 _removeCallbacks.Add(() =>
                 {
                     if (hold != null)
@@ -165,7 +165,7 @@ namespace CALBETEC.UI
 
             var button = target.GetComponent<Button>();
             button.onClick.RemoveAllListeners();
-            button.onClick.AddListener(eventExecute);
+            button.onClick.AddListener(onTouch);
             _removeCallbacks.Add(() =>
             {
                 if (button != null)
