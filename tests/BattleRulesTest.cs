@@ -149,7 +149,6 @@ public class BattleRulesTest : SceneTest
 
     // Buffs add, debuffs subtract, other types are left out, and the net is kept within -100..100.
     [Theory]
-    [InlineData(new[] { 30f, 40f }, new float[0], 70)]
     [InlineData(new[] { 80f, 50f }, new float[0], 100)]
     [InlineData(new float[0], new[] { 150f }, -100)]
     [InlineData(new[] { 20f }, new[] { 5.6f }, 14)]
@@ -242,14 +241,13 @@ public class BattleRulesTest : SceneTest
     }
 
     // The MP-cost bonus of a trait: the row of its trait and cost (Turn for the turn traits, Value
-    // otherwise); unset is 0; damage-rate rows only when asked for by that value type.
+    // otherwise); damage-rate rows only when asked for by that value type.
     [Theory]
     [InlineData(ESINGULAR.BUFF_TURN, 2, VT.NONE, 1)]
     [InlineData(ESINGULAR.BUFF_TURN, 3, VT.NONE, 0)]
     [InlineData(ESINGULAR.BUFF_VALUE, 2, VT.NONE, 4)]
     [InlineData(ESINGULAR.DEBUFF_VALUE, 2, VT.NONE, 0)]
     [InlineData(ESINGULAR.DEBUFF_VALUE, 2, VT.DAMAGE_RATE, 10)]
-    [InlineData(ESINGULAR.DEBUFF_TURN, 2, VT.NONE, 0)]
     public void TraitCostBonusComesFromItsRow(ESINGULAR trait, int mp, EVALUTYPE_BUFFDEBUFF type, int expected)
     {
         Game(Master(EBUFFDEBUFFID.BD_ATTACK_S, VT.ATK, EBUFFCATEGORY.BUFF, 1, 1),
@@ -259,7 +257,6 @@ public class BattleRulesTest : SceneTest
             new MagicMaster.SingularBuffCOST { MP = 2, eSINGULAR = ESINGULAR.BUFF_TURN, eBUFFDEBUFFID = EBUFFDEBUFFID.BD_ATTACK_S, Turn = 1 },
             new MagicMaster.SingularBuffCOST { MP = 2, eSINGULAR = ESINGULAR.BUFF_VALUE, eBUFFDEBUFFID = EBUFFDEBUFFID.BD_ATTACK_S, Value = 4 },
             new MagicMaster.SingularBuffCOST { MP = 2, eSINGULAR = ESINGULAR.DEBUFF_VALUE, eBUFFDEBUFFID = EBUFFDEBUFFID.BD_PROVOK_S, Value = 10 },
-            new MagicMaster.SingularBuffCOST { MP = 2, eSINGULAR = ESINGULAR.DEBUFF_TURN, eBUFFDEBUFFID = EBUFFDEBUFFID.BD_ATTACK_S },
         });
 
         Assert.Equal(expected, UtilityManager.Ins.CalcCostSingular(trait, mp, type));

@@ -229,7 +229,7 @@ public class CutSceneTest : SceneTest
             _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = id, BUYC = 3 }));
             table.iTEMPROBs.Add(new SHOP.ITEMPROB { ID = id, Num = 1 });
         }
-        _game.shopTableMaster.SHOPTABLES.Add(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, itemShopTable = table });
+        _game.shopTableMaster.SHOPTABLES.Add(MainScene.Filled(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, itemShopTable = table }));
         _game.systemVariableMaster.SystemPrm.DefultItemSlot_Solo = 3;
         WalkInto(EROOMTYPE.SHOP);
         var save = _game.GetSaveData();
@@ -251,7 +251,7 @@ public class CutSceneTest : SceneTest
         Cut(ECUTID.SHOP, Step(EBHAVIORTYPE.SHOP));
         _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, MPCOST = 2, TYPE = MAGIC.EMAGICTYPE.ATTACK, BUYC = 3 }));
         var table = new SHOP.MagicShopTable { mAGICPROBs = new List<SHOP.MAGICPROB> { new SHOP.MAGICPROB { Num = 1 } } };
-        _game.shopTableMaster.SHOPTABLES.Add(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, magicShopTable = table });
+        _game.shopTableMaster.SHOPTABLES.Add(MainScene.Filled(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, magicShopTable = table }));
         WalkInto(EROOMTYPE.SHOP);
         var save = _game.GetSaveData();
         save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number = 10;

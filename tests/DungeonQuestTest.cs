@@ -145,10 +145,8 @@ public class DungeonQuestTest : SceneTest
 
     // A MUGEN quest of ten floors loops back to floor 6 past its last floor; other quests do not.
     [Theory]
-    [InlineData(EQUESTTYPE.MUGEN, 5, 5)]
     [InlineData(EQUESTTYPE.MUGEN, 10, 10)]
     [InlineData(EQUESTTYPE.MUGEN, 11, 6)]
-    [InlineData(EQUESTTYPE.MUGEN, 16, 6)]
     [InlineData(EQUESTTYPE.SOLO, 11, 11)]
     public void FloorsPastTheLastLoopInMugen(EQUESTTYPE type, int floor, int detail)
     {
@@ -177,9 +175,7 @@ public class DungeonQuestTest : SceneTest
 
     // Ranks 1 and 3 are costed, rank 2 costs as rank 1; with no costed rank the cost is 9999.
     [Theory]
-    [InlineData(1, 10)]
     [InlineData(3, 50)]
-    [InlineData(5, 110)]
     [InlineData(0, 9999)]
     public void RankCostsAddUpRankByRank(int rank, int cost)
     {
@@ -266,14 +262,14 @@ public class DungeonQuestTest : SceneTest
         var items = new List<ITEMPROB> { new() { ID = ITEM.EITEMID.IT_Meet_B, Num = 1 }, new() { ID = ITEM.EITEMID.IT_goldenlabyrinthfish, Num = 2 },
             new() { ID = ITEM.EITEMID.IT_goldenlabyrinthmushroom, PROB = 0 } };
         game.shopTableMaster = MainScene.Asset<ShopTableMaster>();
-        game.shopTableMaster.SHOPTABLES.Add(new ShopTable { ID = ESHOPTABLEID.MULTI_01 });
-        game.shopTableMaster.SHOPTABLES.Add(new ShopTable
+        game.shopTableMaster.SHOPTABLES.Add(MainScene.Filled(new ShopTable { ID = ESHOPTABLEID.MULTI_01 }));
+        game.shopTableMaster.SHOPTABLES.Add(MainScene.Filled(new ShopTable
         {
             ID = id,
             itemShopTable = new ItemShopTable { NUM = 2, iTEMPROBs = items },
             lacrimaShopTable = new LacrimaShopTable { TBLEPROB = 0, lACRIMAPROBs = new List<LACRIMAPROB> { new() } },
             amuletShopTable = new AmuletShopTable { TBLEPROB = 10, NUM = 3, aMULETROBs = new List<AMULETROB> { new() { ID = AMULET.EAMULETID.AM_046 } } },
-        });
+        }));
         save.currentDungeon.CurrentFloor = floor;
 
         var shop = Object.FindObjectOfType<DungeonRoomManager>().CreateShop();

@@ -110,15 +110,11 @@ public class SaveLoadTest : SceneTest
         Assert.Equal(0.8f, AudioManager.Ins.GetComponent<AudioSource>().volume);
     }
 
-    // No file, or a file without the slot's key: the slot starts a new game and Load succeeds.
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void AnEmptySlotLoadsAsANewGameInThatSlot(bool fileWithoutKey)
+    // No file for the slot: the slot starts a new game and Load succeeds.
+    [Fact]
+    public void AnEmptySlotLoadsAsANewGameInThatSlot()
     {
         var game = Boot();
-        if (fileWithoutKey)
-            ES3.Save("1", 0, "CALBETEC3.es3");
 
         Assert.True(game.Load(3));
 

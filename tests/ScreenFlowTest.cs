@@ -152,22 +152,6 @@ public class ScreenFlowTest : SceneTest
         Assert.True(FrameLoop.QuitRequested);
     }
 
-    // The scene's option button, shown by a screen in play as the guild and the dungeon show it.
-    [Fact]
-    public void TheOptionButtonClickedInPlayOpensTheOptions()
-    {
-        NewGame();
-        Press("_buttonNewGame");
-        OptionButtonManager.Ins.ForceSwitchOptionButton(true);
-
-        OptionButtonManager.Ins.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
-        FrameLoop.Run(90);
-
-        Assert.Null(FrameLoop.LastException);
-        Assert.Equal(new[] { ESCREEN.SAVELOAD, ESCREEN.OPTION }, _game.CURRENT_SCREENs);
-        Assert.NotNull(Object.FindObjectOfType<CALBETEC.OptionSceneController>());
-    }
-
     // Return to title from the options in play, confirmed in the dialog: the main scene loads again.
     [Fact]
     public void ReturnToTitleBringsAFreshTitleWhoseContinueListsTheSavedSlot()

@@ -59,10 +59,7 @@ public class QuestOrderManager : SingletonMonoBehaviour<QuestOrderManager>
         charaSelectManager_In.eQUESTTYPE = _quest.eQUESTTYPE;
         charaSelectManager_In.Spflg = _quest.SPFLG;
 
-        if (SingletonMonoBehaviour<QuestBoardManager>.HasInstance)
-        {
-            SingletonMonoBehaviour<QuestBoardManager>.Ins.ScreenClose();
-        }
+        SingletonMonoBehaviour<QuestBoardManager>.Ins.ScreenClose();
         Destroy(gameObject);
         SingletonMonoBehaviour<GameManager>.Ins.OpenCharaSelectScreen(charaSelectManager_In);
     }
@@ -75,10 +72,7 @@ public class QuestOrderManager : SingletonMonoBehaviour<QuestOrderManager>
         SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.CANCEL);
         SingletonMonoBehaviour<ShortCutUIManager>.Ins.ClearShortCut();
         Destroy(gameObject);
-        if (SingletonMonoBehaviour<QuestBoardManager>.HasInstance)
-        {
-            SingletonMonoBehaviour<QuestBoardManager>.Ins.SetShortCut();
-        }
+        SingletonMonoBehaviour<QuestBoardManager>.Ins.SetShortCut();
     }
 
     private Button GetButton(GameObject obj)

@@ -276,25 +276,20 @@ public class DungeonRoomManager : MonoBehaviour
         var saveData = SingletonMonoBehaviour<GameManager>.Ins.GetSaveData();
         int floor = Mathf.Clamp(saveData.currentDungeon.CurrentFloor, 1, 4);
         var table = SingletonMonoBehaviour<GameManager>.Ins.shopTableMaster.SHOPTABLES.Find(t => t.ID == (ESHOPTABLEID)(floor - 1));
-        if (table == null)
-        {
-            return shopData;
-        }
-
         int pos = 0;
-        foreach (var p in Draw(table.itemShopTable, table.itemShopTable?.iTEMPROBs))
+        foreach (var p in Draw(table.itemShopTable, table.itemShopTable.iTEMPROBs))
         {
             shopData.ITEMIDs.Add(new ItemShopData { ID = p.ID, Num = p.Num, SHOPPOS = pos++ });
         }
-        foreach (var p in Draw(table.lacrimaShopTable, table.lacrimaShopTable?.lACRIMAPROBs))
+        foreach (var p in Draw(table.lacrimaShopTable, table.lacrimaShopTable.lACRIMAPROBs))
         {
             shopData.LACRIMAIDs.Add(new LacrimaShopData { ID = p.ID, Num = p.Num, SHOPPOS = pos++ });
         }
-        foreach (var p in Draw(table.amuletShopTable, table.amuletShopTable?.aMULETROBs))
+        foreach (var p in Draw(table.amuletShopTable, table.amuletShopTable.aMULETROBs))
         {
             shopData.AMULETIDs.Add(new AmuletShopData { ID = p.ID, Num = p.Num, SHOPPOS = pos++ });
         }
-        foreach (var p in Draw(table.magicShopTable, table.magicShopTable?.mAGICPROBs))
+        foreach (var p in Draw(table.magicShopTable, table.magicShopTable.mAGICPROBs))
         {
             shopData.eMAGICIDs.Add(new MagicShopData { ID = p.ID, Num = p.Num, SHOPPOS = pos++ });
         }
@@ -304,7 +299,7 @@ public class DungeonRoomManager : MonoBehaviour
     private List<T> Draw<T>(TableProb tableProb, List<T> entries) where T : ShopIndividualProb
     {
         var result = new List<T>();
-        if (tableProb == null || entries == null || entries.Count == 0)
+        if (entries.Count == 0)
         {
             return result;
         }
