@@ -91,7 +91,7 @@ public static class MainScene
         var systemSave = system.AddComponent<SystemSaveDataManager>();
         var optionDefaults = Asset<OptionDataObject>();
         Set(optionDefaults, "_targetResolutions", resolutions);
-        Set(optionDefaults, "_ELANGs", new List<COMDATA.ELANG> { default(COMDATA.ELANG) });
+        Set(optionDefaults, "_ELANGs", new List<COMDATA.ELANG> { COMDATA.ELANG.JAPANESE, COMDATA.ELANG.ENGLISH });
         Set(systemSave, "_defaultOptionData", optionDefaults);
         Set(systemSave, "_defaultSystemData", new SystemSaveData());
 

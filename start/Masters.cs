@@ -2,7 +2,8 @@
 // loads the asset files: one JSON file per master under Data/, named after GameManager's field, holding the
 // fields as the master serializes them (enum values by name). A field the file leaves out is filled as Unity's
 // serializer fills it (MainScene.Filled); sprites, sounds and prefabs are not shipped and stay null. An effect an
-// entry names (a GameObject field holding a string, e.g. "FX": "FX") is the one blank effect prefab.
+// entry names (a GameObject field holding a string, e.g. "FX": "FX") is the one blank effect prefab. The string
+// tables ship beside them, one file per language under Data/Strings named after its locale, each table's entries by key.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,6 +12,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
 using UnityEngine;
+using UnityEngine.Localization.Tables;
 
 public static class Masters
 {
@@ -31,6 +33,22 @@ public static class Masters
             if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && File.Exists(file))
                 JsonConvert.PopulateObject(File.ReadAllText(file), field.GetValue(game), Settings);
         }
+        Strings();
+    }
+
+    // A string table per table and locale ("INPUT_JAPANESE"), made once: assets outlive the scene.
+    static void Strings()
+    {
+        foreach (var file in Directory.GetFiles(Path.Combine(Folder, "Strings"), "*.json"))
+            foreach (var table in JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(file)))
+            {
+                var key = table.Key + "_" + Path.GetFileNameWithoutExtension(file);
+                if (AssetRegistry.Get<StringTable>(key) != null) continue;
+                var asset = ScriptableObject.CreateInstance<StringTable>();
+                asset.name = key;
+                foreach (var entry in table.Value) asset.AddEntry(entry.Key, entry.Value);
+                AssetRegistry.Register(key, asset);
+            }
     }
 
     // The blank effect prefab (a ParticleSystem, which the battle plays) for every effect an entry names.

@@ -273,7 +273,7 @@ public class CutSceneTest : SceneTest
     public void TheCreditsRollToTheirEnd()
     {
         var text = ScriptableObject.CreateInstance<UnityEngine.Localization.Tables.StringTable>();
-        AssetRegistry.Register("INPUT", text);
+        AssetRegistry.Register("INPUT_JAPANESE", text);
         text.AddEntry("CUTTALK_CREDIT_T_OriginalAuthor", "Original author");
         text.AddEntry("CUTTALK_END_MESSAGE_001", "Thanks");
         var frame = Step(EBHAVIORTYPE.COMIC_FRAME);

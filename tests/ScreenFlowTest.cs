@@ -84,11 +84,12 @@ public class ScreenFlowTest : SceneTest
         Assert.Single(Object.FindObjectsOfType<CALBETEC.OptionSceneController>());
     }
 
+    // The title in the default language's strings, then in the language chosen from the title's language entry.
     [Fact]
-    public void LanguageChosenFromTheTitleSwitchesTheGameLanguage()
+    public void LanguageChosenFromTheTitleWritesTheTitleInThatLanguage()
     {
-        var defaults = typeof(CALBETEC.SystemSaveDataManager).GetField("_defaultOptionData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        MainScene.Set(defaults.GetValue(CALBETEC.SystemSaveDataManager.Ins), "_ELANGs", new List<ELANG> { ELANG.JAPANESE, ELANG.ENGLISH });
+        var entry = GameObject.Find("_buttonLanguage").GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
+        Assert.Equal("言語", entry.text);
 
         Press("_buttonLanguage");
         Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.SELECT_LANG }, _game.CURRENT_SCREENs);
@@ -102,6 +103,7 @@ public class ScreenFlowTest : SceneTest
         Assert.Equal("ENGLISH", CALBETEC.SystemSaveDataManager.Ins.systemData.LangSetting);
         Assert.Equal(new[] { ESCREEN.TITLE }, _game.CURRENT_SCREENs);
         Assert.True(Object.FindObjectOfType<TitleManager>().GetComponent<CanvasGroup>().interactable);
+        Assert.Equal("Language", entry.text);
     }
 
     // A new game's save data in slot 1: the masters as empty asset files, with the starting character and guild and

@@ -20,7 +20,7 @@ public class StoryFlowTest : SceneTest
     public StoryFlowTest()
     {
         _game = OwnEntries(MainScene.Build());
-        AssetRegistry.Register("INPUT", _text);
+        AssetRegistry.Register("INPUT_JAPANESE", _text);
         // Every master as its file holds it when it lists nothing, then the starting character and guild.
         _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 40, MP = 5 }));
         _game.guildMaster.Guilds.Add(MainScene.Filled(new GUILD.Guild { ID = GUILD.EGUILDID.GL_FAIRYTAIL }));

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Localization package (the engine is not here): string tables are assets found in
-// AssetRegistry under their table name.
+// Stand-in for Unity's Localization package (the engine is not here): a string table per locale, an asset found in
+// AssetRegistry under its table's name and the locale's, as Unity names them ("INPUT_JAPANESE"); the string
+// database answers from the selected locale's table.
 using System.Collections.Generic;
 using UnityEngine.Localization.Tables;
 
@@ -39,7 +40,8 @@ namespace UnityEngine.Localization.Settings
     {
         public TableEntryResult GetTableEntry(string tableReference, string tableEntryReference)
         {
-            var table = AssetRegistry.Get<StringTable>(tableReference);
+            var locale = LocalizationSettings.SelectedLocale;
+            var table = locale == null ? null : AssetRegistry.Get<StringTable>(tableReference + "_" + locale.name);
             return new TableEntryResult { Entry = table?.GetEntry(tableEntryReference) };
         }
     }
