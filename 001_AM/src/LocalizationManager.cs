@@ -36,11 +36,15 @@ public class LocalizationManager : SingletonMonoBehaviour<LocalizationManager>
     }
 
     /// <summary>
-    /// Applies the language saved last time as soon as the system data is loaded.
+    /// Applies the language saved last time at the start, before the title writes its texts: the
+    /// system data is loaded here when nothing has loaded it yet, as the title does.
     /// </summary>
     private async void Start()
     {
-        await UniTask.WaitUntil(() => SingletonMonoBehaviour<SystemSaveDataManager>.Ins.systemData != null);
+        if (SingletonMonoBehaviour<SystemSaveDataManager>.Ins.systemData == null)
+        {
+            SingletonMonoBehaviour<SystemSaveDataManager>.Ins.LoadSystemData();
+        }
         var saved = SingletonMonoBehaviour<SystemSaveDataManager>.Ins.systemData.LangSetting;
         await ChangeCurrentLang(Enum.TryParse(saved, out ELANG lang) ? lang : CurrentLang);
     }
