@@ -1,6 +1,7 @@
 // The main scene, built as Unity loads it: objects are made inactive, their serialized fields are set, and then
 // they are activated, so Awake sees the scene's references: the scene objects, the screens' prefabs and the masters.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CALBETEC;
 using TMPro;
@@ -80,12 +81,14 @@ public static class MainScene
         return go;
     }
 
-    public static GameManager Build()
+    // switchBeta: the scene as a beta build holds it (GameManager.SwitchBeta set).
+    public static GameManager Build(bool switchBeta = false)
     {
         // The main scene by name: returning to the title reloads it, and the load builds it again.
-        UnityEngine.SceneManagement.SceneManager.SetActiveSceneContent("MainScene", () => Build());
+        UnityEngine.SceneManagement.SceneManager.SetActiveSceneContent("MainScene", () => Build(switchBeta));
         new GameObject("EventSystem").AddComponent<EventSystem>();
-        var resolutions = new List<Vector2Int> { new Vector2Int(Screen.width, Screen.height) };
+        // The target resolutions (16:9) that the options list and fit the screen to.
+        var resolutions = new List<Vector2Int> { new Vector2Int(1280, 720), new Vector2Int(1600, 900), new Vector2Int(1920, 1080), new Vector2Int(2560, 1440) };
 
         var system = Inactive("SystemSaveDataManager");
         var systemSave = system.AddComponent<SystemSaveDataManager>();
@@ -94,6 +97,8 @@ public static class MainScene
         Set(optionDefaults, "_ELANGs", new List<COMDATA.ELANG> { default(COMDATA.ELANG) });
         Set(systemSave, "_defaultOptionData", optionDefaults);
         Set(systemSave, "_defaultSystemData", new SystemSaveData());
+        // The defaults its inspector sets: no vsync (the list has no vsync row, and the frame rate row works without it).
+        optionDefaults.optionSaveData.vsync = false;
 
         var variables = (SYS.SystemVariableMaster)Master(typeof(SYS.SystemVariableMaster));
         variables.SystemPrm.TargetResolutions = resolutions;
@@ -115,6 +120,7 @@ public static class MainScene
         Set(volumes, "_depthVolume", mainCamera.AddComponent<Volume>());
 
         Set(game, "easySaveObject", easySave);
+        Set(game, "SwitchBeta", switchBeta);
         Set(game, "_mastarCanvas", canvas);
         Set(game, "_canvasMain", canvasMain);
         Set(game, "_canvasSub", canvasSub);
@@ -201,15 +207,21 @@ public static class MainScene
     {
         var icon = ScenePrefabs.Prefab<ShortCutIconManager>("ShortCutIcon", m => Add<ParticleSystem>(m, "_holdBlinker"));
         ScenePrefabs.SceneObject<CALBETEC.UI.ShortCutUIManager>(m => Set(m, "_shortCutIconPrefab", icon.gameObject));
+        // Each icon set holds a blank sprite for every action a prompt names (the placeholders name their actions
+        // after their fields) and every override key.
+        var paths = typeof(GameManager).Assembly.GetTypes()
+            .SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => f.FieldType == typeof(InputActionReference)).Select(f => f.Name)
+            .Concat(System.Enum.GetNames(typeof(Controller.ControllerObjectBase.ActionKeyName))).Distinct().ToList();
         foreach (var set in new[] { "Icons_PS4", "Icons_PS5", "Icons_Switch", "Icons_Xbox" })
-            AssetRegistry.Register(set, Asset<Controller.GamePadObject>());
-        AssetRegistry.Register("Icons_Keyboard", Asset<Controller.KeyboardObject>());
+            AssetRegistry.Register(set, Icons(Asset<Controller.GamePadObject>(), paths));
+        AssetRegistry.Register("Icons_Keyboard", Icons(Asset<Controller.KeyboardObject>(), paths));
         // The UI map's actions, enabled as the input module enables them: a press of any tells the device in use.
         var actions = ScriptableObject.CreateInstance<InputActionAsset>();
         var ui = actions.AddActionMap("UI");
         foreach (var action in new[] { "Navigate", "Submit", "Cancel" }) ui.AddAction(action).Enable();
         ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", actions));
-        ScenePrefabs.SceneObject<Common.VibrationManager>(m => Set(m, "_setting", ScriptableObject.CreateInstance<NoVibrations>()));
+        ScenePrefabs.SceneObject<Common.VibrationManager>(m => Set(m, "_setting", ScriptableObject.CreateInstance<Vibrations>()));
         ScenePrefabs.SceneObject<LocalizationManager>(m => Locales(m));
         game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;
         var cinema = Inactive("CinematicUi");
@@ -236,14 +248,35 @@ public static class MainScene
         }
     }
 
-    // The vibration settings as their asset file holds them with no entries: the (empty) list is there before
-    // OnEnable reads it, as when Unity loads the file (Asset fills its fields only after OnEnable).
-    class NoVibrations : Common.VibrationSetting
+    static Controller.ControllerObjectBase Icons(Controller.ControllerObjectBase set, List<string> paths)
     {
-        public NoVibrations()
+        var icons = (List<Controller.ControllerObjectBase.IconData>)typeof(Controller.ControllerObjectBase).GetField("_icons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(set);
+        var blank = new Sprite();
+        foreach (var path in paths) icons.Add(new Controller.ControllerObjectBase.IconData { path = path, sprite = blank });
+        return set;
+    }
+
+    // The vibration settings as their asset file holds them: the vibrations that the game names (the sound effects'
+    // and the vibration option's), in the list before OnEnable reads it, as when Unity loads the file (Asset fills
+    // its fields only after OnEnable).
+    class Vibrations : Common.VibrationSetting
+    {
+        public Vibrations()
         {
             var list = typeof(Common.VibrationSetting).GetField("_settingMetaData", BindingFlags.Instance | BindingFlags.NonPublic);
-            list.SetValue(this, System.Array.CreateInstance(list.FieldType.GetElementType(), 0));
+            var settings = new[]
+            {
+                new Settings { name = AudioManager.EVIBERATION.SUPER_LOW.ToString(), power = 0.1f, duration = 0.1f },
+                new Settings { name = "System_001", power = 0.5f, duration = 0.5f },
+            };
+            var entries = System.Array.CreateInstance(list.FieldType.GetElementType(), settings.Length);
+            for (int i = 0; i < settings.Length; i++)
+            {
+                var entry = System.Activator.CreateInstance(list.FieldType.GetElementType(), true);
+                Set(entry, "settings", settings[i]);
+                entries.SetValue(entry, i);
+            }
+            list.SetValue(this, entries);
         }
     }
 

@@ -119,27 +119,47 @@ public class RecordScreensTest : SceneTest
         Closed<AchieveManager>();
     }
 
+    // The library's record tabs, each listing its entries and showing the one moved onto.
     [Fact]
-    public void TheLibraryListsTheItemsShowsHowManyWereFoundAndClosesBack()
+    public void TheLibrarysTabsListTheItemsMagicAndEnemiesShowTheOneMovedOntoAndCloseBack()
     {
-        // Two items, the first found; a row of the list holds one item slot.
+        // Two items, the first found; a magic and an enemy, both found; a row of a list holds one slot.
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_goldenlabyrinthfish }));
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Meet_B }));
-        _game.GetSaveData().archiverecord.ITEMRECORD.Add(ITEM.EITEMID.IT_goldenlabyrinthfish);
+        _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, TYPE = MAGIC.EMAGICTYPE.ATTACK }));
+        _game.enemyMaster.ENEMYs.Add(MainScene.Filled(new ENEMY.Enemy { ID = ENEMY.EENEMYID.EN_TURTLE, HP = 50 }));
+        var record = _game.GetSaveData().archiverecord;
+        record.ITEMRECORD.Add(ITEM.EITEMID.IT_goldenlabyrinthfish);
+        record.EMAGICRECORD.Add(MAGIC.EMAGICID.MG_SummonAquarius_1);
+        record.ENEMYRECORD.Add(ENEMY.EENEMYID.EN_TURTLE);
         var input = new LIB.LibraryManager_in();
         input.EndEvent.AddListener(() => _ended++);
 
         _game.OpenLibraryScreen(input);
         FrameLoop.Run(30);
-
-        Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { ESCREEN.LIBRARY }, _game.CURRENT_SCREENs);
         Assert.Equal("1/2", Text("ScreenLibrary/_textTotal"));
         Assert.Equal(2, Object.FindObjectsOfType<ITEM.ItemObjManager>().Length);
+        MoveOnto<ITEM.ItemObjManager>();
+        Assert.NotNull(Object.FindObjectOfType<DBOARD.DescriptionBoardManager>());
+
+        Press("ScreenLibrary/_button_Right");
+        Assert.Equal("1/1", Text("ScreenLibrary/_textTotal"));
+        MoveOnto<MagicCommandManager>();
+        Assert.NotNull(Object.FindObjectOfType<DBOARD.DescriptionBoardManager>());
+        Press("ScreenLibrary/_button_Right");
+        MoveOnto<LIB.LibEnemyNamePanelManager>();
+        Assert.Equal("50", Text("ScreenLibrary/_EnemyPanel/_textHp"));
 
         Press("ScreenLibrary/_button_Cancel");
 
         Closed<LIB.LibraryManager>();
+    }
+
+    static void MoveOnto<T>() where T : Component
+    {
+        Object.FindObjectOfType<T>().GetComponent<Button>().Select();
+        FrameLoop.Run(30);
     }
 
     [Fact]

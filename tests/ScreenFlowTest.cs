@@ -189,32 +189,120 @@ public class ScreenFlowTest : SceneTest
         Assert.Equal(new[] { false, true, true }, System.Array.ConvertAll(slots, slot => slot.GetNewGameFlg()));
     }
 
-    // A button prompt's icon from the keyboard's icon set, then from the pad's after a pad press.
+    // After a pad press, a button prompt's icon turns from the keyboard's set to the pad's, and a sound's vibration
+    // runs the pad's motors at that vibration's speed for its time.
     [Fact]
-    public void ButtonPromptsShowTheKeyboardsIconsThenAPadsAfterAPadPress()
+    public void APadPressTurnsThePromptsToThePadsIconsAndItsSoundsVibrateThePad()
     {
-        var key = new Sprite();
-        var pad = new Sprite();
-        Icon("Icons_Keyboard", key);
-        Icon("Icons_PS4", pad);
+        var pad = (UnityEngine.InputSystem.Gamepad)UnityEngine.InputSystem.InputSystem.AddDevice(new UnityEngine.InputSystem.Gamepad(GameControllerIconsManager.dualShockGamepadName));
         Press("_buttonNewGame");
         var icon = ScenePrefabs.Part(GameObject.Find("_buttonReturnTitle_C").GetComponent<CALBETEC.UI.ButtonIndicatorController>(), "_iconImage").GetComponent<Image>();
-        Assert.Same(key, icon.sprite);
+        Assert.NotNull(icon.sprite);
+        Assert.Same(Icon("Icons_Keyboard"), icon.sprite);
 
         var actions = (UnityEngine.InputSystem.InputActionAsset)typeof(GameControllerIconsManager).GetField("_inputActionAsset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameControllerIconsManager.Ins);
         actions.actionMaps[0].actions[1].Trigger("/DualShockGamepad/buttonSouth");
         FrameLoop.Run(2);
+        Assert.Same(Icon("Icons_PS4"), icon.sprite);
+        // The return's cancel sound vibrates lightly (SUPER_LOW: 0.1 for 0.1 s).
+        GameObject.Find("_buttonReturnTitle_C/_button").GetComponent<Button>().OnSubmit(null);
+        var motor = typeof(UnityEngine.InputSystem.Gamepad).GetField("m_LowFrequencyMotorSpeed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Assert.Equal(0.1f, motor.GetValue(pad));
+        FrameLoop.Run(30);
 
         Assert.Null(FrameLoop.LastException);
-        Assert.Equal(GameControllerIconsManager.dualShockGamepadName, GameControllerIconsManager.Ins.DeviceLayoutName);
-        Assert.Same(pad, icon.sprite);
+        Assert.Equal(0f, motor.GetValue(pad));
     }
 
-    // An icon set's entry for the prompts' action (the placeholder prompt's action is named for its field).
-    static void Icon(string set, Sprite sprite)
+    // An icon set's sprite for the prompts' action (the placeholder prompt's action is named for its field).
+    static Sprite Icon(string set) => AssetRegistry.Get<Controller.ControllerObjectBase>(set).GetSprite("_inputActionRef");
+
+    // An option row stepped right, the pointer on the row and its right button pressed.
+    static void Step(string row)
     {
-        var entry = new Controller.ControllerObjectBase.IconData { path = "_inputActionRef", sprite = sprite };
-        var icons = typeof(Controller.ControllerObjectBase).GetField("_icons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        ((List<Controller.ControllerObjectBase.IconData>)icons.GetValue(AssetRegistry.Get<Controller.ControllerObjectBase>(set))).Add(entry);
+        GameObject.Find(row).GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData(EventSystem.current));
+        GameObject.Find(row + "/_rightButton/_button").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(2);
+    }
+
+    // Each switch row steps through its choices, wrapping back to the first, and applies them.
+    [Fact]
+    public void TheOptionsSwitchRowsStepThroughTheirChoicesAndApplyThem()
+    {
+        Press("_buttonOption");
+        var option = CALBETEC.SystemSaveDataManager.Ins.optionData;
+        var rates = new List<int>();
+        var screens = new List<(bool, int)>();
+
+        foreach (var row in new[] { "_vibrationSwitch", "_battleCameraSwitch", "_tipsSwitch" }) Step(row);
+        Assert.Equal((false, false, false), (option.vibration, option.BattleCamera, option.Tips));
+        foreach (var row in new[] { "_vibrationSwitch", "_battleCameraSwitch", "_tipsSwitch" }) Step(row);
+        Assert.Equal((true, true, true), (option.vibration, option.BattleCamera, option.Tips));
+        for (int i = 0; i < 2; i++)
+        {
+            Step("_windowSizeSwitch");
+            screens.Add((Screen.fullScreen, Screen.width));
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            Step("_fpsSwitch");
+            rates.Add(Application.targetFrameRate);
+        }
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { (false, 1920), (true, 1920) }, screens);
+        Assert.Equal(new[] { 120, 30, 60 }, rates);
+    }
+
+    // In play, the options' restore defaults, confirmed, puts the defaults back and gives the list back; the return to
+    // title, cancelled, leaves the options open and usable.
+    [Fact]
+    public void RestoreDefaultsPutsTheDefaultsBackAndAReturnToTitleCanBeCancelled()
+    {
+        NewGame();
+        Press("_buttonNewGame");
+        OptionButtonManager.Ins.ForceSwitchOptionButton(true);
+        OptionButtonManager.Ins.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+        FrameLoop.Run(90);
+        Step("_tipsSwitch");
+        var options = Object.FindObjectOfType<CALBETEC.OptionSceneController>().GetComponent<CanvasGroup>();
+
+        Press("_restoreDefaultButton/_button");
+        Assert.False(options.interactable);
+        Press("DialogContainerManager/_button_OK");
+        Assert.True(CALBETEC.SystemSaveDataManager.Ins.optionData.Tips);
+        Assert.True(options.interactable);
+        Press("_buttonReturnTitle/_button");
+        Press("DialogContainerManager/_button_Cancel");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.SAVELOAD, ESCREEN.OPTION }, _game.CURRENT_SCREENs);
+        Assert.True(options.interactable);
+        Assert.False(GameManager.Ins.DialogContainer.activeSelf);
+    }
+}
+
+// The main scene as a beta build holds it (GameManager.SwitchBeta set): its options hold the debug entry.
+public class BetaBuildTest : SceneTest
+{
+    [Fact]
+    public void TheDebugEntryOpensTheDebugScreenWhoseEntriesWorkAndTheOptionsCloseWithIt()
+    {
+        var game = MainScene.Build(switchBeta: true);
+        FrameLoop.Run(90);
+        GameObject.Find("_buttonOption").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(90);
+
+        GameObject.Find("_debugEnableButton").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+        Assert.Same(GameObject.Find("_debugCanvas/_buttonMuteki"), EventSystem.current.currentSelectedGameObject);
+        GameObject.Find("_debugCanvas/_buttonShortCutHideen").GetComponent<Button>().OnSubmit(null);
+        Assert.True(game.ShortCutHidden);
+        GameObject.Find("_closeButton/_button").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(90);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ESCREEN.TITLE }, game.CURRENT_SCREENs);
+        Assert.Null(Object.FindObjectOfType<DbugOptopnScreenManager>());
     }
 }

@@ -159,6 +159,32 @@ public class StoryFlowTest : SceneTest
         Assert.Null(Object.FindObjectOfType<BookShelfManager>());
     }
 
+    // A book's cover: in the cover view, the card pressed on the book becomes its cover.
+    [Fact]
+    public void ABooksCoverIsTheCardPressedInItsCoverView()
+    {
+        GuildScreens();
+        var natsu = _game.GetSaveData().PlayableCharacters[0].PlayerData;
+        natsu.StorageLacryma = 1;
+        var magic = MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, SPRITE_ICONA = new Sprite() });
+        _game.magicMaster.MAGICs.Add(magic);
+        var book = new MemoryLacryma { MagicList = { new MAGIC.MagicSlotData { EMAGICID = magic.ID, UID = 7 } } };
+        natsu.memoryLacrymas.Add(book);
+        _game.tutorialMaster.Tutorials.Add(new TUT.Tutorial { ID = TUT.TUTORIALID.TR_QUEST_001 });
+        UtilityManager.Ins.AddTutorial(new List<TUT.TUTORIALID> { TUT.TUTORIALID.TR_QUEST_001 });
+        OpenGuild();
+        Press("_character");
+        Press("ScreenCharaInfo/_content/CharaButton(Clone)");
+
+        Press("ScreenBookShelf/_button_Cover");
+        GameObject.Find("ScreenBookShelf/_imageMagicPanel/MagicCommand0").GetComponent<EventTrigger>().OnPointerDown(new PointerEventData(EventSystem.current));
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(7, book.bookCover.UID);
+        Assert.Same(magic.SPRITE_ICONA, GameObject.Find("ScreenBookShelf/_content/MemorySlot(Clone)/_magicIcon").GetComponent<Image>().sprite);
+    }
+
     [Fact]
     public void TheGuildSelectOpensTheChosenGuild()
     {

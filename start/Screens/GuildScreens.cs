@@ -1,5 +1,6 @@
 // The main scene's prefabs for the guild and the screens opened from it (the art is not shipped: placeholders holding the parts the code reads).
 using System.Collections.Generic;
+using System.Linq;
 using CALBETEC.UI;
 using TMPro;
 using UnityEngine;
@@ -71,7 +72,8 @@ public static class GuildScreens
     }
 
     // The bookshelf (its sorting canvas read by the book detail) and its memory slots, one per stored book: the
-    // cover images and the star effect a new cover plays.
+    // cover images and the star effect a new cover plays; the book detail's card objects (a deck's most, 20), which
+    // the cover choice hooks.
     static GameObject BookShelf()
     {
         var slot = ScenePrefabs.Prefab<BookShelfMemoryManager>("MemorySlot", m =>
@@ -85,6 +87,9 @@ public static class GuildScreens
         {
             m.gameObject.AddComponent<Canvas>();
             MainScene.Set(m, "_bookShelfPrefab", slot.gameObject);
+            MainScene.Set(m, "_magicCommands", Enumerable.Range(0, 20)
+                .Select(i => SelectScreens.MagicCommand("MagicCommand" + i, Part(m, "_imageMagicPanel").transform))
+                .Select(card => card.AddComponent<UnityEngine.EventSystems.EventTrigger>().gameObject).ToList());
         }).gameObject;
     }
 
@@ -100,28 +105,62 @@ public static class GuildScreens
         return icon.gameObject;
     }
 
-    // The library, its item table: a scroll view whose rows hold one item slot each.
+    // The library and its record tables (items, magic, enemies): each a tab button on the tab panel and a scroll view
+    // with its scrollbar, whose rows hold one slot each; the enemy panel shows a chosen enemy (a blank sprite).
     static GameObject Library()
     {
-        var row = ScenePrefabs.Prefab<CellView>("LibraryRow", m =>
+        var item = LibraryRow("LibraryRow", slot =>
         {
-            var slot = new GameObject("Slot");
-            slot.transform.SetParent(m.transform);
-            slot.AddComponent<CanvasGroup>();
             Entry(ScenePrefabs.Attach<ITEM.ItemObjManager>(slot));
             ScenePrefabs.Part(slot.GetComponent<ITEM.ItemObjManager>(), "_imageItemIcon").AddComponent<Image>().gameObject.AddComponent<ClipRectToTarget>();
-            MainScene.Set(m, "_slots", new List<GameObject> { slot });
+        });
+        var magic = LibraryRow("LibraryMagicRow", slot =>
+            Add<ClipRectToTarget>(slot.GetComponent<MagicCommandManager>(), "_imageMagicIcon", "_imageMagicTypeIcon", "_imageMagicTypeIcon_SUB_A", "_imageMagicTypeIcon_SUB_B"), true);
+        var enemy = LibraryRow("LibraryEnemyRow", slot =>
+        {
+            slot.AddComponent<Button>();
+            slot.AddComponent<CustomButton>();
+            ScenePrefabs.Attach<LIB.LibEnemyNamePanelManager>(slot);
         });
         return ScenePrefabs.Prefab<LIB.LibraryManager>("ScreenLibrary", m =>
         {
             m.gameObject.AddComponent<CALBETEC.UI.Scroll.Controller>();
-            var view = ScenePrefabs.Part(m, "_itemContainer");
-            var scroll = view.AddComponent<ScrollRect>();
-            scroll.content = (RectTransform)ScenePrefabs.Part(m, "_book").transform;
-            var tab = ScenePrefabs.Part(m, "_panelTab");
-            tab.AddComponent<Image>();
-            MainScene.Set(m, "_libraryTables", new List<LIB.LibraryTable> { new LIB.LibraryTable { eTABLE_TYPE = LIB.ETABLE_TYPE.Item, TabButton = tab, ScroollView = view, ReturnCount = 1, cellView = row } });
+            var panel = ScenePrefabs.Attach<LIB.LibEnemyPanel>(Part(m, "_EnemyPanel"));
+            Add<Animator>(panel, "_Imange");
+            Add<SpriteRenderer>(panel, "_Imange");
+            Part(panel, "_Imange").GetComponent<SpriteRenderer>().sprite = new Sprite { texture = new Texture2D() };
+            MainScene.Set(m, "_libraryTables", new List<LIB.LibraryTable>
+            {
+                LibraryTable(m, LIB.ETABLE_TYPE.Item, item), LibraryTable(m, LIB.ETABLE_TYPE.Magic, magic), LibraryTable(m, LIB.ETABLE_TYPE.Enemy, enemy),
+            });
         }).gameObject;
+    }
+
+    // A row of a library list, holding one slot (a magic card's icon, or a plain slot that set fills).
+    static CellView LibraryRow(string name, System.Action<GameObject> set, bool magic = false) => ScenePrefabs.Prefab<CellView>(name, m =>
+    {
+        var slot = magic ? SelectScreens.MagicCommand("Slot", m.transform) : new GameObject("Slot");
+        slot.transform.SetParent(m.transform);
+        if (!magic) slot.AddComponent<CanvasGroup>();
+        set(slot);
+        MainScene.Set(m, "_slots", new List<GameObject> { slot });
+    });
+
+    static LIB.LibraryTable LibraryTable(LIB.LibraryManager m, LIB.ETABLE_TYPE type, CellView row)
+    {
+        var tab = new GameObject(type + "Tab");
+        tab.transform.SetParent(Part(m, "_panelTab").transform);
+        tab.AddComponent<Image>().gameObject.AddComponent<Button>();
+        var view = new GameObject(type + "View");
+        view.transform.SetParent(Part(m, "_itemContainer").transform);
+        view.AddComponent<RectTransform>().gameObject.AddComponent<CanvasGroup>();
+        var content = new GameObject("Content");
+        content.transform.SetParent(view.transform);
+        view.AddComponent<ScrollRect>().content = content.AddComponent<RectTransform>();
+        var bar = new GameObject("Scrollbar");
+        bar.transform.SetParent(view.transform);
+        bar.AddComponent<RectTransform>();
+        return new LIB.LibraryTable { eTABLE_TYPE = type, TabButton = tab, ScroollView = view, ReturnCount = 1, cellView = row, scrollbar = bar.AddComponent<Scrollbar>() };
     }
 
     // The achievements and their bars (trophy image); the cancel and filter entries are button prompts.

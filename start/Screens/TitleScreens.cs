@@ -1,5 +1,7 @@
 // The main scene's prefabs for the title, save/load, options, language, tutorial, logo and clear data screens (the art is not shipped: placeholders holding the parts the code reads).
 using CALBETEC;
+using CALBETEC.Option;
+using CALBETEC.Option.Element;
 using CALBETEC.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,14 +44,25 @@ public static class TitleScreens
         return ScenePrefabs.Prefab<SAVELOAD.SaveLoadManager>("ScreenSaveLoad", m => MainScene.Set(m, "_slotPleatPrefab", slot.gameObject)).gameObject;
     }
 
-    // The option screen, its list laid out in a scroll view.
+    // The option screen: its list on the screen's own object (the list's dialogs give back the screen's shortcuts and
+    // CanvasGroup there), laid out in a scroll view, with the choices its inspector sets (on and off, full screen and
+    // window, the frame rates); the debug entry a beta build shows is a button prompt, and the debug screen is on the
+    // debug canvas.
     static GameObject Option()
     {
         return ScenePrefabs.Prefab<OptionSceneController>("ScreenOption", m =>
         {
-            var content = ScenePrefabs.Part(m, "_optionList/_content");
+            Object.DestroyImmediate(ScenePrefabs.Part(m, "_optionList"));
+            var list = ScenePrefabs.Attach<OptionListController>(m.gameObject);
+            MainScene.Set(m, "_optionList", list);
+            var content = ScenePrefabs.Part(list, "_content");
             content.AddComponent<VerticalLayoutGroup>();
-            ScenePrefabs.Part(m, "_optionList/_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
+            ScenePrefabs.Part(list, "_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
+            MainScene.Set(list, "_onOffOptions", new[] { new OptionSwitchController.OptionData(), new OptionSwitchController.OptionData() });
+            MainScene.Set(list, "_windowSizeOptions", new[] { new OptionSwitchController.OptionData(), new OptionSwitchController.OptionData() });
+            MainScene.Set(list, "_fpsOptions", new[] { 30, 60, 120 });
+            ScenePrefabs.Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_debugEnableButton"));
+            MainScene.Set(ScenePrefabs.Attach<DbugOptopnScreenManager>(ScenePrefabs.Part(m, "_debugCanvas")), "_option", m.gameObject);
         }).gameObject;
     }
 }

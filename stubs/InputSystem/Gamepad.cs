@@ -1,5 +1,5 @@
-// Stand-in for the Input System's UnityEngine.InputSystem.Gamepad (the package is not here): no device is attached,
-// so current stays null until the host makes a gamepad current; the motor speeds are only kept.
+// Stand-in for the Input System's UnityEngine.InputSystem.Gamepad (the package is not here): current stays null until
+// a gamepad that the host plugged in (InputSystem.AddDevice) is used; the motor speeds are only kept.
 namespace UnityEngine.InputSystem
 {
     public class Gamepad : InputDevice

@@ -42,7 +42,7 @@ namespace UnityEngine.InputSystem
         public void SetValue(object value, string controlPath = null)
         {
             m_Value = value;
-            if (controlPath != null) m_ActiveControl = new InputControl(controlPath);
+            if (controlPath != null) Use(controlPath);
         }
 
         // Host side: the action is performed by the control at controlPath; triggered holds until this frame's
@@ -50,10 +50,16 @@ namespace UnityEngine.InputSystem
         public void Trigger(string controlPath = null)
         {
             if (!m_Enabled) return;
-            if (controlPath != null) m_ActiveControl = new InputControl(controlPath);
+            if (controlPath != null) Use(controlPath);
             if (m_Triggered) return;
             m_Triggered = true;
             FrameLoop.Ticked += ClearTriggered;
+        }
+
+        private void Use(string controlPath)
+        {
+            m_ActiveControl = new InputControl(controlPath);
+            InputSystem.OnInput(controlPath);
         }
 
         private void ClearTriggered()
