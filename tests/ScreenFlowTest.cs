@@ -3,6 +3,7 @@ using COMDATA;
 using SAVELOAD;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 
@@ -194,19 +195,19 @@ public class ScreenFlowTest : SceneTest
     [Fact]
     public void APadPressTurnsThePromptsToThePadsIconsAndItsSoundsVibrateThePad()
     {
-        var pad = (UnityEngine.InputSystem.Gamepad)UnityEngine.InputSystem.InputSystem.AddDevice(new UnityEngine.InputSystem.Gamepad(GameControllerIconsManager.dualShockGamepadName));
+        var pad = InputSystem.AddDevice(new Gamepad(GameControllerIconsManager.dualShockGamepadName));
         Press("_buttonNewGame");
         var icon = ScenePrefabs.Part(GameObject.Find("_buttonReturnTitle_C").GetComponent<CALBETEC.UI.ButtonIndicatorController>(), "_iconImage").GetComponent<Image>();
         Assert.NotNull(icon.sprite);
         Assert.Same(Icon("Icons_Keyboard"), icon.sprite);
 
-        var actions = (UnityEngine.InputSystem.InputActionAsset)typeof(GameControllerIconsManager).GetField("_inputActionAsset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameControllerIconsManager.Ins);
+        var actions = (InputActionAsset)typeof(GameControllerIconsManager).GetField("_inputActionAsset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameControllerIconsManager.Ins);
         actions.actionMaps[0].actions[1].Trigger("/DualShockGamepad/buttonSouth");
         FrameLoop.Run(2);
         Assert.Same(Icon("Icons_PS4"), icon.sprite);
         // The return's cancel sound vibrates lightly (SUPER_LOW: 0.1 for 0.1 s).
         GameObject.Find("_buttonReturnTitle_C/_button").GetComponent<Button>().OnSubmit(null);
-        var motor = typeof(UnityEngine.InputSystem.Gamepad).GetField("m_LowFrequencyMotorSpeed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var motor = typeof(Gamepad).GetField("m_LowFrequencyMotorSpeed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         Assert.Equal(0.1f, motor.GetValue(pad));
         FrameLoop.Run(30);
 

@@ -146,6 +146,8 @@ public static class GuildScreens
         MainScene.Set(m, "_slots", new List<GameObject> { slot });
     });
 
+    // A record table: its tab button on the tab panel, and its scroll view (a content and a scrollbar) in the item
+    // container.
     static LIB.LibraryTable LibraryTable(LIB.LibraryManager m, LIB.ETABLE_TYPE type, CellView row)
     {
         var tab = new GameObject(type + "Tab");
