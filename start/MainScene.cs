@@ -134,13 +134,13 @@ public static class MainScene
         foreach (var field in typeof(GameManager).GetFields())
             if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && field.GetValue(game) == null)
                 field.SetValue(game, Master(field.FieldType));
+        Masters.Load(game);
         TitleScreens.Build(game);
         GuildScreens.Build(game);
         SelectScreens.Build(game);
         DungeonScreens.Build(game);
         BattleScreens.Build(game);
         CutScreens.Build(game);
-        Masters.Load(game);
 
         system.SetActive(true);
         root.SetActive(true);

@@ -27,12 +27,14 @@ public class BattleFlowTest : SceneTest
         _game = OwnEntries(MainScene.Build());
         FrameLoop.Run(30);
 
-        // The magic's effects are the battle's placeholder effect.
+        // The magic's effects are the battle's placeholder effect, and the character's animation the fighter's.
         var fx = _game.systemVariableMaster.ScreenBattle.BUICommandPrefab.FX_DRAW;
         var magic = MainScene.Filled(new Magic { ID = EMAGICID.MG_FireDash_1, MAIN_MAGICKIND = EMAGICKIND.DMG, TOTALHIT = 1, MAGLISTs = new List<int> { 30 }, ACT = "attack" });
         magic.FX = magic.FX_Range = magic.COMMAND_FX = magic.SUB_KIND_SELF_FX.Fx = fx;
         _game.magicMaster.MAGICs.Add(magic);
-        _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 50, MP = 5, MPGAIN = 3, SPD = 5, MAGIC_LIST = Enumerable.Repeat(magic.ID, 4).ToList() }));
+        var fighter = ScenePrefabs.Part(AssetRegistry.Get<GameObject>("Assets/Resource/Prefab/ScreenBattle.prefab").GetComponent<BattleManager>(), "BcharPrefab");
+        _game.charaMaster.Charas.Add(MainScene.Filled(new Chara { ID = ECHARAID.CH_Natsu, HP = 50, MP = 5, MPGAIN = 3, SPD = 5, MAGIC_LIST = Enumerable.Repeat(magic.ID, 4).ToList(),
+            ANIMATOR_CONTROLLER = fighter.GetComponent<Animator>().runtimeAnimatorController }));
         var reply = new ActionList { ePATTERN = EPATTERN.NOMAL, PROB = 10, MAGICIDs = new List<EMAGICID> { magic.ID } };
         _game.enemyMaster.ENEMYs.Add(MainScene.Filled(new Enemy { ID = EENEMYID.EN_TURTLE, HP = 50, ActionList = new List<ActionList> { reply } }));
         _game.dungeonMaster.DGs.Add(new DUN.Dungeon());
@@ -232,5 +234,20 @@ public class BattleFlowTest : SceneTest
 
         Assert.Equal(2, temp.TotalEnemyCount);
         AssertHandedBackToTheDungeon("WIN");
+    }
+
+    // The action button with no card chosen, on the battle's first turn: the member passes and the enemy replies, then
+    // the command panel is back.
+    [Fact]
+    public void TheActionButtonWithNoCardPassesTheFirstTurnToTheEnemy()
+    {
+        var enemy = Open(enemyHp: 50).EnemyDatas.Single().charaData;
+        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiActionButton").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(600);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(50, enemy.currentHp);
+        Assert.Equal(20, _save.charaDatas[0].currentHp);
+        Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
     }
 }

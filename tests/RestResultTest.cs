@@ -65,8 +65,8 @@ public class RestResultTest : SceneTest
         Assert.Equal(30, _save.tmpQuestData.ResultPoint);
         Assert.Equal("2", ScenePrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_textRank").GetComponent<TMPro.TextMeshProUGUI>().text);
 
-        // The OK shortcut, as its input presses the OK button.
-        ScenePrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_button_OK").GetComponent<Button>().onClick.Invoke();
+        // The OK shortcut's key.
+        Key(ScenePrefabs.Part(Object.FindObjectOfType<ResultManager>(), "_button_OK")).Trigger();
         FrameLoop.Run(10);
 
         Assert.Null(FrameLoop.LastException);

@@ -24,8 +24,18 @@ public abstract class SceneTest
         return game;
     }
 
-    // The party's turn: the card pressed by its slot's input action, the action button, then the attack clip's two
-    // events (the hit and the end), which the Animator stand-in does not play.
+    // The input action of a button's prompt, enabled as a bound device's.
+    protected static UnityEngine.InputSystem.InputAction Key(GameObject button)
+    {
+        var key = ((UnityEngine.InputSystem.InputActionReference)typeof(CALBETEC.UI.ButtonIndicatorControllerBase)
+            .GetField("_inputActionRef", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(button.GetComponent<CALBETEC.UI.ButtonIndicatorControllerBase>())).action;
+        key.Enable();
+        return key;
+    }
+
+    // The party's turn: the card pressed by its slot's input action, then the action button; the member's clip plays
+    // the action.
     protected static void PlayCard(GameManager game, COMDATA.COMMANDID slot)
     {
         var slots = game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
@@ -39,10 +49,6 @@ public abstract class SceneTest
         press.SetValue(0f);
         FrameLoop.Run(10);
         ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiActionButton").GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
-        FrameLoop.Run(60);
-        var fighter = BattleManager.Ins.BCHARs[0].GetComponent<AM.BattleActionManager>();
-        fighter.Event_Effect();
-        FrameLoop.Run(20);
-        fighter.Event_NextAction();
+        FrameLoop.Run(120);
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using CHAR;
 using COMDATA;
 using QUEST;
@@ -45,12 +44,11 @@ public class ShippedDataTest : SceneTest
     }
 
     // From the title: a new game in slot 1 (its resume question answered for the guild), the opening story's talk and
-    // the notices of the member who joined, the guild; its solo entry opens the character select, whose board holds the
-    // guild's quests and whose stage holds both characters; the first quest with Natsu, held on the start, opens the
-    // quest's dungeon at its first room; the run goes through a battle, a treasure, a shop buy and a bonfire to the
-    // floor master, the result and the bookshelf, and back to the guild.
+    // the notices of the member who joined, the guild; then a solo run with Natsu through a battle, a treasure, a shop
+    // buy and a bonfire to the floor master, the result and the bookshelf, and back to the guild, and one with Lucy
+    // through her battles (cards played, the enemy's turns, the wins with her summons) to the result and the guild.
     [Fact]
-    public void ANewGameFromTheTitleRunsASoloQuestBackToTheGuildWithTheShippedData()
+    public void ANewGameFromTheTitleRunsASoloQuestWithEachCharacterBackToTheGuildWithTheShippedData()
     {
         var game = MainScene.Build();
         FrameLoop.Run(90);
@@ -63,40 +61,45 @@ public class ShippedDataTest : SceneTest
         Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
         Assert.Equal(new[] { ECHARAID.CH_Natsu, ECHARAID.CH_Lucy }, game.GetSaveData().PlayableCharacters.Select(c => c.PlayerData.eCHARAID));
 
-        Press(GameObject.Find("_buttonSolo"));
-        Assert.Equal(ESCREEN.CHARASELECT, game.CURRENT_SCREENs.Last());
-        Assert.Equal(2, Object.FindObjectsOfType<DungeonIconManager>().Length);
-        Press(Object.FindObjectsOfType<DungeonIconManager>().First().gameObject, 60);
-        Assert.All(new[] { "Natsu", "Lucy" }, name => Assert.True(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_" + name).GetComponent<Button>().IsInteractable()));
-        Press(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_Natsu"), 60);
-        Press(GameObject.Find("ScreenTutorial/_button_Cancel"), 60);
-        var hold = ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDungeonStart").GetComponent<CALBETEC.UI.ButtonIndicatorHoldController>();
-        var start = ((UnityEngine.InputSystem.InputActionReference)typeof(CALBETEC.UI.ButtonIndicatorControllerBase)
-            .GetField("_inputActionRef", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hold)).action;
-        start.Enable();
-        start.SetValue(1f);
-        FrameLoop.Run(120);
-        start.SetValue(0f);
-        FrameLoop.Run(240);
-        Press(GameObject.Find("ScreenTutorial/_button_Cancel"), 60);
+        // Each character's solo run from the guild: the solo entry opens the character select, whose board holds the
+        // guild's quests and whose stage holds both characters; the first quest with the character, held on the start,
+        // opens the quest's dungeon at its first room. The run, its draws seeded once the dungeon is open, goes room by
+        // room among those offered, to the result, the bookshelf and back to the guild.
+        foreach (var (hero, wanted) in new[] { (ECHARAID.CH_Natsu, new[] { "battle", "treasure", "shop", "bonfire", "floor master", "result" }),
+            (ECHARAID.CH_Lucy, new[] { "battle", "floor master", "result" }) })
+        {
+            Press(GameObject.Find("_buttonSolo"));
+            Assert.Equal(ESCREEN.CHARASELECT, game.CURRENT_SCREENs.Last());
+            Assert.Equal(2, Object.FindObjectsOfType<DungeonIconManager>().Length);
+            Press(Object.FindObjectsOfType<DungeonIconManager>().First().gameObject, 60);
+            Assert.All(new[] { "Natsu", "Lucy" }, name => Assert.True(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_" + name).GetComponent<Button>().IsInteractable()));
+            var chara = GameObject.Find("BChar(Clone)CUT_PLAYER_" + hero);
+            chara.GetComponent<Button>().Select();
+            Press(chara, 60);
+            if (GameObject.Find("ScreenTutorial/_button_Cancel") is GameObject tutorial) Press(tutorial, 60);
+            var start = Key(ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDungeonStart"));
+            start.SetValue(1f);
+            FrameLoop.Run(120);
+            start.SetValue(0f);
+            FrameLoop.Run(240);
+            if (GameObject.Find("ScreenTutorial/_button_Cancel") is GameObject dungeonTutorial) Press(dungeonTutorial, 60);
 
-        Assert.Null(FrameLoop.LastException);
-        Assert.Equal(new[] { ESCREEN.DUGEON }, game.CURRENT_SCREENs);
-        var save = game.GetSaveData();
-        Assert.Equal(EQUESTID.QS_GATE, save.currentDungeon.qUESTID);
-        Assert.Equal(ECHARAID.CH_Natsu, save.charaDatas.Single().PlayerData.eCHARAID);
-        Assert.Equal(4, Object.FindObjectsOfType<DungeonRoomManager>().Count(r => r.GetComponent<CanvasGroup>().interactable));
+            Assert.Null(FrameLoop.LastException);
+            Assert.Equal(new[] { ESCREEN.DUGEON }, game.CURRENT_SCREENs);
+            var save = game.GetSaveData();
+            Assert.Equal(EQUESTID.QS_GATE, save.currentDungeon.qUESTID);
+            Assert.Equal(hero, save.charaDatas.Single().PlayerData.eCHARAID);
+            Assert.Equal(4, Object.FindObjectsOfType<DungeonRoomManager>().Count(r => r.GetComponent<CanvasGroup>().interactable));
 
-        // The solo run, its draws seeded once the dungeon is open: room by room among those offered, to the result,
-        // the bookshelf and back to the guild.
-        CALBETECRandom.SetSeed(1);
-        Random.InitState(1);
-        var done = Walk(game);
+            CALBETECRandom.SetSeed(1);
+            Random.InitState(1);
+            var done = Walk(game);
 
-        Assert.Null(FrameLoop.LastException);
-        Assert.All(new[] { "battle", "treasure", "shop", "bonfire", "floor master", "result" }, what => Assert.Contains(what, done));
-        Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
-        Assert.Single(save.PlayableCharacters[0].PlayerData.memoryLacrymas);
+            Assert.Null(FrameLoop.LastException);
+            Assert.All(wanted, what => Assert.Contains(what, done));
+            Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
+            Assert.Single(save.PlayableCharacters.Single(c => c.PlayerData.eCHARAID == hero).PlayerData.memoryLacrymas);
+        }
     }
 
     // The rooms a walk takes when none offered is wanted, first to last.
@@ -143,9 +146,9 @@ public class ShippedDataTest : SceneTest
             }
             else if (last == ESCREEN.RESULT)
             {
-                // The rank's count runs to its end, then the result's shortcut presses its OK button.
+                // The rank's count runs to its end, then the result's shortcut key finishes it.
                 FrameLoop.Run(600);
-                ScenePrefabs.Part(result, "_button_OK").GetComponent<Button>().onClick.Invoke();
+                Key(ScenePrefabs.Part(result, "_button_OK")).Trigger();
                 FrameLoop.Run(120);
             }
             else if (last == ESCREEN.BOOKSHELF) Press(GameObject.Find("ScreenBookShelf/_content/MemorySlot(Clone)"), 600);

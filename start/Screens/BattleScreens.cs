@@ -1,5 +1,7 @@
 // The main scene's prefabs for the battle screen (the art is not shipped: placeholders holding the parts the code reads).
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using AM;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -10,12 +12,21 @@ public static class BattleScreens
 {
     public static void Build(GameManager game)
     {
+        // The fighters' animator controller, which the characters' entries take: a clip for each ACT that the magic
+        // names, whose events are the hit and then the end of the action; the other states are blank.
+        var controller = new RuntimeAnimatorController { name = "Fighter" };
+        controller.animationClips = game.magicMaster.MAGICs.Select(magic => magic.ACT).Where(act => act != "").Distinct().Select(act => new AnimationClip
+        {
+            name = act, length = 0.6f,
+            events = new[] { new AnimationEvent { functionName = "Event_Effect", time = 0.2f }, new AnimationEvent { functionName = "Event_NextAction", time = 0.6f } },
+        }).ToArray();
+        foreach (var chara in game.charaMaster.Charas) chara.ANIMATOR_CONTROLLER ??= controller;
         var battle = Prefab<BattleManager>("ScreenBattle", m =>
         {
             // A fighter: its rect, sprite, image, animation and trail, and the managers of either side.
             var fighter = Part(m, "BcharPrefab");
             fighter.AddComponent<RectTransform>(); fighter.AddComponent<SpriteRenderer>(); fighter.AddComponent<Image>();
-            fighter.AddComponent<Animator>(); fighter.AddComponent<Trail2D.SpriteTrail>();
+            fighter.AddComponent<Animator>().runtimeAnimatorController = controller; fighter.AddComponent<Trail2D.SpriteTrail>();
             var action = Attach<BattleActionManager>(fighter); Attach<BattleEnemyManager>(fighter); Attach<BattleTargetManager>(fighter);
             Add<ParticleSystem>(action, "_dash_S_FxPrefab", "_dash_M_FxPrefab", "_dash_M2_FxPrefab", "_dash_L_Fx_Prefab", "_dash_S_FxPrefab_R",
                 "_dash_M_FxPrefab_R", "_dash_M2_FxPrefab_R", "_dash_L_Fx_Prefab_R", "_blockFxPrefab", "_blockBreakFxPrefab", "_blockBreakFxPrefabE",
@@ -24,6 +35,7 @@ public static class BattleScreens
             Add<Canvas>(action, "_fukidashiPrefab");
             Attach<FukidashiManager>(Part(action, "_fukidashiPrefab"));
             var summon = Attach<SummonManager>(Part(action, "_summonObjPrefab"));
+            Summons(summon, game.magicMaster.MAGICs);
             Add<SpriteRenderer>(summon, "objSummon", "objShadow");
             Add<ParticleSystem>(summon, "objFx");
             Attach<FadeManager>(Part(m, "FadePrefab"));
@@ -79,6 +91,19 @@ public static class BattleScreens
         shared.IceCommandLock ??= fx; shared.MagicPoint ??= fx; shared.CommandDescFX ??= fx; shared.BuffTypeiconDescFX ??= fx; shared.BuffTypeiconDescFX_UI ??= fx;
         shared.NatsuWin ??= fx; shared.GrayWin ??= fx; shared.ErzaWin ??= fx; shared.WendyWin ??= fx; shared.LucyWin ??= fx;
         shared.GajilWin ??= fx; shared.JubiaWin ??= fx; shared.MirajaneWin ??= fx; shared.LaxusWin ??= fx; shared.GildartsWin ??= fx;
+    }
+
+    // A summon's figures: a blank one for each magic (Lucy's and Wendy's wins show those of the deck that summon).
+    static void Summons(SummonManager summon, List<MAGIC.Magic> magic)
+    {
+        var figures = (System.Collections.IList)typeof(SummonManager).GetField("magicSummonSprites", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(summon);
+        var figure = figures.GetType().GetGenericArguments()[0];
+        foreach (var entry in magic)
+        {
+            var blank = System.Activator.CreateInstance(figure);
+            figure.GetField("MAGICID").SetValue(blank, entry.ID);
+            figures.Add(blank);
+        }
     }
 
     // The battle's effect prefabs in the system variables (the battle, its fighters and its command panel): each gets

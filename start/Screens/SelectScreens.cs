@@ -218,7 +218,7 @@ public static class SelectScreens
         MagicList(m);
     }).gameObject;
 
-    // The result screen, its rows and effects.
+    // The result screen, its rows and effects, and the OK button's prompt (its input action finishes the result).
     static GameObject Result(GameObject amuletIcon)
     {
         var row = ScenePrefabs.Prefab<ResultTextManager>("ResultText", m => Add<ParticleSystem>(m, "_fx"));
@@ -229,6 +229,7 @@ public static class SelectScreens
             MainScene.Set(m, "_resultLevelUpFxPrefab", Fx("ResultLevelUpFx"));
             MainScene.Set(m, "_amuletIconPrefab", amuletIcon);
             Add<Image>(m, "_image_DialogBody", "_imageRankReward", "_imageRankRewardRankUpPanel", "_imageRankReward_Sub");
+            Indicator(ScenePrefabs.Part(m, "_button_OK"), typeof(ButtonIndicatorController));
         }).gameObject;
     }
 }

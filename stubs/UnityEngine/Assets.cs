@@ -87,7 +87,19 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
     }
 
-    public class RuntimeAnimatorController : Object { }
+    // A clip's event: at time (seconds into the clip), the method functionName of the animated object's scripts.
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
+
+    // A controller's states are its clips, each started by the trigger of the clip's name.
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
 }

@@ -30,7 +30,7 @@ namespace UnityEngine
             MessageCache[type] = m;
             return m;
         }
-        static MethodInfo Find(Type type, string name)
+        internal static MethodInfo Find(Type type, string name)
         {
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -1,5 +1,5 @@
 // Stand-in for Unity's rendering, animation and particle components (the engine is not here): nothing is drawn,
-// so they are plain fields and no-ops.
+// so they are plain fields and no-ops, but for the Animator's clips and their animation events.
 using System;
 using System.Collections.Generic;
 
@@ -85,19 +85,64 @@ namespace UnityEngine
         public float length { get; internal set; }
     }
 
-    // No animation runs: triggers are only remembered until reset.
+    // A trigger that names one of the controller's states (a clip of that name) starts it at the next animation
+    // update, after Update and coroutines, and the clip plays over the frame loop's time: each of its events, as the
+    // time passes it, calls that method on the object's scripts (as SendMessage does), and at its end the state is
+    // left. Other triggers are only remembered until reset; nothing is drawn.
     public sealed class Animator : Behaviour
     {
         readonly HashSet<string> _triggers = new HashSet<string>();
+        [NonSerialized] AnimationClip _clip;
+        [NonSerialized] float _time;
+        [NonSerialized] bool _ticking;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public bool keepAnimatorStateOnDisable { get; set; }
         public AnimatorControllerParameter[] parameters { get { return new AnimatorControllerParameter[0]; } }
 
-        public void SetTrigger(string name) { _triggers.Add(name); }
+        public void SetTrigger(string name)
+        {
+            _triggers.Add(name);
+            if (!_ticking) { _ticking = true; FrameLoop.Add(Tick); }
+        }
         public void ResetTrigger(string name) { _triggers.Remove(name); }
-        public void Update(float deltaTime) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+
+        // Evaluates the animator by deltaTime: a triggered state starts, the clip's time moves on and its events are sent.
+        public void Update(float deltaTime)
+        {
+            var from = _time;
+            var next = Array.Find(States(), c => _triggers.Contains(c.name));
+            if (next != null) { _triggers.Remove(next.name); _clip = next; _time = 0f; from = -1f; }
+            var clip = _clip;
+            if (clip == null) return;
+            _time += deltaTime;
+            foreach (var e in clip.events)
+                if (e.time > from && e.time <= _time && clip == _clip) Send(e.functionName);
+            if (clip == _clip && _time >= clip.length) _clip = null;
+        }
+
+        bool Tick()
+        {
+            if (_destroyed) return _ticking = false;
+            if (isActiveAndEnabled) Update(Time.deltaTime);
+            return _ticking = _clip != null || Array.Exists(States(), c => _triggers.Contains(c.name));
+        }
+
+        AnimationClip[] States() { return runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0]; }
+
+        void Send(string method)
+        {
+            var received = false;
+            foreach (var script in gameObject.GetComponents<MonoBehaviour>())
+            {
+                var target = MonoBehaviour.Find(script.GetType(), method);
+                if (target == null) continue;
+                received = true;
+                script.Call(target);
+            }
+            if (!received) Debug.LogError("AnimationEvent '" + method + "' has no receiver.");
+        }
     }
 }
 

@@ -180,7 +180,7 @@ namespace AM
                 // An empty action queue (party swapped out) sets the cancel flag, so the later
                 // WaitBack takes the instant snap-back path instead of the animated return.
                 this._blnCancelFlgEnd = true;
-                Event_NextAction();
+                Event_NextAction(false);
                 return;
             }
 

@@ -36,14 +36,15 @@ namespace CALBETEC.UI
         private readonly List<GameObject> _consoles = new List<GameObject>();
         private readonly List<GameObject> _screenShortCuts = new List<GameObject>();
         private readonly List<Action> _removeCallbacks = new List<Action>();
+        private readonly List<Action> _hiddenPresses = new List<Action>();
 
         /// <summary>
         /// Adds the prompt of target's input action, named text, in a layout corner, and returns
-        /// the prompt object. With onTouch, pressing target (or its action) runs it. _isHold
-        /// shows the prompt's button background from the start, _is_K_B_M makes it a hold prompt
-        /// with a progress gauge, _is_Firework lights it when the hold is full, _is_UI shows the
-        /// background when the main player presses, _is_H_L adds the upgrade mark; _name names
-        /// the prompt object.
+        /// the prompt object. With onTouch, pressing target (or its action, even while target is
+        /// hidden) runs it. _isHold shows the prompt's button background from the start,
+        /// _is_K_B_M makes it a hold prompt with a progress gauge, _is_Firework lights it when the
+        /// hold is full, _is_UI shows the background when the main player presses, _is_H_L adds
+        /// the upgrade mark; _name names the prompt object.
         /// </summary>
         public GameObject SetConsole(GameObject target, ESHORTCUTLAYOUT layout, string text,
                                      bool _isHold = false, bool _is_Firework = false, string _name = "",
@@ -82,6 +83,7 @@ namespace CALBETEC.UI
                 remove();
             }
             _removeCallbacks.Clear();
+            _hiddenPresses.Clear();
             DestroyAll(_consoles);
             DestroyAll(_screenShortCuts);
         }
@@ -166,6 +168,16 @@ namespace CALBETEC.UI
             var button = target.GetComponent<Button>();
             button.onClick.RemoveAllListeners();
             button.onClick.AddListener(onTouch);
+            if (indicator != null)
+            {
+                _hiddenPresses.Add(() =>
+                {
+                    if (button != null && !button.IsActive() && indicator.inputAction != null && indicator.inputAction.action != null && indicator.inputAction.action.triggered)
+                    {
+                        onTouch();
+                    }
+                });
+            }
             _removeCallbacks.Add(() =>
             {
                 if (button != null)
@@ -173,6 +185,18 @@ namespace CALBETEC.UI
                     button.onClick.RemoveAllListeners();
                 }
             });
+        }
+
+        /// <summary>
+        /// A prompt's action pressed while its button is hidden: the button's indicator does not
+        /// run then, so the prompt runs the action.
+        /// </summary>
+        private void Update()
+        {
+            foreach (var press in _hiddenPresses.ToArray())
+            {
+                press();
+            }
         }
 
         private static void DestroyAll(List<GameObject> objects)
