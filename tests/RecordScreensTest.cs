@@ -123,11 +123,12 @@ public class RecordScreensTest : SceneTest
     [Fact]
     public void TheLibrarysTabsListTheItemsMagicAndEnemiesShowTheOneMovedOntoAndCloseBack()
     {
-        // Two items, the first found; a magic and an enemy, both found; a row of a list holds one slot.
+        // Two items, the first found; a magic and an enemy, both found, and an unknown enemy; a row of a list holds one slot.
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_goldenlabyrinthfish }));
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Meet_B }));
         _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, TYPE = MAGIC.EMAGICTYPE.ATTACK }));
         _game.enemyMaster.ENEMYs.Add(MainScene.Filled(new ENEMY.Enemy { ID = ENEMY.EENEMYID.EN_TURTLE, HP = 50 }));
+        _game.enemyMaster.ENEMYs.Add(MainScene.Filled(new ENEMY.Enemy { ID = ENEMY.EENEMYID.EN_DEMON }));
         var record = _game.GetSaveData().archiverecord;
         record.ITEMRECORD.Add(ITEM.EITEMID.IT_goldenlabyrinthfish);
         record.EMAGICRECORD.Add(MAGIC.EMAGICID.MG_SummonAquarius_1);
@@ -148,6 +149,7 @@ public class RecordScreensTest : SceneTest
         MoveOnto<MagicCommandManager>();
         Assert.NotNull(Object.FindObjectOfType<DBOARD.DescriptionBoardManager>());
         Press("ScreenLibrary/_button_Right");
+        MoveOnto<LIB.LibEnemyNamePanelManager>(1);
         MoveOnto<LIB.LibEnemyNamePanelManager>();
         Assert.Equal("50", Text("ScreenLibrary/_EnemyPanel/_textHp"));
 
@@ -156,9 +158,9 @@ public class RecordScreensTest : SceneTest
         Closed<LIB.LibraryManager>();
     }
 
-    static void MoveOnto<T>() where T : Component
+    static void MoveOnto<T>(int row = 0) where T : Component
     {
-        Object.FindObjectOfType<T>().GetComponent<Button>().Select();
+        Object.FindObjectsOfType<T>()[row].GetComponent<Button>().Select();
         FrameLoop.Run(30);
     }
 

@@ -159,7 +159,7 @@ public class StoryFlowTest : SceneTest
         Assert.Null(Object.FindObjectOfType<BookShelfManager>());
     }
 
-    // A book's cover: in the cover view, the card pressed on the book becomes its cover.
+    // A book's cover: in the cover view, the card pressed on the book becomes its cover, and the view is left back to the shelf.
     [Fact]
     public void ABooksCoverIsTheCardPressedInItsCoverView()
     {
@@ -183,6 +183,14 @@ public class StoryFlowTest : SceneTest
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(7, book.bookCover.UID);
         Assert.Same(magic.SPRITE_ICONA, GameObject.Find("ScreenBookShelf/_content/MemorySlot(Clone)/_magicIcon").GetComponent<Image>().sprite);
+
+        // Left back to the shelf, whose cover entry opens the cover view again.
+        var cover = ScenePrefabs.Part(Object.FindObjectOfType<BookShelfManager>(), "_panel_Cover");
+        Press("ScreenBookShelf/_button_Cancel");
+        Assert.False(cover.activeSelf);
+        Press("ScreenBookShelf/_button_Cover");
+        Assert.Null(FrameLoop.LastException);
+        Assert.True(cover.activeSelf);
     }
 
     [Fact]

@@ -31,6 +31,8 @@ public static class GuildScreens
         shared.AmuletIcon ??= amuletIcon;
         shared.AchiveStar ??= ScenePrefabs.Prefab<AchiveStarManager>("AchiveStar").gameObject;
         shared.Star ??= ScenePrefabs.Prefab<Image>("Star").gameObject;
+        // The question mark the library's enemy panel shows for an enemy not yet met (a blank sprite).
+        game.systemVariableMaster.SystemImage.ImageQuestion ??= new Sprite { texture = new Texture2D() };
     }
 
     // An icon, bar or slot entry: a button with a select hook and an image.
@@ -73,7 +75,8 @@ public static class GuildScreens
 
     // The bookshelf (its sorting canvas read by the book detail) and its memory slots, one per stored book: the
     // cover images and the star effect a new cover plays; the book detail's card objects (a deck's most, 20), which
-    // the cover choice hooks.
+    // the cover choice hooks. The cover view locks the screen's group, so the cards and the cover view's buttons have
+    // groups that ignore their parents'.
     static GameObject BookShelf()
     {
         var slot = ScenePrefabs.Prefab<BookShelfMemoryManager>("MemorySlot", m =>
@@ -90,6 +93,8 @@ public static class GuildScreens
             MainScene.Set(m, "_magicCommands", Enumerable.Range(0, 20)
                 .Select(i => SelectScreens.MagicCommand("MagicCommand" + i, Part(m, "_imageMagicPanel").transform))
                 .Select(card => card.AddComponent<UnityEngine.EventSystems.EventTrigger>().gameObject).ToList());
+            foreach (var part in m.GetComponentsInChildren<CanvasGroup>(true))
+                part.ignoreParentGroups = part.name.StartsWith("MagicCommand") || part.name is "_button_Cancel" or "_button_CoverSet" or "_button_CoverClear";
         }).gameObject;
     }
 

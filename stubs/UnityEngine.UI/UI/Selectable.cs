@@ -12,14 +12,20 @@ namespace UnityEngine.UI
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-        // Its own flag, and every CanvasGroup above it that is enabled must allow interaction, as in Unity.
+        // Its own flag, and every CanvasGroup above it that is enabled must allow interaction, as in Unity, up to the
+        // first group that ignores its parent groups.
         public virtual bool IsInteractable()
         {
             if (!m_Interactable) return false;
             for (var t = transform; t != null; t = t.parent)
             {
+                var ignoreParents = false;
                 foreach (var group in t.GetComponents<CanvasGroup>())
+                {
                     if (group.enabled && !group.interactable) return false;
+                    ignoreParents |= group.ignoreParentGroups;
+                }
+                if (ignoreParents) break;
             }
             return true;
         }
