@@ -24,7 +24,7 @@ public class ShippedDataTest : SceneTest
         Assert.Equal(ECHARAID.CH_Natsu, natsu.eCHARAID);
         Assert.Equal(25, natsu.currentLacryma.AbilityMatrices.Count);
         Assert.True(natsu.currentLacryma.MagicList.Count > game.systemVariableMaster.ScreenSelectMagic.MagicDelMin);
-        Assert.Equal(new[] { EQUESTID.QS_GATE, EQUESTID.QS_LABYRINTH }, save.eQUESTIDs);
+        Assert.Equal(new[] { EQUESTID.QS_LABYRINTH, EQUESTID.QS_DEEP_LABYRINTH }, save.eQUESTIDs);
         Assert.Contains(game.charaMaster.Charas, c => c.ID == ECHARAID.CH_Lucy && c.PLAYABLEFLG);
         foreach (var floor in save.eQUESTIDs.SelectMany(id => game.questMaster.Quests.Single(q => q.ID == id).QUESTDETAILs))
         {
@@ -83,20 +83,31 @@ public class ShippedDataTest : SceneTest
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { ESCREEN.DUGEON }, game.CURRENT_SCREENs);
         var save = game.GetSaveData();
-        Assert.Equal(EQUESTID.QS_GATE, save.currentDungeon.qUESTID);
+        Assert.Equal(EQUESTID.QS_LABYRINTH, save.currentDungeon.qUESTID);
         Assert.Equal(ECHARAID.CH_Natsu, save.charaDatas.Single().PlayerData.eCHARAID);
         Assert.Equal(4, Object.FindObjectsOfType<DungeonRoomManager>().Count(r => r.GetComponent<CanvasGroup>().interactable));
 
         // The solo run, its draws seeded once the dungeon is open: room by room among those offered, to the result,
         // the bookshelf and back to the guild.
+        Assert.True(save.charaDatas[0].Atk > game.charaMaster.Charas[0].ATK);
         CALBETECRandom.SetSeed(1);
         Random.InitState(1);
         var done = Walk(game);
+        while (game.CURRENT_SCREENs.Last() == ESCREEN.INFO) Press(GameObject.Find("ScreenInfomation/_ButtonClose"));
 
         Assert.Null(FrameLoop.LastException);
         Assert.All(new[] { "battle", "treasure", "shop", "bonfire", "floor master", "result" }, what => Assert.Contains(what, done));
         Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
         Assert.Single(save.PlayableCharacters[0].PlayerData.memoryLacrymas);
+        // The clear raised the rank, whose reward is the bookmark amulet, and opened the guild select and the
+        // difficulties: the select's arrow takes the quest's harder one.
+        Assert.Equal(2, save.Rank);
+        Assert.Contains(AMULET.EAMULETID.AM_MEMORY_BM, save.AcquiredAmulets);
+        Assert.True(ScenePrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_guildSelect").activeSelf);
+        Press(GameObject.Find("_buttonSolo"));
+        Press(GameObject.Find("ScreenTutorial/_button_Cancel"), 60);
+        Press(ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDifficultyRight/_button"));
+        Assert.Equal(DIFF.EDEFFID.DF_S_HARD, QuestEntryDataManager.Ins.GetQuestEntryData(EQUESTID.QS_LABYRINTH).eDEFFID);
     }
 
     // The rooms a walk takes when none offered is wanted, first to last.
