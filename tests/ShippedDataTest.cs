@@ -23,7 +23,7 @@ public class ShippedDataTest : SceneTest
         Assert.Equal(ECHARAID.CH_Natsu, natsu.eCHARAID);
         Assert.Equal(25, natsu.currentLacryma.AbilityMatrices.Count);
         Assert.True(natsu.currentLacryma.MagicList.Count > game.systemVariableMaster.ScreenSelectMagic.MagicDelMin);
-        Assert.Equal(new[] { EQUESTID.QS_GATE, EQUESTID.QS_LABYRINTH }, save.eQUESTIDs);
+        Assert.Equal(new[] { EQUESTID.QS_LABYRINTH, EQUESTID.QS_DEEP_LABYRINTH }, save.eQUESTIDs);
         Assert.Contains(game.charaMaster.Charas, c => c.ID == ECHARAID.CH_Lucy && c.PLAYABLEFLG);
         foreach (var floor in save.eQUESTIDs.SelectMany(id => game.questMaster.Quests.Single(q => q.ID == id).QUESTDETAILs))
         {
@@ -69,6 +69,7 @@ public class ShippedDataTest : SceneTest
             (ECHARAID.CH_Lucy, new[] { "battle", "floor master", "result" }) })
         {
             Press(GameObject.Find("_buttonSolo"));
+            if (GameObject.Find("ScreenTutorial/_button_Cancel") is GameObject selectTutorial) Press(selectTutorial, 60);
             Assert.Equal(ESCREEN.CHARASELECT, game.CURRENT_SCREENs.Last());
             Assert.Equal(2, Object.FindObjectsOfType<DungeonIconManager>().Length);
             Press(Object.FindObjectsOfType<DungeonIconManager>().First().gameObject, 60);
@@ -87,19 +88,32 @@ public class ShippedDataTest : SceneTest
             Assert.Null(FrameLoop.LastException);
             Assert.Equal(new[] { ESCREEN.DUGEON }, game.CURRENT_SCREENs);
             var save = game.GetSaveData();
-            Assert.Equal(EQUESTID.QS_GATE, save.currentDungeon.qUESTID);
+            Assert.Equal(EQUESTID.QS_LABYRINTH, save.currentDungeon.qUESTID);
             Assert.Equal(hero, save.charaDatas.Single().PlayerData.eCHARAID);
             Assert.Equal(4, Object.FindObjectsOfType<DungeonRoomManager>().Count(r => r.GetComponent<CanvasGroup>().interactable));
+            // The amulets she or he brings apply as the dungeon starts.
+            var entry = game.charaMaster.Charas.Single(c => c.ID == hero);
+            Assert.True(save.charaDatas[0].Atk > entry.ATK || save.charaDatas[0].Hp > entry.HP);
 
             CALBETECRandom.SetSeed(1);
             Random.InitState(1);
             var done = Walk(game);
+            while (game.CURRENT_SCREENs.Last() == ESCREEN.INFO) Press(GameObject.Find("ScreenInfomation/_ButtonClose"));
 
             Assert.Null(FrameLoop.LastException);
             Assert.All(wanted, what => Assert.Contains(what, done));
             Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
             Assert.Single(save.PlayableCharacters.Single(c => c.PlayerData.eCHARAID == hero).PlayerData.memoryLacrymas);
         }
+
+        // The clears raised the rank, whose reward is the bookmark amulet, and opened the guild select and the
+        // difficulties: the select's arrow takes the quest's harder one.
+        Assert.True(game.GetSaveData().Rank >= 2);
+        Assert.Contains(AMULET.EAMULETID.AM_MEMORY_BM, game.GetSaveData().AcquiredAmulets);
+        Assert.True(ScenePrefabs.Part(Object.FindObjectOfType<GuildManager>(), "_guildSelect").activeSelf);
+        Press(GameObject.Find("_buttonSolo"));
+        Press(ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDifficultyRight/_button"));
+        Assert.Equal(DIFF.EDEFFID.DF_S_HARD, QuestEntryDataManager.Ins.GetQuestEntryData(EQUESTID.QS_LABYRINTH).eDEFFID);
     }
 
     // The rooms a walk takes when none offered is wanted, first to last.
