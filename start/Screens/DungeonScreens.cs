@@ -14,7 +14,19 @@ public static class DungeonScreens
     {
         MainScene.Set(game, "_screenBDUIPrefab", BDUIPrefab());
         MainScene.Set(game, "_screenDungeonPrefab", DungeonPrefab());
+        // The system master's hint boards, which the dungeon's reward screen shows (the mini one for the replacing card).
+        var shared = game.systemVariableMaster.generalPrefab;
+        shared.TipsBoard ??= TipsBoard("TipsBoard");
+        shared.TipsBoardMini ??= TipsBoard("TipsBoardMini");
     }
+
+    // A hint board: its title, text and face, faded in as a whole.
+    static GameObject TipsBoard(string name) => ScenePrefabs.Prefab<TBOARD.TipsBoardManager>(name, m =>
+    {
+        m.gameObject.AddComponent<CanvasGroup>();
+        Add<TMPro.TextMeshProUGUI>(m, "_textTitle", "_textDesc");
+        Add<Image>(m, "_imageFace");
+    }).gameObject;
 
     // The BDUI panels with input on the dungeon screen (the screen takes it from them while another screen is up), and those
     // of them that take none while the detail mode walks over the amulets.
