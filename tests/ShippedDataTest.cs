@@ -47,8 +47,9 @@ public class ShippedDataTest : SceneTest
     // From the title: a new game in slot 1 (its resume question answered for the guild), the opening story's talk and
     // the notices of the member who joined, the guild; its solo entry opens the character select, whose board holds the
     // guild's quests and whose stage holds both characters; the first quest with Natsu, held on the start, opens the
-    // quest's dungeon at its first room; the run goes through a battle, a treasure, a shop buy and a bonfire to the
-    // floor master, the result and the bookshelf, and back to the guild.
+    // quest's dungeon at its first room; the run goes through a battle, a treasure, a bonfire's rest and another's
+    // enchant to the floor master, the result and the bookshelf, and back to the guild (the floor's later rooms, drawn
+    // as the dungeon opens from the clock, decide whether a shop, the event or the replacing card's room comes by).
     [Fact]
     public void ANewGameFromTheTitleRunsASoloQuestBackToTheGuildWithTheShippedData()
     {
@@ -94,7 +95,7 @@ public class ShippedDataTest : SceneTest
         var done = Walk(game);
 
         Assert.Null(FrameLoop.LastException);
-        Assert.All(new[] { "battle", "treasure", "shop", "bonfire", "floor master", "result" }, what => Assert.Contains(what, done));
+        Assert.All(new[] { "battle", "treasure", "bonfire", "enchant", "floor master", "result" }, what => Assert.Contains(what, done));
         Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
         Assert.Single(save.PlayableCharacters[0].PlayerData.memoryLacrymas);
     }
@@ -104,9 +105,11 @@ public class ShippedDataTest : SceneTest
 
     // What a player does on each screen of the run, until the guild: in the dungeon the first room offered of a
     // kind not yet seen (a shop once the lacrima pays for an item, a bonfire once the hero is hurt), else any but
-    // a battle or an event; in a battle the hand's first damage card; every reward taken; at the shop the first ware
-    // the lacrima pays for; at the bonfire a rest; the event's first answer; the result's steps and the bookshelf's
-    // first place. Returns what was done, in order.
+    // a battle or an event (an event and a replacing card's room wanted once); in a battle the hand's first damage card;
+    // every reward taken, a card to choose its first; at the shop the first ware the lacrima pays for; at the bonfire a
+    // rest, else an enchant of the deck's first card (its left trait), then a talk; the deck edit's first card for a
+    // replacing card; the event's last answer; the result's steps and the bookshelf's first place. Returns what was
+    // done, in order.
     static System.Collections.Generic.List<string> Walk(GameManager game)
     {
         var save = game.GetSaveData();
@@ -132,6 +135,19 @@ public class ShippedDataTest : SceneTest
                 if (save.itemDatas.Count > items) Did("treasure");
                 // A full bag refuses an item: the reward is left.
                 if (GameObject.Find("ScreenReward/_ButtonClose") is GameObject close) Press(close);
+            }
+            // A reward to choose (the replacing card's): its first card, which the deck edit then takes in.
+            else if (last == ESCREEN.REWARD && GameObject.Find("ScreenReward/_layoutReward/RewardPanel0") is GameObject pick) Press(pick);
+            else if (last == ESCREEN.SELECTMAGIC && game.CURRENT_SCREENs.Contains(ESCREEN.CUT) && done.Contains("enchant"))
+                Press(GameObject.Find("SelectEnchantButton_L"));
+            else if (last == ESCREEN.SELECTMAGIC)
+            {
+                // The deck edit: the deck's first card, enchanted at a bonfire (then its left trait) or given up for
+                // the replacing card.
+                var card = Object.FindObjectOfType<MagicListManager>().GetIcons().First();
+                card.GetComponent<Button>().Select();
+                Press(card);
+                Did(game.CURRENT_SCREENs.Contains(ESCREEN.CUT) ? "enchant" : "replace");
             }
             else if (last == ESCREEN.REST) Press(ScenePrefabs.Part(Object.FindObjectOfType<RestManager>(), "_buttonClose"));
             else if (last == ESCREEN.RESULT && !done.Contains("result"))
@@ -171,10 +187,19 @@ public class ShippedDataTest : SceneTest
                     Press(dialog, 300);
                     if (hero.currentHp > hp) Did("bonfire");
                 }
+                else if (save.currentDungeon.SelectCost > 0 && !done.Contains("enchant")) Press(GameObject.Find("SINGULA"));
+                else if (save.currentDungeon.SelectCost > 0 && !done.Contains("talk"))
+                {
+                    Press(GameObject.Find("TALK"));
+                    Did("talk");
+                }
                 else Press(ScenePrefabs.Part(cut, "_buttonClose"), 300);
             }
-            else if (last == ESCREEN.CUT && new[] { "_buttonLayoutLeft", "_buttonLayoutRight" }.Select(n => ScenePrefabs.Part(cut, n).transform).FirstOrDefault(t => t.childCount > 0) is Transform answers)
+            else if (last == ESCREEN.CUT && new[] { "_buttonLayoutLeft", "_buttonLayoutRight" }.Select(n => ScenePrefabs.Part(cut, n).transform).LastOrDefault(t => t.childCount > 0) is Transform answers)
+            {
                 Press(answers.GetChild(0).gameObject, 300);
+                Did("event");
+            }
             else if (last == ESCREEN.CUT && GameObject.Find("_buttonEvent") is GameObject next) Press(next, 300);
             else if (last == ESCREEN.DUGEON && Object.FindObjectsOfType<DungeonRoomManager>().Where(r => r.GetComponent<CanvasGroup>().interactable).ToList() is var rooms && rooms.Count > 0)
             {
@@ -184,9 +209,11 @@ public class ShippedDataTest : SceneTest
                     EV.EROOMTYPE.REST => !done.Contains("bonfire") && hero.currentHp < hero.Hp,
                     EV.EROOMTYPE.ITEM => !done.Contains("treasure"),
                     EV.EROOMTYPE.ENEMY => !done.Contains("battle"),
+                    EV.EROOMTYPE.EVENT => !done.Contains("event"),
+                    EV.EROOMTYPE.ITEM_SELECT_REPLACE => !done.Contains("replace"),
                     _ => false,
                 };
-                var kinds = new[] { EV.EROOMTYPE.SHOP, EV.EROOMTYPE.REST, EV.EROOMTYPE.ITEM, EV.EROOMTYPE.ENEMY };
+                var kinds = new[] { EV.EROOMTYPE.SHOP, EV.EROOMTYPE.REST, EV.EROOMTYPE.ITEM, EV.EROOMTYPE.ENEMY, EV.EROOMTYPE.EVENT, EV.EROOMTYPE.ITEM_SELECT_REPLACE };
                 var room = kinds.Where(Wanted).Select(kind => rooms.FirstOrDefault(r => r.RoomData.eROOMTYPE == kind)).FirstOrDefault(r => r != null)
                     ?? rooms.OrderBy(r => System.Array.IndexOf(Detours, r.RoomData.eROOMTYPE)).First();
                 room.GetButton().OnSubmit(null);
