@@ -100,6 +100,30 @@ public class ShippedDataTest : SceneTest
         Assert.Single(save.PlayableCharacters[0].PlayerData.memoryLacrymas);
     }
 
+    // The ending: a game that has cleared the labyrinth comes back to the guild, whose story plays the shipped credits
+    // line by line, to the cut's end.
+    [Fact]
+    public void TheLabyrinthsClearEndsInTheShippedCredits()
+    {
+        var game = MainScene.Build();
+        FrameLoop.Run(60);
+        game.CloseTitleScreen();
+        game.NewGame(1);
+        var record = game.GetSaveData().archiverecord;
+        record.eCLREARCUTIDs.Add(CUT.ECUTID.OPENING_01);
+        record.clearInfoDatas.Add(new ACH.ClearInfoData { eQUESTID = EQUESTID.QS_LABYRINTH });
+
+        game.OpenGuildScrean();
+        FrameLoop.Run(60);
+        Assert.Single(Object.FindObjectsOfType<CREDIT.CreditUIManager>());
+        FrameLoop.Run(200);
+        Assert.Equal(2, Object.FindObjectsOfType<CREDIT.CreditUIManager>().Length);
+        FrameLoop.Run(600);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Contains(CUT.ECUTID.ENDING, record.eCLREARCUTIDs);
+    }
+
     // The rooms a walk takes when none offered is wanted, first to last.
     static readonly EV.EROOMTYPE[] Detours = { EV.EROOMTYPE.NONE, EV.EROOMTYPE.LACRIMA, EV.EROOMTYPE.SHOP, EV.EROOMTYPE.REST, EV.EROOMTYPE.ITEM, EV.EROOMTYPE.ENEMY, EV.EROOMTYPE.EVENT };
 
