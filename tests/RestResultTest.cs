@@ -117,7 +117,7 @@ public class RestResultTest : SceneTest
         Assert.Equal(new[] { ESCREEN.REST }, _game.CURRENT_SCREENs);
 
         var centre = Object.FindObjectOfType<AbilityMatrixManager>().GetIcons()[12];
-        centre.GetComponent<ABILITYICON.AbilityIconManager>().GetGetButton().onClick.Invoke();
+        centre.GetComponent<ABILITYICON.AbilityIconManager>().GetGetButton().OnSubmit(null);
         FrameLoop.Run(60);
 
         Assert.Null(FrameLoop.LastException);
@@ -125,7 +125,7 @@ public class RestResultTest : SceneTest
         Assert.Equal(hp + 10, hero.Hp);
         Assert.Equal(2, _save.lacrimaDatas[0].Number);
 
-        ScenePrefabs.Part(Object.FindObjectOfType<RestManager>(), "_buttonClose").GetComponent<Button>().onClick.Invoke();
+        ScenePrefabs.Part(Object.FindObjectOfType<RestManager>(), "_buttonClose").GetComponent<Button>().OnSubmit(null);
         FrameLoop.Run(10);
 
         Assert.Null(FrameLoop.LastException);
