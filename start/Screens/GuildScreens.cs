@@ -187,7 +187,7 @@ public static class GuildScreens
         }).gameObject;
     }
 
-    // The log and its clear records (crown and character images), its tabs and its solo grid.
+    // The log and its clear records (crown and character images), its tabs, its solo grid and the team record's members.
     static GameObject Log()
     {
         var record = ScenePrefabs.Prefab<RecordManager>("Record", m =>
@@ -200,6 +200,7 @@ public static class GuildScreens
             MainScene.Set(m, "_recordPrefab", record.gameObject);
             Add<Image>(m, "_tabPoint", "_tabTime");
             Add<GridLayoutGroup>(m, "_soloContent");
+            Add<Animator>(m, "_chara1", "_chara2", "_chara3");
         }).gameObject;
     }
 
@@ -215,10 +216,12 @@ public static class GuildScreens
         }).gameObject;
     }
 
-    // The notices: the panel showing what was got, the effect a notice plays, and the close entry, a button prompt.
+    // The notices: the panel showing what was got, the magic card a got card shows, the effect a notice plays, and the
+    // close entry, a button prompt.
     static GameObject Infomation() => ScenePrefabs.Prefab<INFO.InfomationManager>("ScreenInfomation", m =>
     {
         Add<Image>(m, "_panelGet");
+        MainScene.Set(m, "_magicCommandPrefab", SelectScreens.MagicCommand("MagicCommand"));
         Add<ParticleSystem>(m, "_fxPrefab", "_fxLost");
         MainScene.Set(m, "_ButtonClose_I", Indicator<ButtonIndicatorController>(Part(m, "_ButtonClose")));
     }).gameObject;
