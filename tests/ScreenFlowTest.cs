@@ -247,8 +247,8 @@ public class ScreenFlowTest : SceneTest
     public void RestoreDefaultsPutsTheDefaultsBackAndAReturnToTitleCanBeCancelled()
     {
         NewGame();
+        _game.systemVariableMaster.OptionButtonPrm.SHOWOPTIONs.Add(ESCREEN.SAVELOAD);
         Press("_buttonNewGame");
-        OptionButtonManager.Ins.ForceSwitchOptionButton(true);
         OptionButtonManager.Ins.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
         FrameLoop.Run(90);
         Step("_tipsSwitch");

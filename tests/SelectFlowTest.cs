@@ -90,9 +90,7 @@ public class SelectFlowTest : SceneTest
     {
         _game.charaMaster.Charas[0].EAMULETIDs.Add(EAMULETID.AM_046);
         ChooseNatsu();
-        var hold = ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDungeonStart").GetComponent<CALBETEC.UI.ButtonIndicatorHoldController>();
-        var action = ((InputActionReference)typeof(CALBETEC.UI.ButtonIndicatorControllerBase).GetField("_inputActionRef", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hold)).action;
-        action.Enable();
+        var action = Key(ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDungeonStart"));
         action.SetValue(1f);
         FrameLoop.Run(120);
         action.SetValue(0f);
