@@ -305,4 +305,52 @@ public class CutSceneTest : SceneTest
         Assert.Null(CutScene());
         Assert.Contains(ECUTID.ENDING, _game.GetSaveData().archiverecord.eCLREARCUTIDs);
     }
+
+    // The shop's upgrade, for every shipped spell the hero can be offered (the shipped magic and buff masters, read as
+    // the start reads them; the rare draw asked first, so the one rare spell is offered with all the common ones): the
+    // ware of a held spell, chosen, offers the upgrade, which opens the hero's deck on that spell; confirmed, the held
+    // copy goes up a grade for the ware's price in lacrima, and the shop comes back usable.
+    [Fact]
+    public void TheShopUpgradesEachShippedSpellHeldForItsPriceAndComesBack()
+    {
+        // The shop shows the party's status, its item bag and menu, which the deck's screen opened over it takes.
+        var show = Step(EBHAVIORTYPE.DISPLAY_BDUI);
+        show.EUIOBJs.AddRange(new[] { EUIOBJ.CHARASTATUS, EUIOBJ.ITEM, EUIOBJ.MENU });
+        Cut(ECUTID.SHOP, show, Step(EBHAVIORTYPE.SHOP));
+        foreach (var master in new[] { "magicMaster", "buffDebuffMaster" })
+            Newtonsoft.Json.JsonConvert.PopulateObject(System.IO.File.ReadAllText(System.IO.Path.Combine(Masters.Folder, master + ".json")),
+                typeof(GameManager).GetField(master).GetValue(_game), Masters.Settings);
+        var spells = _game.magicMaster.MAGICs.Where(m => m.eCHARAID == ECHARAID.CH_None || m.eCHARAID == ECHARAID.CH_Natsu).Select(m => m.ID).ToList();
+        _game.systemVariableMaster.ScreenReward.rarityLots.RemoveAll(l => l.RARITY == MAGIC.ERARITY.COMMON);
+        var table = new SHOP.MagicShopTable { NUM = spells.Count, mAGICPROBs = spells.Select(_ => new SHOP.MAGICPROB { Num = 1 }).ToList() };
+        _game.shopTableMaster.SHOPTABLES.Add(MainScene.Filled(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, magicShopTable = table }));
+        var save = _game.GetSaveData();
+        var deck = save.PlayableCharacters.Single().PlayerData.currentLacryma.MagicList;
+        deck.Clear();
+        foreach (var id in spells) deck.Add(new MAGIC.MagicSlotData { UID = deck.Count + 1, EMAGICID = id });
+        WalkInto(EROOMTYPE.SHOP);
+        save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number = 1000;
+        var wares = Object.FindObjectsOfType<CutShopButtonManager>().Where(w => w.CurrentSaleData != null).ToList();
+        Assert.Equal(spells.OrderBy(id => id), wares.Select(w => w.CurrentSaleData.magicSlotData.EMAGICID).OrderBy(id => id));
+
+        foreach (var ware in wares)
+        {
+            var sale = ware.CurrentSaleData;
+            var held = deck.Single(m => m.EMAGICID == sale.magicSlotData.EMAGICID);
+            var lacrima = save.GetLacrimaNum();
+            ware.GetComponent<Button>().Select();
+            FrameLoop.Run(10);
+            Press(GameObject.Find("_buttonShopUpgrade"));
+            Assert.Null(FrameLoop.LastException);
+            Assert.Equal(ESCREEN.SELECTMAGIC, _game.CURRENT_SCREENs.Last());
+            Press(UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+
+            Assert.Null(FrameLoop.LastException);
+            Assert.Equal(1, held.Count);
+            Assert.Equal(lacrima - sale.BUYC, save.GetLacrimaNum());
+            Assert.Equal(ESCREEN.CUT, _game.CURRENT_SCREENs.Last());
+            Assert.True(GameObject.Find("_buttonShopClose").GetComponent<Button>().IsInteractable());
+        }
+    }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using COMDATA;
 using SAVELOAD;
 using UnityEngine;
@@ -291,5 +292,29 @@ public class BetaBuildTest : SceneTest
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { ESCREEN.TITLE }, game.CURRENT_SCREENs);
         Assert.Null(Object.FindObjectOfType<DbugOptopnScreenManager>());
+    }
+
+    // In a new game, the debug screen's item entry puts the system master's debug items (shipped ones) in the bag.
+    [Fact]
+    public void TheDebugItemEntryPutsTheListedItemsInTheBag()
+    {
+        var game = MainScene.Build(switchBeta: true);
+        FrameLoop.Run(90);
+        game.NewGame(1);
+        var bag = game.GetSaveData().itemDatas;
+        var before = bag.Count;
+        GameObject.Find("_buttonOption").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(90);
+        GameObject.Find("_debugEnableButton").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+
+        GameObject.Find("_debugCanvas/_buttonItemGet").GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        var listed = game.systemVariableMaster.DBGPrm.itemDatas.ConvertAll(i => i.eITEMID);
+        Assert.NotEmpty(listed);
+        Assert.All(listed, id => Assert.Contains(game.itemMaster.Items, i => i.ID == id));
+        Assert.Equal(listed, bag.Skip(before).Select(i => i.eITEMID));
     }
 }

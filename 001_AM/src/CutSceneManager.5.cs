@@ -635,6 +635,7 @@ public partial class CutSceneManager : MonoBehaviour
                     break;
                 case COMDATA.ESCREENCUT.SHOP:
                     _buttonShopBuy.GetComponent<Button>().interactable = true;
+                    _buttonShopUpgrade.GetComponent<Button>().interactable = true;
                     _buttonShopClose.GetComponent<Button>().interactable = true;
                     _buttonCutSceneShops.ForEach(si =>
                     {
