@@ -150,8 +150,8 @@ public class CutSceneTest : SceneTest
         Assert.Null(CutScene());
     }
 
-    // The bonfire's talk: asked once, it takes the bonfire's one action and plays the quest's talk cut over the
-    // bonfire; the talk's end closes both cuts back into the dungeon.
+    // The bonfire's talk: asked once with its own question, it takes the bonfire's one action and plays the quest's
+    // talk cut over the bonfire; the talk's end closes both cuts back into the dungeon.
     [Fact]
     public void TheBonfiresTalkPlaysTheQuestsTalkAndClosesTheCut()
     {
@@ -167,6 +167,9 @@ public class CutSceneTest : SceneTest
         WalkInto(EROOMTYPE.REST);
 
         Press(GameObject.Find("TALK"));
+        var question = ScenePrefabs.Part(DialogContainerManager.Ins, "_textDiscription").GetComponent<TMPro.TextMeshProUGUI>().text;
+        Assert.NotEmpty(question);
+        Assert.Equal(UtilityManager.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_BONFIRE_SELECT_LABITALK), question);
         Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(0, _game.GetSaveData().currentDungeon.SelectCost);

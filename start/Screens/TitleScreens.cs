@@ -58,7 +58,10 @@ public static class TitleScreens
             var content = ScenePrefabs.Part(list, "_content");
             content.AddComponent<VerticalLayoutGroup>();
             ScenePrefabs.Part(list, "_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
-            MainScene.Set(list, "_onOffOptions", new[] { new OptionSwitchController.OptionData(), new OptionSwitchController.OptionData() });
+            // The on/off choices (index 0 is on) name the talk switch's ON and OFF keys; the window choices name none, as
+            // the key enum has no full-screen or window member.
+            MainScene.Set(list, "_onOffOptions", new[] { new OptionSwitchController.OptionData { localizedText = COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DUNGEON_TALK_SELECT_ON },
+                new OptionSwitchController.OptionData { localizedText = COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DUNGEON_TALK_SELECT_OFF } });
             MainScene.Set(list, "_windowSizeOptions", new[] { new OptionSwitchController.OptionData(), new OptionSwitchController.OptionData() });
             MainScene.Set(list, "_fpsOptions", new[] { 30, 60, 120 });
             ScenePrefabs.Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_debugEnableButton"));
