@@ -19,7 +19,7 @@ public class BattleFlowTest : SceneTest
 {
     readonly GameManager _game;
     readonly SaveData _save;
-    readonly GameObject _dungeon;
+    GameObject _dungeon;
     string _ended;
 
     public BattleFlowTest()
@@ -47,25 +47,24 @@ public class BattleFlowTest : SceneTest
         _game.tutorialMaster.Tutorials.AddRange(tutorials.Select(id => new TUT.Tutorial { ID = id }));
         _save.tutorials.AddRange(tutorials.Select(id => new SaveData.TutorialState { ID = id, Read = true }));
         _save.charaDatas = new List<CharaData> { _save.PlayableCharacters[0] };
-        UtilityManager.Ins.CharaInit(_save.charaDatas);
-
-        // The quest's dungeon as GameManager opens it: the BDUI screen, then the dungeon screen, which adds the party's
-        // status panel and sets up the item bag. The battle's draws are seeded.
         _game.questMaster.Quests.Add(new QUEST.Quest { ID = QUEST.EQUESTID.QS_GATE, StartFloor = 1, MaxFloor = 1,
             QUESTDETAILs = { new QUEST.QuestDetails { FloorNumber = 1, MAXSTEPS = 5, eROOMTYPEs = { new QUEST.QuestRoomTypeDetails { eROOMTYPE = EV.EROOMTYPE.NONE } } } } });
         _game.roomEventMaster.EVENTs.Add(new EV.RoomEvent { ID = EV.EROOMTYPE.NONE });
         _game.difficultyMaster.Difficultys.Add(new DIFF.Difficulty());
+    }
+
+    // The party takes its places in the quest's dungeon as GameManager opens it (the BDUI screen, then the dungeon
+    // screen, which adds the party's status panels and sets up the item bag), and an enemy room opens the battle: the
+    // group's waves (one enemy each), the three endings, and the dungeon put away while the battle runs. The battle's
+    // draws are seeded. Returns the battle's data once the enemies are in.
+    TempBattleData Open(int enemyHp, int waves = 1)
+    {
+        UtilityManager.Ins.CharaInit(_save.charaDatas);
         _game.OpenBDUIScreen();
         _game.OpenDungeonScreen(new DUNGEON.DungeonManager_In { eQUESTID = QUEST.EQUESTID.QS_GATE, startfloor = 1 });
         FrameLoop.Run(180);
         CALBETECRandom.SetSeed(1);
         _dungeon = _game.GetScreenDungeon();
-    }
-
-    // As an enemy room of the dungeon opens it: the group's waves (one enemy each), the three endings, and the
-    // dungeon put away while the battle runs. Returns the battle's data once the enemies are in.
-    TempBattleData Open(int enemyHp, int waves = 1)
-    {
         _game.enemyMaster.ENEMYs[0].HP = enemyHp;
         var group = new EnemyGroupData { eNEMYGROUPs = new List<EnemyGroup>() };
         for (int i = 0; i < waves; i++)
@@ -127,16 +126,16 @@ public class BattleFlowTest : SceneTest
         AssertHandedBackToTheDungeon("WIN");
     }
 
-    // The redraw button: the cards not chosen are drawn anew (the hand is full again), for the HP cost, once in the
-    // battle.
+    // The redraw button's key held: the cards not chosen are drawn anew (the hand is full again), for the HP cost, once
+    // in the battle.
     [Fact]
-    public void TheRedrawButtonDrawsANewHandOnceForItsHpCost()
+    public void TheRedrawKeyHeldDrawsANewHandOnceForItsHpCost()
     {
         _game.systemVariableMaster.SystemPrm.ReloadHpCost = 0.1f;
         Open(enemyHp: 50);
         var member = _save.charaDatas[0];
 
-        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").GetComponent<Button>().OnSubmit(null);
+        Hold(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton"));
         FrameLoop.Run(60);
 
         Assert.Null(FrameLoop.LastException);
@@ -156,10 +155,10 @@ public class BattleFlowTest : SceneTest
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Water, eITEMTYPE = ITEM.EITEMTYPE.ALLUSE, eTARGET = ITEM.ETARGET.PALYER,
             ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.HP_HEAL, FIXED_VALUE_FLG = true, VALUE = 20 },
             ITEMMAGIC = new ITEM.ItemMagic { MAIN_KIND = EMAGICKIND.HEAL, FX = fx } }));
-        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Water });
         var member = _save.charaDatas[0];
         member.currentHp = 20;
         Open(enemyHp: 50);
+        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Water });
 
         PressTheBagsItem();
         BDUIManager.Ins.GetBDUIStatusPrefabs()[0].GetComponent<BDUIStatusManager>().GetButtonObject().GetComponent<Button>().OnSubmit(null);
@@ -176,8 +175,8 @@ public class BattleFlowTest : SceneTest
     {
         _game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Exball, eITEMTYPE = ITEM.EITEMTYPE.BATTLE_ONLY, eTARGET = ITEM.ETARGET.OTHER,
             ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.ESCAPE } }));
-        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Exball });
         Open(enemyHp: 50);
+        _save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Exball });
 
         PressTheBagsItem();
         ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK").GetComponent<Button>().OnSubmit(null);
@@ -248,6 +247,28 @@ public class BattleFlowTest : SceneTest
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(50, enemy.currentHp);
         Assert.Equal(20, _save.charaDatas[0].currentHp);
+        Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
+    }
+
+    // A team's turn: the member change key hands the command to the next member of those yet to act.
+    [Fact]
+    public void TheChangeKeyHandsATeamsCommandToTheNextMember()
+    {
+        var chara = MainScene.Filled(new Chara { ID = ECHARAID.CH_Lucy, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = _game.charaMaster.Charas[0].MAGIC_LIST });
+        _game.charaMaster.Charas.Add(chara);
+        var player = new PlayerData();
+        player.PlayerDataInit(chara);
+        var lucy = new CharaData();
+        lucy.InitPlayerStatus(player, EPOS.PT_2_2, 1);
+        _save.charaDatas.Add(lucy);
+        var temp = Open(enemyHp: 50);
+        Assert.Equal(0, temp.LiveOrderSEQs[temp.TurnEndCharCount].Seq);
+
+        Key(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_buttonCharaChange_R")).Trigger();
+        FrameLoop.Run(60);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(1, temp.LiveOrderSEQs[temp.TurnEndCharCount].Seq);
         Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
     }
 }

@@ -34,8 +34,8 @@ public abstract class SceneTest
         return key;
     }
 
-    // The party's turn: the card pressed by its slot's input action, then the action button; the member's clip plays
-    // the action.
+    // The party's turn: the card pressed by its slot's input action, then the action button's key held; the member's
+    // clip plays the action.
     protected static void PlayCard(GameManager game, COMDATA.COMMANDID slot)
     {
         var slots = game.systemVariableMaster.ScreenBattle.BUICommandPrefab;
@@ -48,7 +48,16 @@ public abstract class SceneTest
         FrameLoop.Run(2);
         press.SetValue(0f);
         FrameLoop.Run(10);
-        ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiActionButton").GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+        Hold(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiActionButton"));
         FrameLoop.Run(120);
+    }
+
+    // A hold prompt's key held for the prompt's hold time, then let go.
+    protected static void Hold(GameObject button)
+    {
+        var key = Key(button);
+        key.SetValue(1f);
+        FrameLoop.Run((int)(button.GetComponent<CALBETEC.UI.ButtonIndicatorHoldController>().holdTime / FrameLoop.DeltaTime) + 2);
+        key.SetValue(0f);
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AM;
+using CALBETEC.UI;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -71,6 +72,11 @@ public static class BattleScreens
             skip.gameObject.AddComponent<RectTransform>();
             Add<Image>(skip, "iconimage");
             MainScene.Set(command, "MagicIconPrefab", SelectScreens.MagicCommand("MagicCommand"));
+            // The action and redraw hold prompts sit on their buttons, and the member change prompts press their own.
+            MainScene.Set(command, "_buttonIndicatorAction", Indicator<ButtonIndicatorHoldController>(Part(command, "_uiActionButton")));
+            MainScene.Set(command, "_buttonIndicatorReload", Indicator<ButtonIndicatorHoldController>(Part(command, "_uiReloadButton")));
+            Indicator<ButtonIndicatorController>(Part(command, "_buttonCharaChange_R"));
+            Indicator<ButtonIndicatorController>(Part(command, "_buttonCharaChange_L"));
             // The BDUI panels with input in the battle (BattleScreenControl turns them on while the party's command is
             // awaited and off while actions, the camera pan or the detail mode run), and those that the detail mode
             // shuts: not the status panels, amulets and lantern panel that it walks (OpenBDUINavigate), nor the

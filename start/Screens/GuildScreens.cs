@@ -76,7 +76,7 @@ public static class GuildScreens
     // The bookshelf (its sorting canvas read by the book detail) and its memory slots, one per stored book: the
     // cover images and the star effect a new cover plays; the book detail's card objects (a deck's most, 20), which
     // the cover choice hooks. The cover view locks the screen's group, so the cards and the cover view's buttons have
-    // groups that ignore their parents'.
+    // groups that ignore their parents'. The detail prompt presses its own button, where the screen listens.
     static GameObject BookShelf()
     {
         var slot = ScenePrefabs.Prefab<BookShelfMemoryManager>("MemorySlot", m =>
@@ -89,6 +89,7 @@ public static class GuildScreens
         return ScenePrefabs.Prefab<BookShelfManager>("ScreenBookShelf", m =>
         {
             m.gameObject.AddComponent<Canvas>();
+            Indicator<ButtonIndicatorController>(Part(m, "_buttonDetail_C"));
             MainScene.Set(m, "_bookShelfPrefab", slot.gameObject);
             MainScene.Set(m, "_magicCommands", Enumerable.Range(0, 20)
                 .Select(i => SelectScreens.MagicCommand("MagicCommand" + i, Part(m, "_imageMagicPanel").transform))

@@ -55,6 +55,9 @@ public static class SelectScreens
             // The spotlight on the dungeon start that the first entry's tutorial shows.
             MainScene.Set(m, "_dungeonEntrySpot", new CUT.Tutorial_SpotShow());
             Indicators(m);
+            // The deck detail and talk skip prompts have no button beside them: they press their own, where the screen listens.
+            Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonCharaDetail_C"));
+            Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_buttonCutScreenTalkSkip"));
         }).gameObject;
     }
 

@@ -5,8 +5,9 @@ using UnityEngine;
 namespace CALBETEC.UI
 {
     /// <summary>
-    /// A prompt that fires only after its action is held for holdTime seconds. elapsed publishes
-    /// the time held so far, back to 0 on release or once the hold has fired.
+    /// A prompt that fires (its callback, or else its button's click) only after its action is
+    /// held for holdTime seconds. elapsed publishes the time held so far, back to 0 on release or
+    /// once the hold has fired.
     /// </summary>
     public class ButtonIndicatorHoldController : ButtonIndicatorControllerBase
     {
@@ -100,7 +101,12 @@ namespace CALBETEC.UI
 
         protected virtual void OnHoldComplete()
         {
-            _callback?.Invoke();
+            if (_callback == null)
+            {
+                _button.onClick.Invoke();
+                return;
+            }
+            _callback.Invoke();
         }
 
         /// <summary>
