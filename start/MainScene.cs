@@ -223,7 +223,16 @@ public static class MainScene
         ScenePrefabs.SceneObject<GameControllerIconsManager>(m => Set(m, "_inputActionAsset", actions));
         ScenePrefabs.SceneObject<Common.VibrationManager>(m => Set(m, "_setting", ScriptableObject.CreateInstance<Vibrations>()));
         ScenePrefabs.SceneObject<LocalizationManager>(m => Locales(m));
-        game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m => Add<Image>(m, "_image_OK", "_image_Cancel")).gameObject;
+        // The dialog's OK and Cancel carry their prompts, which press those buttons.
+        game.DialogContainer = ScenePrefabs.SceneObject<DialogContainerManager>(m =>
+        {
+            Add<Image>(m, "_image_OK", "_image_Cancel");
+            foreach (var button in new[] { "_button_OK", "_button_Cancel" })
+            {
+                Set(m, button + "_C", ScenePrefabs.Indicator<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, button)));
+                Set(m, button + "_B", ScenePrefabs.Part(m, button).GetComponent<Button>());
+            }
+        }).gameObject;
         var cinema = Inactive("CinematicUi");
         cinema.AddComponent<CanvasGroup>();
         var talk = ScenePrefabs.Attach<CINEMA.CinematicUiManager>(cinema);

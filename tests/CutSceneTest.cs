@@ -92,7 +92,7 @@ public class CutSceneTest : SceneTest
         natsu.currentHp = 10;
 
         Press(GameObject.Find("REST"));
-        Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK"));
+        Key(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_OK")).Trigger();
         FrameLoop.Run(300);
 
         Assert.Null(FrameLoop.LastException);
