@@ -58,6 +58,7 @@ public class ShippedDataTest : SceneTest
         Press(Object.FindObjectsOfType<SAVELOAD.SaveLoadSlotManager>().First().gameObject);
         Press(ScenePrefabs.Part(DialogContainerManager.Ins, "_button_Cancel"), 300);
         Assert.Equal(ESCREEN.CUT, game.CURRENT_SCREENs.Last());
+        Assert.Equal("さあ、冒険に出発だ！", ScenePrefabs.Part(CINEMA.CinematicUiManager.Ins, "_textTalk").GetComponent<TMPro.TextMeshProUGUI>().text);
         Press(GameObject.Find("_buttonEvent"));
         while (game.CURRENT_SCREENs.Last() == ESCREEN.INFO) Press(GameObject.Find("ScreenInfomation/_ButtonClose"));
         Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
@@ -119,7 +120,7 @@ public class ShippedDataTest : SceneTest
     }
 
     // The ending: a game that has cleared the deep labyrinth comes back to the guild, whose story plays the shipped credits
-    // line by line, to the cut's end.
+    // line by line, each with its text from the string table, to the cut's end.
     [Fact]
     public void TheDeepLabyrinthsClearEndsInTheShippedCredits()
     {
@@ -135,7 +136,8 @@ public class ShippedDataTest : SceneTest
         FrameLoop.Run(60);
         Assert.Single(Object.FindObjectsOfType<CREDIT.CreditUIManager>());
         FrameLoop.Run(200);
-        Assert.Equal(2, Object.FindObjectsOfType<CREDIT.CreditUIManager>().Length);
+        Assert.Equal(new[] { "原作", "遊んでくれてありがとう！" }, Object.FindObjectsOfType<CREDIT.CreditUIManager>()
+            .Select(line => ScenePrefabs.Part(line, "_textTitle").GetComponent<TMPro.TextMeshProUGUI>().text).OrderBy(text => text, System.StringComparer.Ordinal));
         FrameLoop.Run(600);
 
         Assert.Null(FrameLoop.LastException);
