@@ -220,7 +220,7 @@ public class ScreenFlowTest : SceneTest
         Press("_buttonOption");
         var option = CALBETEC.SystemSaveDataManager.Ins.optionData;
         var rates = new List<int>();
-        var screens = new List<(bool, int)>();
+        var screens = new List<(bool, int, string)>();
 
         foreach (var row in new[] { "_vibrationSwitch", "_battleCameraSwitch", "_tipsSwitch" }) Step(row);
         Assert.Equal((false, false, false), (option.vibration, option.BattleCamera, option.Tips));
@@ -229,7 +229,7 @@ public class ScreenFlowTest : SceneTest
         for (int i = 0; i < 2; i++)
         {
             Step("_windowSizeSwitch");
-            screens.Add((Screen.fullScreen, Screen.width));
+            screens.Add((Screen.fullScreen, Screen.width, ScenePrefabs.Part(GameObject.Find("_windowSizeSwitch").GetComponent<CALBETEC.Option.Element.OptionSwitchController>(), "_textValue").GetComponent<TMPro.TMP_Text>().text));
         }
         for (int i = 0; i < 3; i++)
         {
@@ -238,7 +238,7 @@ public class ScreenFlowTest : SceneTest
         }
 
         Assert.Null(FrameLoop.LastException);
-        Assert.Equal(new[] { (false, 1920), (true, 1920) }, screens);
+        Assert.Equal(new[] { (false, 1920, "ウィンドウ"), (true, 1920, "フルスクリーン") }, screens);
         Assert.Equal(new[] { 120, 30, 60 }, rates);
     }
 

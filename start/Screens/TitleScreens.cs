@@ -48,6 +48,9 @@ public static class TitleScreens
     // CanvasGroup there), laid out in a scroll view, with the choices its inspector sets (on and off, full screen and
     // window, the frame rates); the debug entry a beta build shows is a button prompt, and the debug screen is on the
     // debug canvas.
+    static OptionSwitchController.OptionData[] Choices(params COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY[] keys) =>
+        System.Array.ConvertAll(keys, key => new OptionSwitchController.OptionData { localizedText = key });
+
     static GameObject Option()
     {
         return ScenePrefabs.Prefab<OptionSceneController>("ScreenOption", m =>
@@ -58,11 +61,9 @@ public static class TitleScreens
             var content = ScenePrefabs.Part(list, "_content");
             content.AddComponent<VerticalLayoutGroup>();
             ScenePrefabs.Part(list, "_scrollRect").GetComponent<ScrollRect>().content = (RectTransform)content.transform;
-            // The on/off choices (index 0 is on) name the talk switch's ON and OFF keys; the window choices name none, as
-            // the key enum has no full-screen or window member.
-            MainScene.Set(list, "_onOffOptions", new[] { new OptionSwitchController.OptionData { localizedText = COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DUNGEON_TALK_SELECT_ON },
-                new OptionSwitchController.OptionData { localizedText = COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DUNGEON_TALK_SELECT_OFF } });
-            MainScene.Set(list, "_windowSizeOptions", new[] { new OptionSwitchController.OptionData(), new OptionSwitchController.OptionData() });
+            // The switches' choices in the order the code reads them: on then off, full screen then window.
+            MainScene.Set(list, "_onOffOptions", Choices(COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_OPTION_ON, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_OPTION_OFF));
+            MainScene.Set(list, "_windowSizeOptions", Choices(COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_OPTION_FULLSCREEN, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_OPTION_WINDOW));
             MainScene.Set(list, "_fpsOptions", new[] { 30, 60, 120 });
             ScenePrefabs.Indicator<ButtonIndicatorController>(ScenePrefabs.Part(m, "_debugEnableButton"));
             MainScene.Set(ScenePrefabs.Attach<DbugOptopnScreenManager>(ScenePrefabs.Part(m, "_debugCanvas")), "_option", m.gameObject);
