@@ -60,6 +60,8 @@ public class ShippedDataTest : SceneTest
         Assert.Equal(ESCREEN.CUT, game.CURRENT_SCREENs.Last());
         Assert.Equal("さあ、冒険に出発だ！", ScenePrefabs.Part(CINEMA.CinematicUiManager.Ins, "_textTalk").GetComponent<TMPro.TextMeshProUGUI>().text);
         Press(GameObject.Find("_buttonEvent"));
+        Press(GameObject.Find("ScreenInfomation/_ButtonClose"));
+        Assert.Contains("最大HP+5", ScenePrefabs.Part(Object.FindObjectOfType<INFO.InfomationManager>(), "_TextDescription").GetComponent<TMPro.TextMeshProUGUI>().text);
         while (game.CURRENT_SCREENs.Last() == ESCREEN.INFO) Press(GameObject.Find("ScreenInfomation/_ButtonClose"));
         Assert.Equal(new[] { ESCREEN.GUILD }, game.CURRENT_SCREENs);
         Assert.Equal(new[] { ECHARAID.CH_Natsu, ECHARAID.CH_Lucy }, game.GetSaveData().PlayableCharacters.Select(c => c.PlayerData.eCHARAID));
