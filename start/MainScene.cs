@@ -229,8 +229,9 @@ public static class MainScene
             Add<Image>(m, "_image_OK", "_image_Cancel");
             foreach (var button in new[] { "_button_OK", "_button_Cancel" })
             {
-                Set(m, button + "_C", ScenePrefabs.Indicator<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, button)));
-                Set(m, button + "_B", ScenePrefabs.Part(m, button).GetComponent<Button>());
+                var prompt = ScenePrefabs.Indicator<CALBETEC.UI.ButtonIndicatorController>(ScenePrefabs.Part(m, button));
+                Set(m, button + "_C", prompt);
+                Set(m, button + "_B", prompt.button);
             }
         }).gameObject;
         var cinema = Inactive("CinematicUi");

@@ -28,12 +28,17 @@ public static class Masters
     public static void Load(GameManager game)
     {
         foreach (var field in typeof(GameManager).GetFields())
-        {
-            var file = Path.Combine(Folder, field.Name + ".json");
-            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && File.Exists(file))
-                JsonConvert.PopulateObject(File.ReadAllText(file), field.GetValue(game), Settings);
-        }
+            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
+                Load(game, field.Name);
         Strings();
+    }
+
+    // One master's shipped entries, added to its asset (GameManager's field of that name).
+    public static void Load(GameManager game, string master)
+    {
+        var file = Path.Combine(Folder, master + ".json");
+        if (File.Exists(file))
+            JsonConvert.PopulateObject(File.ReadAllText(file), typeof(GameManager).GetField(master).GetValue(game), Settings);
     }
 
     // A string table per table and locale ("INPUT_JAPANESE"), made once: assets outlive the scene.

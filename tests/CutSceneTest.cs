@@ -320,9 +320,7 @@ public class CutSceneTest : SceneTest
         var show = Step(EBHAVIORTYPE.DISPLAY_BDUI);
         show.EUIOBJs.AddRange(new[] { EUIOBJ.CHARASTATUS, EUIOBJ.ITEM, EUIOBJ.MENU });
         Cut(ECUTID.SHOP, show, Step(EBHAVIORTYPE.SHOP));
-        foreach (var master in new[] { "magicMaster", "buffDebuffMaster" })
-            Newtonsoft.Json.JsonConvert.PopulateObject(System.IO.File.ReadAllText(System.IO.Path.Combine(Masters.Folder, master + ".json")),
-                typeof(GameManager).GetField(master).GetValue(_game), Masters.Settings);
+        foreach (var master in new[] { "magicMaster", "buffDebuffMaster" }) Masters.Load(_game, master);
         var spells = _game.magicMaster.MAGICs.Where(m => m.eCHARAID == ECHARAID.CH_None || m.eCHARAID == ECHARAID.CH_Natsu).Select(m => m.ID).ToList();
         _game.systemVariableMaster.ScreenReward.rarityLots.RemoveAll(l => l.RARITY == MAGIC.ERARITY.COMMON);
         var table = new SHOP.MagicShopTable { NUM = spells.Count, mAGICPROBs = spells.Select(_ => new SHOP.MAGICPROB { Num = 1 }).ToList() };

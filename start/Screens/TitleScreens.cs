@@ -44,13 +44,14 @@ public static class TitleScreens
         return ScenePrefabs.Prefab<SAVELOAD.SaveLoadManager>("ScreenSaveLoad", m => MainScene.Set(m, "_slotPleatPrefab", slot.gameObject)).gameObject;
     }
 
+    // A switch row's choices, each naming its text's key.
+    static OptionSwitchController.OptionData[] Choices(params COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY[] keys) =>
+        System.Array.ConvertAll(keys, key => new OptionSwitchController.OptionData { localizedText = key });
+
     // The option screen: its list on the screen's own object (the list's dialogs give back the screen's shortcuts and
     // CanvasGroup there), laid out in a scroll view, with the choices its inspector sets (on and off, full screen and
     // window, the frame rates); the debug entry a beta build shows is a button prompt, and the debug screen is on the
     // debug canvas.
-    static OptionSwitchController.OptionData[] Choices(params COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY[] keys) =>
-        System.Array.ConvertAll(keys, key => new OptionSwitchController.OptionData { localizedText = key });
-
     static GameObject Option()
     {
         return ScenePrefabs.Prefab<OptionSceneController>("ScreenOption", m =>
