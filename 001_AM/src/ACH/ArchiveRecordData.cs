@@ -508,71 +508,71 @@ namespace ACH
             switch (achieve.eCONDITION)
             {
                 case ECONDITION.PLAY_TIME:
-                    // Value is an int, so 100 / Value is an integer division done before the
-                    // multiply. Example: Value 30 gives 3, and 20 units then give 60.
-                    value = 100 / achieveRankValue.Value * this.PlyaTime;
+                    // 100f / Value is a float division done before the multiply, so thresholds
+                    // that do not divide 100 keep their exact factor.
+                    value = 100f / achieveRankValue.Value * this.PlyaTime;
                     break;
                 case ECONDITION.QUEST_SUCCESS_SOLO:
-                    value = 100 / achieveRankValue.Value * this.TotalSoloQuestSuccess;
+                    value = 100f / achieveRankValue.Value * this.TotalSoloQuestSuccess;
                     break;
                 case ECONDITION.QUEST_SUCCESS_MULTI:
-                    value = 100 / achieveRankValue.Value * this.TotalMultiQuestSuccess;
+                    value = 100f / achieveRankValue.Value * this.TotalMultiQuestSuccess;
                     break;
                 case ECONDITION.QUEST_SUCCESS_MUGEN:
-                    value = 100 / achieveRankValue.Value * this.TotalMugenQuestSuccess;
+                    value = 100f / achieveRankValue.Value * this.TotalMugenQuestSuccess;
                     break;
                 case ECONDITION.QUEST_FAILURE:
-                    value = 100 / achieveRankValue.Value * this.QuestFailure;
+                    value = 100f / achieveRankValue.Value * this.QuestFailure;
                     break;
                 case ECONDITION.ENEMY_DEFEAT:
-                    value = 100 / achieveRankValue.Value * this.EnemyDefeat;
+                    value = 100f / achieveRankValue.Value * this.EnemyDefeat;
                     break;
                 case ECONDITION.BOSS_SDEFEAT:
-                    value = 100 / achieveRankValue.Value * this.BossDefeat;
+                    value = 100f / achieveRankValue.Value * this.BossDefeat;
                     break;
                 case ECONDITION.ROOM_STEPS:
-                    value = 100 / achieveRankValue.Value * this.RoomSteps;
+                    value = 100f / achieveRankValue.Value * this.RoomSteps;
                     break;
                 case ECONDITION.MAGIC_RECORD:
-                    value = 100 / achieveRankValue.Value * this.EMAGICRECORD.Count;
+                    value = 100f / achieveRankValue.Value * this.EMAGICRECORD.Count;
                     break;
                 case ECONDITION.MAGIC_RECORDS_STAR:
-                    value = 100 / achieveRankValue.Value * 12;
+                    value = 100f / achieveRankValue.Value * 12;
                     break;
                 case ECONDITION.ABILITY_RECODE:
-                    value = 100 / achieveRankValue.Value * this.ABILITY_RECORD.Count;
+                    value = 100f / achieveRankValue.Value * this.ABILITY_RECORD.Count;
                     break;
                 case ECONDITION.AMULET_RECORD:
-                    value = 100 / achieveRankValue.Value * this.EAMULETRECORD.Count;
+                    value = 100f / achieveRankValue.Value * this.EAMULETRECORD.Count;
                     break;
                 case ECONDITION.ITEM_RECORD:
-                    value = 100 / achieveRankValue.Value * this.ITEMRECORD.Count;
+                    value = 100f / achieveRankValue.Value * this.ITEMRECORD.Count;
                     break;
                 case ECONDITION.ENEMY_RECORD:
-                    value = 100 / achieveRankValue.Value * this.ENEMYRECORD.Count;
+                    value = 100f / achieveRankValue.Value * this.ENEMYRECORD.Count;
                     break;
                 case ECONDITION.MAGIC_CHAIN_RECODE:
-                    value = 100 / achieveRankValue.Value * this.MAGIC_CHAIN_NUM;
+                    value = 100f / achieveRankValue.Value * this.MAGIC_CHAIN_NUM;
                     break;
                 case ECONDITION.CUT_SCENE:
                     cut_num = achieve.RankValue.Count(cut => SingletonMonoBehaviour<UtilityManager>.Ins.IsCLEARCUT(cut.ECUTID));
                     if (cut_num != 0)
                     {
-                        value = 100 / achieve.RankValue.Count / cut_num;
+                        value = 100f / achieve.RankValue.Count * cut_num;
                     }
                     break;
                 case ECONDITION.CUT_SCENE_ALL:
                     cut_num = achieve.RankValue[0].ECUTIDs.Count(cut => SingletonMonoBehaviour<UtilityManager>.Ins.IsCLEARCUT(cut));
                     if (cut_num != 0)
                     {
-                        value = 100 / achieve.RankValue[0].ECUTIDs.Count / cut_num;
+                        value = 100f / achieve.RankValue[0].ECUTIDs.Count * cut_num;
                     }
                     break;
                 case ECONDITION.QUEST_RECORD:
                     cut_num = GetMatchingClearQuestInfoCount(eCHARAID, achieveRankValue.eDEFFID, achieveRankValue.eQUESTTYPE, achieveRankValue.eQUESTID);
                     if (cut_num != 0)
                     {
-                        value = 100 / achieveRankValue.Value * cut_num;
+                        value = 100f / achieveRankValue.Value * cut_num;
                     }
                     break;
                 default: value = 0; break;
@@ -594,7 +594,7 @@ namespace ACH
         {
             int value = 0;
             int acquiredAchievelnt = 0;
-            AcquiredAchieveRecod acquiredAchieveRecod = SingletonMonoBehaviour<GameManager>.Ins.GetSaveData().AcquiredAchieveRecods.Find(ac => ac.eACHIEVE == achieve.ID);
+            AcquiredAchieveRecod acquiredAchieveRecod = SingletonMonoBehaviour<GameManager>.Ins.GetSaveData().AcquiredAchieveRecods.Find(ac => ac.eACHIEVE == achieve.ID && (!achieve.CHARACTERFLG || ac.ECHARAID == eCHARAID));
 
             if (acquiredAchieveRecod == null)
             {
