@@ -167,11 +167,6 @@ namespace ACH
 					{
 						CreateAchieveObject(achieve);
 					}
-
-					// all grows once per listed achievement, while success grows once per created
-					// entry, so a per-character achievement adds one to all but can add one to
-					// success for each playable character.
-					all += 1;
 				}
 			}
 
@@ -326,6 +321,10 @@ namespace ACH
 			GetCustomButton(obj.obj).RemoveAllAndAddListenerOnSelect(() => StartCoroutine(OnArchiveBord(obj.obj)));
 			GetButton(obj.obj).RemoveAllAndAddListener(() => OnTouch(obj.obj));
 
+			// all grows once per created entry, as success does for each achieved entry, so a
+			// per-character achievement adds one to all for each playable character.
+			all += 1;
+
 			_achieveObjects.Add(obj);
 		}
 
@@ -417,7 +416,7 @@ namespace ACH
 			foreach (var achieveObject in _achieveObjects)
 			{
 				Button button = GetButton(achieveObject.obj);
-				if (IsVisibleToScrollRect(button))
+				if (achieveObject.obj.activeSelf && IsVisibleToScrollRect(button))
 				{
 					OnTouch(button.gameObject); // 最上層の表示されているボタンを選択
 					break;
