@@ -348,6 +348,7 @@ namespace AM
                 }
 
                 //推奨ないブランチだけど、アイテムエフェクト対応
+                if (obj != null)
                 switch (_fxPos)
                 {
                     case EFXPOS.NEAR:
@@ -403,12 +404,15 @@ namespace AM
                 // Only TARGET_WITH keeps the effect at its placement parent; every other position
                 // is reparented to the battle manager, which also undoes the SELF_WITH parenting
                 // to this fighter.
-                if (_fxPos != EFXPOS.TARGET_WITH)
+                if (_fxPos != EFXPOS.TARGET_WITH && obj != null)
                 {
                     obj.transform.SetParent(BattleManager.Ins.transform);
                 }
 
-                obj.GetComponent<ParticleSystem>().Play();
+                if (obj != null)
+                {
+                    obj.GetComponent<ParticleSystem>().Play();
+                }
 
                 StartCoroutine(PlayActionSE());
 
@@ -681,7 +685,11 @@ namespace AM
                 else
                 {
                     //指定がなかったらエフェクトのみ処理し終了する
-                    StartCoroutine(Event_Effect_Enemy(_currentMagic.ENEMYEFFECTWAIT));
+                    StartCoroutine(Event_Effect_Enemy(_currentMagic.ENEMYEFFECTWAIT, i < _currentMagic.TOTALHIT - 1));
+                    if (i < _currentMagic.TOTALHIT - 1)
+                    {
+                        yield return new WaitForSeconds(0.4f);
+                    }
                 }
             }
 
