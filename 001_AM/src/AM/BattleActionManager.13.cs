@@ -403,7 +403,7 @@ namespace AM
                     // Luck multiplies critical and dodge effects on the target. It is consumed on
                     // use, and the multiplier is truncated to an int. MG_L_EX_02 neither uses nor
                     // consumes it.
-                    if ((targetCharaData.BuffDEBuffs.FindIndex(o => o.ID == EBUFFDEBUFFID.BD_LUCK) != -1 )&& _currentMagic.ID != EMAGICID.MG_L_EX_02)
+                    if ((targetCharaData.BuffDEBuffs.FindIndex(o => o.ID == EBUFFDEBUFFID.BD_LUCK) != -1 )&& (_currentMagic == null || _currentMagic.ID != EMAGICID.MG_L_EX_02))
                     {
                         //想定ではサマンサスキルのみ
                         rate = (int)targetCharaData.BuffDEBuffs.Find(o => o.ID == EBUFFDEBUFFID.BD_LUCK).Value;
