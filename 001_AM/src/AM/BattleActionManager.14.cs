@@ -153,7 +153,7 @@ namespace AM
                     {
                         // Block absorbs damage over time unless the master entry penetrates block.
                         // Example: block 5, damage 8 leaves 3 damage and clears block; block 10,
-                        // damage 8 leaves block 2 and damage 8 is still applied to HP below.
+                        // damage 8 leaves block 2 and no damage is applied to HP below.
                         if (!masterData.BLOCK_PENETRATION_FLG && (charaData.blockPrm.BlockValue != 0))
                         {
                             txt = UtilityManager.Ins.GetString_N(ESTRINGTABLE.INPUT, masterData.ID.ToString());
@@ -168,6 +168,7 @@ namespace AM
                             {
                                 charaData.blockPrm.BlockValue -= damege;
                                 viewtxt = damege.ToString();
+                                damege = 0;
                             }
                         }
 
