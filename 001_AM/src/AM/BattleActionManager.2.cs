@@ -101,11 +101,13 @@ namespace AM
                     EnemyEffectWait = _currentMagic.ENEMYEFFECTWAIT * 0.8f;
                     StartCoroutine(CoWaitFade(gameObject, 0, 0.2f, EnemyEffectWait / 3));
                     Event_DashFX(true, EDASHTYPE.L, ECHARATYPE.ENEMY, 0, 100f);
-                    rect.DOLocalJump(charaData.Pos, 240f, 1, EnemyEffectWait / 2).SetEase(Ease.OutCirc).OnComplete(Landing);
-                    // Both jump tweens start on the same rect in the same frame and each calls
-                    // Landing on completion. This one reads target directly, so the JUMP type
+                    // The target jump plays first and lands there with Landing, then the home jump
+                    // follows. The target jump reads target directly, so the JUMP type
                     // throws when no target was found.
-                    rect.DOLocalJump(new Vector3(target.transform.localPosition.x, target.transform.localPosition.y - 20f, target.transform.localPosition.z - 1), 240f, 3, EnemyEffectWait / 3).SetEase(Ease.InOutCirc).OnComplete(Landing);
+                    DOTween.Sequence()
+                        .Append(rect.DOLocalJump(new Vector3(target.transform.localPosition.x, target.transform.localPosition.y - 20f, target.transform.localPosition.z - 1), 240f, 3, EnemyEffectWait / 3).SetEase(Ease.InOutCirc))
+                        .AppendCallback(Landing)
+                        .Append(rect.DOLocalJump(charaData.Pos, 240f, 1, EnemyEffectWait / 2).SetEase(Ease.OutCirc));
                     return;
                 case EENEMYACTIONTYPE.CUSTOM:
 
