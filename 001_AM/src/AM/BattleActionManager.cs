@@ -168,12 +168,10 @@ namespace AM
                 BattleManager.Ins.UPDLiveSEQ();
                 if(BattleManager.Ins.LivePartySEQs.Count > 0)
                 {
-                    // The scripted party slot is kept unless it falls outside the live count or
+                    // The scripted party slot is kept unless it falls outside the party or
                     // points at a fallen member; either way a random live member replaces it.
                     _prevSEQ = ActionCoSEQ.ASEQ[_actionControllCount - 1].CTPartySEQ;
-                    // This compares a slot index against a count, so a value equal to the count
-                    // still reaches the BCHARs lookup below.
-                    if (BattleManager.Ins.LivePartySEQs.Count < _prevSEQ)
+                    if (BattleManager.Ins.BCHARs.Count <= _prevSEQ)
                     {
                         _prevSEQ = BattleManager.Ins.LivePartySEQs[CALBETECRandom.Range(0, BattleManager.Ins.LivePartySEQs.Count)].SEQ;                     
                     }
@@ -223,19 +221,23 @@ namespace AM
 
                 if (_ePREVCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
                 {
-                    // A fallen ally target is only re-picked for resurrection, and the weakest
-                    // live member is chosen. Other heals keep the fallen target.
+                    // A fallen ally target is kept for resurrection. Other heals re-pick it, and
+                    // the weakest live member is chosen.
                     if (BattleManager.Ins.BCHARs[_prevSEQ].GetComponent<BattleActionManager>().charaData.DeathFlg == true)
                     {
                         var MAGIC_EMAGICKIND = _currentMagic.MAIN_MAGICKIND;
                         if (MAGIC_EMAGICKIND == MAGIC.EMAGICKIND.HEAL || MAGIC_EMAGICKIND == MAGIC.EMAGICKIND.RESURRECTION)
                         {
                             //回復するのかであれば蘇生対象を選ばなくてはならない。
-                            if (_currentMagic.MAIN_MAGICKIND == MAGIC.EMAGICKIND.RESURRECTION)
+                            if (_currentMagic.MAIN_MAGICKIND != MAGIC.EMAGICKIND.RESURRECTION)
                             {
                                 //生きている場合は何もしない。死んでいる場合復活させる。
-                                BattleManager.Ins.LivePartySEQs.Sort((a, b) => a.HPper.CompareTo(b.HPper));
-                                _prevSEQ = BattleManager.Ins.LivePartySEQs[0].SEQ;
+                                BattleManager.Ins.UPDLiveSEQ();
+                                if (BattleManager.Ins.LivePartySEQs.Count > 0)
+                                {
+                                    BattleManager.Ins.LivePartySEQs.Sort((a, b) => a.HPper.CompareTo(b.HPper));
+                                    _prevSEQ = BattleManager.Ins.LivePartySEQs[0].SEQ;
+                                }
                             }
 
                         }
