@@ -569,10 +569,13 @@ namespace AM
                                 }
                             }
 
-                            GameObject obj;
-                            obj = Instantiate(_currentMagic.FX);
+                            GameObject obj = null;
+                            if (_currentMagic.FX != null)
+                            {
+                                obj = Instantiate(_currentMagic.FX);
 
-                            obj.transform.localPosition = new Vector3(objTarget.GetComponent<Transform>().position.x + rx, objTarget.GetComponent<Transform>().position.y + ry, 0);
+                                obj.transform.localPosition = new Vector3(objTarget.GetComponent<Transform>().position.x + rx, objTarget.GetComponent<Transform>().position.y + ry, 0);
+                            }
 
                             StartCoroutine(PlayRangeFX(obj, addEftCnt));
 

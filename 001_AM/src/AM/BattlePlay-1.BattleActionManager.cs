@@ -556,11 +556,14 @@ namespace AM
                         {
                             Debug.Log("DBGDBGDBG CHARA" + tmpdata.PlayerData.eCHARAID.ToString());
                             //まずはエフェクト
-                            var fx = Instantiate(_currentMagic.FX) as GameObject;
-                            fx.transform.SetParent(item.GetComponent<Transform>(), false);
-                            fx.transform.localPosition = new Vector3(0f, 0f);
-                            //エフェクトを対象座標に生成させる
-                            StartCoroutine(PlayRangeFX(fx, x));
+                            if (_currentMagic.FX != null)
+                            {
+                                var fx = Instantiate(_currentMagic.FX) as GameObject;
+                                fx.transform.SetParent(item.GetComponent<Transform>(), false);
+                                fx.transform.localPosition = new Vector3(0f, 0f);
+                                //エフェクトを対象座標に生成させる
+                                StartCoroutine(PlayRangeFX(fx, x));
+                            }
                             // Each following target's effect starts 0.1 seconds later; e.g. the
                             // third living target waits 0.2.
                             x += 0.1f;
