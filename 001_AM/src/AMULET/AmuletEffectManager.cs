@@ -820,10 +820,10 @@ namespace AMULET
         /// <param name="amulet"></param>
         private void EffectEnHp(AmuletValue amulet, ref CHAR.CharaData charaData)
         {
-            // Max HP is set to the value, but current HP is added to, not set. The party-wide
-            // version below sets both.
+            // Max HP and current HP are both set to the value, as in the party-wide version
+            // below.
             charaData.Hp = amulet.VALUE;
-            charaData.currentHp += amulet.VALUE;
+            charaData.currentHp = amulet.VALUE;
 
         }
 
