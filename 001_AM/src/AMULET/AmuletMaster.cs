@@ -234,7 +234,7 @@ namespace AMULET
                     csv += Amulet.DEFAULT_ABILITY.ToString() + ",";
                     // Line breaks in the effect text are turned into slashes so each charm stays
                     // on one CSV row.
-                    csv += "\"" + EscapeCsvField(SingletonMonoBehaviour<UtilityManager>.Ins.MakeAmuletEffect(Amulet).Replace("\n", "/").Replace("\r\n", " / ")).Replace("\r", "/").Replace("\n", "/") + "\"";
+                    csv += EscapeCsvField(SingletonMonoBehaviour<UtilityManager>.Ins.MakeAmuletEffect(Amulet).Replace("\n", "/").Replace("\r\n", " / ").Replace("\r", "/"));
                     csv += Environment.NewLine;
                 }
             }
@@ -614,7 +614,7 @@ namespace AMULET
         /// </summary>
         private void SetQuest(int f, EAMULETID eAMULETID)
         {
-            questMaster.Quests.Find(qs => qs.ID == EQUESTID.QS_DEEP_LABYRINTH_EN).QUESTDETAILs
+            questMaster.Quests.Find(qs => qs.ID == EQUESTID.QS_DEEP_LABYRINTH).QUESTDETAILs
                 .ForEach(qd =>
                 {
                     if (qd.FloorNumber == f)
