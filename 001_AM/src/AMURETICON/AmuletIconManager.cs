@@ -133,6 +133,7 @@ namespace AMURETICON
                 if (AmuletIconView.AmuletData.ICON != null)
                 {
                     _imageAbilityIcon.GetComponent<Image>().sprite = AmuletIconView.AmuletData.ICON;
+                    _imageAbilityIcon.SetActive(true);
                     _imageAmuletIcon_Sub.SetActive(false);
                 }
                 else
@@ -147,7 +148,7 @@ namespace AMURETICON
             _imageMagi.SetActive(false);
             _imageMagiBack.SetActive(false);
 
-            if (amuletIcon.AmuletData.AMULETVALUES.Count > 0)
+            if (amuletIcon.AmuletData != null && amuletIcon.AmuletData.AMULETVALUES.Count > 0)
             {
                 if (amuletIcon.AmuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.MAGIC_HOLDER || amuletIcon.AmuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.MAGIC_CHANGE)
                 {
@@ -197,7 +198,7 @@ namespace AMURETICON
 
             // A lost SKILL_ADD amulet shows the magic that its added ability enhances, with the
             // lost frame sprites.
-            if (amuletIcon.AmuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && amuletIcon.AmuletData.LOSTFLG)
+            if (amuletIcon.AmuletData != null && amuletIcon.AmuletData.AMULETVALUES.Count > 0 && amuletIcon.AmuletData.AMULETVALUES[0].eAMULETYTYPE == AMULET.EAMULETYTYPE.SKILL_ADD && amuletIcon.AmuletData.LOSTFLG)
             {
                 if (AmuletIconView.AmuletData.ICON == null)
                 {
@@ -214,7 +215,7 @@ namespace AMURETICON
             }
             // This runs after the branches above, so an EX card's sprite and lost frame replace
             // theirs. Only the first entry of eX_MAGIC_LIST is shown.
-            if (amuletIcon.AmuletData.AMULETVALUES[0].EXCard == true)
+            if (amuletIcon.AmuletData != null && amuletIcon.AmuletData.AMULETVALUES.Count > 0 && amuletIcon.AmuletData.AMULETVALUES[0].EXCard == true)
             {
                 _flgMagi = true;
                 _imageAbilityIcon.SetActive(true);
