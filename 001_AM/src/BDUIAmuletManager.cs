@@ -58,7 +58,7 @@ public class BDUIAmuletManager : SingletonMonoBehaviour<BDUIAmuletManager> {
 
 		// Only the first effect entry decides. RESURRECTION and HPHEAL_PER act on receipt, so
 		// their icon starts inactive.
-		if (amuGet.AMULETVALUES != null) {
+		if (amuGet.AMULETVALUES != null && amuGet.AMULETVALUES.Count > 0) {
 			EAMULETYTYPE type = amuGet.AMULETVALUES[0].eAMULETYTYPE;
 			if (type == EAMULETYTYPE.RESURRECTION || type == EAMULETYTYPE.HPHEAL_PER) {
 				viewData.Active = false;
