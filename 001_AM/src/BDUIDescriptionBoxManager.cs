@@ -26,7 +26,7 @@ public class BDUIDescriptionBoxManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Line estimate: newline count plus one line per 10 characters, 15 units per line, at a fixed
+    /// Line estimate: newline count plus one line per 10 characters (at least one line), 15 units per line, at a fixed
     /// width of 125. For 25 characters with one "\n", that is 1 + 2 = 3 lines, or 45 high.
     /// </summary>
     private void ResizingTextBox(string descriptiontext)
@@ -42,7 +42,7 @@ public class BDUIDescriptionBoxManager : MonoBehaviour
         }
         if (addNyLine == 0)
         {
-            addNyLine = 0;
+            addNyLine = 1;
         }
         
         sizeY = addNyLine * 15;
