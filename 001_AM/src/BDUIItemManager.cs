@@ -588,7 +588,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
                 case ITEM.EITEMTYPE.EVENT_ITEM :
 
                     itemobj.GetComponent<UnityEngine.UI.Image>().color = _bDUIItemVariable.ColorGrayScale;
-                    return;
+                    break;
             }
             _items.Add(itemobj);
             i++;
@@ -1317,7 +1317,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
             //MP回復
             case EIC.MP_HEAL :
             //MPが最大ならできない
-            if(chara.Mp == 20)
+            if(chara.currentMp == 20)
             {
                 Debug.Log("HP全快アイテム使用不可");
                 ErrorMsg = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SYSTEM_MSG_ITEM_WARN_USEITEM_MPMAX);
@@ -1417,6 +1417,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
             if(chara.BuffDEBuffs.FindIndex(b =>b.CATEGORY == EBUFFCATEGORY.BUFF) == -1)
             {
                 ErrorMsg = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SYSTEM_MSG_ITEM_WARN_USEITEM_LIVE);
+                return false;
             }
             break;
 
@@ -2317,7 +2318,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
         List<ItemData> targetList = new List<ItemData>();
 
         
-        if(getitem.Number < items.POSSESSION_LIMIT)
+        if(getitem.Number > items.POSSESSION_LIMIT)
         {
             Debug.Log("ERROR：取得数異常");
             Debug.Log("所持限界を超えた数を一度に取得している。データの見直しをしてください。");
@@ -2340,19 +2341,20 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
             //オーバーするか　└─▶そのまま入れる
             if(id.Number + getItemNum < items.POSSESSION_LIMIT)
             {
-                id.Number = getItemNum;
+                id.Number += getItemNum;
+                getItemNum = 0;
                 break;
             
             }else
             {
                 //↓最後の値を記録して↑終了
-                id.Number = items.POSSESSION_LIMIT;
                 getItemNum = (id.Number + getItemNum) - items.POSSESSION_LIMIT;
+                id.Number = items.POSSESSION_LIMIT;
             }
         }
 
         //アイテム所持数全部に入れ終わった
-        if(getItemNum < 0)
+        if(getItemNum <= 0)
         {
             Debug.Log("アイテム所持数の更新完了");
             UpdateBag();
