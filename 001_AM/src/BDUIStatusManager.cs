@@ -62,6 +62,7 @@ public class BDUIStatusManager : MonoBehaviour
     private int _currentLuc = 0;
     private int _currenBlock = 0;
     private int _currentBuffCount = 0;
+    private bool _hpTweening = false;
     [SerializeField] private Slider _uiHPSlider = null;
     [SerializeField] private Slider _uiMPSlider = null;
 
@@ -185,7 +186,7 @@ public class BDUIStatusManager : MonoBehaviour
         _uiMaxHp.GetComponent<TextMeshProUGUI>().text = _charaData.Hp.ToString();
         _uiCurrentHp.GetComponent<TextMeshProUGUI>().text = _charaData.currentHp.ToString();
         _uiMpGain.GetComponent<TextMeshProUGUI>().text = _charaData.MpGain.ToString();
-        _uiCurrentMp.GetComponent<TextMeshProUGUI>().text = _charaData.ToString();
+        _uiCurrentMp.GetComponent<TextMeshProUGUI>().text = _charaData.currentMp.ToString();
         _uiCurrentAtk.GetComponent<TextMeshProUGUI>().text = _charaData.Atk.ToString();
         _uiCurrentDef.GetComponent<TextMeshProUGUI>().text = _charaData.Def.ToString();
         _uiCurrentSpd.GetComponent<TextMeshProUGUI>().text = _charaData.Spd.ToString();
@@ -263,15 +264,16 @@ public class BDUIStatusManager : MonoBehaviour
     }
     /// <summary>
     /// Each check compares the chara data with what was last drawn. _currentHP is written only when
-    /// HPTween finishes, so until the bar reaches the target, a further HPTween coroutine is
-    /// started on every frame.
+    /// HPTween finishes, so only one HPTween coroutine is started at a time until the bar
+    /// reaches the target.
     /// </summary>
     void Update()
     {
         if (!_guildflg)
         {
-            if (_currentHP != _charaData.currentHp)
+            if (_currentHP != _charaData.currentHp && !_hpTweening)
             {
+                _hpTweening = true;
                 StartCoroutine(HPTween());
             }
             if (_currentMP != _charaData.currentMp)
@@ -300,6 +302,11 @@ public class BDUIStatusManager : MonoBehaviour
         }
        
     }
+
+    void OnDisable()
+    {
+        _hpTweening = false;
+    }
     /// <summary>
     /// The number counts up or down with DOTween over 0.5 s, and the bar moves separately. While
     /// the gap is over 20, each step closes half of it by integer division; after that it moves 1
@@ -307,7 +314,8 @@ public class BDUIStatusManager : MonoBehaviour
     /// </summary>
     public IEnumerator HPTween()
     {
-        _uiCurrentHp.GetComponent<TextMeshProUGUI>().DOCounter(_currentHP, _charaData.currentHp, 0.5f, false).SetEase(Ease.OutCirc);
+        int target = _charaData.currentHp;
+        _uiCurrentHp.GetComponent<TextMeshProUGUI>().DOCounter(_currentHP, target, 0.5f, false).SetEase(Ease.OutCirc);
         _uiHPSlider.maxValue=_charaData.Hp;
         // WaitForSeconds resumes no sooner than the next frame, so each step takes at least one
         // frame even at this tiny wait.
@@ -340,7 +348,8 @@ public class BDUIStatusManager : MonoBehaviour
             }
             yield return waitmin;
         }
-        _currentHP = _charaData.currentHp;
+        _currentHP = target;
+        _hpTweening = false;
        
     }
 
@@ -395,7 +404,7 @@ public class BDUIStatusManager : MonoBehaviour
     /// </summary>
     public IEnumerator MPTween()
     {
-        _uiCurrentMp.GetComponent<TextMeshProUGUI>().text = _charaData.ToString();
+        _uiCurrentMp.GetComponent<TextMeshProUGUI>().text = _charaData.currentMp.ToString();
         WaitForSeconds waitmin = new WaitForSeconds(0.005f);
         while ((int)_uiMPSlider.value != _charaData.currentMp)
         {

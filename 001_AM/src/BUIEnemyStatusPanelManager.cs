@@ -35,6 +35,7 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
     private List<GameObject> _buffDebuffIcons = new List<GameObject>();
     List<GameObject> _magicObjlist = new List<GameObject>();
     private int _currentHP;
+    private bool _hpTweening;
     private int _currentMP;
     private int _currentMpGain;
     private int _currenBlock;
@@ -614,8 +615,9 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
             gameObject.GetComponent<CanvasGroup>().alpha = 0;
             return;
         }
-        if (_currentHP != _charaData.currentHp)
+        if (_currentHP != _charaData.currentHp && !_hpTweening)
         {
+            _hpTweening = true;
             StartCoroutine(HPTween());
         }
         if (_currenBlock != _charaData.blockPrm.BlockValue)
@@ -628,6 +630,11 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
             // turn count.
             ShowBUFFDEBUFF(true);
         }
+    }
+
+    void OnDisable()
+    {
+        _hpTweening = false;
     }
 
     public void BuffDebuff()
@@ -693,6 +700,7 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
         // _currentHP is only brought in line after the slider reaches the target, and Update
         // compares against it to decide whether to start this coroutine.
         _currentHP = _charaData.currentHp;
+        _hpTweening = false;
     }
 
     public IEnumerator MPTween()
