@@ -1069,7 +1069,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
         {
             foreach (var allCommand in _allcommandMagics)
             {
-                if (allCommand.magic.TYPE == cmdType)
+                if (allCommand.magic != null && allCommand.magic.TYPE == cmdType)
                 {
                     allCommand.CmdObj.GetComponent<MagicCommandManager>().DissableCommandType();
                 }
