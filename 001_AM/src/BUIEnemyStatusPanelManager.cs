@@ -475,6 +475,7 @@ public class BUIEnemyStatusPanelManager : MonoBehaviour
                 CalcDamageData cd = new CalcDamageData();
                 cd.charaData = _charaData;
                 cd.magicdata = magicdata;
+                cd.TotalBlockValue = _currenBlock;
                 behaviorPredictionPanel_In.Value = SingletonMonoBehaviour<UtilityManager>.Ins.CalcPower(cd);
                 behaviorPredictionPanel_In.MagicIcon = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.SystemImage.SystemMagicTypeIcons.Find(type => type.ID == EMAGICTYPE.ATTACK).ICONIMAGE;
             }
