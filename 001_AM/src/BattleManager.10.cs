@@ -249,7 +249,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 {
                     if (this.TempBattleData.EnemyDatas.Count(ed => ed.charaData.enemyData.eENEMYID == enemy.charaData.enemyData.eENEMYID) != 0)
                     {
-                        int Count = this.TempBattleData.EnemyDatas.Count(ed => ed.charaData.enemyData.eENEMYID == enemy.charaData.enemyData.eENEMYID && enemy.PRIFIXED != "") + 1;
+                        int Count = this.TempBattleData.EnemyDatas.Count(ed => ed.charaData.enemyData.eENEMYID == enemy.charaData.enemyData.eENEMYID && ed.PRIFIXED != "") + 1;
                         int calcCount = SubtractMultiple(Count, 7);
                         string Pre = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_ENEMY_PRIFIX_.ToString() + calcCount.ToString());
                         enemy.PRIFIXED = Pre;
