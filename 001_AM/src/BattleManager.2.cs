@@ -647,7 +647,9 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             }
         });
 
-        LiveEnemySEQs.OrderByDescending((ls) => ls.POSX);
+        var sortedEnemySEQs = LiveEnemySEQs.OrderByDescending((ls) => ls.POSX).ToList();
+        LiveEnemySEQs.Clear();
+        LiveEnemySEQs.AddRange(sortedEnemySEQs);
 
         //敵がいなくなったら再スタートを指定
         if (LiveEnemySEQs.Count == 0)
