@@ -666,10 +666,11 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
     {
         Debug.Log($"=> Call IGO _actionList.cout {_actionList.Count} TurnEndCharCount {TempBattleData.TurnEndCharCount}");
         SingletonMonoBehaviour<OptionButtonManager>.Ins.ForceSwitchOptionButton(false);
-        // Ba is read before the bounds check below, so _actionList must already hold an entry at
-        // TurnEndCharCount.
-        AM.BattleActionManager Ba = _actionList[TempBattleData.TurnEndCharCount]
-            .GetComponent<AM.BattleActionManager>();
+        // Ba is read before the bounds check below and stays null when _actionList holds no entry
+        // at TurnEndCharCount.
+        AM.BattleActionManager Ba = _actionList.Count > TempBattleData.TurnEndCharCount
+            ? _actionList[TempBattleData.TurnEndCharCount].GetComponent<AM.BattleActionManager>()
+            : null;
 
         if (TempBattleData.TurnEndCharCount == 0)
         {
