@@ -363,7 +363,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             case MAGIC.EFADEEFFECT.SPECIAL_ENEMY_Daiagonal:
                 if (_specialFadefxPrefab_ENEMY_D != null)
                 {
-
+                    fx = Instantiate(_specialFadefxPrefab_ENEMY_D);
                 }
                 break;
             case MAGIC.EFADEEFFECT.SPECIAL_ENEMY_Lav:
