@@ -369,7 +369,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 case ENEMY.ESIZE.LAV:
                     procameraData.ZoomRate = pcd.ZoomRate - 80f;
                     procameraData.ZoomDuration = pcd.ZoomDuration;
-                    procameraData.MaxZoomInAmountOne = pcd.ZoomInSmoothnessOne;
+                    procameraData.MaxZoomInAmountOne = pcd.MaxZoomInAmountOne;
                     procameraData.MaxZoomOutAmountOne = pcd.MaxZoomOutAmountOne;
                     procameraData.ZoomInSmoothnessOne = pcd.ZoomInSmoothnessOne;
                     procameraData.ZoomOutSmoothnessOne = pcd.ZoomOutSmoothnessOne;
@@ -380,7 +380,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 case ENEMY.ESIZE.LL:
                     procameraData.ZoomRate = pcd.ZoomRate + 20f;
                     procameraData.ZoomDuration = pcd.ZoomDuration;
-                    procameraData.MaxZoomInAmountOne = pcd.ZoomInSmoothnessOne;
+                    procameraData.MaxZoomInAmountOne = pcd.MaxZoomInAmountOne;
                     procameraData.MaxZoomOutAmountOne = pcd.MaxZoomOutAmountOne;
                     procameraData.ZoomInSmoothnessOne = pcd.ZoomInSmoothnessOne;
                     procameraData.ZoomOutSmoothnessOne = pcd.ZoomOutSmoothnessOne;
@@ -391,7 +391,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 case ENEMY.ESIZE.XLL:
                     procameraData.ZoomRate = pcd.ZoomRate + 100f;
                     procameraData.ZoomDuration = pcd.ZoomDuration;
-                    procameraData.MaxZoomInAmountOne = pcd.ZoomInSmoothnessOne;
+                    procameraData.MaxZoomInAmountOne = pcd.MaxZoomInAmountOne;
                     procameraData.MaxZoomOutAmountOne = pcd.MaxZoomOutAmountOne;
                     procameraData.ZoomInSmoothnessOne = pcd.ZoomInSmoothnessOne;
                     procameraData.ZoomOutSmoothnessOne = pcd.ZoomOutSmoothnessOne;
@@ -402,7 +402,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 default:
                     procameraData.ZoomRate = pcd.ZoomRate;
                     procameraData.ZoomDuration = pcd.ZoomDuration;
-                    procameraData.MaxZoomInAmountOne = pcd.ZoomInSmoothnessOne;
+                    procameraData.MaxZoomInAmountOne = pcd.MaxZoomInAmountOne;
                     procameraData.MaxZoomOutAmountOne = pcd.MaxZoomOutAmountOne;
                     procameraData.ZoomInSmoothnessOne = pcd.ZoomInSmoothnessOne;
                     procameraData.ZoomOutSmoothnessOne = pcd.ZoomOutSmoothnessOne;
