@@ -203,7 +203,9 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
 
         if (_systemVariableMaster.SystemPrm.AUTOReload)
         {
-            if (_charaData.PlayerData.HandCard.FindIndex(hc => hc.EmptyFlg) != -1)
+            // A reload fills an empty slot only from the pile or from deck cards not held in hand.
+            if (_charaData.PlayerData.HandCard.FindIndex(hc => hc.EmptyFlg) != -1
+                && (_charaData.PlayerData.CurrentDeck.Count != 0 || _charaData.PlayerData.TmpDeck.Any(td => !_charaData.PlayerData.HandCard.Any(hs => hs.UID == td.UID && !hs.EmptyFlg))))
             {
                 SingletonMonoBehaviour<BattleManager>.Ins.onDeckReload(_charaData, false);
                 return;

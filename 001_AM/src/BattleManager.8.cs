@@ -152,8 +152,8 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         var redrawFlg = false;
 
         // The outer while loop reruns the fill after a reshuffle, because a pass that reshuffles
-        // leaves the slot it was on still empty. If DeckShuffle keeps returning nothing, this loop
-        // never ends.
+        // leaves the slot it was on still empty. If DeckShuffle returns nothing, the fill stops and
+        // the remaining slots stay empty.
         while (handslot.Any(hs => hs.EmptyFlg))
         {
             foreach (var ee in handslot.Where(hs => hs.EmptyFlg))
@@ -176,7 +176,14 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 }
                 else
                 {
-                    deck.AddRange(DeckShuffle(_playerDatas[seq]));
+                    var reshuffled = DeckShuffle(_playerDatas[seq]);
+
+                    if (reshuffled.Count == 0)
+                    {
+                        return redrawFlg;
+                    }
+
+                    deck.AddRange(reshuffled);
 
                     var ba = BCHARs[seq].GetComponent<BattleActionManager>();
 
