@@ -33,7 +33,7 @@ public class BattleTargetManager : MonoBehaviour
 
         // The pointer is placed on the status panel from the enemy data whose SEQ matches this
         // character.
-        var wordPanel = BattleManager.Ins.GetEnemyDatas().Find(ed=>ed.charaData.SEQ==gameObject.GetComponent<BattleActionManager>().charaData.SEQ).B_STATUS;
+        var wordPanel = BattleManager.Ins.GetEnemyDatas().Find(ed=>ed.charaData.SEQ==gameObject.GetComponent<BattleActionManager>().charaData.SEQ)?.B_STATUS;
         if(wordPanel!=null)
         {
             UtilityManager.Ins.SetPointerMain(wordPanel, 40, 25, scale: 1.2f);
