@@ -77,7 +77,7 @@ public class BookShelfMemoryManager : MonoBehaviour
         if(_bookShelfMemory_In.covericon != null) {
             _imageBookIcon.GetComponent<Image>().sprite = _customCoverSprite;
             _magicIcon.SetActive(true);
-            _enchantIcon.SetActive(true);
+            _enchantIcon.SetActive(_bookShelfMemory_In.enchanticon != null);
 
             _magicIcon.GetComponent<Image>().sprite = _bookShelfMemory_In.covericon;
             _enchantIcon.GetComponent<Image>().sprite = _bookShelfMemory_In.enchanticon;
