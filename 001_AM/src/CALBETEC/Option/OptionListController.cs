@@ -195,6 +195,7 @@ namespace CALBETEC.Option
         (OptionElementControllerBase) this._battleCameraSwitch,
         (OptionElementControllerBase) this._windowSizeSwitch,
         (OptionElementControllerBase) this._displayDropdown,
+        (OptionElementControllerBase) this._vsyncSwitch,
         (OptionElementControllerBase) this._fpsSwitch,
         (OptionElementControllerBase) this._languageButton,
         (OptionElementControllerBase) this._tipsSwitch,
@@ -571,6 +572,7 @@ private void SetupWindowSizeOption()
         {
           bool flag = this.ConvOnOffOptionToIndex(x);
           DebugLog.Log((object) string.Format("vsync : {0}", (object) flag), DebugLog.LogColors.cyan);
+          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vsync = flag;
           // The frame-rate cap has no effect while vsync is on, so the fps switch can only be used
           // with vsync off.
           this._fpsSwitch.interactable = !flag;
