@@ -79,8 +79,8 @@ namespace CALBETEC
                 _canvasGroup.interactable = x;
             });
 
-            // Unlike CloseButtn, this path ignores ResetTitle and always just closes the option
-            // screen.
+            // Like CloseButtn, this path returns to the title when ResetTitle is set and otherwise
+            // closes the option screen.
             _closeButton.SetCallback(async () =>
             {
                 // 操作中は閉じる操作を受け付けない
@@ -90,7 +90,10 @@ namespace CALBETEC
                 SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.ClearShortCut();           // オプションで使用したショートカットを復元するために削除
                 if (_optionManager_In.EndEvent != null) _optionManager_In.EndEvent.Invoke();    // 画面終了後に使用するAction
                 SingletonMonoBehaviour<UtilityManager>.Ins.DungeonShourtCutControl(1);
-                SingletonMonoBehaviour<GameManager>.Ins.CloseOptionScreen();
+                if (ResetTitle)
+                    SingletonMonoBehaviour<CALBETEC.Option.OptionListController>.Ins.ReturnTitle();
+                else
+                    SingletonMonoBehaviour<GameManager>.Ins.CloseOptionScreen();
             });
 
             // Return-to-title and retire exist only outside the title; retire also needs save data
