@@ -282,6 +282,8 @@ namespace CINEMA
                     break;
             }
 
+            if (img != null)
+            {
             img.GetComponent<Image>().sprite = viewData.IMAGE;
             img.GetComponent<Image>().color = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.SystemColor.SystemColorEnable;
             img.GetComponent<UIGradient>().SetEnable(viewData.GRADIENT);
@@ -297,6 +299,7 @@ namespace CINEMA
                 default:
                     img.color = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.SystemColor.SystemColorEnable;
                     break;
+            }
             }
 
             _textTalk.GetComponent<TextMeshProUGUI>().text = viewData.TALKMSG;
