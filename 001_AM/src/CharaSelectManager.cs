@@ -333,7 +333,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		_dungeonRankTableMaster = _gameManager.dungeonRankTableMaster;
 		_guildMaster = _gameManager.guildMaster;
 		_characterSelect.SetActive(value: false);
-		_ = _dungeonInfo.transform.localPosition;
+		_dungeonInfoPosBK = _dungeonInfo.transform.localPosition;
 		_dungeonSelectPanel.SetActive(value: false);
 	}
 
@@ -2392,7 +2392,6 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		{
 			return;
 		}
-		_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityIds.Clear();
 		ABILITY.EABILITID eABILITID = ABILITY.EABILITID.AB_NONE;
 		foreach (AmuletData item3 in AmuletSlots)
 		{
@@ -2879,7 +2878,20 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 	private void CloseTutorial()
 	{
 		SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.BOOK_CLOSE, false, 0, 1f);
-		// Closing restores the screen through the CHARA_MULTI branch with tutorialflg set.
+		// On the quest board, closing restores its input, board and shortcuts; elsewhere it
+		// restores the screen through the CHARA_MULTI branch with tutorialflg set.
+		if (_dungeonInfo.activeSelf)
+		{
+			SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(flg: true);
+			base.gameObject.GetComponent<CanvasGroup>().interactable = true;
+			if (_selectQuest != null)
+			{
+				TouchQuestInfo(_selectQuest);
+				SingletonMonoBehaviour<AudioManager>.Ins.SetCancelSE(AUDIO.ESE.SELECT);
+				GetButton(_selectQuest).Select();
+			}
+			return;
+		}
 		SubScreenInitialize(flg: false, COMDATA.ESCREEN.CHARA_MULTI, tutorialflg: true);
 	}
 
