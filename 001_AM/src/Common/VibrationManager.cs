@@ -59,15 +59,24 @@ namespace Common
 
 			// A new vibration cancels the running one. The new call then sets the motors itself.
 			_playingCancellation?.Cancel();
-			_playingCancellation =
+			var cancellation =
 				CancellationTokenSource.CreateLinkedTokenSource(new[] { ct, this.onCancelDestroyThis });
+			_playingCancellation = cancellation;
 
 			StartVibration(power);
-			// Ignores time scale, so the duration holds during pause or slow motion.
-			await UniTask.Delay(TimeSpan.FromSeconds(duration), ignoreTimeScale: true, cancellationToken: _playingCancellation.Token);
-			StopVibration();
-
-			_playingCancellation = null;
+			try
+			{
+				// Ignores time scale, so the duration holds during pause or slow motion.
+				await UniTask.Delay(TimeSpan.FromSeconds(duration), ignoreTimeScale: true, cancellationToken: cancellation.Token);
+			}
+			finally
+			{
+				if (_playingCancellation == cancellation)
+				{
+					StopVibration();
+					_playingCancellation = null;
+				}
+			}
 		}
 
 		public void StartVibration(float power)
