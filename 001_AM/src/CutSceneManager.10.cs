@@ -754,7 +754,10 @@ public partial class CutSceneManager : MonoBehaviour
                             // otherwise stay visible. FX are stopped before they are turned off.
                             if (b.CHARAFADE_ID.OBJIDTYPE == EOBJIDTYPE.PLAYER)
                             {
-                                targetobj.GetComponent<CutSceneActionManager>().ShadowObject.SetActive(false);
+                                if (targetobj.GetComponent<CutSceneActionManager>().ShadowObject != null)
+                                {
+                                    targetobj.GetComponent<CutSceneActionManager>().ShadowObject.SetActive(false);
+                                }
                                 targetobj.SetActive(false);
                             }
                             if (b.CHARAFADE_ID.OBJIDTYPE == EOBJIDTYPE.ENEMY)

@@ -1114,7 +1114,10 @@ public partial class CutSceneManager : MonoBehaviour
                             // The duration is cast to int, which truncates it. For example, 1.5
                             // becomes 1.
                             DeathFade(objCF, (int)b.CHARAFADE_DURATION, b.CHARAFADE_DURATION_SUB, null);
-                            objCF.GetComponent<CutSceneActionManager>().ShadowObject.SetActive(false);
+                            if (objCF.GetComponent<CutSceneActionManager>().ShadowObject != null)
+                            {
+                                objCF.GetComponent<CutSceneActionManager>().ShadowObject.SetActive(false);
+                            }
                             break;
                         case EOBJIDTYPE.ENEMY:
                             // Enemies fade together with their shadow from GetObjSh. Players and
