@@ -314,11 +314,23 @@ public partial class CutSceneManager : MonoBehaviour
 
             var arg = new AmuletEffect_return();
             arg.eFFECTTIMING = AMULET.EEFFECT_TIMING.DUNGEON_SHOP_EVENT;
-            arg.GetNum = sd.ORG_BUYC;
+            if (sd.TYPE == ESHOPLIST.AMULET && _saveData.currentDungeon.eQUESTTYPE == QUEST.EQUESTTYPE.MUGEN)
+            {
+                arg.GetNum = sd.ORG_BUYC * _systemVariableMaster.mUGENPrm.shopPrm.AMULET_PRICE_CORRECTION_FACTOR;
+            }
+            else
+            {
+                arg.GetNum = sd.ORG_BUYC;
+            }
 
             // The price is recomputed from ORG_BUYC rather than the current BUYC, so calling this
             // again after a charm change does not stack the effect on an already adjusted price.
             sd.BUYC = SingletonMonoBehaviour<AmuletEffectManager>.Ins.AmuletEffect_return(arg);
+
+            if (sd.SaleFlg)
+            {
+                sd.BUYC = Mathf.CeilToInt((sd.TYPE == ESHOPLIST.MAGIC ? sd.ORG_BUYC : sd.BUYC) * (1f - 0.75f));
+            }
 
             // The old price is passed along with the new one so the button can show the change
             // from one to the other.
