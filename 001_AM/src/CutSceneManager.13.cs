@@ -338,7 +338,10 @@ public class CutSceneShadowManager : MonoBehaviour
                 GetComponent<Transform>().localPosition = new Vector3(BChara.GetComponent<RectTransform>().localPosition.x + BChara.GetComponent<CutSceneActionManager>().charaData.enemyData.ShadowAdjust.x + ShadowPosOffset.x, BChara.GetComponent<RectTransform>().localPosition.y - BChara.GetComponent<RectTransform>().sizeDelta.y / BChara.GetComponent<CutSceneActionManager>().charaData.enemyData.ShadowWinth + BChara.GetComponent<CutSceneActionManager>().charaData.enemyData.ShadowAdjust.y + ShadowPosOffset.y, 0.0f);
 
             if (BChara.GetComponent<CutSceneActionManager>().charaData.DeathFlg && BChara.GetComponent<CutSceneActionManager>().charaData.eCHARATYPE == COMDATA.ECHARATYPE.ENEMY)
+            {
                 GetComponent<SpriteRenderer>().enabled = false;
+                return;
+            }
 
             if (BChara.GetComponent<CutSceneActionManager>().charaData.DeathFlg && BChara.GetComponent<CutSceneActionManager>().charaData.eCHARATYPE == COMDATA.ECHARATYPE.PLAYER)
                 GetComponent<Transform>().localPosition = new Vector3(GetComponent<Transform>().localPosition.x, GetComponent<Transform>().localPosition.y);
