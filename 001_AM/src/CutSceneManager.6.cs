@@ -51,7 +51,7 @@ public partial class CutSceneManager : MonoBehaviour
             var addSc = sc.Clone();
             // When the start position is past the end of the list, the behavior is appended
             // instead, because Insert would throw there.
-            if (CUTDATA.BEHAVIORs.Count < targetIndex)
+            if (CUTDATA.BEHAVIORs.Count < targetIndex + indexAdjust)
             {
                 CUTDATA.BEHAVIORs.Add(addSc);
             }
