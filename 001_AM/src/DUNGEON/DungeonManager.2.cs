@@ -234,11 +234,15 @@ namespace DUNGEON
 
 
             // When a previous choice exists, that map ID is dropped from the pool so the same map
-            // is not picked twice in a row. If every entry equals that ID, the pool is empty and
-            // indexing availableIndexes[rnd] will throw.
+            // is not picked twice in a row. If every entry equals that ID, the full list is used
+            // instead.
             List<MAPDATA.MAPID> availableIndexes = lastSelectedIndex != -1
                    ? mAPIDs.Where(mp => mp != mAPIDs[lastSelectedIndex]).ToList()
                    : new List<MAPDATA.MAPID>(mAPIDs);
+            if (availableIndexes.Count == 0)
+            {
+                availableIndexes = new List<MAPDATA.MAPID>(mAPIDs);
+            }
 
             // This check runs after the pool is built; with an empty mAPIDs the pool is empty,
             // LoadEntryMapId receives 0, and NONE is returned.

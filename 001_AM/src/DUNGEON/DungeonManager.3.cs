@@ -91,6 +91,10 @@ namespace DUNGEON
                     var availableIndexes = lastSelectedIndex != -1 ?
                         roomTypeDetail.ENEMYGROUPDATAs.Where(index => !index.eNEMYGROUPs.SequenceEqual(roomTypeDetail.ENEMYGROUPDATAs[lastSelectedIndex].eNEMYGROUPs)).ToList() :
                         new List<EnemyGroupData>(roomTypeDetail.ENEMYGROUPDATAs);
+                    if (availableIndexes.Count == 0)
+                    {
+                        availableIndexes = new List<EnemyGroupData>(roomTypeDetail.ENEMYGROUPDATAs);
+                    }
 
 // Random.Range を使用して新しいインデックスを選択（利用可能なリストの範囲内で）
                     var rnd = CALBETECRandom.Range(0, availableIndexes.Count);
@@ -492,6 +496,10 @@ namespace DUNGEON
             var availableIndexes = lastSelectedIndex != -1 ?
                 enemyGroupDatas.Where(index => !index.eNEMYGROUPs.SequenceEqual(enemyGroupDatas[lastSelectedIndex].eNEMYGROUPs)).ToList() :
                 new List<EnemyGroupData>(enemyGroupDatas);
+            if (availableIndexes.Count == 0)
+            {
+                availableIndexes = new List<EnemyGroupData>(enemyGroupDatas);
+            }
 
 // Random.Range を使用して新しいインデックスを選択（利用可能なリストの範囲内で）
             var rnd = CALBETECRandom.Range(0, availableIndexes.Count);
