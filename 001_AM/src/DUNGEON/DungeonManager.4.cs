@@ -479,6 +479,8 @@ namespace DUNGEON
 
 					yield return ucs.Task.ToCoroutine();
 
+					ConnectRoomInteractable(_saveData.currentDungeon.CurrentPos);
+					DisableRoomEvent(_saveData.currentDungeon.CurrentPos);
 					break;
 
 				case EDungeonCreateType.LoadingMapFree:
