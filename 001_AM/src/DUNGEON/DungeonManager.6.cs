@@ -30,7 +30,7 @@ namespace DUNGEON
             //ç¾åœ¨ã®ã‚¿ã‚¤ãƒ—ã‹ã‚‰å¤‰åŒ–å¾Œã®ã‚¿ã‚¤ãƒ—ã‚’æŠ½å‡º
             var e_NEXT_FLOOR_TYPE = _quest.DUNGEONSELECTPRMs.Find(SD => SD.CURRENT_FLOOR_TYPE == e_DUNGEON_FLOOR);
             // å¤‰åŒ–å¾Œã®ãƒžãƒƒãƒ—ã‚¿ã‚¤ãƒ—ãŒå­˜åœ¨ã—ãªã„å ´åˆã¯ã€NONE
-            if (e_NEXT_FLOOR_TYPE.CHANGE_MAP_IDs.Count == 0)
+            if (e_NEXT_FLOOR_TYPE == null || e_NEXT_FLOOR_TYPE.CHANGE_MAP_IDs.Count == 0)
             {
                 _saveData.tmpQuestData.CHANGE_MAPID = MAPDATA.MAPID.NONE;
                 return;
