@@ -477,6 +477,7 @@ namespace DUNGEON
                     initparam.roomData = _ViewroomDatas[i];
 
                     var roomobject = Instantiate(_roomPrefab);
+                    _ViewroomDatas[i].RoomObj = roomobject;
                     roomobject.transform.SetParent(gameObject.transform);
 
                     roomobject.transform.localPosition = new Vector3(_ViewroomDatas[i].DrawPos.x, _ViewroomDatas[i].DrawPos.y, 0);
@@ -487,7 +488,7 @@ namespace DUNGEON
                     var viewroomdata = _ViewroomDatas[i];
                     roomobject.GetComponent<DungeonRoomManager>().GetButton().RemoveAllAndAddListener(() =>
                     {
-                        // The handler reads viewroomdata.RoomObj at tap time; this method never
+                        // The handler reads viewroomdata.RoomObj at tap time; this method
                         // stores roomobject there.
                         OnRoomTile(viewroomdata.Id, viewroomdata.RoomObj);
                     });
