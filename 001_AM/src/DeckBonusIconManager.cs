@@ -37,6 +37,7 @@ public class DeckBonusIconManager : MonoBehaviour
         if (deckBonusIcon_In.Active)
         {
             // Active turns on the effect and restarts the shine from the beginning.
+            _imageIcon.GetComponent<CanvasGroup>().alpha = 1f;
             _fxActive.SetActive(true);
             _imageIcon.GetComponent<UIShiny>().enabled = true;
             _imageIcon.GetComponent<UIShiny>().Play(true);
