@@ -201,11 +201,11 @@ public class DropdownAutoScroll : MonoBehaviour
             if (EventSystem.current.currentSelectedGameObject != lastSelected)
             {
                 lastSelected = EventSystem.current.currentSelectedGameObject;
-                if (!hasScrolledOnSelectionChange)
+                if (!hasScrolledOnSelectionChange && lastSelected != null)
                 {
                     hasScrolledOnSelectionChange = true; // **カーソル移動時にスクロールを実行**
                     Debug.Log("[DEBUG] カーソル移動時の `ScrollToSelected()` 適用");
-                    ScrollToSelected(GetCurrentSelectedOption());
+                    ScrollToSelected(lastSelected);
                 }
             }
 
@@ -379,12 +379,12 @@ public class DropdownAutoScroll : MonoBehaviour
 
     private GameObject GetCurrentSelectedOption()
     {
-        // The option index is used as the child index under content. Out-of-range values return
-        // null.
+        // The option index plus one (skipping the item template) is used as the child index
+        // under content. Out-of-range values return null.
         int index = dropdown.value;
-        if (content != null && index >= 0 && index < content.childCount)
+        if (content != null && index >= 0 && index + 1 < content.childCount)
         {
-            return content.GetChild(index).gameObject;
+            return content.GetChild(index + 1).gameObject;
         }
         return null;
     }
