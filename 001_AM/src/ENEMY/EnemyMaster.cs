@@ -65,7 +65,7 @@ namespace ENEMY
                 if (enemy.CONVERT_ID != EENEMYID.NULL)
                 {
                     // The name column reads "error" when no entry has this CONVERT_ID. The stats
-                    // columns always come from the first entry found with that ID.
+                    // columns come from the first entry found with that ID, and stay empty when none exists.
                     if (ENEMYs.FindIndex(e => e.ID == enemy.CONVERT_ID) == -1)
                     {
                         result += "error,";
@@ -74,9 +74,9 @@ namespace ENEMY
                     {
                         result += UtilityManager.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, enemy.CONVERT_ID.ToString()) + ",";
                     }
-                    result += ENEMYs.Find(e => e.ID == enemy.CONVERT_ID).HP.ToString() + ",";
-                    result += ENEMYs.Find(e => e.ID == enemy.CONVERT_ID).ATK.ToString() + ",";
-                    result += ENEMYs.Find(e => e.ID == enemy.CONVERT_ID).DEF.ToString() + ",";
+                    result += ENEMYs.Find(e => e.ID == enemy.CONVERT_ID)?.HP.ToString() + ",";
+                    result += ENEMYs.Find(e => e.ID == enemy.CONVERT_ID)?.ATK.ToString() + ",";
+                    result += ENEMYs.Find(e => e.ID == enemy.CONVERT_ID)?.DEF.ToString() + ",";
 
                 }
                 else
@@ -329,11 +329,11 @@ namespace ENEMY
                     });
                     // With no gimmick attack counted and ACTION_COUNT 1, the total becomes an
                     // integer average per magic: 3 magics totalling 100 give 33. With ACTION_COUNT
-                    // above 1 the plain sum stays. An empty MAGICIDs with ACTION_COUNT 1 divides
-                    // by zero.
+                    // above 1 the plain sum stays. An empty MAGICIDs with ACTION_COUNT 1 keeps
+                    // the total of 0.
                     if (!gflg)
                     {
-                        if (al.ACTION_COUNT == 1)
+                        if (al.ACTION_COUNT == 1 && al.MAGICIDs.Count > 0)
                         {
                             mag = mag / al.MAGICIDs.Count;
                         }
@@ -419,7 +419,7 @@ namespace ENEMY
 
                     if (!gflg)
                     {
-                        if (al.ACTION_COUNT == 1)
+                        if (al.ACTION_COUNT == 1 && al.MAGICIDs.Count > 0)
                         {
                             mag = mag / al.MAGICIDs.Count;
                         }
