@@ -2314,12 +2314,14 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     public  void FoceScreenControl_All(bool Flg)
     {
         Debug.Log("Screen Lock FoceScreenControl_All Flg" + Flg.ToString());
-        // Stopping the tracked lock early skips its unlock, so _mastarCanvas stays locked. These
+        // Stopping the tracked lock early also restores _mastarCanvas. Otherwise these
         // methods touch only the main, sub and dialog canvases.
         if(screenControlCoroutine != null)
         {
             StopCoroutine(screenControlCoroutine);
             screenControlCoroutine = null;
+            GetCanvasGroup(_mastarCanvas).blocksRaycasts = true;
+            GetCanvasGroup(_mastarCanvas).interactable = true;
         }
         GetCanvasGroup(_canvasMain).blocksRaycasts = Flg;
         GetCanvasGroup(_canvasMain).interactable = Flg;
@@ -2338,6 +2340,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         {
             StopCoroutine(screenControlCoroutine);
             screenControlCoroutine = null;
+            GetCanvasGroup(_mastarCanvas).blocksRaycasts = true;
+            GetCanvasGroup(_mastarCanvas).interactable = true;
         }
         Debug.Log("Screen Lock FoceScreenControl_Main_Sub Flg" + Flg.ToString());
         GetCanvasGroup(_canvasMain).blocksRaycasts = Flg;
@@ -2354,6 +2358,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         {
             StopCoroutine(screenControlCoroutine);
             screenControlCoroutine = null;
+            GetCanvasGroup(_mastarCanvas).blocksRaycasts = true;
+            GetCanvasGroup(_mastarCanvas).interactable = true;
         }
         Debug.Log("Screen Lock FoceScreenControl_Sub Flg" + Flg.ToString());
 
