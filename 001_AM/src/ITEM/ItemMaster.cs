@@ -78,7 +78,7 @@ namespace ITEM
                 //名前
                 csv += UtilityManager.Ins.GetString_N(COMDATA.ESTRINGTABLE.INPUT, item.ID.ToString()) + ",";
                 //アイテム説明
-                var desc = "\"" + EscapeCsvField(UtilityManager.Ins.MakeItemDesc(item.ID).Replace("\n", "/").Replace("\r\n", " / ")).Replace("\r","/").Replace("\n", "/") + "\"";
+                var desc = EscapeCsvField(UtilityManager.Ins.MakeItemDesc(item.ID).Replace("\n", "/").Replace("\r\n", " / ")).Replace("\r","/").Replace("\n", "/");
                   
                 csv += desc;
 
