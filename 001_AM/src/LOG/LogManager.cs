@@ -1123,7 +1123,7 @@ namespace LOG
         {
             // ボタンの削除
             SingletonMonoBehaviour<ShortCutUIManager>.Ins.ClearShortCut();
-            SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_button_OK, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_LOAD.ToString()), false, false, "", false, false, false, 1, () => { _currentBookObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); });
+            SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_button_OK, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_LOAD.ToString()), false, false, "", false, false, false, 1, () => { ChangeBook(true); });
             SingletonMonoBehaviour<ShortCutUIManager>.Ins.SetConsole(_button_Cancel, ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SHORTCUT_BACK.ToString()), false, false, "", false, false, false, 1, () => { TouchScreenClose(); });
             if (_currentID != QUEST.EQUESTID.QS_ABYSS)
             {
