@@ -494,7 +494,7 @@ namespace MAGIC
                 }
                    
                 
-                csv += "\"" + EscapeCsvField(SingletonMonoBehaviour<UtilityManager>.Ins.GetMagicDiscription(mvd.Magic.ID, mvd.magicSlotData,false).Replace("\n", "/").Replace("\r\n", " / ")).Replace("\r", "/").Replace("\n", "/") + "\"";
+                csv += EscapeCsvField(SingletonMonoBehaviour<UtilityManager>.Ins.GetMagicDiscription(mvd.Magic.ID, mvd.magicSlotData,false).Replace("\n", "/").Replace("\r\n", " / ")).Replace("\r", "/").Replace("\n", "/");
             csv += ",";
                 if (!mg.NOT_ENHANCE && mg.eCHARAID != ECHARAID.CH_Enemy)
                 {
@@ -588,6 +588,7 @@ namespace MAGIC
             textSave(csv);
         }
         // 効果音差し替え対象ワークリスト
+        [SerializeField]
         [Tooltip("魔法効果音差し替えワークリスト")]
         private List<ReplaceSeClip> ReplaceSeClips = new List<ReplaceSeClip>();
         [System.Serializable]
