@@ -126,6 +126,7 @@ namespace MAGICSELECT
         bool _backupBduiActie_Status;
         bool _backupBduiActie_Item;
         bool _backupBduiActie_Menu;
+        bool _backupBduiTaken;
 
         /// <summary>
         /// Overwrite toggle for ENHANCE. When true, the commit also copies the reward card's trait
@@ -172,6 +173,7 @@ namespace MAGICSELECT
         /// </summary>
         List<DIFF.Singular> _prevSingular;
         List<DIFF.Singular> _rerollSingulars;
+        List<DIFF.Singular> _singularPool;
 
         /// <summary>
         /// Last button selected on the enchant panel. TouchEnchant branches on its name.
@@ -280,10 +282,14 @@ namespace MAGICSELECT
                 _charaIndex = 0;
             }
             // Turns all status children back on first so that the hiding from a previous session
-            // or page does not linger. The backup is then taken, and ShowBDUICharaStatsu hides the
-            // other characters.
+            // or page does not linger. The backup is then taken once per opening, and
+            // ShowBDUICharaStatsu hides the other characters.
             ShowBDUICharaStatsuRest();
-            BackUPBDUIStatus();
+            if (!_backupBduiTaken)
+            {
+                BackUPBDUIStatus();
+                _backupBduiTaken = true;
+            }
             ShowBDUICharaStatsu();
             TextInitialize();
 
@@ -1559,6 +1565,14 @@ namespace MAGICSELECT
             MAGIC.MagicSlotData magicData = charaData.PlayerData.currentLacryma.MagicList.Find(mg => mg.UID == UID);
             MAGIC.Magic magic = _magicMaster.MAGICs.Find(mg => mg.ID == magicData.EMAGICID).CloneMagic(magicData.ExMagic, magicData.ex);
 
+            _singularPool = new List<DIFF.Singular>();
+            foreach (var sin in _magicSelectManager_In.Singulars)
+            {
+                DIFF.Singular poolsn = new DIFF.Singular();
+                poolsn.eSINGULAR = sin.eSINGULAR;
+                poolsn.Prob = sin.Prob;
+                _singularPool.Add(poolsn);
+            }
             // The card is cloned with its current ExMagic and ex flag so that candidate selection
             // sees the card as it is now, traits included.
             SingletonMonoBehaviour<UtilityManager>.Ins.SelectSingular(_magicSelectManager_In.Singulars, magic, true, null, magicData.ex);
@@ -1631,9 +1645,9 @@ namespace MAGICSELECT
             _rerollSingulars = new List<DIFF.Singular>();
             // Each reroll starts from a new copy of the original pool, carrying only eSINGULAR and
             // Prob. The selection work on _rerollSingulars therefore never changes
-            // _magicSelectManager_In.Singulars, and the next reroll starts from the full pool
-            // again.
-            foreach (var sin in _magicSelectManager_In.Singulars)
+            // _singularPool, the copy taken before the first selection, and the next reroll
+            // starts from the full pool again.
+            foreach (var sin in _singularPool)
             {
                 DIFF.Singular newsn = new DIFF.Singular();
                 newsn.eSINGULAR = sin.eSINGULAR;
@@ -1947,6 +1961,7 @@ namespace MAGICSELECT
         void EnchantDouble()
         {
             _enchantcount++;
+            gameObject.GetComponent<GraphicRaycaster>().SetEnable(true);
             _magicListManager.gameObject.GetComponent<CanvasGroup>().blocksRaycasts = true;
             _magicListManager.gameObject.GetComponent<CanvasGroup>().interactable = true;
             GetComponent<CanvasGroup>().blocksRaycasts = true;
@@ -2593,6 +2608,7 @@ namespace MAGICSELECT
             if (SingletonMonoBehaviour<UtilityManager>.Ins.IsDeleteCardAmulet() != 0 && _deletecount == 0)
             {
                 _deletecount++;
+                gameObject.GetComponent<GraphicRaycaster>().SetEnable(true);
                 _magicListManager.gameObject.GetComponent<CanvasGroup>().blocksRaycasts = true;
                 _magicListManager.gameObject.GetComponent<CanvasGroup>().interactable = true;
                 GetComponent<CanvasGroup>().blocksRaycasts = true;
@@ -2752,6 +2768,7 @@ namespace MAGICSELECT
             _bDUiCharaStatus.SetActive(_backupBduiActie_Status);
             _bDUiMenu.SetActive(_backupBduiActie_Menu);
             _bDUiItem.SetActive(_backupBduiActie_Item);
+            _backupBduiTaken = false;
             SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetRestNP(false);
             SingletonMonoBehaviour<GameManager>.Ins.SwithcDepth(false);
             // Passes EndEvent as TouchReturn left it, so a cancel arrives with no listeners.
