@@ -1919,8 +1919,9 @@ public class MagicCommandManager : MonoBehaviour
     public void ShowGlow()
     {
         // 魔力値をカウントアップ
-        int beforeCount = Int32.Parse(this._magicValue.GetComponent<TextMeshProUGUI>().text);
-        this._magicValue.GetComponent<TextMeshProUGUI>().DOCounter(beforeCount, this.ViewData.Value, 0.25f, false);
+        int beforeCount;
+        if (Int32.TryParse(this._magicValue.GetComponent<TextMeshProUGUI>().text, out beforeCount))
+            this._magicValue.GetComponent<TextMeshProUGUI>().DOCounter(beforeCount, this.ViewData.Value, 0.25f, false);
 
         //光る処理
         var obj = Instantiate(_growFxPrefab);
