@@ -990,12 +990,12 @@ public class RestManager : SingletonMonoBehaviour<RestManager>
         }
 
         var baseAbilityID = PrevSelectedFlexSkill.GetComponent<ABILITYICON.AbilityIconManager>().AbiViewData.AbilityData.ID;
-        if (_charaData_ORG.PlayerData.currentLacryma.flexChains.FindIndex(fc => fc.magicId_A == _selectFlexA_ID && fc.magicId_B == _selectFlexB_ID) != -1)
+        if ((_charaData_ORG.PlayerData.currentLacryma.flexChains?.FindIndex(fc => fc.magicId_A == _selectFlexA_ID && fc.magicId_B == _selectFlexB_ID) ?? -1) != -1)
         {
             result = false;
         }
 
-        if (_charaData_ORG.PlayerData.currentLacryma.flexChains.FindIndex(fc => fc.magicId_A == _selectFlexB_ID && fc.magicId_B == _selectFlexA_ID) != -1)
+        if ((_charaData_ORG.PlayerData.currentLacryma.flexChains?.FindIndex(fc => fc.magicId_A == _selectFlexB_ID && fc.magicId_B == _selectFlexA_ID) ?? -1) != -1)
         {
             result = false;
         }
