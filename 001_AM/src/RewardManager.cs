@@ -151,6 +151,11 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
 		SetItem(false);
 
 		_systemMessage = _bDUISystemMessage.GetComponent<BDUISystemMessage>();
+        // The tutorial reward list is put in place before the count and the panels are built.
+        if(_rewardManager_In.TUTORIAL_CUTID == CUT.ECUTID.TUTORIAL_05)
+		{
+            _rewardManager_In.rewardDatas = new List<QUEST.RewardData>(_systemVariableMaster.tutorialVariable.rewardDatas);
+        }
         _totalRewardNum = RewardNum;
 
 
@@ -196,12 +201,6 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
 		if(_rewardManager_In.TUTORIAL_CUTID != CUT.ECUTID.NONE)
 		{
 			SetOpenTutorial(_rewardManager_In.TUTORIAL_CUTID);
-            // The tutorial reward list is put in place after the panels are built, so it changes
-            // the stored reward data but not the panels already shown.
-            if(_rewardManager_In.TUTORIAL_CUTID == CUT.ECUTID.TUTORIAL_05)
-			{
-                _rewardManager_In.rewardDatas = new List<QUEST.RewardData>(_systemVariableMaster.tutorialVariable.rewardDatas);
-            }
         }
 
 		// Runs last, so the tutorial can lock the panels and buttons that have just been set up.
@@ -566,8 +565,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
         if(_rewardManager_In.ResumeFlg)
 		{
             int index = _selectRewardSave.index;
-            // Panels rebuilt on resume never set `exMagic` on their RewardSave, so the extra magic
-            // data is read from the saved resume entry at the same index.
+            // The extra magic data is read from the saved resume entry at the same index.
             magicreward.magicSlotData.ExMagic.eSINGULAR = _saveData.currentDungeon.rewardSaveResume.rewardSaves[index].exMagic.eSINGULAR;
 		}
         else
@@ -715,7 +713,8 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
 			if (!r.GetFlg)
 				allget = false;
 		}
-		if(allget)
+		// When the counter already reached zero, GetRewardNext has started the close.
+		if(allget && RewardNum != 0)
 		{
             StartCoroutine(CoCloseScreen());
 		}
@@ -769,6 +768,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
     {
 	    _selectRewardSave = rs;
         var UpgradeFlg = false;
+        _ButtonUpGrade.SetActive(false);
         switch (_rewardManager_In.eRewardType)
         {
             case eRewardType.Nomal:
@@ -1803,7 +1803,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
         if (max + lacrimaData.Number > 9999)
         {
             Debug.Log("所持数限界");
-            lacrimaData.Number = 9999;
+            lacrimaData.Number = 9999 - max;
         }
 
         // The BDUI lacrima manager applies the gain and plays the increment effect.
@@ -2720,6 +2720,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
 					rewardSave.magicicon.GetComponent<MagicCommandManager>().Init(magicdata);
 
                     rewardSave.MAGICIDs = createMagicid;
+                    rewardSave.exMagic = reward.exMagic;
                     var magicReward = new MAGICSELECT.MagicReward();
                     magicReward.magicSlotData = magicSlotData;
 
