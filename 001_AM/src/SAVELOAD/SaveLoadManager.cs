@@ -843,7 +843,7 @@ namespace SAVELOAD
 			var getSystemsaveData = await Common.SaveDataManagement.SaveDataManager.Ins.Load<SystemSaveData>("CALBETEC");
 			// A slot with no entry in the system index gets NewGame as well, whatever the load
 			// result was.
-			if (getSystemsaveData.SaveDataIndex.FindIndex(s => s.Slot == slot) == -1)
+			if (getSystemsaveData?.SaveDataIndex == null || getSystemsaveData.SaveDataIndex.FindIndex(s => s.Slot == slot) == -1)
             {
 				//まだデータがない時は強制読み込み
 				SingletonMonoBehaviour<GameManager>.Ins.NewGame(slot);
