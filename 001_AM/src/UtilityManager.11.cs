@@ -96,15 +96,14 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         if (magic.specialMagic.sPCommandConditions != null && magic.specialMagic.sPCommandConditions.Count > 0 && magic.MAGLISTs != null && magic.MAGLISTs.Count > 0 && magic.specialMagic.sPCommandConditions != null && magic.specialMagic.sPCommandConditions.Count > 0)
         {
             StringConv stringConv1 = new StringConv();
-            // Every branch reads magicSlotData.ExMagic without a null check, so a spell with
-            // special conditions needs slot data or this section throws.
+            // Every branch reads the slot's ExMagic and Count; without slot data both count as 0.
             switch (magic.specialMagic.cALCTYPE)
             {
                 // Flat addition: base + ExMagic.VALUE + one per upgrade. For example MAGLISTs[0] =
                 // 5, ExMagic.VALUE = 2 and Count = 3 show "10".
                 case ECALCTYPE.PowerAddition:
                     stringConv1.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_CALCTYPE_.ToString() + magic.specialMagic.cALCTYPE.ToString());
-                    stringConv1.VALUE = (magic.MAGLISTs[0] + magicSlotData.ExMagic.VALUE + magicSlotData.Count).ToString();
+                    stringConv1.VALUE = (magic.MAGLISTs[0] + (magicSlotData?.ExMagic.VALUE ?? 0) + (magicSlotData?.Count ?? 0)).ToString();
                     // Joins the triggering card types with "/". The separator goes in only once
                     // MAGICTYPE is non-empty, so the first name has none before it.
                     foreach (SPCommandCondition sPcommandCondition in magic.specialMagic.sPCommandConditions)
@@ -121,7 +120,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 // so the text depends on the float's ToString under the current culture.
                 case ECALCTYPE.PowerDoubling:
                     stringConv1.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_CALCTYPE_.ToString() + magic.specialMagic.cALCTYPE.ToString());
-                    stringConv1.VALUE = ((float)magic.MAGLISTs[0] + (float)magicSlotData.ExMagic.VALUE + magicSlotData.Count * 0.2f).ToString();
+                    stringConv1.VALUE = ((float)magic.MAGLISTs[0] + (float)(magicSlotData?.ExMagic.VALUE ?? 0) + (magicSlotData?.Count ?? 0) * 0.2f).ToString();
                     foreach (SPCommandCondition sPcommandCondition in magic.specialMagic.sPCommandConditions)
                     {
                         if (stringConv1.MAGICTYPE != "")
@@ -135,7 +134,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 // ATK/DEF down ignores Count; only the ExMagic bonus is added to the base.
                 case ECALCTYPE.ATK_DEF_DOWN:
                     stringConv1.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_CALCTYPE_.ToString() + magic.specialMagic.cALCTYPE.ToString());
-                    stringConv1.VALUE = (magic.MAGLISTs[0] + magicSlotData.ExMagic.VALUE).ToString();
+                    stringConv1.VALUE = (magic.MAGLISTs[0] + (magicSlotData?.ExMagic.VALUE ?? 0)).ToString();
                     foreach (SPCommandCondition sPcommandCondition in magic.specialMagic.sPCommandConditions)
                     {
                         if (stringConv1.MAGICTYPE != "")
@@ -164,7 +163,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     if (charaData != null)
                         abilityDebuffTurn = this.GetAbilityDebuffTurn(charaData);
                     stringConv1.TURN = (2 + abilityDebuffTurn).ToString();
-                    stringConv1.VALUE = (magic.MAGLISTs[0] + magicSlotData.ExMagic.VALUE).ToString();
+                    stringConv1.VALUE = (magic.MAGLISTs[0] + (magicSlotData?.ExMagic.VALUE ?? 0)).ToString();
                     // Calc types outside the four mapped here leave NONE, and the name lookup then
                     // uses the key suffix "NONE".
                     EVALUTYPE_BUFFDEBUFF type = EVALUTYPE_BUFFDEBUFF.NONE;
@@ -860,9 +859,8 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                                     break;
                                 case EBUFFDEBUFFID.BD_SATANSOUL:
                                     stringConv18.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_MAGIC_DESC_SUB_KIND_BUFF_COUNT.ToString());
-                                    // Reads magicSlotData without a null check, so a Satan Soul
-                                    // buff needs slot data.
-                                    stringConv18.VALUE = (debuffid.VALUE + magicSlotData.Count).ToString();
+                                    // Without slot data the upgrade count is taken as 0.
+                                    stringConv18.VALUE = (debuffid.VALUE + (magicSlotData?.Count ?? 0)).ToString();
                                     StringConv stringConv23 = new StringConv();
                                     stringConv23.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_.ToString() + buffDebuff.vALUTYPE.ToString());
                                     if (charaData != null)
@@ -1169,13 +1167,12 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
             int num15 = 0;
             int num16 = 0;
             float num17 = 0.0f;
-            if (charaData != null)
+            if (charaData != null && magicSlotData != null)
             {
                 CalcDamageData calcDamageData = new CalcDamageData();
                 calcDamageData.charaData = charaData;
                 calcDamageData.magicdata = magic;
-                // With a caster, magicSlotData is dereferenced without a check, so the two must be
-                // supplied together.
+                // This caster-based figure is used only when slot data is supplied as well.
                 calcDamageData.exvalue = magicSlotData.Value;
                 calcDamageData.MpCost = charaData.Mp;
                 calcDamageData.exMagic = magicSlotData.ExMagic;
