@@ -505,8 +505,8 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         string msg = "";
         int index = 0;
 
-        // msg is reassigned, not appended, for each buff or debuff sub-kind. Only the last such
-        // sub-kind's label survives, while index keeps counting across sub-kinds.
+        // msg is appended, not reassigned, for each buff or debuff sub-kind, while index keeps
+        // counting across sub-kinds.
         foreach(var subMagic in magic.MAGICKINDs)
         {
             switch(subMagic.eMAGIC_SUB_KIND)
@@ -515,7 +515,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 case EMAGIC_SUB_KIND.TARGET_BUFFDEBUFF:
                     if(subMagic.BUFFDEBUFFIDs.Count != 0)
                     {
-                        msg = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SPECIALEFFECTS) + ":";
+                        msg += SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SPECIALEFFECTS) + ":";
                         
                         subMagic.BUFFDEBUFFIDs.ForEach( b => {
 
