@@ -39,6 +39,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
             {
                 case AMULET.EAMULETYTYPE.MAGIC_HOLDER:
                     sc.format = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_TEXTINDEX_AMULET_TYPEs_.ToString() + AMULETVALUE.eAMULETYTYPE.ToString());
+                    sc.MAGIC_A = "";
                     foreach (MAGIC.EMAGICID eMAGICID in AMULETVALUE.eX_MAGIC_LIST)
                     {
                         // MAGIC_A holds a "/"-separated list of spell names. Two spells give
@@ -267,6 +268,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     // 0 gives "0".
                     if ((AMULETVALUE.eAMULETYTYPE == AMULET.EAMULETYTYPE.HPMAX))
                     {
+                        sc.VALUE = "";
                         if (AMULETVALUE.VALUE > 0)
                         {
                             sc.VALUE = "+";
