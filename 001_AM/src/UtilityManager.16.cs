@@ -529,11 +529,14 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 
                         StringConv CV = new StringConv();
                         CV.format = GetString(ESTRINGTABLE.SYSTEM, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_CURRENT_VALUE.ToString());
-                        // Throws NullReferenceException when charaData is null, unlike the
-                        // null-guarded cases. The current value is the number of hits received
+                        // The current value is shown only when charaData is given, like the
+                        // other cases. The current value is the number of hits received
                         // times VALUE; for example, 4 hits at a VALUE of 5 shows 20.
-                        CV.VALUE = (charaData.prevReciveAttackCount * checkBuffDebuff.VALUE).ToString();
-                        IOU.VALUE += StringFormattingConv(CV);
+                        if (charaData != null)
+                        {
+                            CV.VALUE = (charaData.prevReciveAttackCount * checkBuffDebuff.VALUE).ToString();
+                            IOU.VALUE += StringFormattingConv(CV);
+                        }
                         returnString = StringFormattingConv(IOU);
 
                         break;
