@@ -384,6 +384,10 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                                 break;
                             }
                         }
+                        else
+                        {
+                            break;
+                        }
                         ret += calcDamageData.magicdata.MAGICKINDs.Find(m => m.eMAGIC_SUB_KIND == EMAGIC_SUB_KIND.ANTIUNDEAD).EX_VALUE;
                     }
                     break;
