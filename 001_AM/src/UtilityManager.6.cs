@@ -390,10 +390,13 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 		{
 			foreach (MAGIC.MagicSlotData ml in charaData.PlayerData.currentLacryma.MagicList)
 			{
-				// Each deck slot must map to a master entry, because magic is dereferenced without
-				// a null check.
+				// Empty slots, slots with no spell id and slots with no master entry are skipped.
+				if (ml == null || ml.EMAGICID == MAGIC.EMAGICID.NONE)
+				{
+					continue;
+				}
 				MAGIC.Magic magic = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAGICs.Find(m => m.ID == ml.EMAGICID);
-				if (magic.TYPE == MAGIC.EMAGICTYPE.DEFFENSE)
+				if (magic != null && magic.TYPE == MAGIC.EMAGICTYPE.DEFFENSE)
 				{
 					CalcDamageData calcDamageData = new CalcDamageData();
 					calcDamageData.charaData = charaData;
