@@ -545,9 +545,9 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 var dbdata = GameManager.Ins.deckBonusMaster.DBs.Find(de => de.ID == v.eDECKBONUSID);
                 if (dbdata.TYPE == DECK.EDECKBONUSTYPE.RELOAD)
                 {
-                    // Here a RELOAD deck bonus multiplies the cost instead of subtracting from it,
-                    // so a VALUE of 0.5 halves the burst cost and a VALUE of 0 removes it.
-                    cost = cost * dbdata.VALUE;
+                    // Here a RELOAD deck bonus subtracts its VALUE from the cost, the same way as
+                    // for the reload cost.
+                    cost = cost - dbdata.VALUE;
                 }
             }
         }
@@ -563,9 +563,8 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 }
                 else if (data.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.RELOAD_DOWN)
                 {
-                    // RELOAD_DOWN still subtracts buff.Value after any multiplication, so the
-                    // order matters: cost 0.4 with a 0.5 bonus and a 0.1 down gives 0.4 * 0.5 -
-                    // 0.1 = 0.1.
+                    // RELOAD_DOWN also subtracts buff.Value after any deck bonus: cost 0.4 with
+                    // a 0.05 bonus and a 0.1 down gives 0.4 - 0.05 - 0.1 = 0.25.
                     cost -= buff.Value;
                 }
             }
