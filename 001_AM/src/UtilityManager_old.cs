@@ -520,7 +520,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
             _spotPanel = Instantiate(_spotPanelPrefab);
             // The parent is used only when the panel has to be created. An existing panel stays
             // where it is.
-            _spotPanel.transform.SetParent(parent.gameObject.transform);
+            _spotPanel.transform.SetParent(parent != null ? parent.gameObject.transform : GameManager.Ins.GetTutorialCanvas().gameObject.transform);
         }
         _spotPanel.GetComponent<TutorialMaskManager>().SetColor(tutorial_SpotShow.PANEL_ALPHA);
 
