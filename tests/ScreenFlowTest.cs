@@ -86,6 +86,27 @@ public class ScreenFlowTest : SceneTest
         Assert.Single(Object.FindObjectsOfType<CALBETEC.OptionSceneController>());
     }
 
+    // A language chosen from the title's options: the options' close button then brings the title back by loading the
+    // main scene again.
+    [Fact]
+    public void ALanguageChosenFromTheOptionsReturnsToTheTitleOnClose()
+    {
+        Press("_buttonOption");
+        Press("_languageButton/_button");
+        var english = ScenePrefabs.Part(Object.FindObjectOfType<CALBETEC.LanguageUIController>(), "_buttonParent").transform.GetChild(1);
+        english.GetComponent<Button>().Select();
+        english.GetComponent<Button>().OnSubmit(null);
+        FrameLoop.Run(90);
+        Assert.Equal(new[] { ESCREEN.TITLE, ESCREEN.OPTION }, _game.CURRENT_SCREENs);
+
+        Press("_closeButton/_button");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.NotSame(_game, GameManager.Ins);
+        Assert.Equal(new[] { ESCREEN.TITLE }, GameManager.Ins.CURRENT_SCREENs);
+        Assert.Equal(ELANG.ENGLISH, GameManager.Ins.LANG);
+    }
+
     // The title in the default language's strings, then in the language chosen from the title's language entry.
     [Fact]
     public void LanguageChosenFromTheTitleWritesTheTitleInThatLanguage()
@@ -236,10 +257,17 @@ public class ScreenFlowTest : SceneTest
             Step("_fpsSwitch");
             rates.Add(Application.targetFrameRate);
         }
+        var syncs = new List<(int, bool)>();
+        for (int i = 0; i < 2; i++)
+        {
+            Step("_vsyncSwitch");
+            syncs.Add((QualitySettings.vSyncCount, GameObject.Find("_fpsSwitch").GetComponent<CALBETEC.Option.Element.OptionSwitchController>().interactable));
+        }
 
         Assert.Null(FrameLoop.LastException);
         Assert.Equal(new[] { (false, 1920, "ウィンドウ"), (true, 1920, "フルスクリーン") }, screens);
         Assert.Equal(new[] { 120, 30, 60 }, rates);
+        Assert.Equal(new[] { (1, false), (0, true) }, syncs);
     }
 
     // In play, the options' restore defaults, confirmed, puts the defaults back and gives the list back; the return to
