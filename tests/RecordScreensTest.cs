@@ -119,6 +119,41 @@ public class RecordScreensTest : SceneTest
         Closed<AchieveManager>();
     }
 
+    static AchieveRankValue SoloClears(int target) => MainScene.Filled(new AchieveRankValue
+    {
+        Value = target, eQUESTID = QUEST.EQUESTID.QS_LABYRINTH, eQUESTTYPE = QUEST.EQUESTTYPE.SOLO, eDEFFID = DIFF.EDEFFID.DF_A_Default,
+    });
+
+    // A per-character achievement has an entry per playable character, each counted and read from that character's
+    // own record; a counter's rate is its exact share of the tier's target.
+    [Fact]
+    public void AchievementsCountEachCharactersEntryFromItsOwnRecordAndRateTheCounters()
+    {
+        // Natsu holds both levels (1 and 3 solo clears) with 3 clears; Lucy, who joined, none, with 2 clears.
+        // The play time achievement is held at its level of 30, with 20 played.
+        var save = _game.GetSaveData();
+        save.PlayableCharacters.Add(new CHAR.CharaData { PlayerData = { eCHARAID = CHAR.ECHARAID.CH_Lucy } });
+        _game.achieveMaster.Achieves.Add(MainScene.Filled(new Achieve { ID = EACHIEVE.AC_SEVENTH, eCONDITION = ECONDITION.QUEST_RECORD, CHARACTERFLG = true, RankValue = new List<AchieveRankValue> { SoloClears(1), SoloClears(3) } }));
+        _game.achieveMaster.Achieves.Add(Achievement(EACHIEVE.AC_QUEST_SUCSESS_DENSOLO, 30));
+        save.AcquiredAchieveRecods.Add(new AcquiredAchieveRecod { eACHIEVE = EACHIEVE.AC_SEVENTH, ACHIVE_LEVEL = 2, ECHARAID = CHAR.ECHARAID.CH_Natsu });
+        save.AcquiredAchieveRecods.Add(new AcquiredAchieveRecod { eACHIEVE = EACHIEVE.AC_QUEST_SUCSESS_DENSOLO, ACHIVE_LEVEL = 1 });
+        foreach (var (chara, clears) in new[] { (CHAR.ECHARAID.CH_Natsu, 3), (CHAR.ECHARAID.CH_Lucy, 2) })
+            save.archiverecord.clearInfoDatas.Add(new ClearInfoData { eQUESTID = QUEST.EQUESTID.QS_LABYRINTH, eDEFFID = DIFF.EDEFFID.DF_A_Default, eCHARAID = chara, ClearNum = clears });
+        save.archiverecord.PlyaTime = 20;
+        Seen(TUT.TUTORIALID.TR_QUEST_004);
+
+        _game.OpenAchieveScreen(new AchieveManager_in());
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal("2/3", Text("ScreenAchieve/_textTotal"));
+        var bars = Object.FindObjectsOfType<AchivementBarManager>();
+        Assert.Equal(new[] { true, false, true }, System.Array.ConvertAll(bars, b => b.GetSuccess()));
+        string Shown(AchivementBarManager bar, string part) => ScenePrefabs.Part(bar, part).GetComponent<TextMeshProUGUI>().text;
+        Assert.Equal(("3/3", "1/1"), (Shown(bars[0], "_textCount"), Shown(bars[1], "_textCount")));
+        Assert.Equal("66%", Shown(bars[2], "_textRate"));
+    }
+
     // The library's record tabs, each listing its entries and showing the one moved onto.
     [Fact]
     public void TheLibrarysTabsListTheItemsMagicAndEnemiesShowTheOneMovedOntoAndCloseBack()
