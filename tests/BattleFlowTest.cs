@@ -126,6 +126,53 @@ public class BattleFlowTest : SceneTest
         AssertHandedBackToTheDungeon("WIN");
     }
 
+    // An enemy magic of two hits with no hit options and no effect of its own: both hits land, its self-buff is taken
+    // once as the magic ends, and the turn comes back to the party.
+    [Fact]
+    public void TheEnemysTwoHitMagicWithNoEffectHitsTwiceThenHandsTheTurnBack()
+    {
+        var twoHits = MainScene.Filled(new Magic { ID = EMAGICID.MG_KaryuNoTekken_1, MAIN_MAGICKIND = EMAGICKIND.DMG, TOTALHIT = 2, MAGLISTs = new List<int> { 20 },
+            MAGICKINDs = new List<MagicSubKindData> { new MagicSubKindData { eMAGIC_SUB_KIND = EMAGIC_SUB_KIND.SELF_BUFF,
+                BUFFDEBUFFIDs = new List<BU.BuffDebuffIndividualData> { new BU.BuffDebuffIndividualData { EBUFFDEBUFFID = BU.EBUFFDEBUFFID.BD_ATTACK_S } } } } });
+        _game.magicMaster.MAGICs.Add(twoHits);
+        _game.buffDebuffMaster.BuffDebuffs.Add(MainScene.Filled(new BU.BuffDebuff { ID = BU.EBUFFDEBUFFID.BD_ATTACK_S, vALUTYPE = BU.EVALUTYPE_BUFFDEBUFF.ATK, CATEGORY = BU.EBUFFCATEGORY.BUFF, TURN = 3, VALUE = 5 }));
+        _game.enemyMaster.ENEMYs[0].ActionList[0].MAGICIDs = new List<EMAGICID> { twoHits.ID };
+        var enemy = Open(enemyHp: 50).EnemyDatas.Single().charaData;
+        PlayerAttacks();
+        FrameLoop.Run(300);
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(20, enemy.currentHp);
+        Assert.Equal(30, _save.charaDatas[0].currentHp);
+        Assert.Single(enemy.BuffDEBuffs);
+
+        PlayerAttacks();
+        FrameLoop.Run(400);
+
+        Assert.True(enemy.DeathFlg);
+        AssertHandedBackToTheDungeon("WIN");
+    }
+
+    // A range heal with no effect of its own, the party's card and the enemy's reply alike: each heals its side and the
+    // turn comes back to the party.
+    [Fact]
+    public void ARangeHealWithNoEffectHealsItsSide()
+    {
+        var heal = _game.magicMaster.MAGICs[0];
+        heal.MAIN_MAGICKIND = EMAGICKIND.HEAL;
+        heal.RANGE = true;
+        heal.eFORCETARGET = EFORCETARGET.FORCEPARTYTARGET;
+        heal.FX = null;
+        var member = _save.charaDatas[0];
+        member.currentHp = 10;
+        Open(enemyHp: 50);
+        PlayerAttacks();
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(40, member.currentHp);
+        Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
+    }
+
     // The redraw button's key held: the cards not chosen are drawn anew (the hand is full again), for the HP cost, once
     // in the battle.
     [Fact]
