@@ -193,6 +193,25 @@ public class BattleFlowTest : SceneTest
         Assert.False(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton").activeSelf);
     }
 
+    // A deck of three for a hand of four, the hand reloaded by itself: the hand is dealt the three and keeps its last
+    // slot empty, and after a card is played the next turn deals again, the battle going on.
+    [Fact]
+    public void ADeckSmallerThanTheHandIsDealtWhatItHolds()
+    {
+        var member = _save.charaDatas[0];
+        member.PlayerData.currentLacryma.MagicList.RemoveAt(0);
+        Open(enemyHp: 100);
+        Assert.Equal(3, member.PlayerData.HandCard.Count(card => !card.EmptyFlg));
+
+        PlayCard(_game, member.PlayerData.HandCard.First(card => !card.EmptyFlg).cOMMANDID);
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(70, BattleManager.Ins.TempBattleData.EnemyDatas.Single().charaData.currentHp);
+        Assert.Equal(3, member.PlayerData.HandCard.Count(card => !card.EmptyFlg));
+        Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
+    }
+
     // The item bag in battle: the bag's button, the item, then the member it is used on; the item heals and leaves
     // the bag.
     [Fact]
