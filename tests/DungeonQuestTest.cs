@@ -252,6 +252,43 @@ public class DungeonQuestTest : SceneTest
         Assert.Equal(expected, drawn?.EMAGICID);
     }
 
+    // The bag holding an event item ahead of usable ones: its button lays out every item. A water given to a member
+    // at the MP cap (20), or a buff-turn item to one with no buff, is refused and stays; a water below the cap is used.
+    [Fact]
+    public void TheBagShowsEveryItemAndRefusesAnItemThatWouldDoNothing()
+    {
+        ITEM.Item Entry(ITEM.EITEMID id, ITEM.EITEMTYPE type, EITEM_CATEGORY category) => MainScene.Filled(new ITEM.Item
+            { ID = id, eITEMTYPE = type, eTARGET = ITEM.ETARGET.PALYER, ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = category, VALUE = 3 } });
+        game.itemMaster.Items.Add(Entry(ITEM.EITEMID.IT_goldenlabyrinthfish, ITEM.EITEMTYPE.EVENT_ITEM, EITEM_CATEGORY.HP_HEAL));
+        game.itemMaster.Items.Add(Entry(ITEM.EITEMID.IT_Water, ITEM.EITEMTYPE.ALLUSE, EITEM_CATEGORY.MP_HEAL));
+        game.itemMaster.Items.Add(Entry(ITEM.EITEMID.IT_goldenlabyrinthmushroom, ITEM.EITEMTYPE.ALLUSE, EITEM_CATEGORY.BUFF_TURNUP));
+        foreach (var id in new[] { ITEM.EITEMID.IT_goldenlabyrinthfish, ITEM.EITEMID.IT_Water, ITEM.EITEMID.IT_goldenlabyrinthmushroom })
+            save.itemDatas.Add(new ItemData { eITEMID = id, Number = 1 });
+        var member = save.charaDatas[0];
+        var bag = Object.FindObjectOfType<BDUIItemManager>();
+        var grid = ScenePrefabs.Part(bag, "_gridLayoutItem").transform;
+        ScenePrefabs.Part(bag, "_buttonBug").GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(3, grid.childCount);
+
+        void Give(ITEM.EITEMID id)
+        {
+            grid.GetChild(save.itemDatas.FindIndex(i => i.eITEMID == id)).GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+            FrameLoop.Run(30);
+            Object.FindObjectOfType<BDUIStatusManager>().GetButtonObject().GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+            FrameLoop.Run(60);
+            Assert.Null(FrameLoop.LastException);
+        }
+        member.currentMp = 20;
+        Give(ITEM.EITEMID.IT_Water);
+        Give(ITEM.EITEMID.IT_goldenlabyrinthmushroom);
+        Assert.Equal(3, save.itemDatas.Count);
+        member.currentMp = member.Mp;
+        Give(ITEM.EITEMID.IT_Water);
+        Assert.DoesNotContain(save.itemDatas, i => i.eITEMID == ITEM.EITEMID.IT_Water);
+    }
+
     // A shop room's goods come from its floor's table, the fourth past floor 4: items, then
     // amulets, each table's NUM entries at most once; a table with no chance offers nothing.
     [Theory]

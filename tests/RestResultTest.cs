@@ -132,4 +132,31 @@ public class RestResultTest : SceneTest
         Assert.Equal(1, closed);
         Assert.Empty(_game.CURRENT_SCREENs);
     }
+
+    // The hero's deck bonuses on the rest screen: one its deck reaches is drawn lit (full alpha), one it does not, faded.
+    [Fact]
+    public void TheRestScreenLightsTheDeckBonusesTheDeckReaches()
+    {
+        var reached = (DECK.EDECKBONUSID)1;
+        _game.deckBonusMaster.DBs.Add(new DECK.DeckBonus { ID = reached });
+        _game.charaMaster.Charas[0].DECKBONUSs.Add(new DeckBosnuTable { Lv = 1, eDECKBONUSID = reached, CardCount = 0 });
+        _game.charaMaster.Charas[0].DECKBONUSs.Add(new DeckBosnuTable { Lv = 2, eDECKBONUSID = reached, CardCount = 99 });
+        var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(25).ToArray();
+        _game.abilityMaster.ABILITIES.AddRange(abilities.Select(id => MainScene.Filled(new ABILITY.Ability { ID = id })));
+        _save.charaDatas[0].PlayerData.currentLacryma.AbilityMatrices.AddRange(abilities.Select((id, i) => new ABILITY.AbilityMatrix { MATRIX_ID = i + 1, ID = id }));
+        var read = new[] { TUT.TUTORIALID.TR_DUNGEON_007, TUT.TUTORIALID.TR_DUNGEON_010 };
+        _game.tutorialMaster.Tutorials.AddRange(read.Select(id => new TUT.Tutorial { ID = id }));
+        _save.tutorials.AddRange(read.Select(id => new SaveData.TutorialState { ID = id, Read = true }));
+        _save.lacrimaDatas = new List<LacrimaData> { new LacrimaData { eLACRIMAID = LA.ELACRIMAID.LIFE } };
+        _game.OpenBDUIScreen();
+        var input = new RestManager.RestViewData { ViewMode = RestManager.EVIEW_MODE.EDITMODE, EndEvent = new UnityEvent() };
+        input.CharaDatas.Add(_save.charaDatas[0]);
+
+        _game.OpenRestScreen(input);
+        FrameLoop.Run(30);
+
+        Assert.Null(FrameLoop.LastException);
+        var icons = Object.FindObjectsOfType<DeckBonusIconManager>().OrderBy(i => i.name);
+        Assert.Equal(new[] { 1f, 0.5f }, icons.Take(2).Select(i => ScenePrefabs.Part(i, "_imageIcon").GetComponent<CanvasGroup>().alpha));
+    }
 }
