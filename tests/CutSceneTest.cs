@@ -246,6 +246,28 @@ public class CutSceneTest : SceneTest
         Assert.Equal(0.3f, Object.FindObjectsOfType<CutShopButtonManager>().Single(w => w.CurrentSaleData != null).GetComponent<CanvasGroup>().alpha);
     }
 
+    // An endless quest's shop asks its correction factor times a charm's price; bought, the charm costs that much.
+    [Fact]
+    public void AnEndlessQuestsShopSellsACharmForItsCorrectedPrice()
+    {
+        Cut(ECUTID.SHOP, Step(EBHAVIORTYPE.SHOP));
+        var charm = MainScene.Filled(new AMULET.Amulet { ID = AMULET.EAMULETID.AM_046, BUYC = 3, ICON = new Sprite() });
+        charm.AMULETVALUES.Add(MainScene.Filled(new AMULET.AmuletValue { eAMULETYTYPE = AMULET.EAMULETYTYPE.LUCKY }));
+        _game.amuletMaster.Amulets.Add(charm);
+        var table = new SHOP.AmuletShopTable { aMULETROBs = new List<SHOP.AMULETROB> { new SHOP.AMULETROB { ID = charm.ID, Num = 1 } } };
+        _game.shopTableMaster.SHOPTABLES.Add(MainScene.Filled(new SHOP.ShopTable { ID = SHOP.ESHOPTABLEID.MULTI_01, amuletShopTable = table }));
+        _quest.eQUESTTYPE = EQUESTTYPE.MUGEN;
+        WalkInto(EROOMTYPE.SHOP);
+        var save = _game.GetSaveData();
+        save.lacrimaDatas.Single(l => l.eLACRIMAID == LA.ELACRIMAID.LIFE).Number = 100;
+        var price = 3 * _game.systemVariableMaster.mUGENPrm.shopPrm.AMULET_PRICE_CORRECTION_FACTOR;
+
+        Press(GameObject.Find("_buttonShopBuy"));
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(100 - price, save.GetLacrimaNum());
+    }
+
     // A spell ware: the shop draws its spell from the magic master (here one spell, whichever rarity is drawn);
     // bought, the spell goes into the hero's deck for its price in lacrima, and the ware shows as bought.
     [Fact]

@@ -82,6 +82,35 @@ public class StoryFlowTest : SceneTest
         Assert.Contains(ECUTID.OPENING_01, _game.GetSaveData().archiverecord.eCLREARCUTIDs);
     }
 
+    // A character that entered with a shadow sprite of its own fades out of the cut, which plays on to its talk.
+    [Fact]
+    public void ACharacterWithAShadowSpriteFadesOutAndTheCutPlaysOn()
+    {
+        var natsu = new ID_DATA { OBJIDTYPE = EOBJIDTYPE.PLAYER, CHARAID = ECHARAID.CH_Natsu };
+        var enter = Step(EBHAVIORTYPE.INSTANTIATE_PLAYER);
+        enter.INSTANTIATE_ID = natsu;
+        enter.SHADOW_SPRITE = new Sprite();
+        var fade = Step(EBHAVIORTYPE.CHARAFADE);
+        fade.CHARAFADE_ID = natsu;
+        var talk = Step(EBHAVIORTYPE.TALK);
+        talk.TALK_ID = natsu;
+        talk.eCUTTALK = ECUTTALK.CUTTALK_AUTO_SAVE_001;
+        _text.AddEntry("CUTTALK_AUTO_SAVE_001_CH_Natsu", "Let's go!");
+        Cut(ECUTID.OPENING_01, enter, fade, talk, Step(EBHAVIORTYPE.TERMINATE));
+
+        _game.OpenCutScene(new CutSceneManager_in { eCUTID1 = ECUTID.OPENING_01 });
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal("Let's go!", ScenePrefabs.Part(CINEMA.CinematicUiManager.Ins, "_textTalk").GetComponent<TextMeshProUGUI>().text);
+        Assert.Null(GameObject.Find("BChar(Clone)CUT_PLAYER_CH_Natsu"));
+
+        Press("_buttonEvent");
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Null(Object.FindObjectOfType<CutSceneManager>());
+    }
+
     // The guild's story cut, its background cut, and the cut that shows its bookshelf entry.
     void GuildScreens()
     {
