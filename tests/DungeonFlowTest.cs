@@ -245,4 +245,20 @@ public class DungeonFlowTest : SceneTest
         Assert.Equal(ESCREEN.GUILD, _game.CURRENT_SCREENs.Last());
         Assert.Null(Object.FindObjectOfType<BookShelfManager>());
     }
+
+    // A floor built whole at its start: each step opens the rooms next to the one reached, so the party walks on from
+    // the start's neighbour to the room beyond it.
+    [Fact]
+    public void OnAFloorBuiltWholeThePartyWalksOnFromRoomToRoom()
+    {
+        Floor(1, 5).EDUNGEON_CREATE_TYPE = EDungeonCreateType.CreateRandamall;
+        Enter();
+        MoveTo(CommonData.RoomDataPos_N);
+        MoveTo(2 * CommonData.RoomDataPos_N);
+
+        Assert.Null(FrameLoop.LastException);
+        var dungeon = _game.GetSaveData().currentDungeon;
+        Assert.Equal(2 * CommonData.RoomDataPos_N, dungeon.CurrentPos);
+        Assert.Equal(3, dungeon.CurrentLantan);
+    }
 }

@@ -123,4 +123,25 @@ public class SelectFlowTest : SceneTest
         Assert.Equal(EAMULETID.AM_046, slot.ID);
         Assert.Equal(new[] { EAMULETID.AM_046 }, _game.GetSaveData().PlayableCharacters.Single().PlayerData.EAMULETIDs);
     }
+
+    // A character's own ability stays on it in the dungeon when none of its amulets brings an ability of its own.
+    [Fact]
+    public void AnAmuletWithoutAnAbilityOfItsOwnLeavesTheCharactersAbility()
+    {
+        // The abilities of a character's grid: the first of level 0 is the one it starts with.
+        var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(25).ToArray();
+        for (int i = 0; i < abilities.Length; i++)
+        {
+            _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = abilities[i], LV = i == 0 ? 0 : i < 5 ? 1 : i < 13 ? 2 : i < 21 ? 3 : 4 }));
+            _game.charaMaster.Charas[0].eABILITIEs.Add(abilities[i]);
+        }
+        _game.charaMaster.Charas[0].EAMULETIDs.Add(EAMULETID.AM_046);
+        ChooseNatsu();
+        Hold(ScenePrefabs.Part(CharaSelectManager.Ins, "_buttonDungeonStart"));
+        FrameLoop.Run(120);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(ESCREEN.DUGEON, _game.CURRENT_SCREENs.Last());
+        Assert.Equal(new[] { abilities[0] }, _game.GetSaveData().charaDatas.Single().PlayerData.currentLacryma.AbilityIds);
+    }
 }
