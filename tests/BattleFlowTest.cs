@@ -212,6 +212,24 @@ public class BattleFlowTest : SceneTest
         Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
     }
 
+    // The burst skill's key held: its cost is its share of the HP, less the share a reload deck bonus takes off.
+    [Fact]
+    public void TheBurstKeyHeldPaysItsHpCostLessTheReloadDeckBonus()
+    {
+        _game.systemVariableMaster.SystemPrm.eRELAODCOST = SYS.ERELAODCOST.HP;
+        var burst = MainScene.Filled(new ABILITY.Ability { ID = ABILITY.EABILITID.AB_MAGE_DECKBONUS, eVALUTYPE = ABILITY.EABILITYTYPE.SUMMON_ATTACK_ANIM });
+        burst.BURST_SKILL_PRM.COST = 0.4f;
+        _game.abilityMaster.ABILITIES.Add(burst);
+        _game.deckBonusMaster.DBs.Add(new DECK.DeckBonus { TYPE = DECK.EDECKBONUSTYPE.RELOAD, VALUE = 0.1f });
+        _game.charaMaster.Charas[0].DECKBONUSs.Add(new DeckBosnuTable { CardCount = 1 });
+        _save.charaDatas[0].PlayerData.currentLacryma.AbilityIds.Add(burst.ID);
+        Open(enemyHp: 50);
+
+        Hold(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_uiReloadButton"));
+
+        Assert.Equal(50 - 15, _save.charaDatas[0].currentHp);
+    }
+
     // The item bag in battle: the bag's button, the item, then the member it is used on; the item heals and leaves
     // the bag.
     [Fact]
