@@ -189,26 +189,26 @@ namespace CALBETEC.Option
       // _currentIndex and for the pointer-hover trigger added below.
       this._elements = new OptionElementControllerBase[]
       {
-        (OptionElementControllerBase) this._BGMSoundSliderSlider,
-        (OptionElementControllerBase) this._SESoundSliderSlider,
-        (OptionElementControllerBase) this._vibrationSwitch,
-        (OptionElementControllerBase) this._battleCameraSwitch,
-        (OptionElementControllerBase) this._windowSizeSwitch,
-        (OptionElementControllerBase) this._displayDropdown,
-        (OptionElementControllerBase) this._vsyncSwitch,
-        (OptionElementControllerBase) this._fpsSwitch,
-        (OptionElementControllerBase) this._languageButton,
-        (OptionElementControllerBase) this._tipsSwitch,
-        (OptionElementControllerBase) this._casualSwitch
-      }.Where<OptionElementControllerBase>((Func<OptionElementControllerBase, bool>) (x => x.gameObject.activeSelf)).OrderBy<OptionElementControllerBase, int>((Func<OptionElementControllerBase, int>) (x => x.transform.GetSiblingIndex())).ToArray<OptionElementControllerBase>();
-      ((IEnumerable<OptionElementControllerBase>) this._elements).ForEach<OptionElementControllerBase>((Action<OptionElementControllerBase>) (x => x.optionListController = this));
+        this._BGMSoundSliderSlider,
+        this._SESoundSliderSlider,
+        this._vibrationSwitch,
+        this._battleCameraSwitch,
+        this._windowSizeSwitch,
+        this._displayDropdown,
+        this._vsyncSwitch,
+        this._fpsSwitch,
+        this._languageButton,
+        this._tipsSwitch,
+        this._casualSwitch
+      }.Where(x => x.gameObject.activeSelf).OrderBy(x => x.transform.GetSiblingIndex()).ToArray();
+      this._elements.ForEach(x => x.optionListController = this);
       // Up moves back one row and down moves forward one, wrapping at both ends.
-      this._upButton.SetCallback((System.Action) (() => this.cnr(-1)));
-      this._downButton.SetCallback((System.Action) (() => this.cnr(1)));
-      this._restoreDefaultButton.SetCallback((System.Action) (() => this.OnRestoreDefaultButton()));
+      this._upButton.SetCallback(() => this.cnr(-1));
+      this._downButton.SetCallback(() => this.cnr(1));
+      this._restoreDefaultButton.SetCallback(() => this.OnRestoreDefaultButton());
       SingletonMonoBehaviour<AudioManager>.Ins.SetCancelSE(AUDIO.ESE.SELECT);
 
-      ((IObservable<int>) this._currentIndex).AsOldAndNew<int>().Subscribe((Action<(int, int)>) (x =>
+      this._currentIndex.AsOldAndNew().Subscribe(x =>
       {
         // Both indices are wrapped into range before use, so an index outside the list still
         // deselects and selects a real row.
@@ -216,13 +216,13 @@ namespace CALBETEC.Option
         int index2 = MathfUtils.Wrap(x.Item2, 0, this._elements.Length);
         this._elements[index1].Deselect();
         this._elements[index2].Select();
-      }));
-      ((IEnumerable<OptionElementControllerBase>) this._elements).ForEach<OptionElementControllerBase>((Action<OptionElementControllerBase, int>) ((x, i) => x.gameObject.AddComponent<EventTrigger>().AddCallback(EventTriggerType.PointerEnter, (UnityAction<BaseEventData>) (_ => this._currentIndex.Value = i))));
+      });
+      this._elements.ForEach((x, i) => x.gameObject.AddComponent<EventTrigger>().AddCallback(EventTriggerType.PointerEnter, _ => this._currentIndex.Value = i));
       // These bindings must exist before the views are built, so that values written by the rows
       // reach the engine at once.
       this.SetupOnValueChanged();
       this.SetupOptionView();
-      this._elements.FirstOrDefault<OptionElementControllerBase>()?.Select();
+      this._elements.FirstOrDefault()?.Select();
       this._interactable.Value = true;
       SetText();
     }
@@ -356,13 +356,13 @@ namespace CALBETEC.Option
       {
         initValue = SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BgmVolume * 100f,
         maxValue = 100f,
-        onValueChange = (Action<float>) (x =>
+        onValueChange = x =>
         {
-          DebugLog.Log((object) string.Format("volume : {0}", (object) x), DebugLog.LogColors.cyan);
+          DebugLog.Log(string.Format("volume : {0}", x), DebugLog.LogColors.cyan);
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BgmVolume = x / 100f;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
           SingletonMonoBehaviour<AudioManager>.Ins.SetBGMVolume(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BgmVolume);
-        })
+        }
       });
     }
 
@@ -372,13 +372,13 @@ namespace CALBETEC.Option
       {
         initValue = SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.SeVolume * 100f,
         maxValue = 100f,
-        onValueChange = (Action<float>) (x =>
+        onValueChange = x =>
         {
-          DebugLog.Log((object) string.Format("volume : {0}", (object) x), DebugLog.LogColors.cyan);
+          DebugLog.Log(string.Format("volume : {0}", x), DebugLog.LogColors.cyan);
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.SeVolume = x / 100f;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
           SingletonMonoBehaviour<AudioManager>.Ins.SetSEVolume(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.SeVolume);
-        })
+        }
       });
     }
 
@@ -386,21 +386,21 @@ namespace CALBETEC.Option
     {
       this._vibrationSwitch.Setup(new OptionSwitchController.SetupData()
       {
-        options = ((IEnumerable<OptionSwitchController.OptionData>) this._onOffOptions).Select<OptionSwitchController.OptionData, string>((Func<OptionSwitchController.OptionData, string>) (x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString()))),
+        options = this._onOffOptions.Select(x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString())),
         initIndex = this.ConvIndexToOnOffOption(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vibration),
-        callback = (Action<int>) (x =>
+        callback = x =>
         {
           // Despite the name, this turns a switch index into a bool: index 0 is on (true) and
           // index 1 is off (false).
           bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log((object) string.Format("vibration : {0}", (object) flag), DebugLog.LogColors.cyan);
+          DebugLog.Log(string.Format("vibration : {0}", flag), DebugLog.LogColors.cyan);
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vibration = flag;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
           // A test vibration plays only when the switch is turned on.
           if (!flag)
             return;
           SingletonMonoBehaviour<VibrationManager>.Ins.StartVibration("System_001").Forget();
-        })
+        }
       });
     }
 
@@ -408,29 +408,29 @@ namespace CALBETEC.Option
     {
       this._casualSwitch.Setup(new OptionSwitchController.SetupData()
       {
-        options = ((IEnumerable<OptionSwitchController.OptionData>) this._onOffOptions).Select<OptionSwitchController.OptionData, string>((Func<OptionSwitchController.OptionData, string>) (x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString()))),
+        options = this._onOffOptions.Select(x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString())),
         initIndex = this.ConvIndexToOnOffOption(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Casual),
-        callback = (Action<int>) (x =>
+        callback = x =>
         {
           bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log((object) string.Format("casual : {0}", (object) flag), DebugLog.LogColors.cyan);
+          DebugLog.Log(string.Format("casual : {0}", flag), DebugLog.LogColors.cyan);
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Casual = flag;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
-        })
+        }
       });
     }
     private void SetupTipsOption()
     {
       this._tipsSwitch.Setup(new OptionSwitchController.SetupData()
       {
-        options = ((IEnumerable<OptionSwitchController.OptionData>) this._onOffOptions).Select<OptionSwitchController.OptionData, string>((Func<OptionSwitchController.OptionData, string>) (x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString()))),
+        options = this._onOffOptions.Select(x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString())),
         initIndex = this.ConvIndexToOnOffOption(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Tips),
-        callback = (Action<int>) (x =>
+        callback = x =>
         {
           bool flag = this.ConvOnOffOptionToIndex(x);
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Tips = flag;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
-        })
+        }
       });
     }
 
@@ -438,15 +438,15 @@ namespace CALBETEC.Option
     {
       this._battleCameraSwitch.Setup(new OptionSwitchController.SetupData()
       {
-        options = ((IEnumerable<OptionSwitchController.OptionData>) this._onOffOptions).Select<OptionSwitchController.OptionData, string>((Func<OptionSwitchController.OptionData, string>) (x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString()))),
+        options = this._onOffOptions.Select(x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString())),
         initIndex = this.ConvIndexToOnOffOption(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BattleCamera),
-        callback = (Action<int>) (x =>
+        callback = x =>
         {
           bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log((object) string.Format("vibration : {0}", (object) flag), DebugLog.LogColors.cyan);
+          DebugLog.Log(string.Format("vibration : {0}", flag), DebugLog.LogColors.cyan);
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BattleCamera = flag;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
-        })
+        }
       });
     }
 
@@ -566,17 +566,17 @@ private void SetupWindowSizeOption()
     {
       this._vsyncSwitch.Setup(new OptionSwitchController.SetupData()
       {
-        options = ((IEnumerable<OptionSwitchController.OptionData>) this._onOffOptions).Select<OptionSwitchController.OptionData, string>((Func<OptionSwitchController.OptionData, string>) (x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString()))),
+        options = this._onOffOptions.Select(x => SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, x.localizedText.ToString())),
         initIndex = this.ConvIndexToOnOffOption(QualitySettings.vSyncCount != 0),
-        callback = (Action<int>) (x =>
+        callback = x =>
         {
           bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log((object) string.Format("vsync : {0}", (object) flag), DebugLog.LogColors.cyan);
+          DebugLog.Log(string.Format("vsync : {0}", flag), DebugLog.LogColors.cyan);
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vsync = flag;
           // The frame-rate cap has no effect while vsync is on, so the fps switch can only be used
           // with vsync off.
           this._fpsSwitch.interactable = !flag;
-        })
+        }
       });
     }
 
@@ -586,14 +586,14 @@ private void SetupWindowSizeOption()
       this._fpsSwitch.interactable = QualitySettings.vSyncCount == 0;
       this._fpsSwitch.Setup(new OptionSwitchController.SetupData()
       {
-        options = ((IEnumerable<int>) this._fpsOptions).Select<int, string>((Func<int, string>) (x => string.Format("{0}", (object) x))),
-        initIndex = ((IEnumerable<int>) this._fpsOptions).IndexOfAsEnumerable<int>((Func<int, bool>) (x => x == Application.targetFrameRate)),
-        callback = (Action<int>) (x =>
+        options = this._fpsOptions.Select(x => string.Format("{0}", x)),
+        initIndex = this._fpsOptions.IndexOfAsEnumerable(x => x == Application.targetFrameRate),
+        callback = x =>
         {
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, true, 0, 1f);
           // The binding in SetupOnValueChanged applies this value to Application.targetFrameRate.
           SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.fps = this._fpsOptions[x];
-        })
+        }
       });
     }
 
@@ -619,13 +619,13 @@ private void SetupWindowSizeOption()
 
       UnityEvent onResolve = new UnityEvent();
       // Defaults are applied only when the dialog is confirmed.
-      onResolve.AddListener((UnityAction) (() => this.RestoreDefaultSetting()));
+      onResolve.AddListener(() => this.RestoreDefaultSetting());
       UnityEvent onFinish = new UnityEvent();
-      onFinish.AddListener((UnityAction) (() => this._interactable.Value = true));
-      onFinish.AddListener((UnityAction) (() => this.gameObject.GetComponent<OptionSceneController>().SetShortCut(COMDATA.EUITYPE.CHECK, COMDATA.ESLIDER.BGM)));
-      onFinish.AddListener((UnityAction) (() => this.gameObject.GetComponent<CanvasGroup>().interactable = true));
-      onFinish.AddListener((UnityAction) (() => this._currentIndex.Value = 0));
-      onFinish.AddListener((UnityAction) (() => this._elements.FirstOrDefault<OptionElementControllerBase>()?.Select()));
+      onFinish.AddListener(() => this._interactable.Value = true);
+      onFinish.AddListener(() => this.gameObject.GetComponent<OptionSceneController>().SetShortCut(COMDATA.EUITYPE.CHECK, COMDATA.ESLIDER.BGM));
+      onFinish.AddListener(() => this.gameObject.GetComponent<CanvasGroup>().interactable = true);
+      onFinish.AddListener(() => this._currentIndex.Value = 0);
+      onFinish.AddListener(() => this._elements.FirstOrDefault()?.Select());
       SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog(SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_OPTION_DEFAULT), onResolve, false, onFinish, null, false);
     }
 
@@ -676,11 +676,11 @@ private void SetupWindowSizeOption()
       SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, true, 0, 1f);
       UnityEvent onResolve = new UnityEvent();
       UnityEvent onFinish = new UnityEvent();
-      onResolve.AddListener((UnityAction) (() => this.ReturnTitle()));
-      onFinish.AddListener((UnityAction) (() => this.gameObject.GetComponent<OptionSceneController>().SetShortCut(COMDATA.EUITYPE.CHECK, COMDATA.ESLIDER.BGM)));
-      onFinish.AddListener((UnityAction) (() => this.gameObject.GetComponent<CanvasGroup>().interactable = true));
-      onFinish.AddListener((UnityAction) (() => this._currentIndex.Value = 0));
-      onFinish.AddListener((UnityAction) (() => this._elements.FirstOrDefault<OptionElementControllerBase>()?.Select()));
+      onResolve.AddListener(() => this.ReturnTitle());
+      onFinish.AddListener(() => this.gameObject.GetComponent<OptionSceneController>().SetShortCut(COMDATA.EUITYPE.CHECK, COMDATA.ESLIDER.BGM));
+      onFinish.AddListener(() => this.gameObject.GetComponent<CanvasGroup>().interactable = true);
+      onFinish.AddListener(() => this._currentIndex.Value = 0);
+      onFinish.AddListener(() => this._elements.FirstOrDefault()?.Select());
       SingletonMonoBehaviour<UtilityManager>.Ins.AddEventListenerOnDialog(SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_CONFIRM_RETURN_TITLE.ToString()), onResolve, false, null, onFinish, false);
     }
 
