@@ -203,8 +203,8 @@ namespace CALBETEC.Option
       }.Where(x => x.gameObject.activeSelf).OrderBy(x => x.transform.GetSiblingIndex()).ToArray();
       this._elements.ForEach(x => x.optionListController = this);
       // Up moves back one row and down moves forward one, wrapping at both ends.
-      this._upButton.SetCallback(() => this.cnr(-1));
-      this._downButton.SetCallback(() => this.cnr(1));
+      this._upButton.SetCallback(() => this.MoveIndex(-1));
+      this._downButton.SetCallback(() => this.MoveIndex(1));
       this._restoreDefaultButton.SetCallback(() => this.OnRestoreDefaultButton());
       SingletonMonoBehaviour<AudioManager>.Ins.SetCancelSE(AUDIO.ESE.SELECT);
 
@@ -784,7 +784,7 @@ IEnumerator FadeOut()
 
     #region onUp/onDown
 
-    private void cnr(int add)
+    private void MoveIndex(int add)
     {
       // While the current row is busy (for example, the dropdown is open), up/down input is
       // ignored.
