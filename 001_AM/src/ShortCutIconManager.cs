@@ -209,15 +209,15 @@ public class ShortCutIconManager : MonoBehaviour
             // Actions are matched by the reference's string form, so renaming the input asset, map
             // or action stops these bumpers and triggers from being resized.
             if (inputAction != null &&
-                (((object)inputAction).ToString() == "CALBETEC_Default:UI/RB" ||
-                 ((object)inputAction).ToString() == "CALBETEC_Default:UI/LB"))
+                (inputAction.ToString() == "CALBETEC_Default:UI/RB" ||
+                 inputAction.ToString() == "CALBETEC_Default:UI/LB"))
             {
                 _shortCutIcon.transform.localScale = new Vector3(1.75f, 1.75f);
                 _shortCutIcon.transform.localPosition = new Vector3(-45, 0);
             }
             else if (inputAction != null &&
-                     (((object)inputAction).ToString() == "CALBETEC_Default:UI/RT" ||
-                      ((object)inputAction).ToString() == "CALBETEC_Default:UI/LT"))
+                     (inputAction.ToString() == "CALBETEC_Default:UI/RT" ||
+                      inputAction.ToString() == "CALBETEC_Default:UI/LT"))
             {
                 _shortCutIcon.transform.localScale = new Vector3(1.25f, 1.25f);
             }
