@@ -164,7 +164,7 @@ namespace UnityEngine.Rendering.Universal
         public bool renderPostProcessing { get; set; }
     }
 
-    public static class CameraExtension
+    public static class CameraExtensions
     {
         // As URP does: the camera's additional data component, added when missing.
         public static UniversalAdditionalCameraData GetUniversalAdditionalCameraData(this Camera camera)
