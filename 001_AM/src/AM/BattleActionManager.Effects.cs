@@ -129,15 +129,15 @@ namespace AM
 				return;
 			}
 			SingletonMonoBehaviour<GameManager>.Ins.SetSpecialFadeVolume(0.4f, 0.9f);
-			float num = 0f;
-			float num2 = 0f;
+			float adjustY = 0f;
+			float adjustX = 0f;
 			if (target.GetComponent<BattleActionManager>().charaData.eCHARATYPE == ECHARATYPE.ENEMY)
 			{
-				num = target.GetComponent<BattleActionManager>().charaData.enemyData.FXadjustY;
-				num2 = target.GetComponent<BattleActionManager>().charaData.enemyData.FXadjustX;
+				adjustY = target.GetComponent<BattleActionManager>().charaData.enemyData.FXadjustY;
+				adjustX = target.GetComponent<BattleActionManager>().charaData.enemyData.FXadjustX;
 			}
 			// Enemy targets use half of their FX adjust offsets; players use no offset.
-			SingletonMonoBehaviour<UtilityManager>.Ins.PlayFx(_battleActionManagerVariable.CriticalFx, target.transform, new Vector3(num2 / 2f, num / 2f));
+			SingletonMonoBehaviour<UtilityManager>.Ins.PlayFx(_battleActionManagerVariable.CriticalFx, target.transform, new Vector3(adjustX / 2f, adjustY / 2f));
 			SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(_battleActionManagerVariable.CriticalSE);
 			SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(ESE.se_adv_zoomin);
 			SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(ESE.se_btl_block_break);
@@ -229,12 +229,12 @@ namespace AM
 			{
 				return;
 			}
-			float num = 0f;
-			float num2 = 0f;
+			float adjustY = 0f;
+			float adjustX = 0f;
 			if (_eFXTARGETCHARATYPE == ECHARATYPE.ENEMY)
 			{
-				num2 = SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[_fxSeq].GetComponent<BattleActionManager>().charaData.enemyData.FXadjustX;
-				num = SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[_fxSeq].GetComponent<BattleActionManager>().charaData.enemyData.FXadjustY;
+				adjustX = SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[_fxSeq].GetComponent<BattleActionManager>().charaData.enemyData.FXadjustX;
+				adjustY = SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[_fxSeq].GetComponent<BattleActionManager>().charaData.enemyData.FXadjustY;
 			}
 			GameObject gameObject = UnityEngine.Object.Instantiate(effect_subs_fx[fxI]);
 			// The sound choice is made before positioning; a default SE id takes priority over the
@@ -270,23 +270,23 @@ namespace AM
 			{
 			case EFXPOS.SELF_TO_TARGET_HORMING:
 			{
-				float num3 = 0f;
+				float startOffsetX = 0f;
 				// Start 50 units toward the target side: -50 when the target is a player, +50
 				// otherwise.
-				num3 = ((_eFXTARGETCHARATYPE != ECHARATYPE.PLAYER) ? 50 : (-50));
+				startOffsetX = ((_eFXTARGETCHARATYPE != ECHARATYPE.PLAYER) ? 50 : (-50));
 				gameObject.transform.SetParent(SingletonMonoBehaviour<BattleManager>.Ins.gameObject.transform, worldPositionStays: false);
-				gameObject.transform.position = new Vector3(GetComponent<RectTransform>().position.x + num3, GetComponent<RectTransform>().position.y + 20f, 0f);
+				gameObject.transform.position = new Vector3(GetComponent<RectTransform>().position.x + startOffsetX, GetComponent<RectTransform>().position.y + 20f, 0f);
 				// The first waypoint is pushed 60 to 120 units past the target and up to 50 off
 				// vertically, and the end lands within 30 of the target, so repeated homing shots
 				// take different curved paths.
-				int num4 = CALBETECRandom.Range(-50, 50);
-				int num5 = CALBETECRandom.Range(60, 120);
-				Vector3[] path2 = new Vector3[2]
+				int offsetY = CALBETECRandom.Range(-50, 50);
+				int overshootX = CALBETECRandom.Range(60, 120);
+				Vector3[] homingPath = new Vector3[2]
 				{
-					new Vector3(selfttotargetPOS.x + (float)num5, selfttotargetPOS.y + (float)num4),
+					new Vector3(selfttotargetPOS.x + (float)overshootX, selfttotargetPOS.y + (float)offsetY),
 					new Vector3(selfttotargetPOS.x + (float)CALBETECRandom.Range(-30, 30), selfttotargetPOS.y + (float)CALBETECRandom.Range(-30, 30))
 				};
-				gameObject.transform.DOPath(path2, effect_subs_selftotargetwait[fxI], PathType.CatmullRom);
+				gameObject.transform.DOPath(homingPath, effect_subs_selftotargetwait[fxI], PathType.CatmullRom);
 				break;
 			}
 			case EFXPOS.SELF_STAY:
@@ -319,12 +319,12 @@ namespace AM
 				case EFXPOS.TARGET_WITH:
 					if (SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[_fxSeq].GetComponent<BattleActionManager>().charaData.enemyData.eSIZE == ESIZE.LL)
 					{
-						num -= 15f;
+						adjustY -= 15f;
 					}
 					// Offsets are added to the local position after parenting, so they stay
 					// relative to the enemy; an LL-sized enemy is lowered by a further 15 units on
 					// top of its FXadjustY.
-					gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x + num2, gameObject.transform.localPosition.y + num);
+					gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x + adjustX, gameObject.transform.localPosition.y + adjustY);
 					break;
 				}
 			}
@@ -488,8 +488,8 @@ namespace AM
 			buffdebuff.CAN_NOT_CANCELED_FLG = buffDebuff.CAN_NOT_CANCELED_FLG;
 			charaData.BuffDEBuffs.Add(buffdebuff);
 			string popString = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, buffDebuff.ID.ToString());
-			float num = 40f;
-			StartCoroutine(PopOther(charaData.eCHARATYPE, charaData.SEQ, popString, EMAGICKIND.NONE, 0f, num));
+			float popPosY = 40f;
+			StartCoroutine(PopOther(charaData.eCHARATYPE, charaData.SEQ, popString, EMAGICKIND.NONE, 0f, popPosY));
 			// Singular buff extra magic also grants the buff from the cost table row matching both
 			// the singular kind and this magic's MP cost; a second pop text is offset by
 			// PopTextAjustY.
@@ -502,15 +502,15 @@ namespace AM
 				case ESINGULAR.BUFF_CRITICAL:
 				case ESINGULAR.DEBUFF_BLOCK:
 				{
-					num = _battleActionManagerVariable.PopTextAjustY;
+					popPosY = _battleActionManagerVariable.PopTextAjustY;
 					int abilityBuffTurn = SingletonMonoBehaviour<UtilityManager>.Ins.GetAbilityBuffTurn(base.gameObject.GetComponent<BattleActionManager>().charaData);
 					MagicMaster.SingularBuffCOST singularBuffCOST = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFsC.Find((MagicMaster.SingularBuffCOST sb) => sb.eSINGULAR == _magicSlotData.ExMagic.eSINGULAR && sb.MP == _currentMagic.MPCOST);
 					BU.BuffDebuffIndividualData buffDebuffIndividualData = new BU.BuffDebuffIndividualData();
 					buffDebuffIndividualData.EBUFFDEBUFFID = singularBuffCOST.eBUFFDEBUFFID;
 					buffDebuffIndividualData.TURN = singularBuffCOST.Turn;
 					buffDebuffIndividualData.VALUE = singularBuffCOST.Value;
-					SetBuffDebuff(buffDebuffIndividualData, base.gameObject, num, new Vector3(_currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.x, _currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.y), abilityBuffTurn, 0f, new Vector3(5f, 10f));
-					num += _battleActionManagerVariable.PopTextAjustYNext;
+					SetBuffDebuff(buffDebuffIndividualData, base.gameObject, popPosY, new Vector3(_currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.x, _currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET.y), abilityBuffTurn, 0f, new Vector3(5f, 10f));
+					popPosY += _battleActionManagerVariable.PopTextAjustYNext;
 					break;
 				}
 				}
@@ -555,25 +555,25 @@ namespace AM
 				return;
 			}
 			Magic magic = _magicMaster.MAGICs.Find((Magic mg) => mg.ID == _guardMagicGameObject.GetComponent<BattleActionManager>().charaData.GuardMagic.ID);
-			Magic magic2 = _magicMaster.MAGICs.Find((Magic mg) => mg.ID == magic.GUARDPARM.GUARDID);
-			if (magic2.FX != null)
+			Magic guardEffectMagic = _magicMaster.MAGICs.Find((Magic mg) => mg.ID == magic.GUARDPARM.GUARDID);
+			if (guardEffectMagic.FX != null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(magic2.FX);
+				GameObject gameObject = UnityEngine.Object.Instantiate(guardEffectMagic.FX);
 				gameObject.transform.SetParent(SingletonMonoBehaviour<BattleManager>.Ins.gameObject.transform);
 				gameObject.transform.localPosition = game.transform.localPosition;
 				gameObject.GetComponent<ParticleSystem>().Play();
 			}
-			if (magic2.SE_DEFAULT == ESE.NONE)
+			if (guardEffectMagic.SE_DEFAULT == ESE.NONE)
 			{
-				if (magic2.SE != null)
+				if (guardEffectMagic.SE != null)
 				{
-					_actClip = magic2.SE;
+					_actClip = guardEffectMagic.SE;
 					StartCoroutine(PlayActionSE());
 				}
 			}
-			else if (SingletonMonoBehaviour<GameManager>.Ins.audioMaster.AUDIO.AUDIO_SE_CLIPs.Count((AudioSEClips c) => c.ID == magic2.SE_DEFAULT) > 0)
+			else if (SingletonMonoBehaviour<GameManager>.Ins.audioMaster.AUDIO.AUDIO_SE_CLIPs.Count((AudioSEClips c) => c.ID == guardEffectMagic.SE_DEFAULT) > 0)
 			{
-				_actClip = SingletonMonoBehaviour<GameManager>.Ins.audioMaster.AUDIO.AUDIO_SE_CLIPs.Find((AudioSEClips c) => c.ID == magic2.SE_DEFAULT).CLIP;
+				_actClip = SingletonMonoBehaviour<GameManager>.Ins.audioMaster.AUDIO.AUDIO_SE_CLIPs.Find((AudioSEClips c) => c.ID == guardEffectMagic.SE_DEFAULT).CLIP;
 				StartCoroutine(PlayActionSE());
 			}
 		}
