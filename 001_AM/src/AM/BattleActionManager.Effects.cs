@@ -270,10 +270,9 @@ namespace AM
 			{
 			case EFXPOS.SELF_TO_TARGET_HORMING:
 			{
-				float startOffsetX = 0f;
 				// Start 50 units toward the target side: -50 when the target is a player, +50
 				// otherwise.
-				startOffsetX = ((_eFXTARGETCHARATYPE != ECHARATYPE.PLAYER) ? 50 : (-50));
+				float startOffsetX = ((_eFXTARGETCHARATYPE != ECHARATYPE.PLAYER) ? 50 : (-50));
 				gameObject.transform.SetParent(SingletonMonoBehaviour<BattleManager>.Ins.gameObject.transform, worldPositionStays: false);
 				gameObject.transform.position = new Vector3(GetComponent<RectTransform>().position.x + startOffsetX, GetComponent<RectTransform>().position.y + 20f, 0f);
 				// The first waypoint is pushed 60 to 120 units past the target and up to 50 off
@@ -283,8 +282,8 @@ namespace AM
 				int overshootX = CALBETECRandom.Range(60, 120);
 				Vector3[] homingPath = new Vector3[2]
 				{
-					new Vector3(selfttotargetPOS.x + (float)overshootX, selfttotargetPOS.y + (float)offsetY),
-					new Vector3(selfttotargetPOS.x + (float)CALBETECRandom.Range(-30, 30), selfttotargetPOS.y + (float)CALBETECRandom.Range(-30, 30))
+					new Vector3(selfttotargetPOS.x + overshootX, selfttotargetPOS.y + offsetY),
+					new Vector3(selfttotargetPOS.x + CALBETECRandom.Range(-30, 30), selfttotargetPOS.y + CALBETECRandom.Range(-30, 30))
 				};
 				gameObject.transform.DOPath(homingPath, effect_subs_selftotargetwait[fxI], PathType.CatmullRom);
 				break;
