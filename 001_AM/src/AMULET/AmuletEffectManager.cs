@@ -369,11 +369,11 @@ namespace AMULET
             {
                 return eventCuts;
             }
-            var num = UnityEngine.Random.Range(0f, 1f);
-            Debug.Log("アミュレット効果適応 EffectLucy 確率 amuletValue.F_VALUE"+ amuletValue.F_VALUE + "乱数"+ num);
+            var roll = UnityEngine.Random.Range(0f, 1f);
+            Debug.Log("アミュレット効果適応 EffectLucy 確率 amuletValue.F_VALUE"+ amuletValue.F_VALUE + "乱数"+ roll);
             // The chance is F_VALUE. Random.Range with floats can return 1, so 1 always succeeds
             // and 0 never does. Example: 0.3 removes the negative cuts on roughly 30% of calls.
-            if (amuletValue.F_VALUE > num)
+            if (amuletValue.F_VALUE > roll)
             {
                 List<CUT.ECUTID> removeListEventCut = new List<CUT.ECUTID>();
                 foreach (QUEST.EventCut cut in eventCuts)
@@ -572,8 +572,8 @@ namespace AMULET
                 var result = SingletonMonoBehaviour<BDUIManager>.Ins.GetUIObject(EUIOBJ.LACRIMA);
                 // The loss is a fraction of the current amount, with halves rounded away from
                 // zero. Example: 15 at 0.1 gives 1.5, which rounds to 2.
-                int num = (int)Float_Ex.Round(save.lacrimaDatas[0].Number * amulet.F_VALUE, 0, MidpointRounding.AwayFromZero);
-                lacima.Number = -1 * num;
+                int loss = (int)Float_Ex.Round(save.lacrimaDatas[0].Number * amulet.F_VALUE, 0, MidpointRounding.AwayFromZero);
+                lacima.Number = -1 * loss;
                 result.GetComponent<BDUILacrimaManager>().GetLacrima(lacima,EFFECTTYPE.DECREMENT);
             }
         }
@@ -588,7 +588,7 @@ namespace AMULET
             {
                 if (!C.DeathFlg)
                 {
-                    int hp = (int)Mathf.RoundToInt(C.Hp * amulet.F_VALUE);
+                    int hp = Mathf.RoundToInt(C.Hp * amulet.F_VALUE);
                     // The damage never kills. If currentHp would fall to 1 or below, HP is set to
                     // exactly 1 and the drop animation is skipped. Example: Hp 100 at 0.2 is 20
                     // damage, so currentHp 21 goes down to 1.
@@ -627,7 +627,7 @@ namespace AMULET
                 {
                     // The heal is a share of max HP, capped at max. Example: Hp 80 at 0.25 heals
                     // 20.
-                    int hp = (int)Mathf.RoundToInt(C.Hp * amulet.F_VALUE);
+                    int hp = Mathf.RoundToInt(C.Hp * amulet.F_VALUE);
                     if (C.currentHp + hp <= C.Hp)
                     {
                         C.currentHp += hp;
@@ -670,7 +670,7 @@ namespace AMULET
                     C.DeathFlg = false;
                     Color cardColor = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.SystemColor.SystemMgaiColorDisable;
                     statusPrefabs[C.SEQ].GetComponent<BDUIStatusManager>().FaceColorChange(cardColor);
-                    int hp = (int)Mathf.RoundToInt(C.Hp * amulet.F_VALUE);
+                    int hp = Mathf.RoundToInt(C.Hp * amulet.F_VALUE);
                     if (C.currentHp + hp <= C.Hp)
                     {
                         C.currentHp += hp;
@@ -984,11 +984,11 @@ namespace AMULET
         {
             int returnNum = 0;
             var save = SingletonMonoBehaviour<GameManager>.Ins.GetSaveData();
-            float num = amulet.F_VALUE * effect_Return.GetNum;
+            float discount = amulet.F_VALUE * effect_Return.GetNum;
             // The discount is rounded up, so the buyer never pays the fractional part. Example:
             // price 15 at 0.1 gives 1.5, rounded up to 2, so the result is 13. An F_VALUE above 1
             // would make the result negative.
-            returnNum =effect_Return.GetNum -(int)Mathf.Ceil(num);
+            returnNum =effect_Return.GetNum -(int)Mathf.Ceil(discount);
             Debug.Log("ショップ割引　効果の計算　元のラクリマ数：" + effect_Return.GetNum + "  割引割合" + amulet.F_VALUE + "  割引したラクリマ数" + returnNum);
             return returnNum;
         }
