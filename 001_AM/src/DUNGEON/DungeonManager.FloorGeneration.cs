@@ -146,7 +146,7 @@ namespace DUNGEON
         {
             RoomData dst_room = null;
             int random = CALBETECRandom.Range(1, 10);
-            // -1 never equals num, so by default no direction is skipped.
+            // -1 never equals directionIndex, so by default no direction is skipped.
             int out_connect = -1;
 
             //数が入っていたら方角を外す
@@ -156,18 +156,18 @@ namespace DUNGEON
                 // unlinked. Indexes follow the array order, which callers give as S, W, E, N.
                 out_connect = CALBETECRandom.Range(0, 4);
             }
-            int num = 0;
+            int directionIndex = 0;
             foreach (var connected in NEXT_CONNECTROOM)
             {
-                if (num == out_connect)
+                if (directionIndex == out_connect)
                 {
-                    num++;
+                    directionIndex++;
                     continue;
                 }
 
                 //ルートの情報
                 SetRoomData(BaseRoom, dst_room, connected);
-                num++;
+                directionIndex++;
             }
         }
 
