@@ -1040,25 +1040,25 @@ namespace MAGICSELECT
             _magicMaster.MAGICs.Find(mg => mg.ID == eMAGICID);
 
             string strMagicID = eMAGICID.ToString();
-            int num = strMagicID.IndexOf("_");
+            int underscoreIndex = strMagicID.IndexOf("_");
 
-            string str = strMagicID.Substring(0, num + 1);
-            Debug.Log("抽出Magic ID" + str);
+            string idPrefix = strMagicID.Substring(0, underscoreIndex + 1);
+            Debug.Log("抽出Magic ID" + idPrefix);
             MAGIC.Magic targetMagic = null;
 
-            targetMagic = GetMagic(str, "1");
+            targetMagic = GetMagic(idPrefix, "1");
             if (targetMagic != null)
             {
                 eMAGICIDs.Add(targetMagic.ID);
             }
 
-            targetMagic = GetMagic(str, "2");
+            targetMagic = GetMagic(idPrefix, "2");
             if (targetMagic != null)
             {
                 eMAGICIDs.Add(targetMagic.ID);
             }
 
-            targetMagic = GetMagic(str, "3");
+            targetMagic = GetMagic(idPrefix, "3");
             if (targetMagic != null)
             {
                 eMAGICIDs.Add(targetMagic.ID);
