@@ -1044,9 +1044,7 @@ namespace MAGICSELECT
 
             string idPrefix = strMagicID.Substring(0, underscoreIndex + 1);
             Debug.Log("抽出Magic ID" + idPrefix);
-            MAGIC.Magic targetMagic = null;
-
-            targetMagic = GetMagic(idPrefix, "1");
+            MAGIC.Magic targetMagic = GetMagic(idPrefix, "1");
             if (targetMagic != null)
             {
                 eMAGICIDs.Add(targetMagic.ID);
@@ -1081,7 +1079,6 @@ namespace MAGICSELECT
         /// </summary>
         void SetCurrentMagic(CHAR.CharaData charaData, bool noRaritySort = false)
         {
-            int num = 0;
             List<MagicCommandManager.MagicViewData> magicViewDatas = new List<MagicCommandManager.MagicViewData>();
             foreach (MAGIC.MagicSlotData ml in charaData.PlayerData.currentLacryma.MagicList)
             {
@@ -1105,7 +1102,6 @@ namespace MAGICSELECT
                 // SEQ and UID both take the slot UID, which is how icons map back to deck slots.
                 magicViewData.SEQ = ml.UID;
                 magicViewData.UID = ml.UID;
-                num++;
             }
 
             // The list gets this screen's object and the book panel, and the book is placed on the
