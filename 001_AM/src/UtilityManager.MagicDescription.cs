@@ -110,10 +110,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     {
                         if (stringConv1.MAGICTYPE != "")
                             stringConv1.MAGICTYPE += "/";
-                        StringConv stringConv2 = stringConv1;
-                        string magicType = stringConv1.MAGICTYPE;
-                        string str2 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
-                        stringConv2.MAGICTYPE = magicType + str2;
+                        stringConv1.MAGICTYPE += this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
                     }
                     break;
                 // Multiplier grows by 0.2 per upgrade: 1.5 + 0 + 2 × 0.2 = 1.9. Shown as a float,
@@ -125,10 +122,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     {
                         if (stringConv1.MAGICTYPE != "")
                             stringConv1.MAGICTYPE += "/";
-                        StringConv stringConv3 = stringConv1;
-                        string magicType = stringConv1.MAGICTYPE;
-                        string str3 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
-                        stringConv3.MAGICTYPE = magicType + str3;
+                        stringConv1.MAGICTYPE += this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
                     }
                     break;
                 // ATK/DEF down ignores Count; only the ExMagic bonus is added to the base.
@@ -139,10 +133,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     {
                         if (stringConv1.MAGICTYPE != "")
                             stringConv1.MAGICTYPE += "/";
-                        StringConv stringConv4 = stringConv1;
-                        string magicType = stringConv1.MAGICTYPE;
-                        string str4 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
-                        stringConv4.MAGICTYPE = magicType + str4;
+                        stringConv1.MAGICTYPE += this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
                     }
                     break;
                 // Every other calc type is treated as a damage-over-time condition that lasts 2
@@ -153,10 +144,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     {
                         if (stringConv1.MAGICTYPE != "")
                             stringConv1.MAGICTYPE += "/";
-                        StringConv stringConv5 = stringConv1;
-                        string magicType = stringConv1.MAGICTYPE;
-                        string str5 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
-                        stringConv5.MAGICTYPE = magicType + str5;
+                        stringConv1.MAGICTYPE += this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_SPECIAL_MAGIC_EMAGICTYPE_.ToString() + sPcommandCondition.eMAGICTYPE.ToString());
                     }
                     // Without a caster the bonus is 0, so the tooltip shows the bare 2 turns.
                     int abilityDebuffTurn = 0;
@@ -184,16 +172,14 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     }
                     // The status name is wrapped in an orange rich-text color tag.
                     stringConv1.VALUE_F = "<color #EEAA00>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_NAME_.ToString() + type.ToString()) + "</color>";
-                    // stringConv6, 7 and 8 are the same object; the format built here is a
-                    // '^'-delimited sub-description appended to the main format.
+                    // The format built here is a '^'-delimited sub-description appended to the
+                    // main format.
                     StringConv stringConv6 = new StringConv();
-                    StringConv stringConv7 = stringConv6;
-                    StringConv stringConv8 = stringConv7;
                     // Slot 0 reads the new object's format, which has only just been constructed,
                     // and the result is "^name : description^".
                     string[] strArray = new string[6]
                     {
-            stringConv7.format,
+            stringConv6.format,
             "^",
             null,
             null,
@@ -209,7 +195,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                     strArray[index2] = str7;
                     strArray[5] = "^";
                     string str8 = string.Concat(strArray);
-                    stringConv8.format = str8;
+                    stringConv6.format = str8;
                     // The chance is 10% plus 5% per upgrade: Count = 2 gives "20%". No cap is
                     // applied here.
                     int num = 10;
@@ -488,11 +474,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                                 case EVALUTYPE_BUFFDEBUFF.ITEM_LOCK:
                                 case EVALUTYPE_BUFFDEBUFF.PARALYZE:
                                     stringConv16.BUFFDEBUFF_NAME = "<color #EEAA00>" + stringConv16.BUFFDEBUFF_NAME + "</color>";
-                                    StringConv stringConv19 = stringConv16;
-                                    string buffDebuffName = stringConv16.BUFFDEBUFF_NAME;
-                                    string str16 = "^";
-                                    string str17 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_.ToString() + buffDebuff.vALUTYPE.ToString());
-                                    stringConv19.BUFFDEBUFF_NAME = buffDebuffName + str16 + str17 + "^";
+                                    stringConv16.BUFFDEBUFF_NAME = stringConv16.BUFFDEBUFF_NAME + "^" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_.ToString() + buffDebuff.vALUTYPE.ToString()) + "^";
                                     break;
                             }
                             // TURN_B is set after all the name edits, so every branch shares the
@@ -1306,9 +1288,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 // adjacent.
                 stringList.Add("<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_IN_SATAN_SOUL.ToString()));
                 stringList.Add(this.StringFormattingConv(stringConv38) + "</color>");
-                List<string> stringList1 = stringList;
-                string str4 = "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_RELEASE_SATAN_SOUL.ToString()) + "</color>";
-                stringList1.Add(str4);
+                stringList.Add("<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_RELEASE_SATAN_SOUL.ToString()) + "</color>");
                 break;
             case EMAGICID.MG_MJ_AREGRIA:
                 StringConv stringConv41 = new StringConv();
