@@ -186,16 +186,11 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
             null,
             null
                     };
-                    int index1 = 2;
-                    string str6 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_NAME_.ToString() + type.ToString());
-                    strArray[index1] = str6;
+                    strArray[2] = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_NAME_.ToString() + type.ToString());
                     strArray[3] = " : ";
-                    int index2 = 4;
-                    string str7 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_DAMAGE_OVER_TIME_ELEMENT_F.ToString());
-                    strArray[index2] = str7;
+                    strArray[4] = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_DAMAGE_OVER_TIME_ELEMENT_F.ToString());
                     strArray[5] = "^";
-                    string str8 = string.Concat(strArray);
-                    stringConv6.format = str8;
+                    stringConv6.format = string.Concat(strArray);
                     // The chance is 10% plus 5% per upgrade: Count = 2 gives "20%". No cap is
                     // applied here.
                     int num = 10;
@@ -245,9 +240,8 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 stringConv10.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_EMAGIC_POWER_CALC_KIND_.ToString() + magic.EMAGIC_POWER_CALC_KIND.ToString());
                 stringConv10.VALUE = magic.POWER_CALC_VALUE.ToString();
                 StringConv stringConv11 = new StringConv();
-                int num1 = 3;
                 stringConv11.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_MAX_VALUE);
-                stringConv11.VALUE = num1.ToString();
+                stringConv11.VALUE = 3.ToString();
                 stringConv10.format += this.StringFormattingConv(stringConv11);
                 str1 += this.StringFormattingConv(stringConv10);
                 break;
@@ -439,9 +433,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                                 case EVALUTYPE_BUFFDEBUFF.DECK_RELOAD_DAMAGE:
                                     stringConv16.BUFFDEBUFF_NAME = "<color #EEAA00>" + stringConv16.BUFFDEBUFF_NAME + "</color>";
                                     StringConv stringConv17 = new StringConv();
-                                    string str11 = "^";
-                                    string str12 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_.ToString() + buffDebuff.vALUTYPE.ToString());
-                                    stringConv17.BUFFDEBUFF_NAME = str11 + str12 + "^";
+                                    stringConv17.BUFFDEBUFF_NAME = "^" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_.ToString() + buffDebuff.vALUTYPE.ToString()) + "^";
                                     stringConv17.VALUE_F = (buffDebuff.VALUE * 100f).ToString() + "%";
                                     stringConv16.BUFFDEBUFF_NAME += this.StringFormattingConv(stringConv17);
                                     break;
@@ -459,9 +451,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                                     {
                                         flag1 = true;
                                         StringConv stringConv18 = new StringConv();
-                                        string str14 = "^";
-                                        string str15 = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_DAMAGE_OVER_TIME_ELEMENT.ToString()).Replace("[TURN_B]", "");
-                                        stringConv18.format = str14 + str15 + "^";
+                                        stringConv18.format = "^" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_DESC_DAMAGE_OVER_TIME_ELEMENT.ToString()).Replace("[TURN_B]", "") + "^";
                                         // The per-tick figure is 10% of the card's power, rounded
                                         // up: power 23 gives 3.
                                         stringConv18.VALUE = Mathf.CeilToInt(this.GetPowerDiscription(magic, magicSlotData, charaData) * 0.1f).ToString();
@@ -544,18 +534,14 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                                     {
                                         case EMAGICID.MG_SummonScorpion_1:
                                         case EMAGICID.MG_SummonAquarius_1:
-                                            string str18 = Environment.NewLine + "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine;
-                                            string str19 = str18 + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_STUN.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString());
-                                            str9 = str9 + str19 + "</color>";
+                                            str9 = str9 + Environment.NewLine + "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_STUN.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString()) + "</color>";
                                             break;
                                         case EMAGICID.MG_SummonTaurus_1:
                                         case EMAGICID.MG_SummonCancer_1:
                                         case EMAGICID.MG_SummonLeo_1:
                                         case EMAGICID.MG_SummonBargo_1:
                                         case EMAGICID.MG_SummonCapricorn_1:
-                                            string str20 = Environment.NewLine + "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine;
-                                            string str21 = str20 + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_STUN_TYPE.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString());
-                                            str9 = str9 + str21 + "</color>";
+                                            str9 = str9 + Environment.NewLine + "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_STUN_TYPE.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString()) + "</color>";
                                             break;
                                     }
                                     break;
@@ -580,9 +566,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                                     str9 += this.StringFormattingConv(stringConv43);
                                     if (magic.ID == EMAGICID.MG_SummonAries_1)
                                     {
-                                        string str27 = "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine;
-                                        string str28 = str27 + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_DEBUFF.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString());
-                                        str9 = str9 + Environment.NewLine + str28 + "</color>";
+                                        str9 = str9 + Environment.NewLine + "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_DEBUFF.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString()) + "</color>";
                                     }
                                     break;
                             }
@@ -1176,14 +1160,10 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
         switch (magic.ID)
         {
             case EMAGICID.MG_SummonSajitarius_1:
-                string str23 = "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine;
-                string str24 = str23 + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_CRIT.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString());
-                str1 = str1 + Environment.NewLine + str24 + "</color>";
+                str1 = str1 + Environment.NewLine + "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_CRIT.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString()) + "</color>";
                 break;
             case EMAGICID.MG_L_EX_03:
-                string str25 = "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine;
-                string str26 = str25 + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_GEMINI.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString());
-                str1 = str1 + Environment.NewLine + str26 + "</color>";
+                str1 = str1 + Environment.NewLine + "<color #CCEE22>" + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK.ToString()) + Environment.NewLine + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_STAR_CHANT_GEMINI.ToString()) + this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_ON_LUCK_DEL.ToString()) + "</color>";
                 break;
         }
         if (magic.GUARDPARM != null && magic.GUARDPARM.GUARDID != EMAGICID.DUMMY)
@@ -1268,9 +1248,7 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
             StringConv stringConv36 = new StringConv();
             stringConv36.format = this.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_EMAGIC_POWER_CALC_KIND_.ToString() + magic.EMAGIC_POWER_CALC_KIND.ToString());
             stringConv36.VALUE = magic.POWER_CALC_VALUE.ToString();
-            string str11 = str10 + this.StringFormattingConv(stringConv36);
-            string str12 = str11 + "</color>";
-            stringList.Add(str12);
+            stringList.Add(str10 + this.StringFormattingConv(stringConv36) + "</color>");
         }
         switch (magic.ID)
         {
