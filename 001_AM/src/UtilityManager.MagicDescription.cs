@@ -7,7 +7,6 @@ using COMDATA;
 using MAGIC;
 using UnityEngine;
 
-#nullable disable
 public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 {
     /// <summary>
@@ -1144,14 +1143,14 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
                 calcDamageData.exMagic = magicSlotData.ExMagic;
                 num15 = this.CalcPower(calcDamageData);
                 num17 = SingletonMonoBehaviour<UtilityManager>.Ins.CalcCriticalUp(this._systemVariableMaster.SystemPrm.CriticalDamageMultiplier, charaData);
-                num16 = (int)Math.Ceiling((double)(num15 * num17));
+                num16 = (int)Math.Ceiling(num15 * num17);
                 num16 -= num15;
             }
             else
             {
                 num15 = this.CalcBasePower(magic);
                 num17 = this._systemVariableMaster.SystemPrm.CriticalDamageMultiplier;
-                num16 = (int)Math.Ceiling((double)(num15 * num17));
+                num16 = (int)Math.Ceiling(num15 * num17);
                 num16 -= num15;
             }
             stringConv37.CRITICAL_DMG = num16.ToString();
