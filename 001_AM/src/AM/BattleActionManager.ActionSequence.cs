@@ -193,8 +193,8 @@ namespace AM
         /// <summary>
         /// Applies the magic's sub-kinds to the target picked by TARGETCHARATYPE and SEQ, on the
         /// last hit. Debuffs and buffs get the caster's ability turns and the slot's singular
-        /// bonuses (bbh.jii, bbh.jij); clears and turn-ups act on the target's entries. The
-        /// return value is always the empty constant.
+        /// bonuses (BuffDebuffPass.ApplyDebuff, BuffDebuffPass.ApplyBuff); clears and turn-ups act
+        /// on the target's entries. The return value is always the empty constant.
         /// </summary>
         private string ApplyMagicKindSub(ECHARATYPE TARGETCHARATYPE, int SEQ, ref string WR, ref string DEBUFF_STR, ref EDAMGETYPE eDAMGETYPE, float iret, List<MAGIC.MagicSubKindData> magicSubKindDatas, CalcDamageData calcDamage)
         {
@@ -204,15 +204,15 @@ namespace AM
                 return value;
             }
 
-            var jih = new bbg();
-            jih.jif = this;
-            jih.calcDamage = calcDamage;
-            jih.targetGameObject = TARGETCHARATYPE == ECHARATYPE.PLAYER
+            var locals = new MagicKindSubLocals();
+            locals.owner = this;
+            locals.calcDamage = calcDamage;
+            locals.targetGameObject = TARGETCHARATYPE == ECHARATYPE.PLAYER
                 ? SingletonMonoBehaviour<BattleManager>.Ins.BCHARs[SEQ]
                 : SingletonMonoBehaviour<BattleManager>.Ins.BCHARENEMYs[SEQ];
-            jih.targetCharaData = GetBattleActionManager(jih.targetGameObject).charaData;
+            locals.targetCharaData = GetBattleActionManager(locals.targetGameObject).charaData;
             // Same ID range as ApplyMagicKindSubSelf: 3000 to 3004 take no MP-cost turn bonus.
-            jih.notCostAdjust = (uint)((int)_currentMagic.ID - 3000) <= 4U;
+            locals.notCostAdjust = (uint)((int)_currentMagic.ID - 3000) <= 4U;
 
             foreach (MAGIC.MagicSubKindData magicSub in magicSubKindDatas)
             {
@@ -221,24 +221,24 @@ namespace AM
                     case EMAGIC_SUB_KIND.DEBUFF:
                         {
                             // A dead target takes no new debuff.
-                            if (jih.targetCharaData.DeathFlg)
+                            if (locals.targetCharaData.DeathFlg)
                             {
                                 break;
                             }
-                            jih.buf_text_posy_offset = _battleActionManagerVariable.PopTextAjustY;
-                            var debuff = new bbh();
-                            debuff.jih = jih;
+                            locals.buf_text_posy_offset = _battleActionManagerVariable.PopTextAjustY;
+                            var debuff = new BuffDebuffPass();
+                            debuff.locals = locals;
                             debuff.abiturnDEBUFF = SingletonMonoBehaviour<UtilityManager>.Ins.GetAbilityDebuffTurn(charaData);
-                            magicSub.BUFFDEBUFFIDs.ForEach(debuff.jii);
+                            magicSub.BUFFDEBUFFIDs.ForEach(debuff.ApplyDebuff);
                         }
                         break;
                     case EMAGIC_SUB_KIND.BUFF:
                         {
-                            jih.buf_text_posy_offset = _battleActionManagerVariable.PopTextAjustY;
-                            var buff = new bbh();
-                            buff.jih = jih;
+                            locals.buf_text_posy_offset = _battleActionManagerVariable.PopTextAjustY;
+                            var buff = new BuffDebuffPass();
+                            buff.locals = locals;
                             buff.abiturnBUFF = SingletonMonoBehaviour<UtilityManager>.Ins.GetAbilityBuffTurn(charaData);
-                            magicSub.BUFFDEBUFFIDs.ForEach(buff.jij);
+                            magicSub.BUFFDEBUFFIDs.ForEach(buff.ApplyBuff);
                         }
                         break;
                     case EMAGIC_SUB_KIND.BUFF_CLEAR:
@@ -259,7 +259,7 @@ namespace AM
                         }
                         else
                         {
-                            SingletonMonoBehaviour<UtilityManager>.Ins.ClearDebuffBuff(EBUFFCATEGORY.BUFF, magicSub.EX_VALUE, jih.targetCharaData, true);
+                            SingletonMonoBehaviour<UtilityManager>.Ins.ClearDebuffBuff(EBUFFCATEGORY.BUFF, magicSub.EX_VALUE, locals.targetCharaData, true);
                         }
                         break;
                     case EMAGIC_SUB_KIND.DEBUFF_CLEAR:
@@ -279,14 +279,14 @@ namespace AM
                         }
                         else
                         {
-                            SingletonMonoBehaviour<UtilityManager>.Ins.ClearDebuffBuff(EBUFFCATEGORY.DEBUFF, -1, jih.targetCharaData, true);
+                            SingletonMonoBehaviour<UtilityManager>.Ins.ClearDebuffBuff(EBUFFCATEGORY.DEBUFF, -1, locals.targetCharaData, true);
                         }
                         break;
                     case EMAGIC_SUB_KIND.BUFF_TURNUP:
                     case EMAGIC_SUB_KIND.DEBUFF_TURNUP:
                         {
                             EBUFFCATEGORY category = magicSub.eMAGIC_SUB_KIND == EMAGIC_SUB_KIND.BUFF_TURNUP ? EBUFFCATEGORY.BUFF : EBUFFCATEGORY.DEBUFF;
-                            foreach (BUFFDEBUFF buffdebuff in jih.targetCharaData.BuffDEBuffs)
+                            foreach (BUFFDEBUFF buffdebuff in locals.targetCharaData.BuffDEBuffs)
                             {
                                 if (buffdebuff.CATEGORY == category)
                                 {
@@ -294,7 +294,7 @@ namespace AM
                                 }
                             }
                             string text = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_TEXTINDEX_MAGIC_SUB_KIND_.ToString() + magicSub.eMAGIC_SUB_KIND.ToString());
-                            StartCoroutine(GetBattleActionManager(jih.targetGameObject).PopOther_wait(jih.targetCharaData.eCHARATYPE, jih.targetCharaData.SEQ, text, EMAGICKIND.NONE, 0f, 0f, 26f, null, null, null, true, category));
+                            StartCoroutine(GetBattleActionManager(locals.targetGameObject).PopOther_wait(locals.targetCharaData.eCHARATYPE, locals.targetCharaData.SEQ, text, EMAGICKIND.NONE, 0f, 0f, 26f, null, null, null, true, category));
                         }
                         break;
                 }

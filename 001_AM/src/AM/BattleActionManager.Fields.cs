@@ -179,9 +179,9 @@ namespace AM
         /// <summary>
         /// Locals shared by the buff and debuff passes of ApplyMagicKindSub.
         /// </summary>
-        private sealed class bbg
+        private sealed class MagicKindSubLocals
         {
-            public BattleActionManager jif;
+            public BattleActionManager owner;
             public CharaData targetCharaData;
             public GameObject targetGameObject;
             public float buf_text_posy_offset;
@@ -189,11 +189,11 @@ namespace AM
             public bool notCostAdjust;
         }
 
-        private sealed partial class bbh
+        private sealed partial class BuffDebuffPass
         {
             public int abiturnDEBUFF;
             public int abiturnBUFF;
-            public bbg jih;
+            public MagicKindSubLocals locals;
         }
     }
 }

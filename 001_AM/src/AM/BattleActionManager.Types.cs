@@ -34,9 +34,9 @@ namespace AM
         };
         #endregion
 
-        private sealed partial class bbh
+        private sealed partial class BuffDebuffPass
         {
-            internal void jii(BU.BuffDebuffIndividualData bf)
+            internal void ApplyDebuff(BU.BuffDebuffIndividualData bf)
             {
                 #region Abi Effect Plus
 
@@ -51,13 +51,13 @@ namespace AM
 
                 // Only the debuff turn and debuff value traits change the turn count or the value.
                 // Any other trait keeps the defaults above.
-                if (jih.jif._magicSlotData != null)
+                if (locals.owner._magicSlotData != null)
                 {
-                    switch (jih.jif._magicSlotData.ExMagic.eSINGULAR)
+                    switch (locals.owner._magicSlotData.ExMagic.eSINGULAR)
                     {
                         case MAGIC.ESINGULAR.DEBUFF_TURN:
                             {
-                                abiturnDEBUFF += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.DEBUFF_TURN, jih.jif._currentMagic.MPCOST);
+                                abiturnDEBUFF += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.DEBUFF_TURN, locals.owner._currentMagic.MPCOST);
                             }
                             break;
                         case MAGIC.ESINGULAR.DEBUFF_VALUE:
@@ -70,7 +70,7 @@ namespace AM
                                     case BU.EVALUTYPE_BUFFDEBUFF.DEF:
                                     case BU.EVALUTYPE_BUFFDEBUFF.BLOCK:
 
-                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.DEBUFF_VALUE, jih.jif._currentMagic.MPCOST);
+                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.DEBUFF_VALUE, locals.owner._currentMagic.MPCOST);
                                         break;
                                     // Reload-down gets a flat bonus with no MP-cost part.
                                     case BU.EVALUTYPE_BUFFDEBUFF.RELOAD_DOWN:
@@ -78,12 +78,12 @@ namespace AM
                                         break;
                                     case BU.EVALUTYPE_BUFFDEBUFF.CHAINFX:
                                     case BU.EVALUTYPE_BUFFDEBUFF.CRITICALFX:
-                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_F + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(ESINGULAR.BUFF_VALUE, jih.jif._currentMagic.MPCOST);
+                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_F + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(ESINGULAR.BUFF_VALUE, locals.owner._currentMagic.MPCOST);
                                         break;
                                     case BU.EVALUTYPE_BUFFDEBUFF.DAMAGE_RATE:
                                         // Damage rate passes its value type so the cost is worked
                                         // out for that type.
-                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_DAMAGE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.DEBUFF_VALUE, jih.jif._currentMagic.MPCOST, BU.EVALUTYPE_BUFFDEBUFF.DAMAGE_RATE);
+                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_DAMAGE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.DEBUFF_VALUE, locals.owner._currentMagic.MPCOST, BU.EVALUTYPE_BUFFDEBUFF.DAMAGE_RATE);
                                         break;
                                     default:
                                         //デフォルトはスルー
@@ -102,7 +102,7 @@ namespace AM
                     // data: 10% of _intAttackDamage rounded up, so 95 gives 10, 1 gives 1 and 0
                     // gives 0. This runs before every SetBuffDebuff call below, so all copies use
                     // the scaled value.
-                    bf.VALUE = Mathf.CeilToInt(jih.jif._intAttackDamage * 0.1f);
+                    bf.VALUE = Mathf.CeilToInt(locals.owner._intAttackDamage * 0.1f);
                 }
                 #endregion
 
@@ -110,24 +110,24 @@ namespace AM
                 var buffdebuffOffset = new Vector3();
                 // Vector3 is a struct, so the changes below alter only this copy, not the magic's
                 // offset.
-                buffdebuffOffset = jih.jif._currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET;
+                buffdebuffOffset = locals.owner._currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET;
 
                 //Enemyは調整がいる
-                if (jih.targetCharaData.eCHARATYPE == ECHARATYPE.ENEMY)
+                if (locals.targetCharaData.eCHARATYPE == ECHARATYPE.ENEMY)
                 {
                     // For enemies, half of each FX adjustment is added. The Y half also goes into
                     // the shared text offset and stays there for later pop texts in the same
                     // action.
-                    jih.buf_text_posy_offset += jih.targetCharaData.enemyData.FXadjustY / 2;
-                    buffdebuffOffset.x += jih.targetCharaData.enemyData.FXadjustX / 2;
-                    buffdebuffOffset.y += jih.targetCharaData.enemyData.FXadjustY / 2;
+                    locals.buf_text_posy_offset += locals.targetCharaData.enemyData.FXadjustY / 2;
+                    buffdebuffOffset.x += locals.targetCharaData.enemyData.FXadjustX / 2;
+                    buffdebuffOffset.y += locals.targetCharaData.enemyData.FXadjustY / 2;
                 }
                 #endregion
 
                 #region For All Effect
-                if (jih.jif._magicSlotData != null)
+                if (locals.owner._magicSlotData != null)
                 {
-                    if (jih.jif._magicSlotData.ExMagic.eSINGULAR == ESINGULAR.STATUS_EFFECT_DAMAGE_PLUS)
+                    if (locals.owner._magicSlotData.ExMagic.eSINGULAR == ESINGULAR.STATUS_EFFECT_DAMAGE_PLUS)
                     {
                         if (target_data.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.DAMAGE_OVER_TIME_BURN || target_data.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.DAMAGE_OVER_TIME_STARQUAKE
                             || target_data.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.DAMAGE_OVER_TIME_FREEZE || target_data.vALUTYPE == BU.EVALUTYPE_BUFFDEBUFF.DAMAGE_OVER_TIME_GASH
@@ -138,30 +138,30 @@ namespace AM
                             // all. Other effects are still set once.
                             for (int i = 0; i < 3; i++)
                             {
-                                jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: jih.calcDamage);
+                                locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: locals.calcDamage);
                             }
 
-                            if (bf.EBUFFDEBUFFID == BU.EBUFFDEBUFFID.BD_THUNDER && jih.jif.IsELECCHARGE())
+                            if (bf.EBUFFDEBUFFID == BU.EBUFFDEBUFFID.BD_THUNDER && locals.owner.IsELECCHARGE())
                             {
                                 for (int i = 0; i < 3; i++)
                                 {
-                                    jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: jih.calcDamage);
+                                    locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: locals.calcDamage);
                                 }
                             }
                         }
                         else
                         {
-                            jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: jih.calcDamage);
+                            locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: locals.calcDamage);
                         }
                     }
                     else
                     {
-                        jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: jih.calcDamage);
+                        locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: locals.calcDamage);
 
                         // Without that trait, thunder under IsELECCHARGE is set twice.
-                        if (bf.EBUFFDEBUFFID == BU.EBUFFDEBUFFID.BD_THUNDER && jih.jif.IsELECCHARGE())
+                        if (bf.EBUFFDEBUFFID == BU.EBUFFDEBUFFID.BD_THUNDER && locals.owner.IsELECCHARGE())
                         {
-                            jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: jih.calcDamage);
+                            locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: locals.calcDamage);
                         }
                     }
                 }
@@ -170,39 +170,39 @@ namespace AM
                     //スタンは、相手のステータスでスルーする
 
                     //相手がスタン耐性を持っている場合はスルー
-                    if (!jih.targetCharaData.blockPrm.BlockValueFlg)
+                    if (!locals.targetCharaData.blockPrm.BlockValueFlg)
                     {
-                        jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: jih.calcDamage);
+                        locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: locals.calcDamage);
                     }
                 }
                 else
                 {
-                    jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: jih.calcDamage);
+                    locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnDEBUFF, fBASE_DIV_RELOAD, calcDamage: locals.calcDamage);
                 }
                 #endregion
 
 
                 // Each applied effect moves the next pop text down by one step so the texts stack
                 // instead of overlapping.
-                jih.buf_text_posy_offset += jih.jif._battleActionManagerVariable.PopTextAjustYNext;
+                locals.buf_text_posy_offset += locals.owner._battleActionManagerVariable.PopTextAjustYNext;
             }
 
-            internal void jij(BU.BuffDebuffIndividualData bf)
+            internal void ApplyBuff(BU.BuffDebuffIndividualData bf)
             {
-                // The buff turn count also includes _focusTurn. As in jii, the bonus goes on a
-                // local copy.
-                var abiturnBUFF = this.abiturnBUFF + jih.jif._focusTurn;
+                // The buff turn count also includes _focusTurn. As in ApplyDebuff, the bonus goes
+                // on a local copy.
+                var abiturnBUFF = this.abiturnBUFF + locals.owner._focusTurn;
                 var fBASE_DIV_RELOAD = 0f;
 
-                if (jih.jif._magicSlotData != null)
+                if (locals.owner._magicSlotData != null)
                 {
-                    switch (jih.jif._magicSlotData.ExMagic.eSINGULAR)
+                    switch (locals.owner._magicSlotData.ExMagic.eSINGULAR)
                     {
                         case ESINGULAR.BUFF_TURN:
                             // With notCostAdjust only the flat turn bonus is added, with no
                             // MP-cost part, and BD_ATTACK_D_S gets it too. Otherwise BD_ATTACK_D_S
                             // gets no turn bonus.
-                            if (jih.notCostAdjust)
+                            if (locals.notCostAdjust)
                             {
                                 abiturnBUFF += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN;
                             }
@@ -210,7 +210,7 @@ namespace AM
                             {
                                 if (bf.EBUFFDEBUFFID != BU.EBUFFDEBUFFID.BD_ATTACK_D_S)
                                 {
-                                    abiturnBUFF += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.BUFF_TURN, jih.jif._currentMagic.MPCOST);
+                                    abiturnBUFF += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.BUFF_TURN, locals.owner._currentMagic.MPCOST);
                                 }
                             }
                             break;
@@ -226,7 +226,7 @@ namespace AM
                                         // BD_ATTACK_D_S never receives the value bonus.
                                         if (target_data.ID != BU.EBUFFDEBUFFID.BD_ATTACK_D_S)
                                         {
-                                            fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.BUFF_VALUE, jih.jif._currentMagic.MPCOST);
+                                            fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(ESINGULAR.BUFF_VALUE, locals.owner._currentMagic.MPCOST);
                                         }
                                         break;
                                     case BU.EVALUTYPE_BUFFDEBUFF.RELOAD_DOWN:
@@ -234,11 +234,11 @@ namespace AM
                                         break;
                                     case BU.EVALUTYPE_BUFFDEBUFF.CHAINFX:
                                     case BU.EVALUTYPE_BUFFDEBUFF.CRITICALFX:
-                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_F + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(ESINGULAR.BUFF_VALUE, jih.jif._currentMagic.MPCOST);
+                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_F + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(ESINGULAR.BUFF_VALUE, locals.owner._currentMagic.MPCOST);
                                         break;
                                     case BU.EVALUTYPE_BUFFDEBUFF.CRITICAL:
                                     case BU.EVALUTYPE_BUFFDEBUFF.DODGE:
-                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_PROB + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(ESINGULAR.CRITICAL, jih.jif._currentMagic.MPCOST);
+                                        fBASE_DIV_RELOAD = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_PROB + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(ESINGULAR.CRITICAL, locals.owner._currentMagic.MPCOST);
                                         break;
                                     default:
                                         //デフォルトはスルー
@@ -254,19 +254,19 @@ namespace AM
                 }
 
                 var buffdebuffOffset = new Vector3();
-                buffdebuffOffset = jih.jif._currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET;
+                buffdebuffOffset = locals.owner._currentMagic.BUFF_DEBUFF_POP_TEXT_OFFSET;
 
                 //Enemyは調整がいる
-                if (jih.targetCharaData.eCHARATYPE == ECHARATYPE.ENEMY)
+                if (locals.targetCharaData.eCHARATYPE == ECHARATYPE.ENEMY)
                 {
-                    jih.buf_text_posy_offset += jih.targetCharaData.enemyData.FXadjustY / 2;
-                    buffdebuffOffset.x += jih.targetCharaData.enemyData.FXadjustX / 2;
-                    buffdebuffOffset.y += jih.targetCharaData.enemyData.FXadjustY / 2;
+                    locals.buf_text_posy_offset += locals.targetCharaData.enemyData.FXadjustY / 2;
+                    buffdebuffOffset.x += locals.targetCharaData.enemyData.FXadjustX / 2;
+                    buffdebuffOffset.y += locals.targetCharaData.enemyData.FXadjustY / 2;
                 }
 
                 // Unlike the debuff path, no calcDamage is passed here.
-                jih.jif.SetBuffDebuff(bf, jih.targetGameObject, jih.buf_text_posy_offset, buffdebuffOffset, abiturnBUFF, fBASE_DIV_RELOAD);
-                jih.buf_text_posy_offset += jih.jif._battleActionManagerVariable.PopTextAjustYNext;
+                locals.owner.SetBuffDebuff(bf, locals.targetGameObject, locals.buf_text_posy_offset, buffdebuffOffset, abiturnBUFF, fBASE_DIV_RELOAD);
+                locals.buf_text_posy_offset += locals.owner._battleActionManagerVariable.PopTextAjustYNext;
             }
         }
         private sealed class bbi
