@@ -269,58 +269,58 @@ namespace AM
                 locals.buf_text_posy_offset += locals.owner._battleActionManagerVariable.PopTextAjustYNext;
             }
         }
-        private sealed class bbi
+        private sealed class BuffDebuffIdMatch
         {
             public BU.BuffDebuffIndividualData bf;
             /// <summary>
             /// These predicates match master entries by ID. Captured fields must be set before Find
             /// is called.
             /// </summary>
-            internal bool jik(BU.BuffDebuff b)
+            internal bool Matches(BU.BuffDebuff b)
             {
                 return b.ID == bf.EBUFFDEBUFFID;
             }
         }
-        private sealed class bbj
+        private sealed class BuffDebuffEntryMatch
         {
             public COMDATA.BUFFDEBUFF bi;
-            internal bool jil(BU.BuffDebuff b)
+            internal bool Matches(BU.BuffDebuff b)
             {
                 return b.ID == bi.ID;
             }
         }
-        private sealed class bbk
+        private sealed class BuffDebuffIdMatch2
         {
             public BU.BuffDebuffIndividualData bf;
-            internal bool jim(BU.BuffDebuff b)
+            internal bool Matches(BU.BuffDebuff b)
             {
                 return b.ID == bf.EBUFFDEBUFFID;
             }
         }
-        private sealed class bbl
+        private sealed class MagicSlotMatch
         {
             public MAGIC.MagicSlotData sd;
-            internal bool jin(MAGIC.Magic m)
+            internal bool Matches(MAGIC.Magic m)
             {
                 return m.ID == sd.EMAGICID;
             }
         }
-        private sealed class bbm
+        private sealed class MagicSlotMatch2
         {
             public MAGIC.MagicSlotData sd;
-            internal bool jio(MAGIC.Magic m)
+            internal bool Matches(MAGIC.Magic m)
             {
                 return m.ID == sd.EMAGICID;
             }
         }
-        private sealed class bbx : System.Collections.Generic.IEnumerator<object>, System.Collections.IEnumerator, System.IDisposable
+        private sealed class BuffDebuffEffectEnumerator : System.Collections.Generic.IEnumerator<object>, System.Collections.IEnumerator, System.IDisposable
         {
             private int _state;
             private object _current;
             public BU.EENDTYPE eNDTYPE;
-            public BattleActionManager jji;
+            public BattleActionManager owner;
             [System.Diagnostics.DebuggerHiddenAttribute]
-            public bbx(int state)
+            public BuffDebuffEffectEnumerator(int state)
             {
                 this._state = state;
             }
@@ -331,7 +331,7 @@ namespace AM
             bool System.Collections.IEnumerator.MoveNext()
             {
                 int state = this._state;
-                BattleActionManager owner = this.jji;
+                BattleActionManager owner = this.owner;
                 if (state != 0) {
                     return false;
                 }
