@@ -331,7 +331,6 @@ namespace AM
             bool System.Collections.IEnumerator.MoveNext()
             {
                 int state = this._state;
-                BattleActionManager owner = this.owner;
                 if (state != 0) {
                     return false;
                 }
