@@ -529,13 +529,13 @@ public partial class CutSceneManager : MonoBehaviour
 
 	private void InstantiatePlayer(Behavior b)
 	{
-		CutSceneManager.xd xd = new CutSceneManager.xd();
-		xd.exc = this;
+		CutSceneManager.PlayerLookup lookup = new CutSceneManager.PlayerLookup();
+		lookup.owner = this;
 		int num = 0;
-		xd.chara = null;
+		lookup.chara = null;
 		ObjList objList = null;
 		GameObject gameObject = null;
-		xd.ptmenber1 = null;
+		lookup.ptmenber1 = null;
 		if (!this.CheckPlayable(b.INSTANTIATE_ID.CHARAID))
 		{
 			return;
@@ -544,7 +544,7 @@ public partial class CutSceneManager : MonoBehaviour
 		// maps to slot 1, CH_PTSEQ_2 to slot 2), or the fixed CHARAID.
 		if (b.SWICH_CHARAID)
 		{
-			xd.exd(this._cutSceneManager_In.cutInData.eCHARAID);
+			lookup.FindChara(this._cutSceneManager_In.cutInData.eCHARAID);
 		}
 		else
 		{
@@ -562,7 +562,7 @@ public partial class CutSceneManager : MonoBehaviour
 			}
 			if (num == 0)
 			{
-				xd.exd(b.INSTANTIATE_ID.CHARAID);
+				lookup.FindChara(b.INSTANTIATE_ID.CHARAID);
 			}
 			else
 			{
@@ -572,18 +572,18 @@ public partial class CutSceneManager : MonoBehaviour
 				{
 					return;
 				}
-				xd.exd(characterData.PlayerData.eCHARAID);
+				lookup.FindChara(characterData.PlayerData.eCHARAID);
 			}
 		}
-		// exd leaves chara null when it cannot resolve the ID, and in that case nothing is
+		// FindChara leaves chara null when it cannot resolve the ID, and in that case nothing is
 		// spawned.
-		if (xd.chara == null)
+		if (lookup.chara == null)
 		{
 			return;
 		}
 		CHAR.CharaData charaData = new CHAR.CharaData();
 		CHAR.PlayerData playerData = new CHAR.PlayerData();
-		playerData.eCHARAID = xd.ptmenber1.ID;
+		playerData.eCHARAID = lookup.ptmenber1.ID;
 		charaData.InitPlayerStatus(playerData, EPOS.PT_ONLY, 0);
 		objList = new ObjList();
 		objList.OBJTYPE = EOBJTYPE.SPRITE;
@@ -651,7 +651,7 @@ public partial class CutSceneManager : MonoBehaviour
 			// because the character was set to b.SORTINGORDER above.
 			gameObject2.GetComponent<SpriteRenderer>().sortingOrder = b.SORTINGORDER - 1;
 		}
-		objList.NAME = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, xd.chara.ID.ToString());
+		objList.NAME = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, lookup.chara.ID.ToString());
 		this.OBJLISTs.Add(objList);
 		if (b.INSTANTIATE_FLIP)
 		{
