@@ -244,13 +244,13 @@ public partial class CutSceneManager : MonoBehaviour
 				});
 				// Choose returns an index into prob2, which is rebuilt from work each pass so it
 				// stays in step with work after RemoveAt.
-				int num = SingletonMonoBehaviour<UtilityManager>.Ins.Choose(prob2);
+				int drawnIndex = SingletonMonoBehaviour<UtilityManager>.Ins.Choose(prob2);
 				GameObject btnobj = UnityEngine.Object.Instantiate<GameObject>(this._qaButtonPrefab);
 				if (b.WIDEBUTTON)
 				{
 					btnobj.GetComponent<CutButtonManager>().SetWideView();
 				}
-				CutButtonData cutButtonData = work[num];
+				CutButtonData cutButtonData = work[drawnIndex];
 				btnobj.GetComponent<CutButtonManager>().Initialize(cutButtonData, "");
 				if (cutButtonData.BUTTON_POS_FLG)
 				{
@@ -288,7 +288,7 @@ public partial class CutSceneManager : MonoBehaviour
 				this._qaButtnList.Add(btnobj);
 				// Removing the drawn entry makes it a draw without replacement: each button can
 				// appear at most once.
-				work.RemoveAt(num);
+				work.RemoveAt(drawnIndex);
 			}
 			if (prob == 1)
 			{
@@ -362,7 +362,7 @@ public partial class CutSceneManager : MonoBehaviour
 	private void CreateObject(Behavior b)
 	{
 		ObjList objList = null;
-		GameObject gameObject = null;
+		GameObject customShadow = null;
 		// An unknown OBJID leaves cutObj null and throws on the OBJ check. Only a found entry with
 		// no prefab assigned is logged and skipped.
 		CutObj cutObj = this._cutObjMaster.CFOBJ.Find((CutObj co) => co.ID == b.INSTANTIATE_ID.OBJID);
@@ -400,31 +400,31 @@ public partial class CutSceneManager : MonoBehaviour
 		}
 		if (b.SHADOW_SPRITE != null)
 		{
-			gameObject = new GameObject();
-			gameObject.AddComponent<SpriteRenderer>();
-			gameObject.GetComponent<SpriteRenderer>().sprite = b.SHADOW_SPRITE;
-			gameObject.GetComponent<SpriteRenderer>().color = b.SHADOW_COLOR;
-			gameObject.GetComponent<Transform>().localScale = b.SHADOW_SIZE;
-			gameObject.transform.SetParent(objList.OBJ.transform, false);
+			customShadow = new GameObject();
+			customShadow.AddComponent<SpriteRenderer>();
+			customShadow.GetComponent<SpriteRenderer>().sprite = b.SHADOW_SPRITE;
+			customShadow.GetComponent<SpriteRenderer>().color = b.SHADOW_COLOR;
+			customShadow.GetComponent<Transform>().localScale = b.SHADOW_SIZE;
+			customShadow.transform.SetParent(objList.OBJ.transform, false);
 			// The shadow is drawn one sorting order below its owner so that it renders behind it.
-			gameObject.GetComponent<SpriteRenderer>().sortingOrder = objList.OBJ.GetComponent<SpriteRenderer>().sortingOrder - 1;
-			gameObject.transform.localPosition = b.SHADOW_POS;
-			objList.SHADOW = gameObject;
+			customShadow.GetComponent<SpriteRenderer>().sortingOrder = objList.OBJ.GetComponent<SpriteRenderer>().sortingOrder - 1;
+			customShadow.transform.localPosition = b.SHADOW_POS;
+			objList.SHADOW = customShadow;
 		}
 		else
 		{
 			// Without a custom sprite, the shadow comes from ShadowPrefab. It is parented to the
 			// object and tracked in C_SHADOWs.
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.ShadowPrefab);
-			this.C_SHADOWs.Add(gameObject2);
-			gameObject2.transform.SetParent(objList.OBJ.transform, false);
-			gameObject2.transform.localPosition = b.SHADOW_POS;
-			gameObject2.GetComponent<CutSceneShadowManager>().BChara = objList.OBJ;
-			gameObject2.GetComponent<SpriteRenderer>().sortingOrder = objList.OBJ.GetComponent<SpriteRenderer>().sortingOrder - 1;
-			gameObject2.GetComponent<CutSceneShadowManager>().Init(false, true, b.SHADOW_SIZE.x, b.SHADOW_SIZE.y);
-			gameObject2.GetComponent<CutSceneShadowManager>().ShadowPosOffset = b.SHADOW_POS_OFFSET;
-			objList.OBJ.GetComponent<CutSceneActionManager>().ShadowObject = gameObject2;
-			objList.SHADOW = gameObject2;
+			GameObject prefabShadow = UnityEngine.Object.Instantiate<GameObject>(this.ShadowPrefab);
+			this.C_SHADOWs.Add(prefabShadow);
+			prefabShadow.transform.SetParent(objList.OBJ.transform, false);
+			prefabShadow.transform.localPosition = b.SHADOW_POS;
+			prefabShadow.GetComponent<CutSceneShadowManager>().BChara = objList.OBJ;
+			prefabShadow.GetComponent<SpriteRenderer>().sortingOrder = objList.OBJ.GetComponent<SpriteRenderer>().sortingOrder - 1;
+			prefabShadow.GetComponent<CutSceneShadowManager>().Init(false, true, b.SHADOW_SIZE.x, b.SHADOW_SIZE.y);
+			prefabShadow.GetComponent<CutSceneShadowManager>().ShadowPosOffset = b.SHADOW_POS_OFFSET;
+			objList.OBJ.GetComponent<CutSceneActionManager>().ShadowObject = prefabShadow;
+			objList.SHADOW = prefabShadow;
 		}
 		if (b.INSTANTIATE_FLIP)
 		{
@@ -531,10 +531,10 @@ public partial class CutSceneManager : MonoBehaviour
 	{
 		CutSceneManager.PlayerLookup lookup = new CutSceneManager.PlayerLookup();
 		lookup.owner = this;
-		int num = 0;
+		int partySlot = 0;
 		lookup.chara = null;
 		ObjList objList = null;
-		GameObject gameObject = null;
+		GameObject customShadow = null;
 		lookup.ptmenber1 = null;
 		if (!this.CheckPlayable(b.INSTANTIATE_ID.CHARAID))
 		{
@@ -553,21 +553,21 @@ public partial class CutSceneManager : MonoBehaviour
 			{
 				if (charaid == CHAR.ECHARAID.CH_PTSEQ_2)
 				{
-					num = 2;
+					partySlot = 2;
 				}
 			}
 			else
 			{
-				num = 1;
+				partySlot = 1;
 			}
-			if (num == 0)
+			if (partySlot == 0)
 			{
 				lookup.FindChara(b.INSTANTIATE_ID.CHARAID);
 			}
 			else
 			{
 				// An empty party slot returns without spawning anything.
-				CHAR.CharaData characterData = this._saveData.GetCharaData(num);
+				CHAR.CharaData characterData = this._saveData.GetCharaData(partySlot);
 				if (characterData == null)
 				{
 					return;
@@ -622,34 +622,34 @@ public partial class CutSceneManager : MonoBehaviour
 		objList.OBJ.GetComponent<CutSceneActionManager>().PrevTrigger = b.TRIGGER;
 		if (b.SHADOW_SPRITE != null)
 		{
-			gameObject = new GameObject();
-			gameObject.AddComponent<SpriteRenderer>();
-			gameObject.GetComponent<SpriteRenderer>().sprite = b.SHADOW_SPRITE;
-			gameObject.GetComponent<SpriteRenderer>().color = b.SHADOW_COLOR;
-			gameObject.GetComponent<Transform>().localScale = b.SHADOW_SIZE;
-			gameObject.transform.SetParent(objList.OBJ.transform, false);
-			gameObject.GetComponent<SpriteRenderer>().sortingOrder = objList.OBJ.GetComponent<SpriteRenderer>().sortingOrder - 1;
-			gameObject.transform.localPosition = b.SHADOW_POS;
-			objList.SHADOW = gameObject;
+			customShadow = new GameObject();
+			customShadow.AddComponent<SpriteRenderer>();
+			customShadow.GetComponent<SpriteRenderer>().sprite = b.SHADOW_SPRITE;
+			customShadow.GetComponent<SpriteRenderer>().color = b.SHADOW_COLOR;
+			customShadow.GetComponent<Transform>().localScale = b.SHADOW_SIZE;
+			customShadow.transform.SetParent(objList.OBJ.transform, false);
+			customShadow.GetComponent<SpriteRenderer>().sortingOrder = objList.OBJ.GetComponent<SpriteRenderer>().sortingOrder - 1;
+			customShadow.transform.localPosition = b.SHADOW_POS;
+			objList.SHADOW = customShadow;
 		}
 		else
 		{
 			// Unlike props, a player's default shadow is parented to the mask window rather than
 			// to the character. It follows the character through BChara, with cY as the base
 			// height.
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.ShadowPrefab);
-			gameObject2.transform.SetParent(this._maskWindow.transform, false);
-			gameObject2.GetComponent<CutSceneShadowManager>().BChara = objList.OBJ;
+			GameObject prefabShadow = UnityEngine.Object.Instantiate<GameObject>(this.ShadowPrefab);
+			prefabShadow.transform.SetParent(this._maskWindow.transform, false);
+			prefabShadow.GetComponent<CutSceneShadowManager>().BChara = objList.OBJ;
 			objList.OBJ.GetComponent<CutSceneActionManager>().cY = objList.OBJ.GetComponent<CutSceneActionManager>().charaData.Pos.y;
-			this.C_SHADOWs.Add(gameObject2);
-			gameObject2.GetComponent<CutSceneShadowManager>().Init(false, false, 100f, 25f);
+			this.C_SHADOWs.Add(prefabShadow);
+			prefabShadow.GetComponent<CutSceneShadowManager>().Init(false, false, 100f, 25f);
 			objList.OBJ.GetComponent<CutSceneActionManager>().ActionFlg = true;
-			objList.OBJ.GetComponent<CutSceneActionManager>().ShadowObject = gameObject2;
-			gameObject2.GetComponent<CutSceneShadowManager>().ShadowPosOffset = b.SHADOW_POS_OFFSET;
-			objList.SHADOW = gameObject2;
+			objList.OBJ.GetComponent<CutSceneActionManager>().ShadowObject = prefabShadow;
+			prefabShadow.GetComponent<CutSceneShadowManager>().ShadowPosOffset = b.SHADOW_POS_OFFSET;
+			objList.SHADOW = prefabShadow;
 			// This uses b.SORTINGORDER - 1 directly, which matches the character's order minus one
 			// because the character was set to b.SORTINGORDER above.
-			gameObject2.GetComponent<SpriteRenderer>().sortingOrder = b.SORTINGORDER - 1;
+			prefabShadow.GetComponent<SpriteRenderer>().sortingOrder = b.SORTINGORDER - 1;
 		}
 		objList.NAME = SingletonMonoBehaviour<UtilityManager>.Ins.GetString_N(ESTRINGTABLE.INPUT, lookup.chara.ID.ToString());
 		this.OBJLISTs.Add(objList);
