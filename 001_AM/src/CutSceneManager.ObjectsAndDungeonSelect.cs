@@ -463,7 +463,7 @@ public partial class CutSceneManager : MonoBehaviour
 					// s.
 					if (this._holdshortcht.GetComponent<ShortCutIconManager>().ProgressImage.GetComponent<Image>().fillAmount != 0f)
 					{
-                        _ = SingletonMonoBehaviour<VibrationManager>.Ins.StartVibration(AudioManager.EVIBERATION.SUPER_LOW.ToString());
+                        SingletonMonoBehaviour<VibrationManager>.Ins.StartVibration(AudioManager.EVIBERATION.SUPER_LOW.ToString());
                     }
 					if (this._holdshortcht.GetComponent<ShortCutIconManager>().ProgressImage.GetComponent<Image>().fillAmount == 1f)
 					{

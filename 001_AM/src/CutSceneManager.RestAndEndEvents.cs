@@ -757,7 +757,7 @@ public partial class CutSceneManager : MonoBehaviour
         SingletonMonoBehaviour<AudioManager>.Ins.InitBGMVolume(2.5f);
         yield return new WaitForSeconds(wait);
 
-        _ = StartCoroutine(Terminate(false, false, false));
+        StartCoroutine(Terminate(false, false, false));
     }
 
 
@@ -775,7 +775,7 @@ public partial class CutSceneManager : MonoBehaviour
 
         SingletonMonoBehaviour<AudioManager>.Ins.InitBGMVolume(2.5f);
 
-        _ = StartCoroutine(Terminate(false, false, false));
+        StartCoroutine(Terminate(false, false, false));
     }
 
 
