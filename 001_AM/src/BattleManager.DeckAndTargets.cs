@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using YourEnumType = COMDATA.ESYSTEM_TEXT_LIST_LOCALIZATION_KEY;
 
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 {
@@ -219,7 +218,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                                     ba.charaData.currentHp -= damage;
                                 }
 
-                                var behaviorDscription = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , YourEnumType.SYSTEM_BUFFDEBUFF_TYPE_NAME_.ToString() +  reloadDebuff.vALUTYPE);
+                                var behaviorDscription = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT , COMDATA.ESYSTEM_TEXT_LIST_LOCALIZATION_KEY.SYSTEM_BUFFDEBUFF_TYPE_NAME_.ToString() +  reloadDebuff.vALUTYPE);
 
                                 StartCoroutine(ba.PopOther_wait(COMDATA.ECHARATYPE.PLAYER , seq , behaviorDscription));
                                 StartCoroutine(ba.PopOther(COMDATA.ECHARATYPE.PLAYER , seq , damage.ToString() , MAGIC.EMAGICKIND.DMG  , 0.2f , UnityEngine.Random.Range(25 , 40) ,
