@@ -1162,7 +1162,7 @@ public class MagicCommandManager : MonoBehaviour
         }
         else
         {
-            //[###_ADD_### 2024.02.14 #4373 コンボが成立してない時に「チェイン」の文字が表示されてしまう現象を回避]
+            //コンボが成立してない時に「チェイン」の文字が表示されてしまう現象を回避
             _magicChain.SetActive(false);
             _magicChain.GetComponent<TextMeshProUGUI>().text = "";
             _unisonChain.SetActive(false);
@@ -1223,7 +1223,7 @@ public class MagicCommandManager : MonoBehaviour
         }
         else
         {
-            //[###_ADD_### 2024.02.14 #4373 コンボが成立してない時に「チェイン」の文字が表示されてしまう現象を回避]
+            //コンボが成立してない時に「チェイン」の文字が表示されてしまう現象を回避
             _unisonChain.SetActive(false);
             _unisonChain.GetComponent<TextMeshProUGUI>().text = "";
             _magicChain.SetActive(false);
@@ -1303,7 +1303,7 @@ public class MagicCommandManager : MonoBehaviour
         // the destroy has taken effect at frame end.
         Destroy(_comboCHANCE_FX);
         Destroy(_comboSUCCES_FX);
-        //[###_ADD_### 2024.02.14 #4373 コンボが成立してない時に「チェイン」の文字が表示されてしまう現象を回避]
+        //コンボが成立してない時に「チェイン」の文字が表示されてしまう現象を回避
         _magicChain.SetActive(false);
         _magicChain.GetComponent<TextMeshProUGUI>().text = "";
         _unisonChain.SetActive(false);
