@@ -305,17 +305,17 @@ public class BattleFlowTest : SceneTest
     [Fact]
     public void AFallenWaveBringsInTheNextAndOnlyTheLastOneWins()
     {
-        var temp = Open(enemyHp: 30, waves: 2);
+        var battle = Open(enemyHp: 30, waves: 2);
         PlayerAttacks();
         FrameLoop.Run(400);
         Assert.Null(_ended);
-        Assert.Equal(2, temp.WaveCount);
-        Assert.Equal(30, temp.EnemyDatas.Single().charaData.currentHp);
+        Assert.Equal(2, battle.WaveCount);
+        Assert.Equal(30, battle.EnemyDatas.Single().charaData.currentHp);
 
         PlayerAttacks();
         FrameLoop.Run(400);
 
-        Assert.Equal(2, temp.TotalEnemyCount);
+        Assert.Equal(2, battle.TotalEnemyCount);
         AssertHandedBackToTheDungeon("WIN");
     }
 
@@ -345,14 +345,14 @@ public class BattleFlowTest : SceneTest
         var lucy = new CharaData();
         lucy.InitPlayerStatus(player, EPOS.PT_2_2, 1);
         _save.charaDatas.Add(lucy);
-        var temp = Open(enemyHp: 50);
-        Assert.Equal(0, temp.LiveOrderSEQs[temp.TurnEndCharCount].Seq);
+        var battle = Open(enemyHp: 50);
+        Assert.Equal(0, battle.LiveOrderSEQs[battle.TurnEndCharCount].Seq);
 
         Key(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_buttonCharaChange_R")).Trigger();
         FrameLoop.Run(60);
 
         Assert.Null(FrameLoop.LastException);
-        Assert.Equal(1, temp.LiveOrderSEQs[temp.TurnEndCharCount].Seq);
+        Assert.Equal(1, battle.LiveOrderSEQs[battle.TurnEndCharCount].Seq);
         Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
     }
 }
