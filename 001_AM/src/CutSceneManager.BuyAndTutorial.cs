@@ -44,10 +44,10 @@ public partial class CutSceneManager : MonoBehaviour
         // The combined owned and offered count may not exceed 9999. Owning 9990 and buying 9
         // reaches exactly 9999 and is allowed; buying 20 gives 10010 and is refused. A refused buy
         // returns before EndEvent, so nothing is granted or charged.
-        if ((NUMBER + lacrimaData.Number) > 9999)
+        if ((NUMBER + lacrimaData.Number) > CommonData.LacrimaMAX)
         {
             Debug.Log("所持数限界");
-            lacrimaData.Number = 9999;
+            lacrimaData.Number = CommonData.LacrimaMAX;
             return;
         }
         _bDUIManager.GetUIObject(EUIOBJ.LACRIMA).GetComponent<BDUILacrimaManager>().GetLacrima(lacrimaData, EFFECTTYPE.INCREMENT);

@@ -1760,10 +1760,10 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
         if (game.GetFlg)
             return;
         // Jewels are capped at 999999. For example, 999000 + 5000 stores 999999.
-        if (_saveData.JEWEL + Jewel > 999999)
+        if (_saveData.JEWEL + Jewel > COMDATA.CommonData.JwelMAX)
         {
             Debug.Log("所持数限界");
-            _saveData.JEWEL = 999999;
+            _saveData.JEWEL = COMDATA.CommonData.JwelMAX;
         }
         else
         {
@@ -1777,10 +1777,10 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
         if (game.GetFlg)
             return;
         // Lanterns in the current dungeon are capped at 99. For example, 95 + 10 stores 99.
-        if (_saveData.currentDungeon.CurrentLantan + lantan > 99)
+        if (_saveData.currentDungeon.CurrentLantan + lantan > COMDATA.CommonData.LantanMax)
         {
             Debug.Log("所持数限界");
-            _saveData.currentDungeon.CurrentLantan = 99;
+            _saveData.currentDungeon.CurrentLantan = COMDATA.CommonData.LantanMax;
         }
         else
         {
@@ -1800,10 +1800,10 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
             max = _saveData.lacrimaDatas[index].Number;
         }
 
-        if (max + lacrimaData.Number > 9999)
+        if (max + lacrimaData.Number > COMDATA.CommonData.LacrimaMAX)
         {
             Debug.Log("所持数限界");
-            lacrimaData.Number = 9999 - max;
+            lacrimaData.Number = COMDATA.CommonData.LacrimaMAX - max;
         }
 
         // The BDUI lacrima manager applies the gain and plays the increment effect.
