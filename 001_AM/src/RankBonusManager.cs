@@ -216,7 +216,7 @@ public class RankBonusManager : SingletonMonoBehaviour<RankBonusManager>
         // 0.
         int preNextPoint = _saveData.Rank == 1 ? 0 : _dungeonRankTableMaster.RankCostCheck(_saveData.Rank - 1);
         //  ランク１２０が一番大きい場合
-        if (_saveData.Rank == 120)
+        if (_saveData.Rank == COMDATA.CommonData.RankMax_)
         {
             preNextPoint = 120;
             _uiDPSlider.maxValue = 1;
@@ -240,7 +240,7 @@ public class RankBonusManager : SingletonMonoBehaviour<RankBonusManager>
         }
 
         //  報酬欄の作成
-        for (int i = 2; i <= 121; i++)
+        for (int i = 2; i <= COMDATA.CommonData.RankMax; i++)
         {
             // Declared inside the loop so each click and select lambda captures its own instance;
             // declared outside the loop, every icon would open the board for the last rank added.

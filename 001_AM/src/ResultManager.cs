@@ -733,7 +733,7 @@ public class ResultManager : SingletonMonoBehaviour<ResultManager>
         ShowDifficulty(_saveData.tmpQuestData.Difficulty.StarNum);
 
         // The reward preview is shown only below the rank cap of 120.
-        if (_saveData.Rank < 120)
+        if (_saveData.Rank < COMDATA.CommonData.RankMax_)
         {
             _imageRankReward.SetActive(true);
             SetRankRewardSprite(_saveData.Rank);
@@ -819,12 +819,12 @@ public class ResultManager : SingletonMonoBehaviour<ResultManager>
     {
         // At the cap, no points are added and the rest of the flow is skipped. The OK button and
         // finish shortcut are shown at once.
-        if (_saveData.Rank == 120)
+        if (_saveData.Rank == COMDATA.CommonData.RankMax_)
         {
             _uiDPSlider.maxValue = 1;
             _uiDPSlider.value =    1;
             _textNextRankPoint.GetComponent<TextMeshProUGUI>().text = "0";
-            _textRank.GetComponent<TextMeshProUGUI>().text = ((int)120).ToString();
+            _textRank.GetComponent<TextMeshProUGUI>().text = COMDATA.CommonData.RankMax_.ToString();
             _button_OK.SetActive(true);
             SetShortCutFinishResult();
         }
@@ -1005,12 +1005,12 @@ public class ResultManager : SingletonMonoBehaviour<ResultManager>
         // Mirrors SetBonus but uses mUGENPrm.RankBounus. It has no failure filter and no
         // lost-amulet rewards.
         var bonuscount = 0;
-        if (_saveData.Rank == 120)
+        if (_saveData.Rank == COMDATA.CommonData.RankMax_)
         {
             _uiDPSlider.maxValue = 1;
             _uiDPSlider.value = 1;
             _textNextRankPoint.GetComponent<TextMeshProUGUI>().text = "0";
-            _textRank.GetComponent<TextMeshProUGUI>().text = ((int)120).ToString();
+            _textRank.GetComponent<TextMeshProUGUI>().text = COMDATA.CommonData.RankMax_.ToString();
             _rewardFlame.GetComponent<CanvasGroup>().alpha = 0;
         }
         foreach (var item in TotaldPoints)
@@ -1061,12 +1061,12 @@ public class ResultManager : SingletonMonoBehaviour<ResultManager>
         var bonuscount = 0;
         // At the cap the rows still play, but the slider is pinned full and the reward frame is
         // hidden.
-        if (_saveData.Rank == 120)
+        if (_saveData.Rank == COMDATA.CommonData.RankMax_)
         {
             _uiDPSlider.maxValue = 1;
             _uiDPSlider.value = 1;
             _textNextRankPoint.GetComponent<TextMeshProUGUI>().text = "0";
-            _textRank.GetComponent<TextMeshProUGUI>().text = ((int)120).ToString();
+            _textRank.GetComponent<TextMeshProUGUI>().text = COMDATA.CommonData.RankMax_.ToString();
             _rewardFlame.GetComponent<CanvasGroup>().alpha = 0;
         }
         //参照するリストを切替.
@@ -1250,12 +1250,12 @@ public class ResultManager : SingletonMonoBehaviour<ResultManager>
             GetRankReward(_saveData.Rank);
 
             // Reaching 120 here ends the chain and drops any remaining in_restpoint.
-            if (_saveData.Rank == 120)
+            if (_saveData.Rank == COMDATA.CommonData.RankMax_)
             {
                 _uiDPSlider.maxValue = 1;
                 _uiDPSlider.value = 1;
                 _textNextRankPoint.GetComponent<TextMeshProUGUI>().text = "0";
-                _textRank.GetComponent<TextMeshProUGUI>().text = ((int)120).ToString();
+                _textRank.GetComponent<TextMeshProUGUI>().text = COMDATA.CommonData.RankMax_.ToString();
                 _button_OK.SetActive(true);
                 SetShortCutFinishResult();
             }
