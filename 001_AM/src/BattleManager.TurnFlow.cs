@@ -132,9 +132,9 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 // MP is not carried over: it is set to MpGain plus the MPGAIN buff total, then
                 // capped at 20. Example: MpGain 15 with a +8 buff gives 23, stored as 20.
                 ch.currentMp = ch.MpGain + UtilityManager.Ins.CalcBuffDebuff(ch, BU.EVALUTYPE_BUFFDEBUFF.MPGAIN);
-                if (ch.currentMp > 20)
+                if (ch.currentMp > COMDATA.CommonData.MaxMP)
                 {
-                    ch.currentMp = 20;
+                    ch.currentMp = COMDATA.CommonData.MaxMP;
                 }
             }
             //ターゲット取りヘイト

@@ -244,7 +244,7 @@ namespace AM
 
                     // A result below 0 is also below 20, so the first branch catches it and the
                     // zero clamp that follows is never reached.
-                    if ((20 > (charaData.currentMp + (int)masterData.VALUE)))
+                    if ((CommonData.MaxMP > (charaData.currentMp + (int)masterData.VALUE)))
                     {
                         charaData.currentMp += (int)masterData.VALUE;
                         damege = (int)masterData.VALUE;
@@ -255,8 +255,8 @@ namespace AM
                     }
                     else
                     {
-                        damege = 20 - charaData.currentMp;
-                        charaData.currentMp = 20;
+                        damege = CommonData.MaxMP - charaData.currentMp;
+                        charaData.currentMp = CommonData.MaxMP;
                     }
 
                     magickind = MAGIC.EMAGICKIND.HEAL_MP;

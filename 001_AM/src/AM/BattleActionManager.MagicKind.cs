@@ -372,14 +372,14 @@ namespace AM
                     if (targetCharaData.DeathFlg == false)
                     {
                         //回復処理
-                        if (20 > targetCharaData.currentMp + (int)iret)
+                        if (CommonData.MaxMP > targetCharaData.currentMp + (int)iret)
                         {
                             targetCharaData.currentMp += (int)iret;
                         }
                         else
                         {
-                            iret = 20 - targetCharaData.currentMp;
-                            targetCharaData.currentMp = 20;
+                            iret = CommonData.MaxMP - targetCharaData.currentMp;
+                            targetCharaData.currentMp = CommonData.MaxMP;
                         }
                         retStr = ((int)iret).ToString();
                         retInt = retStr;

@@ -386,9 +386,8 @@ namespace AM
             switch (item.ITEMMAGIC.MAIN_KIND)
             {
                 case MAGIC.EMAGICKIND.HEAL_MP:
-                    // MP is capped at the literal 20 here and in the HEAL_MP branch below. Both
-                    // must change together.
-                    num = this.GetValue(item.ITEMVALUE, this.charaData.currentMp, 20);
+                    // MP is capped at CommonData.MaxMP here and in the HEAL_MP branch below.
+                    num = this.GetValue(item.ITEMVALUE, this.charaData.currentMp, CommonData.MaxMP);
                     break;
                 case MAGIC.EMAGICKIND.HEAL:
                 case MAGIC.EMAGICKIND.RESURRECTION:
@@ -420,14 +419,14 @@ namespace AM
                 case MAGIC.EMAGICKIND.HEAL_MP:
                     if (!this.charaData.DeathFlg)
                     {
-                        if (20 > this.charaData.currentMp + (int)num)
+                        if (CommonData.MaxMP > this.charaData.currentMp + (int)num)
                         {
                             this.charaData.currentMp += (int)num;
                         }
                         else
                         {
-                            num = (float)(20 - this.charaData.currentMp);
-                            this.charaData.currentMp = 20;
+                            num = CommonData.MaxMP - this.charaData.currentMp;
+                            this.charaData.currentMp = CommonData.MaxMP;
                         }
                         base.StartCoroutine(this.WaitPopDamage(base.gameObject, num.ToString(), MAGIC.EMAGICKIND.HEAL_MP, 0f, false, 0f, 0f, 10f));
                         return;
