@@ -46,7 +46,7 @@ namespace AM
             // yields once after applying all of them, so every effect lands in the same frame.
             foreach (var item in charaData.BuffDEBuffs)
             {
-                if (item.ENDTYPE != (BU.EENDTYPE)eNDTYPE) { continue; }
+                if (item.ENDTYPE != eNDTYPE) { continue; }
                 TurnDebuffEffect(item);
             }
 
