@@ -107,8 +107,8 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         {
             charaData.Hp = 9999;
             charaData.currentHp = 9999;
-            charaData.Mp = 20;
-            charaData.currentMp = 20;
+            charaData.Mp = CommonData.MaxMP;
+            charaData.currentMp = CommonData.MaxMP;
             charaData.MpGain = 20;
         }
 

@@ -802,8 +802,8 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         {
             charaData.Hp = 9999;
             charaData.currentHp = 9999;
-            charaData.Mp = 20;
-            charaData.currentMp = 20;
+            charaData.Mp = COMDATA.CommonData.MaxMP;
+            charaData.currentMp = COMDATA.CommonData.MaxMP;
             charaData.MpGain = 20;
         }
 

@@ -648,9 +648,9 @@ public class DbugOptopnScreenManager : SingletonMonoBehaviour<DbugOptopnScreenMa
                 charaData.Spd = 999;
                 charaData.Luc = 999;
                 charaData.currentHp = 9999;
-                charaData.currentMp = 20;
+                charaData.currentMp = COMDATA.CommonData.MaxMP;
                 charaData.MpGain = 20;
-                charaData.Mp = 20;
+                charaData.Mp = COMDATA.CommonData.MaxMP;
                 charaData.Hp = 9999;
             }
         }
