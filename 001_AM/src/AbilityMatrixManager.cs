@@ -223,7 +223,7 @@ public class AbilityMatrixManager : MonoBehaviour
                 // && binds tighter than ||, so this reads: centre cell and (EDIT or SALE). Only
                 // then does an unlearned centre start open; everywhere else unlearned cells start
                 // locked.
-                if (ax.MATRIX_ID == 13 && _viewMode == RestManager.EVIEW_MODE.EDITMODE || ax.MATRIX_ID == 13 && _viewMode == RestManager.EVIEW_MODE.SALEMODE)
+                if (ax.MATRIX_ID == CommonData.ABILITY_MATRIX_DEFAULT && _viewMode == RestManager.EVIEW_MODE.EDITMODE || ax.MATRIX_ID == CommonData.ABILITY_MATRIX_DEFAULT && _viewMode == RestManager.EVIEW_MODE.SALEMODE)
                 {
                     setobj.GetComponent<AbilityIconManager>().OpendView(true);
                 }
@@ -418,7 +418,7 @@ public class AbilityMatrixManager : MonoBehaviour
                 {
                     case RestManager.EVIEW_MODE.EDITMODE:
                     case RestManager.EVIEW_MODE.SALEMODE:
-                        if (t.GetComponent<AbilityIconManager>().AbiViewData.MatrixID == 13)
+                        if (t.GetComponent<AbilityIconManager>().AbiViewData.MatrixID == CommonData.ABILITY_MATRIX_DEFAULT)
                         {
                             if (_savedata.currentDungeon != null)
                             {

@@ -1666,7 +1666,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
             //マトリクス配列のフレックスチェンをイニットに戻す
             foreach (var abm in chara.PlayerData.currentLacryma.AbilityMatrices)
             {
-                if(abm.MATRIX_ID == 13)
+                if(abm.MATRIX_ID == COMDATA.CommonData.ABILITY_MATRIX_DEFAULT)
                 {
                     abm.ID = ABILITY.EABILITID.AB_FLEX_CHAIN_00;
                 }

@@ -1232,7 +1232,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 					ABILITY.EABILITID eABILITID2 = ABILITY.EABILITID.AB_NONE;
 					for (int i = 0; i < c.PlayerData.currentLacryma.AbilityMatrices.Count; i++)
 					{
-						if (c.PlayerData.currentLacryma.AbilityMatrices[i].MATRIX_ID == 13)
+						if (c.PlayerData.currentLacryma.AbilityMatrices[i].MATRIX_ID == COMDATA.CommonData.ABILITY_MATRIX_DEFAULT)
 						{
 							eABILITID2 = c.PlayerData.currentLacryma.AbilityMatrices[i].ID;
 							index = i;
@@ -1252,7 +1252,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 					ABILITY.AbilityMatrix item2 = new ABILITY.AbilityMatrix
 					{
 						ID = eABILITID,
-						MATRIX_ID = 13
+						MATRIX_ID = COMDATA.CommonData.ABILITY_MATRIX_DEFAULT
 					};
 					c.PlayerData.currentLacryma.AbilityMatrices.Add(item2);
 					c.PlayerData.currentLacryma.AbilityMatrices.Sort((ABILITY.AbilityMatrix a, ABILITY.AbilityMatrix b) => a.MATRIX_ID - b.MATRIX_ID);
@@ -2409,7 +2409,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			ABILITY.EABILITID eABILITID2 = ABILITY.EABILITID.AB_NONE;
 			for (int i = 0; i < _selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices.Count; i++)
 			{
-				if (_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices[i].MATRIX_ID == 13)
+				if (_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices[i].MATRIX_ID == COMDATA.CommonData.ABILITY_MATRIX_DEFAULT)
 				{
 					eABILITID2 = _selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices[i].ID;
 					index = i;
@@ -2429,7 +2429,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			ABILITY.AbilityMatrix item2 = new ABILITY.AbilityMatrix
 			{
 				ID = eABILITID,
-				MATRIX_ID = 13
+				MATRIX_ID = COMDATA.CommonData.ABILITY_MATRIX_DEFAULT
 			};
 			_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices.Add(item2);
 			_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices.Sort((ABILITY.AbilityMatrix a, ABILITY.AbilityMatrix b) => a.MATRIX_ID - b.MATRIX_ID);

@@ -132,9 +132,9 @@ public partial class CutSceneManager : MonoBehaviour
         var abili = comboAbilities[rnd];
         // Slot 13 holds the floor-granted combo. Any previous entry is removed first so the slot
         // holds exactly one ability.
-        charaData.PlayerData.currentLacryma.AbilityMatrices.RemoveAll(ab => ab.MATRIX_ID == 13);
+        charaData.PlayerData.currentLacryma.AbilityMatrices.RemoveAll(ab => ab.MATRIX_ID == COMDATA.CommonData.ABILITY_MATRIX_DEFAULT);
         var abm = new ABILITY.AbilityMatrix();
-        abm.MATRIX_ID = 13;
+        abm.MATRIX_ID = COMDATA.CommonData.ABILITY_MATRIX_DEFAULT;
         abm.ID = abili.ID;
         charaData.PlayerData.currentLacryma.AbilityMatrices.Add(abm);
         // Matrices are kept in MATRIX_ID order, and placeholder entries with MATRIX_ID -1 are
