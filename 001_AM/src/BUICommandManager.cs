@@ -1200,7 +1200,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
 
         foreach (var cmd in selectMagic.cmdFieldMagicDatas)
         {
-            if ((int)cmd.Magic.COMMAND_SE_DEFAULT == 0)
+            if (cmd.Magic.COMMAND_SE_DEFAULT == AUDIO.ESE.NONE)
             {
                 SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(cmd.Magic.COMMAND_SE);
             }
@@ -1262,9 +1262,9 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
 
         if (fxPlayFlg == true)
         {
-            // A COMMAND_SE_DEFAULT of 0 means the card's own clip. Any other ID is looked up in
+            // A COMMAND_SE_DEFAULT of NONE means the card's own clip. Any other ID is looked up in
             // the audio master, and nothing plays if it is absent.
-            if ((int)magic.COMMAND_SE_DEFAULT == 0)
+            if (magic.COMMAND_SE_DEFAULT == AUDIO.ESE.NONE)
             {
                 SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(magic.COMMAND_SE);
             }
@@ -2088,7 +2088,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
                 {
                     if (AddCommandFlg)
                     {
-                        if ((int)magic.COMMAND_SE_DEFAULT == 0)
+                        if (magic.COMMAND_SE_DEFAULT == AUDIO.ESE.NONE)
                         {
                             SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(magic.COMMAND_SE);
                         }
