@@ -917,7 +917,7 @@ namespace LOG
                 s = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAGICs.Find(mg => mg.ID == m.EMAGICID).eCHARAID;
                 // Only owner values 1 to 6 and 10 to 13 count. For example, 7 or 0 become CH_None
                 // and the search goes on.
-                if (((int)s < 1 || (int)s > 6) && ((int)s < 10 || (int)s > 13))
+                if ((s < CHAR.ECHARAID.CH_Natsu || s > CHAR.ECHARAID.CH_Gildarts) && (s < CHAR.ECHARAID.CH_Jubia || s > CHAR.ECHARAID.CH_Mirajane))
                 {
                     s = CHAR.ECHARAID.CH_None;
                 }
@@ -933,7 +933,7 @@ namespace LOG
                     if (ability.eVALUTYPE == ABILITY.EABILITYTYPE.MAGIC_ENHANCE)
                     {
                         s = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAGICs.Find(mg => mg.ID == ability.ENHANCE_MAGICID).eCHARAID;
-                        if (((int)s < 1 || (int)s > 6) && ((int)s < 10 || (int)s > 13))
+                        if ((s < CHAR.ECHARAID.CH_Natsu || s > CHAR.ECHARAID.CH_Gildarts) && (s < CHAR.ECHARAID.CH_Jubia || s > CHAR.ECHARAID.CH_Mirajane))
                         {
                             s = CHAR.ECHARAID.CH_None;
                         }
