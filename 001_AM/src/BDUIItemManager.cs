@@ -1152,7 +1152,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
                     Debug.Log("死んでるから使用できない（）");
                     Flg = false;
                 }
-                if(20 == cd.currentMp)
+                if(COMDATA.CommonData.MaxMP == cd.currentMp)
                 {
                     Debug.Log("HP全快アイテム使用不可");
                     Flg = false;
@@ -1317,7 +1317,7 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
             //MP回復
             case EIC.MP_HEAL :
             //MPが最大ならできない
-            if(chara.currentMp == 20)
+            if(chara.currentMp == COMDATA.CommonData.MaxMP)
             {
                 Debug.Log("HP全快アイテム使用不可");
                 ErrorMsg = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT,COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SYSTEM_MSG_ITEM_WARN_USEITEM_MPMAX);
