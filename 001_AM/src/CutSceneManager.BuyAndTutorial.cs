@@ -67,7 +67,7 @@ public partial class CutSceneManager : MonoBehaviour
         // The single '|' evaluates both operands, which is harmless here. A full list of 20 spells
         // or an upgrade request goes through the selection screen, and the charge waits for that
         // screen's endEvent. Otherwise the spell is added directly and charged at once.
-        if ((charaData.PlayerData.currentLacryma.MagicList.Count == 20) | upgrade)
+        if ((charaData.PlayerData.currentLacryma.MagicList.Count == CommonData.MagicSlotMax) | upgrade)
         {
             MAGICSELECT.MagicReward magicReward = new MAGICSELECT.MagicReward();
             magicReward.magicSlotData = magicData;

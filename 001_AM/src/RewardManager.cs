@@ -1833,7 +1833,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
 		{
             // During take-all a full list (20 spells) shows a warning and leaves the reward
             // untaken instead of opening the replace screen.
-            if(charaData.PlayerData.currentLacryma.MagicList.Count == 20)
+            if(charaData.PlayerData.currentLacryma.MagicList.Count == COMDATA.CommonData.MagicSlotMax)
 			{
                 UtilityManager.Ins.SetSystemMessagePop(UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SYSTEM_MSG_REWARD_WARN_REWARDMAGIC_MAX), COMDATA.ETEXTTYPE.WARNING, 2.0f, null);
             }
@@ -1853,7 +1853,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
         // A full spell list (20 spells), or replace mode, opens the selection screen in ADD mode.
         // The reward is marked as taken only when that screen reports completion through
         // `endEvent`.
-        if (charaData.PlayerData.currentLacryma.MagicList.Count == 20 || _rewardManager_In.ReplaceFlg)
+        if (charaData.PlayerData.currentLacryma.MagicList.Count == COMDATA.CommonData.MagicSlotMax || _rewardManager_In.ReplaceFlg)
         {
             //20件存在したら入れ替え
             UnityEvent endEvent = new UnityEvent();
@@ -2024,7 +2024,7 @@ public class RewardManager : SingletonMonoBehaviour<RewardManager>
         {
             charaData = _charaData;
         }
-        if (charaData.PlayerData.currentLacryma.MagicList.Count == 20)
+        if (charaData.PlayerData.currentLacryma.MagicList.Count == COMDATA.CommonData.MagicSlotMax)
         {
             UtilityManager.Ins.SetSystemMessagePop(UtilityManager.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_SYSTEM_MSG_REWARD_WARN_REWARDMAGIC_MAX), COMDATA.ETEXTTYPE.WARNING, 2.0f, null);
         }
