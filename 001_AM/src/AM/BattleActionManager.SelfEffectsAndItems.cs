@@ -409,7 +409,7 @@ namespace AM
                         else
                         {
                             // The popped number is the amount actually healed, after the cap.
-                            num = (float)(this.charaData.Hp - this.charaData.currentHp);
+                            num = this.charaData.Hp - this.charaData.currentHp;
                             this.charaData.currentHp = this.charaData.Hp;
                         }
                         base.StartCoroutine(this.WaitPopDamage(base.gameObject, num.ToString(), MAGIC.EMAGICKIND.HEAL, 0f, false, 0f, 0f, 10f));
