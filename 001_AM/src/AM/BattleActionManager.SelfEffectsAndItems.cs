@@ -51,8 +51,8 @@ namespace AM
                         {
                             // Recomputed for each buff entry, so a BUFF_TURN bonus adds to every
                             // entry separately rather than accumulating across entries.
-                            int num5 = abiturnSELFBUFF + this._focusTurn;
-                            float num6 = 0f;
+                            int buffTurn = abiturnSELFBUFF + this._focusTurn;
+                            float buffValue = 0f;
                             if (_magicSlotData != null)
                             {
                                 MAGIC.ESINGULAR eSINGULAR = this._magicSlotData.ExMagic.eSINGULAR;
@@ -70,18 +70,18 @@ namespace AM
                                             case EVALUTYPE_BUFFDEBUFF.ATK:
                                             case EVALUTYPE_BUFFDEBUFF.DEF:
                                             case EVALUTYPE_BUFFDEBUFF.BLOCK:
-                                                num6 = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(MAGIC.ESINGULAR.DEBUFF_VALUE, magic.MPCOST, EVALUTYPE_BUFFDEBUFF.NONE);
+                                                buffValue = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(MAGIC.ESINGULAR.DEBUFF_VALUE, magic.MPCOST, EVALUTYPE_BUFFDEBUFF.NONE);
                                                 break;
                                             case EVALUTYPE_BUFFDEBUFF.RELOAD_DOWN:
-                                                num6 = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_R;
+                                                buffValue = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_R;
                                                 break;
                                             case EVALUTYPE_BUFFDEBUFF.CHAINFX:
                                             case EVALUTYPE_BUFFDEBUFF.CRITICALFX:
-                                                num6 = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_F + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(MAGIC.ESINGULAR.BUFF_VALUE, magic.MPCOST);
+                                                buffValue = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_F + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(MAGIC.ESINGULAR.BUFF_VALUE, magic.MPCOST);
                                                 break;
                                             case EVALUTYPE_BUFFDEBUFF.CRITICAL:
                                             case EVALUTYPE_BUFFDEBUFF.DODGE:
-                                                num6 = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_PROB + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(MAGIC.ESINGULAR.CRITICAL, magic.MPCOST);
+                                                buffValue = SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_VALUE_PROB + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular_F(MAGIC.ESINGULAR.CRITICAL, magic.MPCOST);
                                                 break;
                                         }
                                     }
@@ -90,11 +90,11 @@ namespace AM
                                 {
                                     if (notCostAdjust)
                                     {
-                                        num5 += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN;
+                                        buffTurn += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN;
                                     }
                                     else
                                     {
-                                        num5 += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(MAGIC.ESINGULAR.BUFF_TURN, magic.MPCOST, EVALUTYPE_BUFFDEBUFF.NONE);
+                                        buffTurn += SingletonMonoBehaviour<GameManager>.Ins.magicMaster.MAG_SINGULARG_BUFFDEBUFF_TURN + SingletonMonoBehaviour<UtilityManager>.Ins.CalcCostSingular(MAGIC.ESINGULAR.BUFF_TURN, magic.MPCOST, EVALUTYPE_BUFFDEBUFF.NONE);
                                     }
                                 }
                             }
@@ -106,7 +106,7 @@ namespace AM
                                 {
                                     if (!GetBattleActionManager(gameObject).charaData.DeathFlg)
                                     {
-                                        SetBuffDebuff(bf, gameObject, buf_text_posy_offset, null, num5, num6, null, 0, false, false, null);
+                                        SetBuffDebuff(bf, gameObject, buf_text_posy_offset, null, buffTurn, buffValue, null, 0, false, false, null);
                                         buf_text_posy_offset += _battleActionManagerVariable.PopTextAjustYNext;
                                     }
                                 }
@@ -137,15 +137,15 @@ namespace AM
                                             // Star-sign buffs from a 30/31 singular add the
                                             // caster's current Atk to the buff value, then apply
                                             // the buff twice.
-                                            num6 += charaData.Atk;
+                                            buffValue += charaData.Atk;
                                             for (int i = 0; i < 2; i++)
                                             {
-                                                SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, num5, num6, default, 0, false, false, null);
+                                                SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, buffTurn, buffValue, default, 0, false, false, null);
                                             }
                                         }
                                         else
                                         {
-                                            SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, num5, num6, default, 0, false, false, null);
+                                            SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, buffTurn, buffValue, default, 0, false, false, null);
                                         }
                                     }
                                     else if (_currentMagic.ID == MAGIC.EMAGICID.MG_L_EX_03)
@@ -160,7 +160,7 @@ namespace AM
                                         {
                                             for (int j = 0; j < 2; j++)
                                             {
-                                                SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, num5, num6, default, 0, false, false, null);
+                                                SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, buffTurn, buffValue, default, 0, false, false, null);
                                             }
                                             // The star chant is cleared after both applications,
                                             // so a second self-buff entry in the same cast sees no
@@ -171,12 +171,12 @@ namespace AM
                                         }
                                         else
                                         {
-                                            SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, num5, num6, default, 0, false, false, null);
+                                            SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, buffTurn, buffValue, default, 0, false, false, null);
                                         }
                                     }
                                     else
                                     {
-                                        SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, num5, num6, default, 0, false, false, null);
+                                        SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, buffTurn, buffValue, default, 0, false, false, null);
                                     }
                                 }
                                 else if (_currentMagic.ID == MAGIC.EMAGICID.MG_L_EX_03)
@@ -188,7 +188,7 @@ namespace AM
                                     {
                                         for (int k = 0; k < 2; k++)
                                         {
-                                            SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, num5, num6, default, 0, false, false, null);
+                                            SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, buffTurn, buffValue, default, 0, false, false, null);
                                         }
                                         ClearFastBuff(EVALUTYPE_BUFFDEBUFF.STAR_CHANT, charaData);
                                         SingletonMonoBehaviour<UtilityManager>.Ins.PlayFx(_battleActionManagerVariable.StarChantFx, base.gameObject.transform, _battleActionManagerVariable.CriticalFxPosOffset);
@@ -197,7 +197,7 @@ namespace AM
                                 }
                                 else
                                 {
-                                    SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, num5, num6, default, 0, false, false, null);
+                                    SetBuffDebuff(bf, this.gameObject, buf_text_posy_offset, ajust, buffTurn, buffValue, default, 0, false, false, null);
                                 }
                                 buf_text_posy_offset += _battleActionManagerVariable.PopTextAjustYNext;
                             }
@@ -221,17 +221,17 @@ namespace AM
         private void ActionLacrimaItem(GameObject targetgameObject, int seq)
         {
             bool flag = false;
-            int num = 0;
+            int lacrimaLoss = 0;
             if (this._saveData.lacrimaDatas[0].Number > 0)
             {
-                num = Mathf.CeilToInt((float)this._saveData.lacrimaDatas[0].Number * 0.1f);
+                lacrimaLoss = Mathf.CeilToInt((float)this._saveData.lacrimaDatas[0].Number * 0.1f);
                 // Always true once Number > 0, because the ceiling of a positive value is at least
                 // 1. The else branch is only reached if that changes.
-                if (num > 0)
+                if (lacrimaLoss > 0)
                 {
                     LacrimaData lacrimaData = new LacrimaData();
                     lacrimaData.eLACRIMAID = LA.ELACRIMAID.LIFE;
-                    lacrimaData.Number = -num;
+                    lacrimaData.Number = -lacrimaLoss;
                     SingletonMonoBehaviour<BDUIManager>.Ins.GetUIObject(EUIOBJ.LACRIMA).GetComponent<BDUILacrimaManager>().GetLacrima(lacrimaData, EFFECTTYPE.DECREMENT);
                 }
                 else
@@ -250,7 +250,7 @@ namespace AM
                 base.StartCoroutine(this.WaitPopDamage(targetgameObject, pop_text, MAGIC.EMAGICKIND.DMG, 0f, false, 0f, 0f, 0f));
                 return;
             }
-            pop_text = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_REWARD_TITLE_LACRIMA.ToString()) + "-" + num.ToString();
+            pop_text = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_REWARD_TITLE_LACRIMA.ToString()) + "-" + lacrimaLoss.ToString();
             base.StartCoroutine(targetgameObject.GetComponent<BattleActionManager>().PopOther_wait(ECHARATYPE.PLAYER, seq, pop_text, MAGIC.EMAGICKIND.NONE, 0.2f, 50f, 26f, null, null, null, true, EBUFFCATEGORY.DEBUFF));
         }
 
@@ -316,31 +316,31 @@ namespace AM
             switch (item.ITEMVALUE.EITEM_CATEGORY)
             {
                 case EITEM_CATEGORY.HP_HEAL:
-                    int num = 0;
+                    int healAmount = 0;
                     // 固定値
                     if (item.ITEMVALUE.FIXED_VALUE_FLG)
                     {
-                        num = (int)item.ITEMVALUE.VALUE;
+                        healAmount = (int)item.ITEMVALUE.VALUE;
                     }
                     // 最大パーセンテージ
                     else
                     {
                         // A percentage item scales maximum Hp. For example, Hp 200 with VALUE 0.3
                         // heals 60.
-                        num = Mathf.RoundToInt((float)this.charaData.Hp * item.ITEMVALUE.VALUE);
+                        healAmount = Mathf.RoundToInt((float)this.charaData.Hp * item.ITEMVALUE.VALUE);
                     }
                     // 普通の回復
-                    if (this.charaData.Hp > this.charaData.currentHp + num)
+                    if (this.charaData.Hp > this.charaData.currentHp + healAmount)
                     {
-                        this.charaData.currentHp += num;
+                        this.charaData.currentHp += healAmount;
                     }
                     // 最大回復
                     else
                     {
-                        num = this.charaData.Hp - this.charaData.currentHp;
+                        healAmount = this.charaData.Hp - this.charaData.currentHp;
                         this.charaData.currentHp = this.charaData.Hp;
                     }
-                    base.StartCoroutine(this.WaitPopDamage(base.gameObject, num.ToString(), MAGIC.EMAGICKIND.HEAL, 0f, false, 0f, 0f, 10f));
+                    base.StartCoroutine(this.WaitPopDamage(base.gameObject, healAmount.ToString(), MAGIC.EMAGICKIND.HEAL, 0f, false, 0f, 0f, 10f));
                     break;
                 case EITEM_CATEGORY.BUFF_DEBUFF:
                     foreach (MAGIC.MagicSubKindData magicSubKindData in item.ITEMMAGIC.eMAGICKINDs)
@@ -382,19 +382,19 @@ namespace AM
             SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(item.SE, 1f);
             SingletonMonoBehaviour<UtilityManager>.Ins.PlayFx(item.ITEMMAGIC.FX, base.gameObject.transform, _battleActionManagerVariable.CriticalFxPosOffset);
             string text = "";
-            float num = 0f;
+            float amount = 0f;
             switch (item.ITEMMAGIC.MAIN_KIND)
             {
                 case MAGIC.EMAGICKIND.HEAL_MP:
                     // MP is capped at CommonData.MaxMP here and in the HEAL_MP branch below.
-                    num = this.GetValue(item.ITEMVALUE, this.charaData.currentMp, CommonData.MaxMP);
+                    amount = this.GetValue(item.ITEMVALUE, this.charaData.currentMp, CommonData.MaxMP);
                     break;
                 case MAGIC.EMAGICKIND.HEAL:
                 case MAGIC.EMAGICKIND.RESURRECTION:
-                    num = this.GetValue(item.ITEMVALUE, this.charaData.currentHp, this.charaData.Hp);
+                    amount = this.GetValue(item.ITEMVALUE, this.charaData.currentHp, this.charaData.Hp);
                     break;
                 default:
-                    num = item.ITEMVALUE.VALUE;
+                    amount = item.ITEMVALUE.VALUE;
                     break;
             }
             switch (item.ITEMMAGIC.MAIN_KIND)
@@ -402,33 +402,33 @@ namespace AM
                 case MAGIC.EMAGICKIND.HEAL:
                     if (!this.charaData.DeathFlg)
                     {
-                        if (this.charaData.Hp > this.charaData.currentHp + (int)num)
+                        if (this.charaData.Hp > this.charaData.currentHp + (int)amount)
                         {
-                            this.charaData.currentHp += (int)num;
+                            this.charaData.currentHp += (int)amount;
                         }
                         else
                         {
                             // The popped number is the amount actually healed, after the cap.
-                            num = this.charaData.Hp - this.charaData.currentHp;
+                            amount = this.charaData.Hp - this.charaData.currentHp;
                             this.charaData.currentHp = this.charaData.Hp;
                         }
-                        base.StartCoroutine(this.WaitPopDamage(base.gameObject, num.ToString(), MAGIC.EMAGICKIND.HEAL, 0f, false, 0f, 0f, 10f));
+                        base.StartCoroutine(this.WaitPopDamage(base.gameObject, amount.ToString(), MAGIC.EMAGICKIND.HEAL, 0f, false, 0f, 0f, 10f));
                         return;
                     }
                     break;
                 case MAGIC.EMAGICKIND.HEAL_MP:
                     if (!this.charaData.DeathFlg)
                     {
-                        if (CommonData.MaxMP > this.charaData.currentMp + (int)num)
+                        if (CommonData.MaxMP > this.charaData.currentMp + (int)amount)
                         {
-                            this.charaData.currentMp += (int)num;
+                            this.charaData.currentMp += (int)amount;
                         }
                         else
                         {
-                            num = CommonData.MaxMP - this.charaData.currentMp;
+                            amount = CommonData.MaxMP - this.charaData.currentMp;
                             this.charaData.currentMp = CommonData.MaxMP;
                         }
-                        base.StartCoroutine(this.WaitPopDamage(base.gameObject, num.ToString(), MAGIC.EMAGICKIND.HEAL_MP, 0f, false, 0f, 0f, 10f));
+                        base.StartCoroutine(this.WaitPopDamage(base.gameObject, amount.ToString(), MAGIC.EMAGICKIND.HEAL_MP, 0f, false, 0f, 0f, 10f));
                         return;
                     }
                     break;
@@ -441,9 +441,9 @@ namespace AM
                         // revived unit re-enters battle with the field effects.
                         this.charaData.DeathFlg = false;
                         base.gameObject.GetComponent<Animator>().SetTrigger("ready");
-                        if (this.charaData.Hp > this.charaData.currentHp + (int)num)
+                        if (this.charaData.Hp > this.charaData.currentHp + (int)amount)
                         {
-                            this.charaData.currentHp += (int)num;
+                            this.charaData.currentHp += (int)amount;
                         }
                         else
                         {
@@ -454,7 +454,7 @@ namespace AM
                         SingletonMonoBehaviour<BattleManager>.Ins.ApplyTerrainEffect(component);
                         // Unlike the heal branch, this pops the raw value even when it was capped
                         // at max Hp.
-                        base.StartCoroutine(this.WaitPopDamage(base.gameObject, num.ToString(), MAGIC.EMAGICKIND.HEAL, 0f, false, 0f, 0f, 10f));
+                        base.StartCoroutine(this.WaitPopDamage(base.gameObject, amount.ToString(), MAGIC.EMAGICKIND.HEAL, 0f, false, 0f, 0f, 10f));
                         return;
                     }
                     break;
