@@ -906,12 +906,12 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
                     if (SelectedMagics.magic.ID == ability.CONBOs[0])
                     {
                         bool abilityEstablished = true;
-                        int num = 0;
+                        int comboIndex = 0;
                         foreach (var com in ability.CONBOs)
                         {
-                            if (num == 0)
+                            if (comboIndex == 0)
                             {
-                                num++;
+                                comboIndex++;
                                 continue;
                             }
                             else
@@ -920,7 +920,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
                                 {
                                     abilityEstablished = false;
                                 }
-                                num++;
+                                comboIndex++;
                             }
                         }
                         if (abilityEstablished == true)
@@ -2045,7 +2045,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
             select.CardObject.GetComponent<MagicCommandManager>().UpdateMpCost(select.MpCost);
         }
 
-        int num = 0;
+        int selectIndex = 0;
         List<SpecialMagicEx> specialMagicExes = new List<SpecialMagicEx>();
         // Walks the selection in order. Each card receives a snapshot of the special effects from
         // the cards selected before it. The snapshot is taken before the card's own effect is
@@ -2084,7 +2084,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
                 // The card's own sound plays only for the last card in the selection, which is the
                 // one just added, and only when AddCommandFlg is set. Recalculations after a
                 // cancel stay silent.
-                if (num == SelectedMagics.Count - 1)
+                if (selectIndex == SelectedMagics.Count - 1)
                 {
                     if (AddCommandFlg)
                     {
@@ -2102,7 +2102,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
                     }
                 }
             }
-            num++;
+            selectIndex++;
         }
 
         // Every unselected card gets the same list object. It holds the effects still live after
@@ -2274,7 +2274,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
         // here never reach the live battle data.
         cpuCharaData = GetCharaData(charaData);
         BlockValue = charaData.blockPrm.BlockValue;
-        int num2 = 0;
+        int nextIndex = 0;
         List<CharaData> charaDatas = GetTargetCharaDatas();
 
         // 悪魔融合
@@ -2354,7 +2354,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
             }
 
 
-            num2++;
+            nextIndex++;
 
             // Block cards add their power to the running block, so a later card in the selection
             // sees the block built by earlier block cards.
@@ -2375,9 +2375,9 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
                 int blockup = SingletonMonoBehaviour<UtilityManager>.Ins.CalcPower(calcDamageData);
                 BlockValue += blockup;
                 select.BlockValue = BlockValue;
-                // num2 was already incremented past this card, so the new block total is copied
-                // only to cards selected after it.
-                for (int i = num2; i < SelectedMagics.Count; i++)
+                // nextIndex was already incremented past this card, so the new block total is
+                // copied only to cards selected after it.
+                for (int i = nextIndex; i < SelectedMagics.Count; i++)
                 {
                     SelectedMagics[i].BlockValue = BlockValue;
                 }

@@ -189,10 +189,10 @@ public partial class CutSceneManager : MonoBehaviour
         {
             // Each pick removes the chosen slot from the array, so no slot is chosen twice in one
             // call.
-            var num = CALBETECRandom.Range(0, abilities.Length);
-            var abilityid = charaData.PlayerData.currentLacryma.AbilityMatrices.Find(ab => ab.MATRIX_ID == abilities[num]).ID;
+            var pick = CALBETECRandom.Range(0, abilities.Length);
+            var abilityid = charaData.PlayerData.currentLacryma.AbilityMatrices.Find(ab => ab.MATRIX_ID == abilities[pick]).ID;
             var abilityList = abilities.ToList();
-            abilityList.Remove(abilities[num]);
+            abilityList.Remove(abilities[pick]);
             abilities = abilityList.ToArray();
             _saveData.SetAbility(charaData.PlayerData.currentLacryma, abilityid);
             var ability = SingletonMonoBehaviour<GameManager>.Ins.abilityMaster.ABILITIES.Find(ab => ab.ID == abilityid);
