@@ -615,17 +615,17 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		_questEntryDatas.Clear();
 		foreach (QUEST.EQUESTID q2 in selectedQuest)
 		{
-			QUEST.Quest quest2 = SingletonMonoBehaviour<GameManager>.Ins.questMaster.Quests.Find((QUEST.Quest qes) => qes.ID == q2);
-			QuestEntryData questEntryData = SingletonMonoBehaviour<QuestEntryDataManager>.Ins.GetQuestEntryData(quest2.ID);
+			QUEST.Quest quest = SingletonMonoBehaviour<GameManager>.Ins.questMaster.Quests.Find((QUEST.Quest qes) => qes.ID == q2);
+			QuestEntryData questEntryData = SingletonMonoBehaviour<QuestEntryDataManager>.Ins.GetQuestEntryData(quest.ID);
 			// A quest first seen here gets an entry with talk skip off and its default difficulty,
 			// registered with QuestEntryDataManager. _questEntryDatas ends up with one entry per
 			// shown quest.
 			if (questEntryData == null)
 			{
 				questEntryData = new QuestEntryData();
-				questEntryData.ID = quest2.ID;
+				questEntryData.ID = quest.ID;
 				questEntryData.TalkSkip = false;
-				questEntryData.eDEFFID = quest2.DEFAULT_DIFFICULTY;
+				questEntryData.eDEFFID = quest.DEFAULT_DIFFICULTY;
 				SingletonMonoBehaviour<QuestEntryDataManager>.Ins.SetQuestEntryData(questEntryData);
 			}
 			_questEntryDatas.Add(questEntryData);
@@ -1249,12 +1249,12 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 							break;
 						}
 					}
-					ABILITY.AbilityMatrix item2 = new ABILITY.AbilityMatrix
+					ABILITY.AbilityMatrix defaultMatrix = new ABILITY.AbilityMatrix
 					{
 						ID = eABILITID,
 						MATRIX_ID = COMDATA.CommonData.ABILITY_MATRIX_DEFAULT
 					};
-					c.PlayerData.currentLacryma.AbilityMatrices.Add(item2);
+					c.PlayerData.currentLacryma.AbilityMatrices.Add(defaultMatrix);
 					c.PlayerData.currentLacryma.AbilityMatrices.Sort((ABILITY.AbilityMatrix a, ABILITY.AbilityMatrix b) => a.MATRIX_ID - b.MATRIX_ID);
 					foreach (ABILITY.EABILITID item3 in list)
 					{
@@ -1780,24 +1780,24 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		{
 			for (int j = 0; j < _saveData.AmuletSlot; j++)
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(_amuletButtonPrefab);
-				gameObject2.transform.SetParent(_amuletPanel.transform);
-				SetAmuletButton(gameObject2, j);
-				_amuretPanels.Add(gameObject2);
+				GameObject amuletButton = UnityEngine.Object.Instantiate(_amuletButtonPrefab);
+				amuletButton.transform.SetParent(_amuletPanel.transform);
+				SetAmuletButton(amuletButton, j);
+				_amuretPanels.Add(amuletButton);
 			}
 			// A lost slot is added only once any lost amulet has been acquired; it is numbered
 			// _saveData.AmuletSlot, one past the normal slots. The transparent spacer before it is
 			// a child of _amuletPanel, so the next rebuild destroys it with the rest.
 			if (SingletonMonoBehaviour<GameManager>.Ins.amuletMaster.Amulets.Count((AMULET.Amulet a) => a.LOSTFLG && _saveData.AcquiredAmulets.Contains(a.ID)) > 0)
 			{
-				GameObject gameObject3 = new GameObject();
-				gameObject3.AddComponent<Image>();
-				gameObject3.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
-				gameObject3.transform.SetParent(_amuletPanel.transform);
-				GameObject gameObject4 = UnityEngine.Object.Instantiate(_amuletButtonPrefab);
-				gameObject4.transform.SetParent(_amuletPanel.transform);
-				SetAmuletButton(gameObject4, _saveData.AmuletSlot, lost: true);
-				_amuretPanels.Add(gameObject4);
+				GameObject spacer = new GameObject();
+				spacer.AddComponent<Image>();
+				spacer.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
+				spacer.transform.SetParent(_amuletPanel.transform);
+				GameObject lostAmuletButton = UnityEngine.Object.Instantiate(_amuletButtonPrefab);
+				lostAmuletButton.transform.SetParent(_amuletPanel.transform);
+				SetAmuletButton(lostAmuletButton, _saveData.AmuletSlot, lost: true);
+				_amuretPanels.Add(lostAmuletButton);
 			}
 		}
 		CALBETEC.SelectableUtility.SetHorizontalNavigation(from obj in AmuletSlots
@@ -2371,13 +2371,13 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 					// fresh ExMagic.
 					if (!magic.ex)
 					{
-						MAGIC.MagicSlotData item2 = new MAGIC.MagicSlotData
+						MAGIC.MagicSlotData magicSlot = new MAGIC.MagicSlotData
 						{
 							EMAGICID = magic.EMAGICID,
 							ExMagic = new MAGIC.ExMagic(),
 							UID = magic.UID
 						};
-						_selectedCharaDatas[0].PlayerData.currentLacryma.MagicList.Add(item2);
+						_selectedCharaDatas[0].PlayerData.currentLacryma.MagicList.Add(magicSlot);
 					}
 				}
 				foreach (MAGIC.EMAGICID emagicid in _selectedCharaDatas[0].PlayerData.memoryLacrymas.Find((MemoryLacryma l) => l.slotNo == _selectedCharaDatas[0].bookmarkindex).EMAGICIDs)
@@ -2426,12 +2426,12 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 					break;
 				}
 			}
-			ABILITY.AbilityMatrix item2 = new ABILITY.AbilityMatrix
+			ABILITY.AbilityMatrix defaultMatrix = new ABILITY.AbilityMatrix
 			{
 				ID = eABILITID,
 				MATRIX_ID = COMDATA.CommonData.ABILITY_MATRIX_DEFAULT
 			};
-			_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices.Add(item2);
+			_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices.Add(defaultMatrix);
 			_selectedCharaDatas[0].PlayerData.currentLacryma.AbilityMatrices.Sort((ABILITY.AbilityMatrix a, ABILITY.AbilityMatrix b) => a.MATRIX_ID - b.MATRIX_ID);
 			break;
 		}
