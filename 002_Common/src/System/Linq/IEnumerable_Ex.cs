@@ -76,6 +76,6 @@ namespace System.Linq
         /// a match on the first item.
         /// </summary>
         public static int IndexOfAsEnumerable<T>( this IEnumerable<T> source, Func<T, bool> compare )
-            => source.AsIndexed().FirstOrDefault( x => compare( x.Item1 ) ).Item2;
+            => source.AsIndexed().FirstOrDefault( x => compare( x.value ) ).index;
     }
 }
