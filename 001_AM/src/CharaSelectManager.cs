@@ -365,7 +365,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			SingletonMonoBehaviour<UtilityManager>.Ins.AwayPointerMain();
 			return;
 		}
-		int num = 0;
+		int shownCount = 0;
 		if (_charaSelectManager_In.Spflg)
 		{
 			foreach (Transform item in _bgBaseImage.transform)
@@ -374,8 +374,8 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			}
 		}
 		// Objects whose cut is not cleared are hidden and not counted. In special mode the shown
-		// count is capped: num ≤ 12 lets 13 through once CLEAR_FLG_GEN00 is cleared, and num ≤ 9
-		// lets 10 through otherwise. In normal mode every cleared object is shown.
+		// count is capped: shownCount ≤ 12 lets 13 through once CLEAR_FLG_GEN00 is cleared, and
+		// shownCount ≤ 9 lets 10 through otherwise. In normal mode every cleared object is shown.
 		foreach (ShowObject showObject in _showObjects)
 		{
 			if (!SingletonMonoBehaviour<UtilityManager>.Ins.IsCLEARCUT(showObject.CrearCUTID))
@@ -386,9 +386,9 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			{
 				if (SingletonMonoBehaviour<UtilityManager>.Ins.IsCLEARCUT(CUT.ECUTID.CLEAR_FLG_GEN00))
 				{
-					if (num <= 12)
+					if (shownCount <= 12)
 					{
-						num++;
+						shownCount++;
 						showObject.Object.SetActive(value: true);
 					}
 					else
@@ -396,9 +396,9 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 						showObject.Object.SetActive(value: false);
 					}
 				}
-				else if (num <= 9)
+				else if (shownCount <= 9)
 				{
-					num++;
+					shownCount++;
 					showObject.Object.SetActive(value: true);
 				}
 				else
@@ -966,18 +966,18 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		CUT.ECUTID difficultyReleasID = SingletonMonoBehaviour<GameManager>.Ins.systemVariableMaster.ScreenCharaSelect.DifficultyReleasID;
 		if (SingletonMonoBehaviour<UtilityManager>.Ins.IsCLEARCUT(difficultyReleasID))
 		{
-			bool flag = false;
+			bool anyDifficultyUnlocked = false;
 			foreach (DIFF.EDEFFID eDEFFID in quest.eDEFFIDs)
 			{
 				DIFF.Difficulty difficulty = SingletonMonoBehaviour<GameManager>.Ins.difficultyMaster.Difficultys.Find((DIFF.Difficulty df) => df.ID == eDEFFID);
 				if (SingletonMonoBehaviour<UtilityManager>.Ins.IsCLEARCUT(difficulty.CLEAR_CUTs))
 				{
-					flag = true;
+					anyDifficultyUnlocked = true;
 				}
 			}
 			// The difficulty shortcut appears only when at least one difficulty is unlocked. It
 			// cycles through the levels rather than stepping.
-			if (flag)
+			if (anyDifficultyUnlocked)
 			{
 				SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.SetConsole(_dummyButtonLeftStick, CALBETEC.UI.ESHORTCUTLAYOUT.BOTTOM_R, SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_DIFFICUTY_SELECT.ToString()), _isHold: false, _is_Firework: false, "", _is_K_B_M: false, _is_Quick: false, _is_New: false, 1f, delegate
 				{
@@ -1388,21 +1388,21 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 
 	private void NextQuest(bool Flg)
 	{
-		int num = _questIndex;
+		int nextIndex = _questIndex;
 		if (Flg)
 		{
-			num++;
+			nextIndex++;
 		}
 		else
 		{
-			num--;
+			nextIndex--;
 		}
-		if (num < 0 || _selectQuests.Count <= num)
+		if (nextIndex < 0 || _selectQuests.Count <= nextIndex)
 		{
-			Debug.Log("Index Over tempindex: " + num);
+			Debug.Log("Index Over tempindex: " + nextIndex);
 			return;
 		}
-		QUEST.Quest quest = _selectQuests[num].quest;
+		QUEST.Quest quest = _selectQuests[nextIndex].quest;
 		if (quest == null)
 		{
 			Debug.Log("Index none");
@@ -1411,7 +1411,7 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		{
 			SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.SELECT, true, 0, 1f);
 			QuestInfoUpdate(quest);
-			_questIndex = num;
+			_questIndex = nextIndex;
 		}
 	}
 
@@ -1887,24 +1887,24 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			{
 				return;
 			}
-			int num = 0;
+			int defaultSlot = 0;
 			foreach (AMULET.EAMULETID eAMULETID in _charaMaster.Charas.Find((CHAR.Chara ch) => ch.ID == playerData.eCHARAID).EAMULETIDs)
 			{
 				AMULET.EAMULETID playerAmulet = eAMULETID;
 				AMULET.Amulet aMULET = SingletonMonoBehaviour<GameManager>.Ins.amuletMaster.Amulets.Find((AMULET.Amulet am) => am.ID == playerAmulet);
-				SetAmuletSlot(num, aMULET, removeFlg: false);
-				num++;
+				SetAmuletSlot(defaultSlot, aMULET, removeFlg: false);
+				defaultSlot++;
 			}
 			return;
 		}
-		int num2 = 0;
+		int savedSlot = 0;
 		// A snapshot is iterated, so the loop never sees changes to entryDungeonData.eAMULETIDs.
 		foreach (AMULET.EAMULETID eAMULETID2 in new List<AMULET.EAMULETID>(entryDungeonData.eAMULETIDs))
 		{
 			AMULET.EAMULETID playerAmulet = eAMULETID2;
 			AMULET.Amulet aMULET2 = SingletonMonoBehaviour<GameManager>.Ins.amuletMaster.Amulets.Find((AMULET.Amulet am) => am.ID == playerAmulet);
 			// ENFLG amulets are restored only for QS_LABYRINTH_EN, and only they are restored
-			// there. Lost amulets are never restored. num2 counts placed amulets only, so the rest
+			// there. Lost amulets are never restored. savedSlot counts placed amulets only, so the rest
 			// close up: saved [A, lost L, B] fills slots 0 and 1.
 			if (_selectQuest.quest.ID == QUEST.EQUESTID.QS_LABYRINTH_EN)
 			{
@@ -1919,8 +1919,8 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 			}
 			if (!aMULET2.LOSTFLG)
 			{
-				SetAmuletSlot(num2, aMULET2, removeFlg: false);
-				num2++;
+				SetAmuletSlot(savedSlot, aMULET2, removeFlg: false);
+				savedSlot++;
 			}
 		}
 	}
@@ -2017,18 +2017,18 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		// position in PlayableCharacters.
 		_charaPanel.Clear();
 		GameObject cutScreen = SingletonMonoBehaviour<GameManager>.Ins.GetCutScreen();
-		int num = 0;
+		int index = 0;
 		foreach (CHAR.CharaData charaData in charaDatas)
 		{
 			InitCurrentLacrima(charaData);
 			GameObject cObject = cutScreen.GetComponent<CutSceneManager>().GetObj(charaData.PlayerData.eCHARAID);
-			SetCharaButton(cObject, charaData, num);
+			SetCharaButton(cObject, charaData, index);
 			CharaPanel item = new CharaPanel
 			{
 				Object = cObject,
 				ECHARAID = charaData.PlayerData.eCHARAID
 			};
-			num++;
+			index++;
 			_charaPanel.Add(item);
 		}
 	}
@@ -2182,16 +2182,16 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		}
 		if (_charaSelectManager_In.Spflg)
 		{
-			bool flag = false;
+			bool hasEmptySlot = false;
 			foreach (AmuletData amuletSlot in AmuletSlots)
 			{
 				if (amuletSlot.eAMULETID == AMULET.EAMULETID.AM_NONE)
 				{
-					flag = true;
+					hasEmptySlot = true;
 					break;
 				}
 			}
-			if (flag)
+			if (hasEmptySlot)
 			{
 				SingletonMonoBehaviour<UtilityManager>.Ins.SetSystemMessagePop(SingletonMonoBehaviour<UtilityManager>.Ins.GetString(COMDATA.ESTRINGTABLE.INPUT, COMDATA.ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_EN_DUNGEON_ERROR_MSG), COMDATA.ETEXTTYPE.WARNING, 2f, _systemVariableMaster.ScreenRest.restVariable.MSG_ADJUST, true, 0f);
 				return;
