@@ -630,8 +630,8 @@ public partial class CutSceneManager : MonoBehaviour
                     // first enemy of that group's first wave, which INSTANTIATE_ENEMY uses for
                     // EN_CUT_01.
                     var max = _saveData.currentDungeon.QuestDetails.eROOMTYPEs.Find(r => r.eROOMTYPE == EV.EROOMTYPE.ENEMY).ENEMYGROUPDATAs.Count;
-                    var num = CALBETECRandom.Range(0, max);
-                    _cutSceneManager_In.enemyGroupData = _saveData.currentDungeon.QuestDetails.eROOMTYPEs.Find(r => r.eROOMTYPE == EV.EROOMTYPE.ENEMY).ENEMYGROUPDATAs[num];
+                    var groupIndex = CALBETECRandom.Range(0, max);
+                    _cutSceneManager_In.enemyGroupData = _saveData.currentDungeon.QuestDetails.eROOMTYPEs.Find(r => r.eROOMTYPE == EV.EROOMTYPE.ENEMY).ENEMYGROUPDATAs[groupIndex];
                     _cutSceneManager_In.CUT_ENEMYID = _cutSceneManager_In.enemyGroupData.eNEMYGROUPs[0].eNEMYDATAs[0].eNEMYID;
                     break;
 

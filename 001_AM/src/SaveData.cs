@@ -96,11 +96,11 @@ public class SaveData : MonoBehaviour
         if (lacrimaDatas.Count <= 0) {
             return 0;
         }
-        int num = 0;
+        int total = 0;
         foreach (LacrimaData l in lacrimaDatas) {
-            num += l.Number;
+            total += l.Number;
         }
-        return num;
+        return total;
     }
 
     /// <summary>

@@ -247,8 +247,8 @@ public partial class UtilityManager : SingletonMonoBehaviour<UtilityManager>
 
                             case EVALUTYPE_BUFFDEBUFF.STUN_PROB:
                                 {
-                                    var flag = buff.ID;
-                                    switch (flag)
+                                    var buffId = buff.ID;
+                                    switch (buffId)
                                     {
                                         case EBUFFDEBUFFID.BD_MAG_STUN_100:
                                         case EBUFFDEBUFFID.BD_ATK_DEF_STUN_100:

@@ -220,7 +220,7 @@ namespace AM
         /// </summary>
         private void ActionLacrimaItem(GameObject targetgameObject, int seq)
         {
-            bool flag = false;
+            bool miss = false;
             int lacrimaLoss = 0;
             if (this._saveData.lacrimaDatas[0].Number > 0)
             {
@@ -236,15 +236,15 @@ namespace AM
                 }
                 else
                 {
-                    flag = true;
+                    miss = true;
                 }
             }
             else
             {
-                flag = true;
+                miss = true;
             }
             string pop_text = "";
-            if (flag)
+            if (miss)
             {
                 pop_text = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_MISS);
                 base.StartCoroutine(this.WaitPopDamage(targetgameObject, pop_text, MAGIC.EMAGICKIND.DMG, 0f, false, 0f, 0f, 0f));
@@ -265,28 +265,28 @@ namespace AM
             int index = CALBETECRandom.Range(0, this._saveData.itemDatas.Count);
             ITEM.Item item = SingletonMonoBehaviour<GameManager>.Ins.itemMaster.Items.Find((ITEM.Item i) => i.ID == this._saveData.itemDatas[index].eITEMID);
             // 盗宝アイテム判定
-            bool flag = false;
+            bool miss = false;
             switch (item.eITEMTYPE)
             {
                 case ITEM.EITEMTYPE.POTION:
                 case ITEM.EITEMTYPE.AETHER:
                     if (item.RANGE)
                     {
-                        flag = true;
+                        miss = true;
                     }
                     // Unsigned-wrap ranges: three IDs from IT_RedBeeDrop and eight from
                     // IT_RandomStatusWhite, plus IT_HighResurrection, are never stolen.
                     if ((uint)(item.ID - ITEM.EITEMID.IT_RedBeeDrop) <= 2 || (uint)(item.ID - ITEM.EITEMID.IT_RandomStatusWhite) <= 7u || item.ID == ITEM.EITEMID.IT_HighResurrection)
                     {
-                        flag = true;
+                        miss = true;
                     }
                     break;
                 default:
-                    flag = true;
+                    miss = true;
                     break;
             }
             string text = "";
-            if (flag)
+            if (miss)
             {
                 text = SingletonMonoBehaviour<UtilityManager>.Ins.GetString(ESTRINGTABLE.INPUT, ESYSTEM_TEXT_LOCALIZATION_KEY.SYSTEM_MISS);
                 base.StartCoroutine(this.WaitPopDamage(targetgameObject, text, MAGIC.EMAGICKIND.DMG, 0f, false, 0f, 0f, 0f));

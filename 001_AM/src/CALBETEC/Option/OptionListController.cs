@@ -392,12 +392,12 @@ namespace CALBETEC.Option
         {
           // Despite the name, this turns a switch index into a bool: index 0 is on (true) and
           // index 1 is off (false).
-          bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log(string.Format("vibration : {0}", flag), DebugLog.LogColors.cyan);
-          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vibration = flag;
+          bool isOn = this.ConvOnOffOptionToIndex(x);
+          DebugLog.Log(string.Format("vibration : {0}", isOn), DebugLog.LogColors.cyan);
+          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vibration = isOn;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
           // A test vibration plays only when the switch is turned on.
-          if (!flag)
+          if (!isOn)
             return;
           SingletonMonoBehaviour<VibrationManager>.Ins.StartVibration("System_001").Forget();
         }
@@ -412,9 +412,9 @@ namespace CALBETEC.Option
         initIndex = this.ConvIndexToOnOffOption(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Casual),
         callback = x =>
         {
-          bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log(string.Format("casual : {0}", flag), DebugLog.LogColors.cyan);
-          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Casual = flag;
+          bool isOn = this.ConvOnOffOptionToIndex(x);
+          DebugLog.Log(string.Format("casual : {0}", isOn), DebugLog.LogColors.cyan);
+          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Casual = isOn;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
         }
       });
@@ -427,8 +427,8 @@ namespace CALBETEC.Option
         initIndex = this.ConvIndexToOnOffOption(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Tips),
         callback = x =>
         {
-          bool flag = this.ConvOnOffOptionToIndex(x);
-          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Tips = flag;
+          bool isOn = this.ConvOnOffOptionToIndex(x);
+          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.Tips = isOn;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
         }
       });
@@ -442,9 +442,9 @@ namespace CALBETEC.Option
         initIndex = this.ConvIndexToOnOffOption(SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BattleCamera),
         callback = x =>
         {
-          bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log(string.Format("vibration : {0}", flag), DebugLog.LogColors.cyan);
-          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BattleCamera = flag;
+          bool isOn = this.ConvOnOffOptionToIndex(x);
+          DebugLog.Log(string.Format("vibration : {0}", isOn), DebugLog.LogColors.cyan);
+          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.BattleCamera = isOn;
           SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(AUDIO.ESE.OK, false, 0, 1f);
         }
       });
@@ -570,12 +570,12 @@ private void SetupWindowSizeOption()
         initIndex = this.ConvIndexToOnOffOption(QualitySettings.vSyncCount != 0),
         callback = x =>
         {
-          bool flag = this.ConvOnOffOptionToIndex(x);
-          DebugLog.Log(string.Format("vsync : {0}", flag), DebugLog.LogColors.cyan);
-          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vsync = flag;
+          bool isOn = this.ConvOnOffOptionToIndex(x);
+          DebugLog.Log(string.Format("vsync : {0}", isOn), DebugLog.LogColors.cyan);
+          SingletonMonoBehaviour<SystemSaveDataManager>.Ins.optionData.vsync = isOn;
           // The frame-rate cap has no effect while vsync is on, so the fps switch can only be used
           // with vsync off.
-          this._fpsSwitch.interactable = !flag;
+          this._fpsSwitch.interactable = !isOn;
         }
       });
     }
