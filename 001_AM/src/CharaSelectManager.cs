@@ -901,10 +901,8 @@ public class CharaSelectManager : SingletonMonoBehaviour<CharaSelectManager>
 		{
 			return;
 		}
-		int num = 0;
 		foreach (BookSelectData bookSelectDatum in entryDungeonData.bookSelectDatas)
 		{
-			num++;
 			CHAR.ECHARAID eCHARAID = bookSelectDatum.eCHARAID;
 			switch (_selectQuest.quest.eQUESTTYPE)
 			{
