@@ -205,7 +205,7 @@ public partial class BUICommandManager : SingletonMonoBehaviour<BUICommandManage
         {
             // A reload fills an empty slot only from the pile or from deck cards not held in hand.
             if (_charaData.PlayerData.HandCard.FindIndex(hc => hc.EmptyFlg) != -1
-                && (_charaData.PlayerData.CurrentDeck.Count != 0 || _charaData.PlayerData.TmpDeck.Any(td => !_charaData.PlayerData.HandCard.Any(hs => hs.UID == td.UID && !hs.EmptyFlg))))
+                && (_charaData.PlayerData.CurrentDeck.Count != 0 || _charaData.PlayerData.TmpDeck.Any(td => !SingletonMonoBehaviour<BattleManager>.Ins.IsHeldInHand(_charaData, td))))
             {
                 SingletonMonoBehaviour<BattleManager>.Ins.onDeckReload(_charaData, false);
                 return;

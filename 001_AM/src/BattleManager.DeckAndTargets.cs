@@ -14,6 +14,17 @@ using UnityEngine.UI;
 public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
 {
     /// <summary>
+    /// A deck card is held while the first hand slot with its UID is filled, meaning not EmptyFlg
+    /// and not NONE; a shuffle leaves it out. An emptied slot keeps its UID, and that card can be
+    /// drawn again.
+    /// </summary>
+    public bool IsHeldInHand(CHAR.CharaData charaData, MAGIC.MagicSlotData card)
+    {
+        var slot = charaData.PlayerData.HandCard.Find(hs => hs.UID == card.UID);
+        return slot != null && !slot.EmptyFlg && slot.EMAGICID != MAGIC.EMAGICID.NONE;
+    }
+
+    /// <summary>
     /// Builds a new draw pile from TmpDeck: cards already live in the hand are left out, and the
     /// rest are copied into fresh slot objects with Seq reset to 0. Set noshuffle, or turn on the
     /// debug flag, to keep TmpDeck order.
@@ -28,18 +39,10 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         foreach (var m in acharaData.PlayerData.TmpDeck)
         {
 
-            // A hand slot with a matching UID only excludes the card while it is filled, meaning
-            // not EmptyFlg and not NONE. An emptied slot keeps its UID, and that card can be drawn
-            // again.
-            if (acharaData.PlayerData.HandCard.FindIndex(hs => hs.UID == m.UID) != -1)
+            if (IsHeldInHand(acharaData, m))
             {
-                if (acharaData.PlayerData.HandCard.Find(hs => hs.UID == m.UID).EmptyFlg ==
-                    false &&
-                    acharaData.PlayerData.HandCard.Find(hs => hs.UID == m.UID).EMAGICID != MAGIC.EMAGICID.NONE)
-                {
-                    Debug.Log("¥¥¥¥補充：" + m.EMAGICID +"/" +m.UID + "は手札に存在するため山札補充には省かれました");
-                    continue;
-                }
+                Debug.Log("¥¥¥¥補充：" + m.EMAGICID +"/" +m.UID + "は手札に存在するため山札補充には省かれました");
+                continue;
             }
 
             // The entry is copied field by field so the pile gets its own slot objects. Turn and
