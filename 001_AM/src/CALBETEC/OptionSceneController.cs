@@ -79,22 +79,9 @@ namespace CALBETEC
                 _canvasGroup.interactable = x;
             });
 
-            // Like CloseButtn, this path returns to the title when ResetTitle is set and otherwise
-            // closes the option screen.
-            _closeButton.SetCallback(async () =>
-            {
-                // 操作中は閉じる操作を受け付けない
-                if (_optionList.currentElement.isBusy) return;
-                SingletonMonoBehaviour<SystemSaveDataManager>.Ins.SaveSystemData();             // 変更をシステムセーブに書き出す
-                SingletonMonoBehaviour<AudioManager>.Ins.PlaySE(ESE.OK);
-                SingletonMonoBehaviour<CALBETEC.UI.ShortCutUIManager>.Ins.ClearShortCut();           // オプションで使用したショートカットを復元するために削除
-                if (_optionManager_In.EndEvent != null) _optionManager_In.EndEvent.Invoke();    // 画面終了後に使用するAction
-                SingletonMonoBehaviour<UtilityManager>.Ins.DungeonShourtCutControl(1);
-                if (ResetTitle)
-                    SingletonMonoBehaviour<CALBETEC.Option.OptionListController>.Ins.ReturnTitle();
-                else
-                    SingletonMonoBehaviour<GameManager>.Ins.CloseOptionScreen();
-            });
+            // The close button closes as the close shortcut does: back to the title when ResetTitle
+            // is set, otherwise the option screen closes.
+            _closeButton.SetCallback(CloseButtn);
 
             // Return-to-title and retire exist only outside the title; retire also needs save data
             // with DungeonFlg set.
