@@ -230,6 +230,37 @@ public class BattleFlowTest : SceneTest
         Assert.Equal(50 - 15, _save.charaDatas[0].currentHp);
     }
 
+    // A team's second member plays a card whose follow-up draws a block card from the deck, the party's target being
+    // the first member: the follow-up's block lands on the member who drew it.
+    [Fact]
+    public void ADeckFollowUpsBlockCardShieldsTheMemberWhoDrewIt()
+    {
+        var attack = _game.magicMaster.MAGICs[0];
+        attack.EXACTION = EEXACTION.BLOCK;
+        var block = MainScene.Filled(new Magic { ID = EMAGICID.MG_KaryuNoTekken_1, MAIN_MAGICKIND = EMAGICKIND.BLOCK, TOTALHIT = 1, MAGLISTs = new List<int> { 10 }, ACT = "attack" });
+        _game.magicMaster.MAGICs.Add(block);
+        var chara = MainScene.Filled(new Chara { ID = ECHARAID.CH_Lucy, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = Enumerable.Repeat(attack.ID, 4).Concat(Enumerable.Repeat(block.ID, 4)).ToList(),
+            ANIMATOR_CONTROLLER = _game.charaMaster.Charas[0].ANIMATOR_CONTROLLER });
+        _game.charaMaster.Charas.Add(chara);
+        var player = new PlayerData();
+        player.PlayerDataInit(chara);
+        var lucy = new CharaData();
+        lucy.InitPlayerStatus(player, EPOS.PT_2_2, 1);
+        _save.charaDatas.Add(lucy);
+        var battle = Open(enemyHp: 50);
+        Key(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_buttonCharaChange_R")).Trigger();
+        FrameLoop.Run(60);
+        Assert.Equal(0, battle.CTPartySEQ);
+
+        PlayCard(_game, lucy.PlayerData.HandCard.First(card => card.EMAGICID == attack.ID).cOMMANDID);
+        FrameLoop.Run(200);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(20, battle.EnemyDatas.Single().charaData.currentHp);
+        Assert.Equal(10, lucy.blockPrm.BlockValue);
+        Assert.Equal(0, _save.charaDatas[0].blockPrm.BlockValue);
+    }
+
     // The item bag in battle: the bag's button, the item, then the member it is used on; the item heals and leaves
     // the bag.
     [Fact]

@@ -294,6 +294,8 @@ namespace AM
                         }
 
 
+                        SM.CTPartySEQ = SingletonMonoBehaviour<BattleManager>.Ins.TempBattleData.CTPartySEQ;
+
                         switch (SM.magic.MAIN_MAGICKIND)
                         {
                             case EMAGICKIND.HEAL:
@@ -303,9 +305,6 @@ namespace AM
                                 break;
                         }
 
-                        // This overwrites the CTPartySEQ that the HEAL/BLOCK case above set to
-                        // this character. Only currentTarget survives from that case.
-                        SM.CTPartySEQ = SingletonMonoBehaviour<BattleManager>.Ins.TempBattleData.CTPartySEQ;
                         SM.magicSlotData = new MagicSlotData();
                         SM.magicSlotData = ms;
                         SM.exMagic = ms.ExMagic;
