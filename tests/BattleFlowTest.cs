@@ -386,4 +386,31 @@ public class BattleFlowTest : SceneTest
         Assert.Equal(1, battle.LiveOrderSEQs[battle.TurnEndCharCount].Seq);
         Assert.NotNull(Object.FindObjectOfType<BUICommandManager>());
     }
+
+    // With three members and the middle one skipping its turn, the change key hands the command to the third member,
+    // and the skipping member keeps its place in the order.
+    [Fact]
+    public void TheChangeKeyPassesOverAMemberWhoSkipsItsTurn()
+    {
+        foreach (var (id, seq) in new[] { (ECHARAID.CH_Lucy, 1), (ECHARAID.CH_Gray, 2) })
+        {
+            var chara = MainScene.Filled(new Chara { ID = id, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = _game.charaMaster.Charas[0].MAGIC_LIST });
+            _game.charaMaster.Charas.Add(chara);
+            var player = new PlayerData();
+            player.PlayerDataInit(chara);
+            var member = new CharaData();
+            member.InitPlayerStatus(player, seq == 1 ? EPOS.PT_3_2 : EPOS.PT_3_3, seq);
+            _save.charaDatas.Add(member);
+        }
+        var battle = Open(enemyHp: 50);
+        _save.charaDatas[1].TurnSkipFlg = true;
+        Assert.Equal(new[] { 0, 1, 2 }, battle.LiveOrderSEQs.Take(3).Select(o => o.Seq));
+
+        Key(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_buttonCharaChange_R")).Trigger();
+        FrameLoop.Run(60);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(0, battle.TurnEndCharCount);
+        Assert.Equal(new[] { 2, 1, 0 }, battle.LiveOrderSEQs.Take(3).Select(o => o.Seq));
+    }
 }

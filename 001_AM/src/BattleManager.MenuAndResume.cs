@@ -358,6 +358,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
 
         List<COMDATA.OrderList> liveChara = new List<COMDATA.OrderList>();
+        List<int> liveSlots = new List<int>();
 
         ////charcountの段階で、行動不能な人間をカットしている。
         for (; TurnEndCharCountDummy < _saveData.tmpBattleData.LiveOrderSEQs.Count; TurnEndCharCountDummy++)
@@ -369,15 +370,14 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 break;
             }
 
-            // The lookup uses TurnEndCharCount, not the loop index, so every pass checks the
-            // character at the current turn position rather than the one being collected.
-            AM.BattleActionManager CBAM = BCHARs[_saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount].Seq].GetComponent<AM.BattleActionManager>();
+            AM.BattleActionManager CBAM = BCHARs[_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy].Seq].GetComponent<AM.BattleActionManager>();
             if (CBAM.charaData.DeathFlg || CBAM.charaData.TurnSkipFlg)
             {
 
                 continue; //死亡による調整
             }
             liveChara.Add(_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy]);
+            liveSlots.Add(TurnEndCharCountDummy);
         }
 
         // With zero or one eligible member there is nothing to swap with, so the sound, the UI
@@ -413,11 +413,11 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             }
         }
         TurnEndCharCountDummy = TempBattleData.TurnEndCharCount;
-        // Only the first liveChara.Count slots from TurnEndCharCount are overwritten, so the list
-        // must not grow past the PC run it was built from.
+        // The live members go back into the slots they came from; dead or skipping members keep
+        // their own slots.
         for (int i = 0; i < liveChara.Count; i++)
         {
-            _saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount + i] = liveChara[i];
+            _saveData.tmpBattleData.LiveOrderSEQs[liveSlots[i]] = liveChara[i];
         }
 
 
@@ -443,6 +443,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
 
         List<COMDATA.OrderList> liveChara = new List<COMDATA.OrderList>();
+        List<int> liveSlots = new List<int>();
 
         ////charcountの段階で、行動不能な人間をカットしている。
         for (; TurnEndCharCountDummy < _saveData.tmpBattleData.LiveOrderSEQs.Count; TurnEndCharCountDummy++)
@@ -454,13 +455,14 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
                 break;
             }
 
-            AM.BattleActionManager CBAM = BCHARs[_saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount].Seq].GetComponent<AM.BattleActionManager>();
+            AM.BattleActionManager CBAM = BCHARs[_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy].Seq].GetComponent<AM.BattleActionManager>();
             if (CBAM.charaData.DeathFlg || CBAM.charaData.TurnSkipFlg)
             {
 
                 continue; //死亡による調整
             }
             liveChara.Add(_saveData.tmpBattleData.LiveOrderSEQs[TurnEndCharCountDummy]);
+            liveSlots.Add(TurnEndCharCountDummy);
         }
 
         if (liveChara.Count <= 1)
@@ -485,7 +487,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             TurnEndCharCountDummy = TempBattleData.TurnEndCharCount;
             for (int i = 0; i < liveChara.Count; i++)
             {
-                _saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount + i] = liveChara[i];
+                _saveData.tmpBattleData.LiveOrderSEQs[liveSlots[i]] = liveChara[i];
             }
 
 
@@ -500,7 +502,7 @@ public partial class BattleManager : SingletonMonoBehaviour<BattleManager>
             TurnEndCharCountDummy = TempBattleData.TurnEndCharCount;
             for (int i = 0; i < liveChara.Count; i++)
             {
-                _saveData.tmpBattleData.LiveOrderSEQs[TempBattleData.TurnEndCharCount + i] = liveChara[i];
+                _saveData.tmpBattleData.LiveOrderSEQs[liveSlots[i]] = liveChara[i];
             }
 
         }
