@@ -376,4 +376,37 @@ public class CutSceneTest : SceneTest
             Assert.True(GameObject.Find("_buttonShopClose").GetComponent<Button>().IsInteractable());
         }
     }
+
+    // An endless quest's event cut brings a recruit to the party; with no combo ability of the recruit's own in the
+    // ability master, the recruit still joins.
+    [Fact]
+    public void AnEndlessQuestsRecruitWithNoComboAbilityJoinsTheParty()
+    {
+        // The recruit's grid of abilities, none of them a combo.
+        var lucy = MainScene.Filled(new Chara { ID = ECHARAID.CH_Lucy, HP = 30, MP = 5 });
+        var abilities = System.Enum.GetValues<ABILITY.EABILITID>().Skip(1).Take(25).ToArray();
+        for (int i = 0; i < abilities.Length; i++)
+        {
+            _game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = abilities[i], LV = i == 0 ? 0 : i < 5 ? 1 : i < 13 ? 2 : i < 21 ? 3 : 4 }));
+            lucy.eABILITIEs.Add(abilities[i]);
+        }
+        _game.charaMaster.Charas.Add(lucy);
+        // The recruit's extra cards are drawn from the magic master.
+        _game.magicMaster.MAGICs.Add(MainScene.Filled(new MAGIC.Magic { ID = MAGIC.EMAGICID.MG_SummonAquarius_1, MPCOST = 2, TYPE = MAGIC.EMAGICTYPE.ATTACK }));
+        var enter = Step(EBHAVIORTYPE.INSTANTIATE_PLAYER);
+        enter.BSEQ = 1;
+        enter.INSTANTIATE_ID = new ID_DATA { OBJIDTYPE = EOBJIDTYPE.PLAYER, CHARAID = ECHARAID.CH_Lucy };
+        var join = Step(EBHAVIORTYPE.PLAYERADD_DUNGEON);
+        join.BSEQ = 1;
+        Cut(ECUTID.EVENT_STONE, enter, join, Step(EBHAVIORTYPE.TERMINATE));
+        // An endless quest's event rooms draw from the quest's own list of cuts.
+        var recruit = new EventCut { eCUTID = ECUTID.EVENT_STONE, prob = 1 };
+        _quest.MugenEventCuts.Add(recruit);
+        _quest.eQUESTTYPE = EQUESTTYPE.MUGEN;
+        WalkInto(EROOMTYPE.EVENT, recruit);
+        FrameLoop.Run(300);
+
+        Assert.Null(FrameLoop.LastException);
+        Assert.Equal(new[] { ECHARAID.CH_Natsu, ECHARAID.CH_Lucy }, _game.GetSaveData().charaDatas.Select(c => c.PlayerData.eCHARAID));
+    }
 }

@@ -50,9 +50,9 @@ public partial class CutSceneManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Raises HP by floor, replaces matrix slot 13 with a random combo ability, adds extra magic
-    /// cards and grants base abilities from slots 8, 12, 14 and 18. The counts come from
-    /// Interpolate over the current floor.
+    /// Raises HP by floor, replaces matrix slot 13 with a random combo ability (when the character
+    /// has a candidate), adds extra magic cards and grants base abilities from slots 8, 12, 14 and
+    /// 18. The counts come from Interpolate over the current floor.
     /// </summary>
     private void BoostCharaStatus(ref CHAR.CharaData charaData)
     {
@@ -127,35 +127,38 @@ public partial class CutSceneManager : MonoBehaviour
             }
         }
 
-        // One candidate is picked at random. The range's upper bound is the candidate count.
-        var rnd = CALBETECRandom.Range(0, comboAbilities.Count);
-        var abili = comboAbilities[rnd];
-        // Slot 13 holds the floor-granted combo. Any previous entry is removed first so the slot
-        // holds exactly one ability.
-        charaData.PlayerData.currentLacryma.AbilityMatrices.RemoveAll(ab => ab.MATRIX_ID == COMDATA.CommonData.ABILITY_MATRIX_DEFAULT);
-        var abm = new ABILITY.AbilityMatrix();
-        abm.MATRIX_ID = COMDATA.CommonData.ABILITY_MATRIX_DEFAULT;
-        abm.ID = abili.ID;
-        charaData.PlayerData.currentLacryma.AbilityMatrices.Add(abm);
-        // Matrices are kept in MATRIX_ID order, and placeholder entries with MATRIX_ID -1 are
-        // dropped.
-        charaData.PlayerData.currentLacryma.AbilityMatrices.Sort((x, y) => x.MATRIX_ID.CompareTo(y.MATRIX_ID));
-        charaData.PlayerData.currentLacryma.AbilityMatrices.RemoveAll(ab => ab.MATRIX_ID == -1);
-        
-        GameManager.Ins.GetSaveData().SetAbility(charaData.PlayerData.currentLacryma,abili.ID);
-        
-        // Each combo magic gets its own unique ID from the character before it is stored, and deck
-        // bonuses are recomputed after each add.
-        foreach (var conbo in abili.CONBOs)
+        if (comboAbilities.Count != 0)
         {
-            var magData = new MAGIC.MagicSlotData();
-            magData.EMAGICID = conbo;
+            // One candidate is picked at random. The range's upper bound is the candidate count.
+            var rnd = CALBETECRandom.Range(0, comboAbilities.Count);
+            var abili = comboAbilities[rnd];
+            // Slot 13 holds the floor-granted combo. Any previous entry is removed first so the slot
+            // holds exactly one ability.
+            charaData.PlayerData.currentLacryma.AbilityMatrices.RemoveAll(ab => ab.MATRIX_ID == COMDATA.CommonData.ABILITY_MATRIX_DEFAULT);
+            var abm = new ABILITY.AbilityMatrix();
+            abm.MATRIX_ID = COMDATA.CommonData.ABILITY_MATRIX_DEFAULT;
+            abm.ID = abili.ID;
+            charaData.PlayerData.currentLacryma.AbilityMatrices.Add(abm);
+            // Matrices are kept in MATRIX_ID order, and placeholder entries with MATRIX_ID -1 are
+            // dropped.
+            charaData.PlayerData.currentLacryma.AbilityMatrices.Sort((x, y) => x.MATRIX_ID.CompareTo(y.MATRIX_ID));
+            charaData.PlayerData.currentLacryma.AbilityMatrices.RemoveAll(ab => ab.MATRIX_ID == -1);
+        
+            GameManager.Ins.GetSaveData().SetAbility(charaData.PlayerData.currentLacryma,abili.ID);
+        
+            // Each combo magic gets its own unique ID from the character before it is stored, and deck
+            // bonuses are recomputed after each add.
+            foreach (var conbo in abili.CONBOs)
+            {
+                var magData = new MAGIC.MagicSlotData();
+                magData.EMAGICID = conbo;
 
-            magData.UID = charaData.PlayerData.GetMagicUid();
+                magData.UID = charaData.PlayerData.GetMagicUid();
 
 
-            _saveData.SetMagic(charaData.PlayerData.currentLacryma, magData);
-            SingletonMonoBehaviour<UtilityManager>.Ins.SetDeckBonusStatus(charaData);
+                _saveData.SetMagic(charaData.PlayerData.currentLacryma, magData);
+                SingletonMonoBehaviour<UtilityManager>.Ins.SetDeckBonusStatus(charaData);
+            }
         }
 
         // 追加マホ
