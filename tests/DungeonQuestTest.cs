@@ -317,4 +317,29 @@ public class DungeonQuestTest : SceneTest
         Assert.Equal(new[] { (AMULET.EAMULETID.AM_046, 2) }, shop.AMULETIDs.Select(a => (a.ID, a.SHOPPOS)));
         Assert.Empty(shop.eMAGICIDs);
     }
+
+    // A skill reset used from the bag on a member who learned an ATTACK ability (VALUE 4, Atk raised by it):
+    // the ability is dropped and Atk falls back by the ability's VALUE.
+    [Fact]
+    public void TheSkillResetTakesBackTheLearnedAbilitysStat()
+    {
+        game.abilityMaster.ABILITIES.Add(MainScene.Filled(new ABILITY.Ability { ID = ABILITY.EABILITID.AB_MAGE_DECKBONUS, eVALUTYPE = ABILITY.EABILITYTYPE.ATTACK, VALUE = 4 }));
+        game.itemMaster.Items.Add(MainScene.Filled(new ITEM.Item { ID = ITEM.EITEMID.IT_Water, eITEMTYPE = ITEM.EITEMTYPE.ALLUSE, eTARGET = ITEM.ETARGET.PALYER,
+            ITEMVALUE = new ITEM.ItemValue { EITEM_CATEGORY = EITEM_CATEGORY.RESET_SKIL } }));
+        save.itemDatas.Add(new ItemData { eITEMID = ITEM.EITEMID.IT_Water, Number = 1 });
+        var member = save.charaDatas[0];
+        member.PlayerData.currentLacryma.AbilityIds.Add(ABILITY.EABILITID.AB_MAGE_DECKBONUS);
+        member.Atk += 4;
+        var atk = member.Atk;
+        var bag = Object.FindObjectOfType<BDUIItemManager>();
+        ScenePrefabs.Part(bag, "_buttonBug").GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+        ScenePrefabs.Part(bag, "_gridLayoutItem").transform.GetChild(0).GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+        FrameLoop.Run(30);
+        Object.FindObjectOfType<BDUIStatusManager>().GetButtonObject().GetComponent<UnityEngine.UI.Button>().OnSubmit(null);
+        FrameLoop.Run(60);
+        Assert.Null(FrameLoop.LastException);
+        Assert.Empty(member.PlayerData.currentLacryma.AbilityIds);
+        Assert.Equal(atk - 4, member.Atk);
+    }
 }

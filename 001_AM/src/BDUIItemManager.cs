@@ -1619,7 +1619,9 @@ public class BDUIItemManager : SingletonMonoBehaviour<BDUIItemManager>
             foreach (var ab in chara.PlayerData.currentLacryma.AbilityIds)
             {
                 //戻したスキルの分ステータスを消費 
-                switch (SingletonMonoBehaviour<GameManager>.Ins.abilityMaster.ABILITIES.Find(a=>a.ID == ab).eVALUTYPE)
+                var ability = SingletonMonoBehaviour<GameManager>.Ins.abilityMaster.ABILITIES.Find(a=>a.ID == ab);
+                buftxt = ability.VALUE;
+                switch (ability.eVALUTYPE)
                 {
                     case ABILITY.EABILITYTYPE.HP :
                     chara.Hp -=buftxt;
