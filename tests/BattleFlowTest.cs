@@ -80,6 +80,18 @@ public class BattleFlowTest : SceneTest
         return BattleManager.Ins.TempBattleData;
     }
 
+    // A team member: the character added to the master, and its status, at the given place and order, to the party.
+    CharaData Join(Chara chara, EPOS pos, int seq)
+    {
+        _game.charaMaster.Charas.Add(chara);
+        var player = new PlayerData();
+        player.PlayerDataInit(chara);
+        var member = new CharaData();
+        member.InitPlayerStatus(player, pos, seq);
+        _save.charaDatas.Add(member);
+        return member;
+    }
+
     // The party's turn: the first card of the hand.
     void PlayerAttacks()
     {
@@ -241,12 +253,7 @@ public class BattleFlowTest : SceneTest
         _game.magicMaster.MAGICs.Add(block);
         var chara = MainScene.Filled(new Chara { ID = ECHARAID.CH_Lucy, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = Enumerable.Repeat(attack.ID, 4).Concat(Enumerable.Repeat(block.ID, 4)).ToList(),
             ANIMATOR_CONTROLLER = _game.charaMaster.Charas[0].ANIMATOR_CONTROLLER });
-        _game.charaMaster.Charas.Add(chara);
-        var player = new PlayerData();
-        player.PlayerDataInit(chara);
-        var lucy = new CharaData();
-        lucy.InitPlayerStatus(player, EPOS.PT_2_2, 1);
-        _save.charaDatas.Add(lucy);
+        var lucy = Join(chara, EPOS.PT_2_2, 1);
         var battle = Open(enemyHp: 50);
         Key(ScenePrefabs.Part(Object.FindObjectOfType<BUICommandManager>(), "_buttonCharaChange_R")).Trigger();
         FrameLoop.Run(60);
@@ -370,12 +377,7 @@ public class BattleFlowTest : SceneTest
     public void TheChangeKeyHandsATeamsCommandToTheNextMember()
     {
         var chara = MainScene.Filled(new Chara { ID = ECHARAID.CH_Lucy, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = _game.charaMaster.Charas[0].MAGIC_LIST });
-        _game.charaMaster.Charas.Add(chara);
-        var player = new PlayerData();
-        player.PlayerDataInit(chara);
-        var lucy = new CharaData();
-        lucy.InitPlayerStatus(player, EPOS.PT_2_2, 1);
-        _save.charaDatas.Add(lucy);
+        Join(chara, EPOS.PT_2_2, 1);
         var battle = Open(enemyHp: 50);
         Assert.Equal(0, battle.LiveOrderSEQs[battle.TurnEndCharCount].Seq);
 
@@ -392,16 +394,9 @@ public class BattleFlowTest : SceneTest
     [Fact]
     public void TheChangeKeyPassesOverAMemberWhoSkipsItsTurn()
     {
-        foreach (var (id, seq) in new[] { (ECHARAID.CH_Lucy, 1), (ECHARAID.CH_Gray, 2) })
-        {
-            var chara = MainScene.Filled(new Chara { ID = id, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = _game.charaMaster.Charas[0].MAGIC_LIST });
-            _game.charaMaster.Charas.Add(chara);
-            var player = new PlayerData();
-            player.PlayerDataInit(chara);
-            var member = new CharaData();
-            member.InitPlayerStatus(player, seq == 1 ? EPOS.PT_3_2 : EPOS.PT_3_3, seq);
-            _save.charaDatas.Add(member);
-        }
+        var spells = _game.charaMaster.Charas[0].MAGIC_LIST;
+        Join(MainScene.Filled(new Chara { ID = ECHARAID.CH_Lucy, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = spells }), EPOS.PT_3_2, 1);
+        Join(MainScene.Filled(new Chara { ID = ECHARAID.CH_Gray, HP = 50, MP = 5, SPD = 4, MAGIC_LIST = spells }), EPOS.PT_3_3, 2);
         var battle = Open(enemyHp: 50);
         _save.charaDatas[1].TurnSkipFlg = true;
         Assert.Equal(new[] { 0, 1, 2 }, battle.LiveOrderSEQs.Take(3).Select(o => o.Seq));
